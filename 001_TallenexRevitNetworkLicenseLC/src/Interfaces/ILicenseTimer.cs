@@ -1,0 +1,7 @@
+namespace Tallenex.Revit.NetworkLicenseLC.Interfaces
+{
+    public interface ILicenseTimer
+    {
+        void ResetTimer();
+    }
+}

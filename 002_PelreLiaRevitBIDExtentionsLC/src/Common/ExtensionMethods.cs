@@ -1,0 +1,23 @@
+using System.Data;
+
+namespace PelreLia.Revit.BID.ExtentionsLC.Common
+{
+    public static class ExtensionMethods
+    {
+        public static bool Contains(this DataColumnCollection dcc, string columnName, bool caseSensitive)
+        {
+            // DataColumnCollection.Contains ignores case, so the case-sensitive check compares
+            // each column name by ordinal equality instead.
+            if (caseSensitive)
+            {
+                foreach (DataColumn dc in dcc)
+                    if (dc.ColumnName == columnName)
+                        return true;
+
+                return false;
+            }
+
+            return dcc.Contains(columnName);
+        }
+    }
+}

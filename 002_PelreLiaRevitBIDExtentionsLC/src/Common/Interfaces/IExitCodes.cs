@@ -1,0 +1,7 @@
+namespace PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces
+{
+    public interface IExitCodes
+    {
+        void CloseDataRefresh();
+    }
+}

@@ -1,0 +1,12 @@
+namespace PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces
+{
+    using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+
+    public interface IModifyElementsController2
+    {
+        /// <summary>
+        /// elementBrowser is passed by ref, so the controller may replace the caller's browser.
+        /// </summary>
+        void InitController(ref ElementBrowserModify2 elementBrowser);
+    }
+}

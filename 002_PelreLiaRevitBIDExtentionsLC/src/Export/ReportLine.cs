@@ -1,0 +1,20 @@
+#region Namespaces
+using System.Windows.Forms;
+using System.Runtime.Serialization.Formatters.Binary;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
+using PWNT = System.Windows.Forms;
+#endregion
+
+namespace PelreLia.Revit.BID.ExtentionsLC.Export
+{
+    /// <summary>
+    /// One report row: keynote, quantity and mark.
+    /// </summary>
+    public class ReportLine
+    {
+        public string Keynote;
+        public double Amount;
+        public string Mark;
+    }
+}

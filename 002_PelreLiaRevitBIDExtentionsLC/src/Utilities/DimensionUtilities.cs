@@ -1,0 +1,15 @@
+using Autodesk.Revit.DB;
+using PelreLia.Revit.BID.ExtentionsLC.InsertElements.CoordManager;
+
+namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
+{
+    /// <summary>
+    /// Holds no state and has no members beyond the constructor.
+    /// </summary>
+    public class DimensionUtilities
+    {
+        public DimensionUtilities()
+        {
+        }
+    }
+}

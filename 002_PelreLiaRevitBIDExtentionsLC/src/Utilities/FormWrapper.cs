@@ -1,0 +1,44 @@
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+
+namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
+{
+  public class FormWrapper : IWin32Window
+  {
+    private IntPtr _hwnd;
+
+    public FormWrapper(IntPtr RevitWindowHandle)
+    {
+      _hwnd = RevitWindowHandle;
+    }
+
+    /// <summary>
+    /// Uses the main window of the current process, which inside the host is its main window; it
+    /// can be zero if no main window exists yet.
+    /// </summary>
+    public FormWrapper()
+    {
+      _hwnd = GetRevitHandle();
+    }
+
+    public IntPtr GetRevitHandle()
+    {
+      Process p = Process.GetCurrentProcess();
+      System.IntPtr h = p.MainWindowHandle;
+      return h;
+    }
+
+    #region IWin32Window Members
+
+    /// <summary>
+    /// Lets the handle be passed as a dialog owner so dialogs stay above the host window.
+    /// </summary>
+    public IntPtr Handle
+    {
+      get { return _hwnd; }
+    }
+
+    #endregion IWin32Window Members
+  }
+}
