@@ -1,7 +1,7 @@
 using System.Text;
 using System.Reflection;
 using Autodesk.Revit.UI;
-using Tallenex.Mui;
+using Ac.Mui;
 using Tallenex.Products;
 using Tallenex.Revit.Menu;
 

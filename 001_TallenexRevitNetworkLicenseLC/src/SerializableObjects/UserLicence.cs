@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Tallenex.Revit.NetworkLicenseLC.Classes.Util;
 using System.Windows.Forms;
-using Tallenex.Mui;
+using Ac.Mui;
 using Tallenex.Products;
 using System.IO;
 
@@ -121,7 +121,7 @@ namespace Tallenex.Revit.NetworkLicenseLC.SerializableObjects
                 }
                 catch (Exception)
                 {
-                    System.Windows.Forms.MessageBox.Show(Tallenex.Mui.Localization.GetString("messageLocalMacWasNotretrieved"), CurrentComponent.Component.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    System.Windows.Forms.MessageBox.Show(Ac.Mui.Localization.GetString("messageLocalMacWasNotretrieved"), CurrentComponent.Component.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                     return null;
                 }

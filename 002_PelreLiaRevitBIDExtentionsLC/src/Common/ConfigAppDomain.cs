@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Web;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using Ac.Gui.Controls;
 using Ac.Gui.Forms;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common

@@ -1,10 +1,7 @@
 namespace PelreLia.Revit.BID.ExtentionsLC.Common
 {
-    using PelreLia.Revit.BID.ExtentionsLC.Analyses.XYZcoordinates.Data;
-    using PelreLia.Revit.BID.ExtentionsLC.Analytical.ActiveViewAnalyse;
     using PelreLia.Revit.BID.ExtentionsLC.InsertBeam;
     using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-    using PelreLia.Revit.BID.ExtentionsLC.Window.ViewModel;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Analysis;
     using Autodesk.Revit.DB.Architecture;

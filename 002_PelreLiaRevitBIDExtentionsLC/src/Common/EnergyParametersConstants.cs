@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 
-using PelreLia.Revit.BID.ExtentionsLC.Structs;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common

@@ -8,12 +8,10 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 
-using RSTG.Logic;
 using Autodesk.Revit.UI.Selection;
 using System.Data;
 using Autodesk.Revit.ApplicationServices;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.ExtentionsLC.Logic.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common

@@ -349,17 +349,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             return PtList;
         }
 
-        /// <summary>
-        /// Undefined covers both an element with no solid faces and an element that has faces at
-        /// both levels.
-        /// </summary>
-        public enum ElementGeometryType
-        {
-            Undefined,
-            Solid,
-            Instance
-        }
-
         // Some elements can only provide 
         // either solids (it has faces) or instances (solids in GeometryInstance level)
         // not both

@@ -7,7 +7,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Model.User;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
 using Application = Autodesk.Revit.ApplicationServices.Application;

@@ -11,7 +11,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
-using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses.ParamsEquivalence;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters;
 using Autodesk.Revit.UI.Selection;
@@ -95,7 +94,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                     MessageBoxUtilities.ShowMessage1(ml.GetString(Ifc.message001), MessageBoxIcon.Hand);
                     return false;
                 }
-                LocationPoints lp = insertElementData.LocationPoints;
+                PointsPair lp = insertElementData.LocationPoints;
                 Pipe el = this._document.Create.NewPipe(lp.Point0, lp.Point1, pipeType);
                 if (el == null)
                 {
@@ -162,7 +161,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                     MessageBoxUtilities.ShowMessage1(ml.GetString(Ifc.message003), MessageBoxIcon.Hand);
                     return false;
                 }
-                LocationPoints lp = insertElementData.LocationPoints;
+                PointsPair lp = insertElementData.LocationPoints;
                 Duct el = this._document.Create.NewDuct(lp.Point0, lp.Point1, typeOfDuct);
                 if (el == null)
                 {

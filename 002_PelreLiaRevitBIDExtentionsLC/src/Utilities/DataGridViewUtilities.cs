@@ -96,7 +96,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         /// An empty selection yields true; the first cell fixes the column index and any later cell
         /// elsewhere yields false.
         /// </summary>
-        public static bool IsSelectedCellsOnSameColumn(DataGridViewSelectedCellCollection dataGridViewSelectedCellCollection)
+        public static bool IsSelectedCellsOnSameColumn(this DataGridViewSelectedCellCollection dataGridViewSelectedCellCollection)
         {
             int columnIndex = -1;
             foreach (DataGridViewCell cell in dataGridViewSelectedCellCollection)
@@ -119,7 +119,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         /// <summary>
         /// Same rule as the column check, applied to row indexes; an empty selection yields true.
         /// </summary>
-        public static bool IsSelectedCellsOnSameRow(DataGridViewSelectedCellCollection dataGridViewSelectedCellCollection)
+        public static bool IsSelectedCellsOnSameRow(this DataGridViewSelectedCellCollection dataGridViewSelectedCellCollection)
         {
             int rowIndex = -1;
             foreach (DataGridViewCell cell in dataGridViewSelectedCellCollection)
@@ -143,7 +143,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         /// Several selected cells in one row give that row once, in order of first appearance among
         /// the selected cells.
         /// </summary>
-        public static List<DataGridViewRow> GetSelectedRows(DataGridView dg)
+        public static List<DataGridViewRow> GetSelectedRows(this DataGridView dg)
         {
             var selectedRows = from DataGridViewCell cell in dg.SelectedCells
                                select cell.OwningRow;

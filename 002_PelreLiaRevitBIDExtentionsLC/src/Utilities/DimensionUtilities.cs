@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.InsertElements.CoordManager;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 {

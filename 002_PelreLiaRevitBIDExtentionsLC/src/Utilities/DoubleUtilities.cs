@@ -10,7 +10,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         /// Keeps three decimals by truncating toward zero, so 1.23456 gives 1.234 and -1.23456
         /// gives -1.234.
         /// </summary>
-        public static double RoundTruncate(double value)
+        public static double RoundTruncate(this double value)
         {
             return (int)(value * 1000) / 1000.0;
         }

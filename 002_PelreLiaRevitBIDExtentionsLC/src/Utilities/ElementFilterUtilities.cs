@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 {
-    public class ElementFilterUtilities
+    public static class ElementFilterUtilities
     {
         /// <summary>
         /// Each int is cast to BuiltInCategory without a check, so values outside the enum still
         /// make a filter.
         /// </summary>
-        public static List<ElementFilter> GetCategoryFilter(ICollection<int> categorysIdInt)
+        public static List<ElementFilter> GetCategoryFilter(this ICollection<int> categorysIdInt)
         {
             List<ElementFilter> elementFilters = new List<ElementFilter>();
             foreach (int itemCategoryId in categorysIdInt)

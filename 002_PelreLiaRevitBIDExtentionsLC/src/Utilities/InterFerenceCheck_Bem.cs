@@ -7,6 +7,7 @@ using Autodesk.Revit.UI.Selection;
 
 using System;
 using System.Windows.Forms;
+using Panel = System.Windows.Forms.Panel;
 
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 

@@ -15,14 +15,12 @@ using Autodesk.Revit.Exceptions;
 
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
-using PelreLia.Revit.BID.ExtentionsLC.Common.ParameterDistribution;
+using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckUtilitiesSelectionMethods;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun;
 using System.Windows.Forms;
 
 using Ac.Mui;
-using Ac.Mui.Controls;
 #endregion
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
@@ -60,7 +58,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         {
             if (filter == null)
             {
-                filter = new FamilyInstanceFilter();
+                filter = new SelectionFilter.FamilyInstanceFilter();
             }
             if (selectedElementFillManager == null)
             {

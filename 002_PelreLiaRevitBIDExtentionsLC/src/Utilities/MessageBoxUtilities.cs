@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Ac.Mui;
-using Ac.Products.Licence;
 using Ac.Gui.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities

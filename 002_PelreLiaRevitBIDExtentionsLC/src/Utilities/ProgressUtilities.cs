@@ -1,7 +1,6 @@
 using System;
 using Ac.Gui.Forms;
 using Ac.Mui;
-using Ac.Products;
 using Autodesk;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

@@ -4,7 +4,6 @@ using System.Linq;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using DebugUtilities = PelreLia.Revit.BID.ExtentionsLC.Common.DebugUtilities;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 {

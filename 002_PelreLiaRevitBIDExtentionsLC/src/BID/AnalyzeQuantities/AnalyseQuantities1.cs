@@ -106,7 +106,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
                     // The controller argument is always overwritten here, so the value passed in
                     // by the caller is never used.
                     if (FormController == null)
-                        controller = new AnalyseParametersController();
+                        controller = new ElementInfoControlerAQ1();
                     else
                         controller = FormController;
 

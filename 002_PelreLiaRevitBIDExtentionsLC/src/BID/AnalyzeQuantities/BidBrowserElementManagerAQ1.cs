@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
-using Ac.Mui;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Panel = System.Windows.Forms.Panel;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 {

@@ -10,9 +10,6 @@ using Autodesk.Revit.Creation;
 
 
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Deckoration;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Facade;
-using PelreLia.Revit.BID.ExtentionsLC.Common.MaterialLibrary;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;

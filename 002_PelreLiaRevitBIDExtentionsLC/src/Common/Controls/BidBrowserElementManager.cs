@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Ac.Mui;
 using Autodesk.Revit.DB;
+using Panel = System.Windows.Forms.Panel;
 using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 

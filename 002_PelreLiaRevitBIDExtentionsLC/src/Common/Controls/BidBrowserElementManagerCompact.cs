@@ -1,4 +1,3 @@
-using Revit.Bid.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using Revit.Bid;
+using Panel = System.Windows.Forms.Panel;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 {

@@ -3,9 +3,9 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Ac.Mui;
 
 using Autodesk.Revit.DB;
+using Panel = System.Windows.Forms.Panel;
 using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.UI.Selection;
@@ -71,7 +71,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 				bool boolValue = false;
 				// The session value is keyed by component name, so each component that uses this
 				// manager remembers its own checkbox state.
-				string vCode = Ac.Mui.ConfigAppDomain.GetComponentName();
+				string vCode = ConfigAppDomain.GetComponentName();
 				if (DynCheckboxpersistance.ContainsKey(vCode))
 				{
 					boolValue = DynCheckboxpersistance[vCode];
@@ -89,7 +89,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		{
 			try
 			{
-				string vCode = Ac.Mui.ConfigAppDomain.GetComponentName();
+				string vCode = ConfigAppDomain.GetComponentName();
 				if (DynCheckboxpersistance.ContainsKey(vCode))
 				{
 					return true;
@@ -102,7 +102,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		{
 			try
 			{
-				string vCode = Ac.Mui.ConfigAppDomain.GetComponentName();
+				string vCode = ConfigAppDomain.GetComponentName();
 				if (DynCheckboxpersistance.ContainsKey(vCode))
 				{
 					DynCheckboxpersistance[vCode] = CheckBoxDynamicSectionBox.Checked;

@@ -11,7 +11,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun;
+using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Interfaces;

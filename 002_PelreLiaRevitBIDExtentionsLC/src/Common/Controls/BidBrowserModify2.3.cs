@@ -8,11 +8,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
-using Ac.Extensions.UI;
 
 using Autodesk.Revit.DB.Mechanical;
-using Ac.Controls.UI;
-using Ac.Controls;
 using Autodesk.Revit.UI.Events;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls

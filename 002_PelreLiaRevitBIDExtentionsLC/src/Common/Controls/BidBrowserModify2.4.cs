@@ -8,7 +8,6 @@ using Autodesk.Revit.UI;
 using Ac.Gui.Forms;
 using Autodesk.Revit.DB;
 using Ac.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.BidBrowsers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.EventHandlers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
 using PelreLia.Revit.BID.ExtentionsLC.CalculateValue;

@@ -3,13 +3,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
     using PelreLia.Revit.BID.ExtentionsLC;
     using PelreLia.Revit.BID.ExtentionsLC.CalculateValue;
     using PelreLia.Revit.BID.ExtentionsLC.Common;
-    using PelreLia.Revit.BID.ExtentionsLC.Common.Pelrelia.Enum;
-    using PelreLia.Revit.BID.ExtentionsLC.Common.AuditMessage;
-    using PelreLia.Revit.BID.ExtentionsLC.Common.Control.Patterns.FailuresAssemblies;
     using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
-    using PelreLia.Revit.BID.ExtentionsLC.Common.Handler;
     using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
-    using PelreLia.Revit.BID.ExtentionsLC.StaticCommon;
     using PelreLia.Revit.BID.ExtentionsLC.Utilities;
     using System;
     using System.Collections.Generic;

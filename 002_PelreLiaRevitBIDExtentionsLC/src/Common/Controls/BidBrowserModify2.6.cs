@@ -7,9 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-using Ac.Itc.Framework.IO;
 using Ac.Mui;
-using Tallenex.Revit.InstallConfig;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
@@ -17,8 +15,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Interfaces;
 using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.DisplayDataTable;
-using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable.CarpetAreaCalculation.CalculationController;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 {

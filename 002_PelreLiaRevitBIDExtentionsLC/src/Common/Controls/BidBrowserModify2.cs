@@ -8,7 +8,6 @@ using Autodesk.Revit;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.ApplicationServices;
-using Autodesk.Revit.Utility;
 using System.IO.Ports;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
@@ -22,7 +21,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
 using System.Linq.Expressions;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Interfaces;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.ExtentionsMethods;
 
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls

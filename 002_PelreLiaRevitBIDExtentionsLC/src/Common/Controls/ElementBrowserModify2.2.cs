@@ -1,21 +1,14 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Ac.Gui.Extensions;
 using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.BID;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Controllers;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Models;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Data;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Enums;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 using Ac.Gui.Forms;
-using Ac.Products.Licence;
-using Ac.Products.Licence.Services;
-using Tallenex.Revit.NetworkLicenseLC;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -104,7 +97,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         configname = lc.SavedConfiguration.SelectedValue.ToString();
                         if (string.IsNullOrEmpty(configname))
                         {
-                            global::MODIFY2_TEST form = this.FindForm() as MODIFY2_TEST;
+                            MODIFY2_TEST form = this.FindForm() as MODIFY2_TEST;
                             if (form != null)
                                 form.SetLoadOptions(Modify2LoadOptions.Undefined);
                         }
@@ -214,7 +207,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             _selectedParametersInfoList = LoadSelectedParameters();
             if (_selectedParametersInfoList != null)
             {
-                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.ParameterName));
+                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.Name));
             }
             else
             {
@@ -222,7 +215,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                 this.SaveSelectedParameters(_selectedParametersInfoList);
 
-                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.ParameterName));
+                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.Name));
             }
 
             AddSpecialColumns();
@@ -273,7 +266,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
                 else
                 {
-                    _bem = new InterFerenceCheck_BidBrowserElementManager(bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection, ConfigAppDomain.GetComponentDisplayName());
+                    _bem = new PelreLia.Revit.BID.ExtentionsLC.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection, ConfigAppDomain.GetComponentDisplayName());
                     _bem.GenerateElementSelectionFunction();
                 }
                 try
@@ -341,7 +334,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             try
             {
-                global::MODIFY2_TEST form = this.FindForm() as global::MODIFY2_TEST;
+                MODIFY2_TEST form = this.FindForm() as MODIFY2_TEST;
                 if (form != null)
                 {
                     return form.FormMultiConfigurationController;
@@ -361,7 +354,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         /// _selectedCategories is reset on each call, unlike the first overload.
         /// </summary>
         public virtual bool Init(ExternalCommandData commandData, Dictionary<Element, List<Element>> elementsDictionary, List<Document> allDocuments, List<ElementInfoCS> elements,
-            HashSet<ElementInfoCS> selectedElements, HashSet<int> categoryIds, bool temp, ref string selectedCategory, Dictionary<int, int> elementSpaceDictionary, PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun InterferenceRunManager)
+            HashSet<ElementInfoCS> selectedElements, HashSet<int> categoryIds, bool temp, ref string selectedCategory, Dictionary<int, int> elementSpaceDictionary, PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable.I_InterferenceRun InterferenceRunManager)
         {
             _selectedCategories = new List<Category>();
 
@@ -380,14 +373,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             _selectedParametersInfoList = LoadSelectedParameters();
             if (_selectedParametersInfoList != null)
             {
-                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.ParameterName));
+                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.Name));
             }
             else
             {
                 _selectedParametersInfoList = DefaultColumnsInitialization(_selectedParametersInfoList);
                 this.SaveSelectedParameters(_selectedParametersInfoList);
 
-                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.ParameterName));
+                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.Name));
             }
 
             AddSpecialColumns();
@@ -421,7 +414,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             if (_bem == null)
             {  
-                   _bem = new InterFerenceCheck_BidBrowserElementManager(bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection, ConfigAppDomain.GetComponentDisplayName());
+                   _bem = new PelreLia.Revit.BID.ExtentionsLC.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection, ConfigAppDomain.GetComponentDisplayName());
                    _bem.GenerateElementSelectionFunction();
                 
 
@@ -454,14 +447,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             _selectedParametersInfoList = LoadSelectedParameters();
             if (_selectedParametersInfoList != null)
             {
-                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.ParameterName));
+                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.Name));
             }
             else
             {
                 _selectedParametersInfoList = DefaultColumnsInitialization(_selectedParametersInfoList);
                 this.SaveSelectedParameters(_selectedParametersInfoList);
 
-                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.ParameterName));
+                selectedParameters = new List<string>(_selectedParametersInfoList.Select(force_leaveaswriteline => force_leaveaswriteline.Name));
             }
 
             AddSpecialColumns();
@@ -504,7 +497,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             if (_bem == null)
             {
                 
-                _bem = new InterFerenceCheck_BidBrowserElementManager(bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection, ConfigAppDomain.GetComponentDisplayName());
+                _bem = new PelreLia.Revit.BID.ExtentionsLC.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection, ConfigAppDomain.GetComponentDisplayName());
                 _bem.GenerateElementSelectionFunction();
 
             }

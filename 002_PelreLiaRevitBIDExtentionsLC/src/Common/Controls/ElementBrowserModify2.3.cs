@@ -18,8 +18,6 @@ using Autodesk.Revit.UI;
 
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
-using Ac.Product.License;
-using PelreLia.Revit.NetworkLicense;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 {
@@ -173,9 +171,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             if (_selectedParametersInfoList != null)
             {
-                // Grid columns are matched by NameEn, so the saved entries must carry their
-                // English names.
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                // Grid columns are matched by Name, so the saved entries must carry the
+                // column names.
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
             }
             else
             {
@@ -186,7 +184,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     // it held before.
                     SaveSelectedParameters(defaultParametersList);
                     _selectedParametersInfoList = defaultParametersList;
-                    selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                    selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
                 }
                 catch
                 {
@@ -230,7 +228,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             _selectedParametersInfoList = LoadSelectedParameters();
             if (_selectedParametersInfoList != null)
             {
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
             }
             else
             {
@@ -238,7 +236,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // default column set from nothing.
                 _selectedParametersInfoList = DefaultColumnsInitialization(_selectedParametersInfoList);
                 SaveSelectedParameters(_selectedParametersInfoList);
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
             }
 
             AddSpecialColumns();
@@ -348,7 +346,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // The loaded list is only read and then replaced by three fixed columns.
                 // _selectedParametersInfoList keeps the full loaded list, which no longer matches
                 // selectedParameters.
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
                 selectedParameters.Clear();
                 selectedParameters.Add("Family");
                 selectedParameters.Add("Type");
@@ -360,7 +358,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                 _selectedParametersInfoList = DefaultColumnsInitialization(_selectedParametersInfoList);
                 this.SaveSelectedParameters(_selectedParametersInfoList);
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
                 
             }
             
@@ -430,14 +428,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             this._selectedParametersInfoList = LoadSelectedParameters();  
             if (_selectedParametersInfoList != null)
             {
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
             }
             else
             {
 
                 _selectedParametersInfoList = DefaultColumnsInitialization(_selectedParametersInfoList);
                 this.SaveSelectedParameters(_selectedParametersInfoList);
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
                 
             }
             
@@ -552,7 +550,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             this._selectedParametersInfoList = LoadSelectedParameters();  
             if (_selectedParametersInfoList != null)
             {
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
             }
             else
             {
@@ -567,7 +565,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 _selectedParametersInfoList.Add(parameterInfo);
                 _selectedParametersInfoList.Add(parameterInfo2);
                 this.SaveSelectedParameters(_selectedParametersInfoList);
-                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.NameEn));
+                selectedParameters = new List<String>(_selectedParametersInfoList.Select(a => a.Name));
             }
             
             AddSpecialColumns();

@@ -1,7 +1,6 @@
 using Ac.Gui;
 using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Commands;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.DB;
@@ -136,7 +135,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     bidBrowser.FilterRows(row =>
                     {
-                        var elementHid = (ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value;
+                        var elementHid = (ElementInfoCS)((DataRow)row)["ZALTEZAElementHid"];
                         if (selectedElementsFromCurrentGridView.Contains(elementHid))
                         {
                             return true;
@@ -337,7 +336,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         {
                             bidBrowser.FilterRows(row =>
                             {
-                                var elementHid = (ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value;
+                                var elementHid = (ElementInfoCS)((DataRow)row)["ZALTEZAElementHid"];
                                 if (selectedElementsFromCurrentGridView.Contains(elementHid))
                                 {
                                     return true;
@@ -403,7 +402,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         {
                             bidBrowser.FilterRows(row =>
                             {
-                                var elementHid = (ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value;
+                                var elementHid = (ElementInfoCS)((DataRow)row)["ZALTEZAElementHid"];
                                 if (selectedElementsFromCurrentGridView.Contains(elementHid))
                                 {
                                     return true;
@@ -448,7 +447,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 bidBrowser.FilterRows(row =>
                 {
-                    var elementHid = (ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value;
+                    var elementHid = (ElementInfoCS)((DataRow)row)["ZALTEZAElementHid"];
                     if (selectedElementsFromCurrentGridView.Contains(elementHid))
                     {
                         return true;
@@ -816,7 +815,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             // after setup.
             bidBrowser.FilterRows(row =>
             {
-                var elementHid = (ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value;
+                var elementHid = (ElementInfoCS)((DataRow)row)["ZALTEZAElementHid"];
                 if (selectedElements.Contains(elementHid))
                 {
                     return true;

@@ -10,7 +10,6 @@ using Autodesk.Revit.UI;
 
 using Ac.Gui.Forms;
 
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.P;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
@@ -490,9 +489,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     bidBrowser.FilterRows(row =>
                     {
                         ElementInfoCS el = null;
-                        if (row.Cells["ZALTEZAElementHid"].Value != null)
+                        if (((DataRow)row)["ZALTEZAElementHid"] != null)
                         {
-                            el = row.Cells["ZALTEZAElementHid"].Value as ElementInfoCS;
+                            el = ((DataRow)row)["ZALTEZAElementHid"] as ElementInfoCS;
                             // Rows are compared by element info instance, so rows whose element
                             // info was rebuilt during the refresh no longer match.
                             return selectedElementsFromCurrentGridView.Contains(el);
@@ -583,9 +582,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             bidBrowser.FilterRows(row =>
                             {
                                 ElementInfoCS el = null;
-                                if (row.Cells["ZALTEZAElementHid"].Value != null)
+                                if (((DataRow)row)["ZALTEZAElementHid"] != null)
                                 {
-                                    el = row.Cells["ZALTEZAElementHid"].Value as ElementInfoCS;
+                                    el = ((DataRow)row)["ZALTEZAElementHid"] as ElementInfoCS;
                                     //when ADD parameter pressed without submitting
                                     //ZALTEZAElementHid = null
                                     //next selected is cleared
@@ -693,9 +692,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     bidBrowser.FilterRows(row =>
                     {
                         ElementInfoCS el = null;
-                        if (row.Cells["ZALTEZAElementHid"].Value != null)
+                        if (((DataRow)row)["ZALTEZAElementHid"] != null)
                         {
-                            el = row.Cells["ZALTEZAElementHid"].Value as ElementInfoCS;
+                            el = ((DataRow)row)["ZALTEZAElementHid"] as ElementInfoCS;
                             //when ADD parameter pressed without submitting
                             //ZALTEZAElementHid = null
                             //next selected is cleared

@@ -122,13 +122,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             this.RefreshDataHEAVY(true);
         }
 
-        internal bool InitTypes(ExternalCommandData commandData, List<Document> allDocuments, List<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS> elements, HashSet<int> categoryIds)
+        internal bool InitTypes(ExternalCommandData commandData, List<Document> allDocuments, List<PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS> elements, HashSet<int> categoryIds)
         {
             this._selectedCategories = new List<Category>();
             this._allElements = elements;
             this._allDocuments = allDocuments;
             this.commandData = commandData;
-            this.selectedElements = new HashSet<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS>();
+            this.selectedElements = new HashSet<PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS>();
             this.allParameters = new Dictionary<string, ParameterInfo>();
             this.hiddenColumns = new HashSet<string>();
             // Copies allParameters while it is still empty, so commonParameters starts empty too.
@@ -203,7 +203,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     // This runs after the collection loop and before LoadSelectedParameters below,
                     // which reads the saved column list for this category.
                     this.RefreshSelectedParameters(this.selectedParametersFilePreffix + str + ".xml");
-                    foreach (PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS ycs2 in elements)
+                    foreach (PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS ycs2 in elements)
                     {
                         this.selectedElements.Add(ycs2);
                     }
@@ -319,7 +319,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         try
                         {
-                            PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS gcs = row[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid] as PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS;
+                            PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS gcs = row[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid] as PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS;
                             if ((gcs != null) && (num == gcs.Id))
                             {
                                 dataSource.Rows.Remove(row);
@@ -428,7 +428,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
         }
 
-        public List<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS> GetSelectedElementInfoCSList(bool allGridDataIf1CellSetected)
+        public List<PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS> GetSelectedElementInfoCSList(bool allGridDataIf1CellSetected)
         {
             try
             {
@@ -467,9 +467,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     // Rows whose hidden element cell is DBNull, or whose element is null, are left
                     // out. Any cast failure skips just that row.
-                    if ((this.bidBrowser.dataGridView.Columns.Contains("ZALTEZAElementHid") && !(row.Cells["ZALTEZAElementHid"].Value is DBNull)) && (((PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value).Element != null))
+                    if ((this.bidBrowser.dataGridView.Columns.Contains("ZALTEZAElementHid") && !(row.Cells["ZALTEZAElementHid"].Value is DBNull)) && (((PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value).Element != null))
                     {
-                        list.Add((PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value);
+                        list.Add((PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value);
                     }
                 }
                 catch
@@ -538,9 +538,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                 ParameterInfo lParameterInfo = allParametersList.Find(
                                     (ParameterInfo x) =>
                                         (x.Name == parameterInfo.Name) &&
-                                        (x.ElementId == parameterInfo.ElementId)
+                                        (x.ParameterId == parameterInfo.ParameterId)
                                     );
-                                // A selected entry is swapped for the matching name and ElementId
+                                // A selected entry is swapped for the matching name and ParameterId
                                 // entry only when that entry has a ParameterId other than -1.
                                 if ((lParameterInfo != null) && (lParameterInfo.ParameterId != -1))
                                 {
@@ -629,7 +629,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // The sort and filter file is named after the selected configuration, with ".xml"
                 // added.
                 SortFilterSerialization2 deserialize = FormMultiConfigurationController.SortFilterController.Deserialize(categoryName, selected.ConfigurationName + ".xml");
-                List<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS> list = new List<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ElementInfoCS>();
+                List<PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS> list = new List<PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS>();
                 this.ExtraxtElements(this.commandData, ref list, this._allDocuments, this._selectedCategories, deserialize);
                 this.SetAllElememts(list);
                 // Elements are replaced first. Then the data and after that the column

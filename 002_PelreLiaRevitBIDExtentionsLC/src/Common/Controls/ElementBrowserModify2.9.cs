@@ -6,12 +6,10 @@ using System.Data;
 using System.Text;
 using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.BindingClasses;
 using Autodesk.Revit.DB;
 using RevitDB = Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using System.Windows;
 using Autodesk.Revit.DB.Structure;
 using System.Linq;
 using Autodesk.Revit.UI;
@@ -69,7 +67,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             miCalculateValue.Size = new System.Drawing.Size(203, 22);
             miCalculateValue.Text = Localization.GetString("menuItemCalculateValue");
 
-            miCalculateValue.Click += new EventHandler(this.miCalculateValue_Click_NEW);
+            miCalculateValue.Click += new EventHandler(this.miCalculateValue_Click);
             bidBrowser.GridContextMenu.Items.Add(miCalculateValue);
 
             // Despite the variable name, this is the first separator's index; the extra item is

@@ -10,8 +10,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Enums;
 using System.Xml.Serialization;
-using PelreLia.Revit.ExtentionsLC.Controlers.Modify2;
-using PelreLia.Revit.DB.Bid.Library;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 {
@@ -19,8 +17,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
     {
         #region events
 
-        public event EventHandler AfterSelectParameters;
-        public event DataGridViewCellFormattingEventHandler CellFormatting;
+        public event EventHandler AfterSelectParameters { add { bhd += value; } remove { bhd -= value; } }
+        public event DataGridViewCellFormattingEventHandler CellFormatting { add { bhe += value; } remove { bhe -= value; } }
         public event EventHandler SelectedCategoriesChanged;
         #endregion
         #region foelds

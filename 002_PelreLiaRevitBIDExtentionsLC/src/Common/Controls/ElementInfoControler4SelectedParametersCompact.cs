@@ -61,8 +61,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             bool isFirstRecord = false;
             // Both dictionaries are rebuilt on every call, so results from an earlier build are
             // not carried over.
-            elementBrowser.allParameters = new Dictionary<string, PelreLia.Revit.BID.ExtentionsLC.Common.ParameterInfo>();
-            elementBrowser.commonParameters = new Dictionary<string, PelreLia.Revit.BID.ExtentionsLC.Common.ParameterInfo>();
+            elementBrowser.allParameters = new Dictionary<string, PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ParameterInfo>();
+            elementBrowser.commonParameters = new Dictionary<string, PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ParameterInfo>();
 
             DataTable builtTable = new DataTable();
             // fill columns and initialize selected list
@@ -141,7 +141,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 if (showProgressBar && Ac.Gui.Forms.Progress.WasTerminatedByUser) break;
 
                 // fill columns for parameters - from allParameters - this is initial stage
-                foreach (PelreLia.Revit.BID.ExtentionsLC.Common.ParameterInfo sharedParameter in elementBrowser.allParameters.Values)
+                foreach (PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ParameterInfo sharedParameter in elementBrowser.allParameters.Values)
                 {
                     // Only selected parameters get a column. Row filling below skips the same
                     // unselected names, so every written cell has a matching column.

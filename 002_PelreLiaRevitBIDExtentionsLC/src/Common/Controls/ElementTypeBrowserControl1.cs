@@ -4,12 +4,10 @@ using Autodesk.Revit.UI.Selection;
 using System.Collections.Generic;
 
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.FamilyPlacment;
 using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Text.RegularExpressions;
-using PelreLia.Revit.BID.ExtentionsLC.BimItemData;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

@@ -8,7 +8,6 @@ using System.Drawing;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.FormSettings;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces;
-using PelreLia.Revit.BID.ExtentionsLC.RevitEventsSubscription;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls

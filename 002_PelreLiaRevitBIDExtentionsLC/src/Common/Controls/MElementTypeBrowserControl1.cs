@@ -10,7 +10,6 @@ using Autodesk.Revit.UI;
 
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
-using Tallenex.Revit.NetworkLicenseLC.Class;
 using System.Text.RegularExpressions;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
@@ -2528,7 +2527,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MCategoryBrowserControl1));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MElementTypeBrowserControl1));
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
             this.familyTree = new System.Windows.Forms.TreeView();

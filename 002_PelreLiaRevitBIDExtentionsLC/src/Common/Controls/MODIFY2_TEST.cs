@@ -10,19 +10,11 @@ using Ac.Gui.Forms;
 using System.Data;
 using Autodesk.Revit.DB.Structure;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Structural;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Common.Interfaces;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Utils;
-using Tallenex.Revit.NetworkLicenseLC.AutodeskProduct;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.Modify2;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Enums;
-using PelreLia.Revit.BID.ExtentionsLC.Common.License.Manager;
-using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.Interference;
 using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck;
 using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 
@@ -397,7 +389,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         /// </summary>
         public void ShowDialog(ExternalCommandData commandData,
             Dictionary<Element, List<Element>> elementsDictionary,
-            Dictionary<int, int> elementSpaceDictionary, PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun InterferenceRunManager ,
+            Dictionary<int, int> elementSpaceDictionary, PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable.I_InterferenceRun InterferenceRunManager ,
             String CategorySelectedParameterXmlFile = "")
         {
             List<ElementInfoCS> allElements = new List<ElementInfoCS>();
@@ -1371,7 +1363,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         public void OpenHelp(object sender, HelpEventArgs hlpevent)
         {
-            Utilities.ConfigAppDomain.ShowHelp();
+            ConfigAppDomain.ShowHelp();
         }
         /// <summary>
         /// Modeless counterpart of ShowDialog(commandData, file). It returns false when refused and

@@ -1,4 +1,4 @@
-using PelreLia.Revit.BID.ExtentionsLC.CalculateValue;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Normatives;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.DB;

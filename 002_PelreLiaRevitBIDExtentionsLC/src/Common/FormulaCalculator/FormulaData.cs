@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.CalculateValue;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Normatives;
 using System.Xml.Serialization;
 using System.Reflection;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.ProjectData;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 using Autodesk.Revit.DB;

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator;
 
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Normatives
@@ -72,6 +73,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Normatives
         private string _libraryPath = null;
         private string _libraryPathNormatives = null;
 
+        [System.Xml.Serialization.XmlIgnore]
         public List<Autodesk.Revit.DB.Element> Elements;
 
         public int CategoryId = -1;
@@ -80,6 +82,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Normatives
         private string _PV_A_ParameterName = null;
 
         private string _subFolder = GlobalConstantsBid.Global_Normatives;
+
+        /// <summary>
+        /// The named inputs of a formula, when the data is stored with a formula (FormulaData).
+        /// </summary>
+        public List<NormativeDataItem> NormativeDataItems;
+
+        /// <summary>
+        /// For XML serialization inside FormulaData: only the items are kept.
+        /// </summary>
+        public NormativeData()
+        {
+        }
 
         /// <summary>
         /// A null folder name keeps the default normatives subfolder. An active UI document must be

@@ -46,7 +46,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Persistence
                 _document = document;
                 _schemaElement = document.ProjectInformation;
 
-                _schema = ProjectInfoSchema.GetOrCreateSchema(schemaName, schemaGuid, schemaFieldName, schemaDocumentation);
+                _schema = MySchema.GetOrCreateSchema(schemaName, schemaGuid, schemaFieldName, schemaDocumentation);
 
                 // An empty stored string is treated the same as no entity, so a forced null
                 // serialization resets the data on the next load.

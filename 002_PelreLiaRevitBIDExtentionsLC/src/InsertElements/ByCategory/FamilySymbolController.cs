@@ -6,7 +6,7 @@ using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Utilities;
+using ElementFilter = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.ElementFilter;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.RulesConfiguration;
 

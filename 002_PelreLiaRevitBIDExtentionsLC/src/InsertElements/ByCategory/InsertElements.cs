@@ -669,7 +669,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
         public void ShowDialog(ExternalCommandData commandData,
                                         Dictionary<Element, List<Element>> elementsDictionary,
                                         Dictionary<int, int> elementSpaceDictionary,
-            Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun InterferenceRunManager,
+            Common.InterferenceCheck.WithTable.I_InterferenceRun InterferenceRunManager,
                                         string CategorySelectedParameterXmlFile = "")
         {
             List<ElementInfoCS> allElements = new List<ElementInfoCS>();

@@ -19,7 +19,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping
     /// storage under two schemas: the virtual-grid schema (field "GroupID") and the grouping schema
     /// (field "GroupName"). Grid positions are 1-based X/Y indices, and -1 means "no index".
     /// </summary>
-    public class RvtGroup
+    public static class RvtGroup
     {
         /// <summary>
         /// Returned by GetGroup when the element has no grouping-schema entity. GetGroupID uses its
@@ -1115,7 +1115,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping
         /// Writes the same group name and serialized grid info onto every member, along with each
         /// member's own X/Y index.
         /// </summary>
-        public static void MakeGroupSubcomponents(List<InsertedElement> insertedElements, string groupName,
+        public static void MakeGroupSubcomponents(this List<InsertedElement> insertedElements, string groupName,
           VirtualGridInfo gridInfo, SpatialElement spatialElement, GroupToGroupBinding binding,
           LockedGroupExtendInfo extendInfo)
         {

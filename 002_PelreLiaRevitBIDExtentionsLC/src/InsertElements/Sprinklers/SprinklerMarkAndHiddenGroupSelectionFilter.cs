@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
+using static PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;

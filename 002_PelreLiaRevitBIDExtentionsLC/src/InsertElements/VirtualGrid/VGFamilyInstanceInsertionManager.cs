@@ -8,7 +8,7 @@ using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.Diffusers;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Binding;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
+using static PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
 using System.Collections.Generic;
 using Autodesk.Revit.UI.Selection;
 

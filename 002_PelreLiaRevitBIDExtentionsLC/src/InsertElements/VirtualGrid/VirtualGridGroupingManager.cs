@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using PelreLia.Revit.BID.ExtentionsLC.Definitions.ES;
-using PelreLia.Revit.BID.ExtentionsLC.Definitions.VG;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Grouping;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping;
-using PelreLia.Revit.BID.ExtentionsLC.InsertElements.CoordManager;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 

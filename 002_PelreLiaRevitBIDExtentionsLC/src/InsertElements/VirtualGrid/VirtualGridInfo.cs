@@ -10,8 +10,7 @@ using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.BID.SpatialFieldManagers;
-using PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins;
+using Enums = PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins.Enums;
 using Ac.Mui;
 
 

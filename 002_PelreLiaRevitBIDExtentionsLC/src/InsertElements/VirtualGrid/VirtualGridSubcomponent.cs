@@ -12,7 +12,6 @@ using Autodesk.Revit.UI.Selection;
 
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Schemas;
-using PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Context;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Binding;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 

@@ -980,11 +980,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
         {
             add
             {
-                awp += value;
+                elementVisiting += value;
             }
             remove
             {
-                awp -= value;
+                elementVisiting -= value;
             }
         }
         #endregion

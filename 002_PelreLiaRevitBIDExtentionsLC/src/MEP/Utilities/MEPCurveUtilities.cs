@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
 using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.DB;

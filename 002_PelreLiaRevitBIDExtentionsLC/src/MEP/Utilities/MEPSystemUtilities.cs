@@ -9,7 +9,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Common;
 using Autodesk.Revit.DB.Structure;
 using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
 using Autodesk.Revit.UI.Selection;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
 namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
 {
     /// <summary>

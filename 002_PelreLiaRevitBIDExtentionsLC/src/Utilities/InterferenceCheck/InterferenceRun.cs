@@ -6,6 +6,7 @@ using PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Enums;
+using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 [assembly: CLSCompliant(false)]
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Enums;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controllers;
 using System.Windows.Forms;
@@ -11,7 +10,6 @@ using Ac.Mui;
 using Autodesk.Revit.DB.Mechanical;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckUtilitiesSelectionMethods;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Handlers;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
 {

@@ -8,6 +8,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 
 using PelreLia.Revit.BID.ExtentionsLC.Common;
+using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun
 {

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities;
+using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 
 using System.Collections.Generic;
 

@@ -12,10 +12,9 @@ using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Generics;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
-using Ac.Gui.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.CalculateValue;
@@ -373,7 +372,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
         /// </summary>
         public void CollectUiData()
         {
-            _sortTmp = sortOBJ.Sort.Clone();
+            _sortTmp = Utilities.Utilities.Clone(sortOBJ.Sort);
             _rowFilterTmp = KeyValue.Clone(sortOBJ.RowFilter);
             try
             {
@@ -425,7 +424,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
 
                 if (_sortTmp.Count > 0)
                 {
-                    sortOBJ.Sort = _sortTmp.Clone();
+                    sortOBJ.Sort = Utilities.Utilities.Clone(_sortTmp);
                     SortDataGridView(sortOBJ.Sort);
                 }
 
@@ -1346,7 +1345,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             {
                 try
                 {
-                    ElementFilter fff = af.DeserializeSelected();
+                    ElementFilterSelected fff = af.DeserializeSelected();
                     List<string> l = fff.Fields;
                     SortDataGridView(l);
                     if (ColumnIndex >= 0 && RowIndex >= 0)

@@ -8,20 +8,15 @@ using System.Windows.Forms;
 using Ac.Mui;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Communication.JSON;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Elements;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Utils;
-using PelreLia.Revit.BID.ExtentionsLC.Enums;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.BID;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Normatives;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces;
-using BrightIdeasSoftware;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
 {

@@ -596,7 +596,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 }
 
 
-                FormGetValue frm = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.FormGetValue(Ac.Mui.Localization.GetString("messageEnterNewZoneName"), typeof(string));
+                FormGetValue frm = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.FormGetValue(Ac.Mui.Localization.GetString("messageEnterNewZoneName"), typeof(string));
                 if (frm.ShowDialog() == DialogResult.OK)
                 {
                     string newZoneName = frm.ReturnValue as string;

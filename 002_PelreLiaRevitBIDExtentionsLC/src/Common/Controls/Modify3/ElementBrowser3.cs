@@ -1,14 +1,4 @@
-using Ac.Gui.Controls;
-using Ac.Gui.Controls.Classes;
-using Ac.Gui.Forms;
-using Ac.Gui.Modify;
-using Tallenex.Revit.BID.ExtentionsLC.Common.Classes;
-using Tallenex.Revit.BID.ExtentionsLC.Common.Forms;
-using Tallenex.Revit.BID.ExtentionsLC.Common.Installing;
-using Tallenex.Revit.BID.ExtentionsLC.Communication;
-using Tallenex.Revit.BID.ExtentionsLC.Supervising.DistibuteOrFindInSheets;
-using Tallenex.Revit.BID.ExtentionsLC.Supervising.DistributeByGridLines;
-using Tallenex.Revit.BID.ExtentionsLC.Supervising.Modify2.Classes;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -22,12 +12,8 @@ using System.ComponentModel;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI.Selection;
-using static Ac.Gui.Forms.frmSelectParameterModify;
-using ac.Gui.CommonClasses;
-using Tallenex.Revit.NetworkLicenseLC;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
-using PelreLia.Revit.BID.ExtentionsLC.Supervising.Modify3;
 using DataTable = System.Data.DataTable;
 
 

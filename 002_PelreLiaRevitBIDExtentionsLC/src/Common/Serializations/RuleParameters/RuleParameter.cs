@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.Common.MyUnit;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using System.Xml.Serialization;
 
@@ -104,7 +103,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters
             {
                 try
                 {
-                    num = MyUnit.MyUnit.ConvertFromApiWithRounding(valueDouble, _document.ProjectUnit.GetFormatOptions(unitType).Units, unitType, _document, false, false);
+                    num = MyUnit.ConvertFromApiWithRounding(valueDouble, _document.ProjectUnit.GetFormatOptions(unitType).Units, unitType, _document, false, false);
                 }
                 catch
                 {
@@ -117,7 +116,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters
             {
                 try
                 {
-                    num = MyUnit.MyUnit.CovertFromAPI(_document, unitType, valueDouble);
+                    num = MyUnit.CovertFromAPI(_document, unitType, valueDouble);
                 }
                 catch
                 {
@@ -169,7 +168,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters
 
                 try
                 {
-                    valueDouble = MyUnit.MyUnit.CovertFromAPI(document, unitType, ValueDouble);
+                    valueDouble = MyUnit.CovertFromAPI(document, unitType, ValueDouble);
                 }
                 catch
                 {

@@ -6,7 +6,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Calculate;
 using PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.MEP.Piping;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.Interfaces;

@@ -23,7 +23,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Binding
         List<FamilyInstance> groupElements = RvtGroup.GetGroupElementsVG(vgManger.Space, vgManger.Binding.BindsToGroup);
 
         // Here we have actual group ids (with all synchornizations)
-        Grouping.GroupProjectInfoPersistence path = GroupProjectInfoPersistence.Init(vgManger.Doc, true);
+        GroupProjectInfoPersistence path = GroupProjectInfoPersistence.Init(vgManger.Doc, true);
         List<int> groupIds = path.GetGroupIds(vgManger.Binding.BindsToGroup);
 
         // synchronize elements

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Extensions;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using Autodesk.Revit.UI;

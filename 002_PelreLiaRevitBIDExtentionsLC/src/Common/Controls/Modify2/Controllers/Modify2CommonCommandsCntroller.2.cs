@@ -5,20 +5,15 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataTables;
 using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using System.Text;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
 using PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomsAndSpaces;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Commands;
 using System.ServiceModel;
 using Autodesk.Revit.UI.Selection;
-using PelreLia.Revit.BID.ExtentionsLC.Common.ExternalEvents.Commands;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SelectObjects.Category;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasses;
 
@@ -472,6 +467,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                     menuItemReplaceWindow.Visible = false;
                     menuItemReplaceDoor.Visible = false;
                     menuItemReplaceCurtainWallWithWindow.Visible = false;
+                    menuItemExplodeWall.Visible = false;
 
                     menuItemCalculateOrientation.Visible = false;
                     menuItemWriteHandFlipOrientation.Visible = false;
@@ -516,6 +512,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
 
 
                     menuItemReplaceCurtainWallWithWindow.Visible = SetReplaceCurtainWallWithWindow(selectedElements, _commandData);
+                    menuItemExplodeWall.Visible = ExplodeWalls.SetExplodeWallsMenu(selectedElements, _commandData);
 
 
                     //  COMANDI CHE HANNO COME RIFERIMENTO UN ELEMENTO (NON POSSONO ESSARE ASSOCIATI ALLE CATEGORIE)    
@@ -596,7 +593,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             int fiCount = 0;
             foreach (Element element in elements)
             {
-                if (!PelreLia.Revit.BID.ExtentionsLC.Utilities.DocumentManager.IsActiveUIDocument(_commandData.Application, element.Document))
+                if (!DocumentManager.IsActiveUIDocument(_commandData.Application, element.Document))
                 {
                     menuItemWriteHandFlipOrientation.Visible = false;
                     return;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Ac.Gui;
 using Ac.Gui.Forms;
 using Ac.Mui;
 using Autodesk.Revit.DB.Structure;

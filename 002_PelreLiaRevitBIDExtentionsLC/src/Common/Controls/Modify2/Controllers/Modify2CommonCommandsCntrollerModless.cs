@@ -6,14 +6,11 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using System.Windows.Forms;
-using Ac.Mui;
 using System.Xml.Serialization;
 using System.Drawing;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.ColorCode;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.DataReaderForElements;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.DataReaderForRooms;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers

@@ -59,8 +59,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             // data the rest of this class needs.
             if ((_elementBrowser.controler as ElementInfoControlerModify2) != null)
             {
-                _groupingFileName = _elementBrowser.controler.groupingFileName;
-                _selectedParametersFileName = _elementBrowser.controler.selectedParametersFileName;
+                _groupingFileName = ((ElementInfoControlerModify2)_elementBrowser.controler).groupingFileName;
+                _selectedParametersFileName = ((ElementInfoControlerModify2)_elementBrowser.controler).selectedParametersFileName;
                 _commandData = _elementBrowser.commandData;
                 _document = _elementBrowser.commandData.Application.ActiveUIDocument.Document;
                 _elementFilterSelected = ApplicationData.DeserializeXml(typeof(ElementFilterSelected), _groupingFileName) as ElementFilterSelected;
@@ -584,7 +584,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 // A name already on disk is refused; Save As never overwrites an existing setup.
                 if (File.Exists(dspFFN))
                 {
-                    Utilities.Utilities.ShowText(Mui.Localization.GetString("messageConfiguration001", configurationName));
+                    Utilities.ShowText(Mui.Localization.GetString("messageConfiguration001", configurationName));
                     return;
                 }
 
@@ -835,7 +835,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                     else
                     {
                         DataRowView drv = _comboBoxSavedConfiguration.SelectedItem as DataRowView;
-                        if (drv != null && drv.Row.GetValueBool("IsDefault"))
+                        if (drv != null && DataSetUtilities.GetValueBool(drv.Row, "IsDefault"))
                         {
                             OpenConfigurationDefault(drv["FullPath"].ToString());
                         }

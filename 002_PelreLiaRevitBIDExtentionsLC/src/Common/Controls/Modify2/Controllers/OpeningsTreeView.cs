@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Data;
 using System.Drawing;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Openings.BindingGrid;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Interfaces;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
 using Autodesk.Revit.DB.Mechanical;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Status;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Interfaces;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;

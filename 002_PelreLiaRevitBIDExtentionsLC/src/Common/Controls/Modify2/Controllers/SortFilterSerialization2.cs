@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 

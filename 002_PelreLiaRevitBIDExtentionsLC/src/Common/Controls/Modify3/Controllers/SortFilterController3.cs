@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Interfaces;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Serializations;
 using PelreLia.Revit.BID.ExtentionsLC.Common.EventHandlers;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
@@ -41,7 +40,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Controllers
                 SetRowFilter(node, ref fields);
                 if (fields.Count > 0)
                 {
-                    bidBrowserSort.RowFilter = fields.GetKeyValueList4RowFilter();
+                    bidBrowserSort.RowFilter = DataSetUtilities.GetKeyValueList4RowFilter(fields);
                     if (clearSelect)
                         bidBrowserSort.Sort.Clear();
                 }

@@ -5,7 +5,6 @@ using System.Data;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.EDM;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.BID;
 using System.Text;
@@ -192,7 +191,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
                                     List<Document> _documents = new List<Document>(1);
                                     _documents.Add(item.Document);
                                     
-                                    ElementInfoInstance.InitalizeFieldsByGroups(item, _documents: _documents, autoConvert: false, fieldsGroups: agregattedGroups);
+                                    ElementInfoInstance.InitalizeFieldsByGroups(item, _documents, false, agregattedGroups);
 
                                     // Elements whose document path differs from the active
                                     // document (for example linked files) are shown but marked
@@ -209,11 +208,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
                         // Building the table updates the browser's shared allParameters,
                         // commonParameters and grouping sets by ref, so columns can grow as new
                         // elements arrive.
-                        DataTable dtNeighbors = ElementsToDataTableInstance.BuildTable(neighbors: lstElementInfo, hiddenColumns: modifyFormModless.elementBrowser.hiddenColumns,
-                            allParameters: ref modifyFormModless.elementBrowser.allParameters, 
-                            commonParameters: ref modifyFormModless.elementBrowser.commonParameters, 
-                            _documents: modifyFormModless.elementBrowser._allDocuments,
-                            only_write_or_edit: false, onlyReadFieldGroups: true, fieldGroups: ref modifyFormModless.elementBrowser.groupingParameters);
+                        DataTable dtNeighbors = ElementsToDataTableInstance.BuildTable(lstElementInfo, modifyFormModless.elementBrowser.hiddenColumns,
+                            ref modifyFormModless.elementBrowser.allParameters, 
+                            ref modifyFormModless.elementBrowser.commonParameters, 
+                            modifyFormModless.elementBrowser._allDocuments,
+                            false, true, ref modifyFormModless.elementBrowser.groupingParameters);
 
                         if (dtNeighbors != null && dtNeighbors.Rows.Count > 0 )
                         {

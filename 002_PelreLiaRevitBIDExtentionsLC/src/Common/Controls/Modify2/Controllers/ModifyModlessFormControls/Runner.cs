@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.BID.Common;
 using PelreLia.Revit.BID.ExtentionsLC.BID.Controllers;
-using PelreLia.Revit.BID.ExtentionsLC.BID.ExternalEvents;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2_Controllers.ModifyControlers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Enums;
 using PelreLia.Revit.BID.ExtentionsLC.Migrate2013;
 using PelreLia.Revit.BID.ExtentionsLC.Migrate2013.Schedules;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.Forms;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;

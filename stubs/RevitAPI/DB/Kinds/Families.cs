@@ -1,0 +1,481 @@
+// Stand-in for the host's API (Revit), written from the add-in's calls: families, their types (symbols) and instances.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Structure;
+
+namespace Autodesk.Revit.DB
+{
+    public enum FamilyHostingBehavior
+    {
+        None = 0, Wall = 1, Floor = 2, Ceiling = 3, Roof = 4, Face = 5,
+        WallBased = Wall, FloorBased = Floor, CeilingBased = Ceiling, RoofBased = Roof, FaceBased = Face
+    }
+
+    /// <summary>An element placed with a transform (family instances, linked models).</summary>
+    public class Instance : Element
+    {
+        protected internal Instance() { }
+
+        /// <summary>Origin at the location point, axes turned by the location's rotation about Z.</summary>
+        public virtual Transform GetTransform()
+        {
+            Transform t = Transform.Identity;
+            LocationPoint lp = Location as LocationPoint;
+            if (lp != null)
+            {
+                t.Origin = lp.Point;
+                t.BasisX = new XYZ(Math.Cos(lp.Rotation), Math.Sin(lp.Rotation), 0.0);
+                t.BasisY = new XYZ(-Math.Sin(lp.Rotation), Math.Cos(lp.Rotation), 0.0);
+                t.BasisZ = XYZ.BasisZ;
+            }
+            else
+            {
+                LocationCurve lc = Location as LocationCurve;
+                if (lc != null && lc.Curve != null)
+                {
+                    t.Origin = lc.Curve.GetEndPoint(0);
+                }
+            }
+            return t;
+        }
+    }
+
+    /// <summary>A placed family type: its symbol, host, orientation, flips, connectors and rooms.</summary>
+    public class FamilyInstance : Instance
+    {
+        private bool _facingFlipped;
+        private bool _handFlipped;
+        private MEPModel _mepModel;
+        internal readonly List<Connector> OwnConnectors = new List<Connector>();
+        internal ElementId SuperComponentId = ElementId.InvalidElementId;
+
+        protected internal FamilyInstance() { }
+
+        public FamilySymbol Symbol
+        {
+            get { return Document == null ? null : Document.GetElement(GetTypeId()) as FamilySymbol; }
+            set { ChangeTypeId(value.Id); }
+        }
+
+        public Element Host
+        {
+            get
+            {
+                Parameter p = get_Parameter(BuiltInParameter.HOST_ID_PARAM);
+                ElementId id = p == null ? null : p.AsElementId();
+                return id == null || Document == null || id == ElementId.InvalidElementId ? null : Document.GetElement(id);
+            }
+        }
+
+        public Reference HostFace
+        {
+            get { return null; }
+        }
+
+        public StructuralType StructuralType { get; internal set; }
+
+        public StructuralInstanceUsage StructuralUsage { get; set; }
+
+        public bool FacingFlipped { get { return _facingFlipped; } }
+
+        public bool HandFlipped { get { return _handFlipped; } }
+
+        public bool CanFlipFacing { get { return true; } }
+
+        public bool CanFlipHand { get { return true; } }
+
+        public bool CanFlipWorkPlane { get { return false; } }
+
+        public bool IsWorkPlaneFlipped { get; set; }
+
+        public bool flipFacing()
+        {
+            _facingFlipped = !_facingFlipped;
+            return true;
+        }
+
+        public bool flipHand()
+        {
+            _handFlipped = !_handFlipped;
+            return true;
+        }
+
+        /// <summary>The instance's Y axis (negated when facing is flipped).</summary>
+        public XYZ FacingOrientation
+        {
+            get
+            {
+                XYZ y = GetTransform().BasisY;
+                return _facingFlipped ? y.Negate() : y;
+            }
+        }
+
+        /// <summary>The instance's X axis (negated when hand is flipped).</summary>
+        public XYZ HandOrientation
+        {
+            get
+            {
+                XYZ x = GetTransform().BasisX;
+                return _handFlipped ? x.Negate() : x;
+            }
+        }
+
+        public bool CanHaveTypeAssigned()
+        {
+            return true;
+        }
+
+        /// <summary>Nested instance this one belongs to, if any.</summary>
+        public Element SuperComponent
+        {
+            get { return Document == null || SuperComponentId == ElementId.InvalidElementId ? null : Document.GetElement(SuperComponentId); }
+        }
+
+        /// <summary>Nested instances belonging to this one.</summary>
+        public ElementSet SubComponents
+        {
+            get
+            {
+                ElementSet set = new ElementSet();
+                if (Document != null)
+                {
+                    foreach (Element e in Document.AllElements)
+                    {
+                        FamilyInstance fi = e as FamilyInstance;
+                        if (fi != null && fi.SuperComponentId == Id)
+                        {
+                            set.Insert(fi);
+                        }
+                    }
+                }
+                return set;
+            }
+        }
+
+        /// <summary>The MEP part of an instance that has connectors; null otherwise.</summary>
+        public MEPModel MEPModel
+        {
+            get
+            {
+                if (_mepModel == null && OwnConnectors.Count > 0)
+                {
+                    _mepModel = new MechanicalFitting(this);
+                }
+                return _mepModel;
+            }
+        }
+
+        internal Connector AddConnector(Domain domain, XYZ origin, XYZ direction, ConnectorProfileType shape, double radius, double width, double height)
+        {
+            Connector c = new Connector(this, OwnConnectors.Count, domain, origin, direction, shape, radius, width, height);
+            OwnConnectors.Add(c);
+            return c;
+        }
+
+        internal XYZ LocationPointOrNull
+        {
+            get
+            {
+                LocationPoint lp = Location as LocationPoint;
+                return lp == null ? null : lp.Point;
+            }
+        }
+
+        public Room Room
+        {
+            get { return SpatialElement.FindAt<Room>(Document, LocationPointOrNull); }
+        }
+
+        public Room get_Room(Phase phase)
+        {
+            return Room;
+        }
+
+        /// <summary>Room on the facing side of a hosted door or window.</summary>
+        public Room ToRoom
+        {
+            get { return SpatialElement.FindAt<Room>(Document, Beside(1.0)); }
+        }
+
+        /// <summary>Room on the side opposite the facing.</summary>
+        public Room FromRoom
+        {
+            get { return SpatialElement.FindAt<Room>(Document, Beside(-1.0)); }
+        }
+
+        public Room get_ToRoom(Phase phase)
+        {
+            return ToRoom;
+        }
+
+        public Room get_FromRoom(Phase phase)
+        {
+            return FromRoom;
+        }
+
+        public Space Space
+        {
+            get { return SpatialElement.FindAt<Space>(Document, LocationPointOrNull); }
+        }
+
+        private XYZ Beside(double side)
+        {
+            XYZ p = LocationPointOrNull;
+            if (p == null)
+            {
+                return null;
+            }
+            Wall wall = Host as Wall;
+            double d = (wall == null ? 0.0 : wall.Width / 2.0) + 0.5;
+            return p + FacingOrientation * (d * side);
+        }
+
+        protected internal override void ReadXml(XElement e)
+        {
+            base.ReadXml(e);
+            _facingFlipped = (bool?)e.Attribute("facingFlipped") ?? false;
+            _handFlipped = (bool?)e.Attribute("handFlipped") ?? false;
+            SuperComponentId = new ElementId((int?)e.Attribute("super") ?? -1);
+            StructuralType st;
+            if (Enum.TryParse((string)e.Attribute("structuralType") ?? "", out st))
+            {
+                StructuralType = st;
+            }
+            Connector.ReadAll(e, this);
+        }
+
+        protected internal override void WriteXml(XElement e)
+        {
+            base.WriteXml(e);
+            if (_facingFlipped)
+            {
+                e.SetAttributeValue("facingFlipped", true);
+            }
+            if (_handFlipped)
+            {
+                e.SetAttributeValue("handFlipped", true);
+            }
+            if (SuperComponentId != ElementId.InvalidElementId)
+            {
+                e.SetAttributeValue("super", SuperComponentId.IntegerValue);
+            }
+            if (StructuralType != StructuralType.NonStructural)
+            {
+                e.SetAttributeValue("structuralType", StructuralType.ToString());
+            }
+            Connector.WriteAll(e, OwnConnectors);
+        }
+    }
+
+    /// <summary>A curtain wall panel.</summary>
+    public class Panel : FamilyInstance
+    {
+        protected internal Panel() { }
+    }
+
+    /// <summary>A curtain wall mullion.</summary>
+    public class Mullion : FamilyInstance
+    {
+        protected internal Mullion() { }
+    }
+
+    /// <summary>A family type; it belongs to a Family.</summary>
+    public class FamilySymbol : ElementType
+    {
+        internal ElementId FamilyId = ElementId.InvalidElementId;
+
+        protected internal FamilySymbol() { }
+
+        /// <summary>The family: by its stored id, else the family named by the symbol's family-name parameter.</summary>
+        public Family Family
+        {
+            get
+            {
+                if (Document == null)
+                {
+                    return null;
+                }
+                Family f = Document.GetElement(FamilyId) as Family;
+                if (f != null)
+                {
+                    return f;
+                }
+                Parameter p = get_Parameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM) ?? get_Parameter(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                string name = p == null ? null : p.AsString();
+                return name == null ? null : Document.AllElements.OfType<Family>().FirstOrDefault(x => x.Name == name);
+            }
+        }
+
+        public override ElementType Duplicate(string name)
+        {
+            FamilySymbol copy = (FamilySymbol)base.Duplicate(name);
+            copy.FamilyId = FamilyId;
+            return copy;
+        }
+
+        protected internal override void ReadXml(XElement e)
+        {
+            base.ReadXml(e);
+            FamilyId = new ElementId((int?)e.Attribute("family") ?? -1);
+        }
+
+        protected internal override void WriteXml(XElement e)
+        {
+            base.WriteXml(e);
+            if (FamilyId != ElementId.InvalidElementId)
+            {
+                e.SetAttributeValue("family", FamilyId.IntegerValue);
+            }
+        }
+    }
+
+    /// <summary>A loaded family: the set of its symbols.</summary>
+    public class Family : Element
+    {
+        protected internal Family() { }
+
+        public FamilySymbolSet Symbols
+        {
+            get
+            {
+                FamilySymbolSet set = new FamilySymbolSet();
+                if (Document != null)
+                {
+                    foreach (FamilySymbol fs in Document.AllElements.OfType<FamilySymbol>())
+                    {
+                        if (fs.Family != null && fs.Family.Id == Id)
+                        {
+                            set.Insert(fs);
+                        }
+                    }
+                }
+                return set;
+            }
+        }
+
+        /// <summary>The category of the family's symbols (a family element itself has none).</summary>
+        public Category FamilyCategory
+        {
+            get
+            {
+                if (Category != null)
+                {
+                    return Category;
+                }
+                foreach (FamilySymbol fs in Symbols)
+                {
+                    return fs.Category;
+                }
+                return null;
+            }
+        }
+
+    }
+
+    public class FamilySymbolSet : IEnumerable
+    {
+        private readonly List<FamilySymbol> _items = new List<FamilySymbol>();
+
+        public FamilySymbolSet() { }
+
+        public int Size { get { return _items.Count; } }
+
+        public bool IsEmpty { get { return _items.Count == 0; } }
+
+        public bool Insert(FamilySymbol item)
+        {
+            if (_items.Contains(item))
+            {
+                return false;
+            }
+            _items.Add(item);
+            return true;
+        }
+
+        public bool Contains(FamilySymbol item)
+        {
+            return _items.Contains(item);
+        }
+
+        public FamilySymbolSetIterator ForwardIterator()
+        {
+            return new FamilySymbolSetIterator(_items);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return _items.GetEnumerator();
+        }
+    }
+
+    public class FamilySymbolSetIterator : IEnumerator
+    {
+        private readonly List<FamilySymbol> _items;
+        private int _index = -1;
+
+        internal FamilySymbolSetIterator(List<FamilySymbol> items)
+        {
+            _items = items;
+        }
+
+        public object Current { get { return _items[_index]; } }
+
+        public bool MoveNext()
+        {
+            _index++;
+            return _index < _items.Count;
+        }
+
+        public void Reset()
+        {
+            _index = -1;
+        }
+    }
+
+    /// <summary>The parameters of a family document.</summary>
+    public class FamilyManager
+    {
+        private readonly FamilyParameterSet _parameters = new FamilyParameterSet();
+
+        internal FamilyManager() { }
+
+        public FamilyParameterSet Parameters { get { return _parameters; } }
+
+        internal void Add(FamilyParameter p)
+        {
+            _parameters.Items.Add(p);
+        }
+    }
+
+    public class FamilyParameterSet : IEnumerable
+    {
+        internal readonly List<FamilyParameter> Items = new List<FamilyParameter>();
+
+        public int Size { get { return Items.Count; } }
+
+        public bool IsEmpty { get { return Items.Count == 0; } }
+
+        public IEnumerator GetEnumerator()
+        {
+            return Items.GetEnumerator();
+        }
+    }
+
+    public class FamilyParameter
+    {
+        internal FamilyParameter(Definition definition, bool isInstance)
+        {
+            Definition = definition;
+            IsInstance = isInstance;
+        }
+
+        public Definition Definition { get; private set; }
+
+        public bool IsInstance { get; private set; }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for the host's API (Revit), written from the add-in's calls: small helpers the element kinds use to read and write their extra model-file data.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    internal static class KindXml
+    {
+        internal static double Double(XElement e, string name)
+        {
+            string s = (string)e.Attribute(name);
+            return string.IsNullOrEmpty(s) ? 0.0 : double.Parse(s, CultureInfo.InvariantCulture);
+        }
+
+        internal static string Format(double d)
+        {
+            return d.ToString("R", CultureInfo.InvariantCulture);
+        }
+
+        internal static XYZ Point(string s)
+        {
+            double[] v = s.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            return new XYZ(v[0], v[1], v[2]);
+        }
+
+        internal static string Format(XYZ p)
+        {
+            return Format(p.X) + "," + Format(p.Y) + "," + Format(p.Z);
+        }
+    }
+}

@@ -1,0 +1,176 @@
+// Stand-in for the host's API (Revit), written from the add-in's calls: the session (UIApplication), the session during start-up (UIControlledApplication) and the active document's UI (UIDocument).
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Events;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIApplication
+    {
+        private UIDocument _activeUIDocument;
+
+        public UIApplication(Autodesk.Revit.ApplicationServices.Application application)
+        {
+            Application = application;
+        }
+
+        public Autodesk.Revit.ApplicationServices.Application Application { get; private set; }
+
+        public UIDocument ActiveUIDocument
+        {
+            get { return _activeUIDocument; }
+        }
+
+        /// <summary>
+        /// The add-in whose command or application the host is running.
+        /// </summary>
+        public AddInId ActiveAddInId { get; internal set; }
+
+        public event EventHandler<IdlingEventArgs> Idling;
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
+
+        internal void SetActiveDocument(Document document)
+        {
+            View previous = _activeUIDocument != null ? _activeUIDocument.ActiveView : null;
+            _activeUIDocument = document != null ? new UIDocument(document) : null;
+            EventHandler<ViewActivatedEventArgs> handler = ViewActivated;
+            if (handler != null && document != null)
+                handler(this, new ViewActivatedEventArgs(document, previous, _activeUIDocument.ActiveView));
+        }
+
+        /// <summary>
+        /// Raises Idling once; the host calls it while it waits on open modeless forms. Returns whether anyone listens.
+        /// </summary>
+        internal bool RaiseIdling()
+        {
+            EventHandler<IdlingEventArgs> handler = Idling;
+            if (handler == null)
+                return false;
+            handler(this, new IdlingEventArgs());
+            return true;
+        }
+    }
+
+    public class UIControlledApplication
+    {
+        private readonly List<string> _tabs = new List<string>();
+        private readonly List<RibbonPanel> _panels = new List<RibbonPanel>();
+
+        /// <summary>
+        /// One for the session: the host sets ActiveAddInId before each add-in's OnStartup, so tabs are shared as in Revit.
+        /// </summary>
+        internal UIControlledApplication(ControlledApplication controlledApplication)
+        {
+            ControlledApplication = controlledApplication;
+        }
+
+        public ControlledApplication ControlledApplication { get; private set; }
+
+        public AddInId ActiveAddInId { get; internal set; }
+
+        /// <summary>
+        /// Tabs the add-ins created, in order.
+        /// </summary>
+        internal IList<string> Tabs { get { return _tabs; } }
+
+        /// <summary>
+        /// Every panel the add-ins created, in order.
+        /// </summary>
+        internal IList<RibbonPanel> Panels { get { return _panels; } }
+
+        public void CreateRibbonTab(string tabName)
+        {
+            if (_tabs.Contains(tabName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A tab named \"" + tabName + "\" already exists.");
+            _tabs.Add(tabName);
+        }
+
+        public RibbonPanel CreateRibbonPanel(string panelName)
+        {
+            return CreateRibbonPanel("Add-Ins", panelName);
+        }
+
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
+        {
+            if (tabName != "Add-Ins" && !_tabs.Contains(tabName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("No tab named \"" + tabName + "\".");
+            RibbonPanel panel = new RibbonPanel(tabName, panelName);
+            _panels.Add(panel);
+            return panel;
+        }
+    }
+
+    public class UIDocument
+    {
+        public UIDocument(Document document)
+        {
+            Document = document;
+        }
+
+        public Document Document { get; private set; }
+
+        public Autodesk.Revit.ApplicationServices.Application Application
+        {
+            get { return Document.Application; }
+        }
+
+        public View ActiveView
+        {
+            get { return Document.ActiveView; }
+        }
+
+        public Autodesk.Revit.UI.Selection.Selection Selection
+        {
+            get { return new Autodesk.Revit.UI.Selection.Selection(Document); }
+        }
+
+        /// <summary>
+        /// Nothing is drawn here: the view is always up to date.
+        /// </summary>
+        public void RefreshActiveView()
+        {
+        }
+
+        public void ShowElements(ElementSet elements)
+        {
+            List<ElementId> ids = new List<ElementId>();
+            foreach (Element element in elements)
+                ids.Add(element.Id);
+            ShowElements(ids);
+        }
+
+        public void ShowElements(ICollection<ElementId> elementIds)
+        {
+            Console.Out.WriteLine("Show elements: " + string.Join(", ", new List<ElementId>(elementIds).ConvertAll(id => id.IntegerValue.ToString()).ToArray()));
+        }
+
+        public void ShowElements(Element element)
+        {
+            ShowElements(new List<ElementId> { element.Id });
+        }
+
+        /// <summary>
+        /// Places one instance of the symbol at each preset point pick, each in its own transaction as Revit does;
+        /// with no point left the placement ends (cancelled if nothing was placed).
+        /// </summary>
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol)
+        {
+            int placed = 0;
+            while (true)
+            {
+                XYZ point;
+                if (!Autodesk.Revit.UI.Selection.Selection.TryTakePoint("Place " + familySymbol.Name, out point))
+                    break;
+                Transaction transaction = new Transaction(Document, "Place " + familySymbol.Name);
+                transaction.Start();
+                Document.Create.NewFamilyInstance(point, familySymbol, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                transaction.Commit();
+                placed++;
+            }
+            if (placed == 0)
+                throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user cancelled the placement.");
+        }
+    }
+}
