@@ -15,6 +15,7 @@ using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -110,6 +111,11 @@ namespace RevitHost
 
         private static int Run(Options options, TextWriter output)
         {
+            // Each run is a new session: no updaters or schemas are left from an earlier one in this process.
+            UpdaterRegistry.Clear();
+            Autodesk.Revit.DB.ExtensibleStorage.Schema.Clear();
+            AppDomain.CurrentDomain.AssemblyResolve -= ResolveFromAddInFolders;
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveFromAddInFolders;
             List<AddIn> addIns = new List<AddIn>();
             foreach (string manifest in options.Manifests)
                 addIns.AddRange(ReadManifest(manifest));
@@ -167,9 +173,26 @@ namespace RevitHost
             return exitCode;
         }
 
+        private static readonly List<string> _addInFolders = new List<string>();
+
+        /// <summary>
+        /// An assembly an add-in asks for by name (any version) is looked for among those loaded, then in the add-ins' folders.
+        /// </summary>
+        private static Assembly ResolveFromAddInFolders(object sender, ResolveEventArgs args)
+        {
+            string name = new AssemblyName(args.Name).Name;
+            Assembly loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name);
+            if (loaded != null)
+                return loaded;
+            string path = _addInFolders.Select(f => Path.Combine(f, name + ".dll")).FirstOrDefault(File.Exists);
+            return path != null ? Assembly.LoadFrom(path) : null;
+        }
+
         private static IEnumerable<AddIn> ReadManifest(string manifestPath)
         {
             string folder = Path.GetDirectoryName(Path.GetFullPath(manifestPath));
+            if (!_addInFolders.Contains(folder))
+                _addInFolders.Add(folder);
             XDocument manifest = XDocument.Load(manifestPath);
             foreach (XElement entry in manifest.Root.Elements("AddIn"))
             {
@@ -278,16 +301,30 @@ namespace RevitHost
                 int changesBefore = document.ChangeLog.Count;
                 string message = "";
                 ElementSet elements = new ElementSet();
+                // A command in automatic mode runs inside one transaction, kept only when it succeeds.
+                TransactionAttribute attribute = (TransactionAttribute)Attribute.GetCustomAttribute(commandType, typeof(TransactionAttribute));
+                Transaction transaction = null;
                 try
                 {
                     IExternalCommand command = (IExternalCommand)Activator.CreateInstance(commandType);
+                    if (attribute != null && attribute.Mode == TransactionMode.Automatic)
+                    {
+                        transaction = new Transaction(document, commandType.Name);
+                        transaction.Start();
+                    }
                     Result result = command.Execute(new ExternalCommandData(uiApplication), ref message, elements);
+                    if (transaction != null && result == Result.Succeeded)
+                        transaction.Commit();
+                    else if (transaction != null)
+                        transaction.RollBack();
                     output.WriteLine("Result: " + result);
                     if (result == Result.Failed)
                         ok = false;
                 }
                 catch (Exception ex)
                 {
+                    if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
+                        transaction.RollBack();
                     output.WriteLine("Result: Failed (the command threw " + ex + ")");
                     ok = false;
                 }

@@ -19,7 +19,6 @@ using System.Data;
 using System.ComponentModel;
 using System.Drawing;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.UI.Selection;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.BID
 {

@@ -743,7 +743,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 Curve curve1 = MyGeometry.GetLocationCurveCurve(element);
                 XYZ p0 = MyGeometry.GetEndPoint(curve1, 0);
                 XYZ p1 = MyGeometry.GetEndPoint(curve1, 1);
-                XYZ xa = MyGeometry.GetPointProjected(curve1 as object, point);
+                XYZ xa = MyGeometry.GetPointProjected(curve1, point);
                 // The point must lie on the curve, within 0.001, and must be more than 0.001 from
                 // both ends. Otherwise the element is left untouched and null is returned.
                 if (xa.DistanceTo(point) < 0.001

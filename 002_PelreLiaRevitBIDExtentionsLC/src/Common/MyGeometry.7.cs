@@ -159,7 +159,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 // The angle is in radians and turns around the given axis through origin, not
                 // through the world origin.
-                var transform = Transform.CreateRotationAtPoint(origin, axis , angle );
+                var transform = Transform.CreateRotationAtPoint(axis, angle, origin);
                 var nt = transform.OfPoint(point);
                 return nt;
             }

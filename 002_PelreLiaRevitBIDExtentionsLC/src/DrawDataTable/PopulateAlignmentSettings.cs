@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PelreLia.Revit.BID.ExtentionsLC;
 using PelreLia.Revit.BID.ExtentionsLC.DrawDataTable;
-using PelreLia.Revit.BID.ExtentionsLC.Project.Settings.User_Settings.ormType;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
 {

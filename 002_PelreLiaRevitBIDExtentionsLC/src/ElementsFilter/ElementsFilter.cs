@@ -8,7 +8,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using VectorDrawingCoordinates = Autodesk.Revit.DB.XYZ;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Application.Quantities;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.Structure;
 using BIS = Autodesk.Revit.DB.BuiltInParameter;
@@ -34,7 +33,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
             List<ElementFilterInfo> availableDocumentsDataList = new List<ElementFilterInfo>() { currentDocFilter };
 
             FormElementFiltering formElems = new FormElementFiltering(commandData.Application, null, availableDocumentsDataList, documentsGroupList, true, FormElementFiltering.ElementInfoTypeEnum.FromExtentions);
-            dataFilePath = ApplicationData.GetFileName(GlobalConstants.File_FilterFile);
+            dataFilePath = ApplicationData.GetFileName(GlobalConstants.File_FilterFile, false);
             // Any failure while loading saved settings is swallowed and handled as if no filter
             // was stored.
             bool reloadSettingsException = false;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PelreLia.Revit.BID.ExtentionsLC.Application;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
-using PelreLia.AEC.People.Utilities;
 using Autodesk.Revit.DB;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.KeyNotes

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Autodesk.Revit.DB;
-using Ac.Products;
 using Ac.Mui;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader

@@ -708,7 +708,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             }
             catch (Exception ex)
             {
-                Utilities.DebugUtilities.WriteLine(" RenameFile(string pathOld, string pathNew)  ", ex);
+                DebugUtilities.WriteLine(" RenameFile(string pathOld, string pathNew)  ", ex);
                 return;
             }
         }

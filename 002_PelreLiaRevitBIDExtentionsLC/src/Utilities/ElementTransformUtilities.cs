@@ -91,8 +91,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             {
                 BoundingBoxXYZ bb1 = element1.get_BoundingBox(view);
                 BoundingBoxXYZ bb2 = element2.get_BoundingBox(view);
-                XYZ element1middle = bb1.Min.GetMiddlePoint(bb1.Max);
-                XYZ element2middle = bb2.Min.GetMiddlePoint(bb2.Max);
+                XYZ element1middle = MyGeometry.GetMiddlePoint(bb1.Min, bb1.Max);
+                XYZ element2middle = MyGeometry.GetMiddlePoint(bb2.Min, bb2.Max);
                 XYZ trans = element2middle - element1middle;
                 ElementTransformUtilities.MoveElement(element1,trans,regenerate);
 

@@ -1139,7 +1139,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                         spatialElementSelectedElementsList = new Dictionary<int, List<Element>>();
                         spatialElementsDictionary = new Dictionary<int, SpatialElement>();
                     }
-                    SpatialElement spatialElement = ElementInfoCS.GetSpatialElement(el);
+                    SpatialElement spatialElement = ElementInfoCS.GetSpatialElement(el, false);
                     if (spatialElement != null)
                     {
                         if (spatialElementSelectedElementsList.ContainsKey(spatialElement.Id.IntegerValue))
@@ -1176,7 +1176,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                                 spatialElementCategories = new List<int>();
                                 spatialCategoryElements = new Dictionary<int, Dictionary<int, List<Element>>>();
                             }
-                            SpatialElement spatialElement = ElementInfoCS.GetSpatialElement(el);
+                            SpatialElement spatialElement = ElementInfoCS.GetSpatialElement(el, false);
                             if(spatialElement !=null)
                             {
                                 if (!spatialElementCategories.Contains(el.Category.Id.IntegerValue))

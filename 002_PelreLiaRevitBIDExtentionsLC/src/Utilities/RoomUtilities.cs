@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using BoundarySegment = Autodesk.Revit.DB.BoundarySegment;
 
 #endregion
 

@@ -53,7 +53,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.VersionCheck
                 binding.ReceiveTimeout = TimeSpan.Parse("00:10:00");
                 binding.SendTimeout = TimeSpan.Parse("00:01:00");
 
-                EndpointAddress endpoint = new EndpointAddress("http://server.example/WebServices/SoftwareInformation.asmx");
+                // The address is a setting (appSettings key "SoftwareInformationServiceAddress" of
+                // the host's configuration file), by default the maker's web service.
+                EndpointAddress endpoint = new EndpointAddress(System.Configuration.ConfigurationManager.AppSettings["SoftwareInformationServiceAddress"]
+                    ?? "http://server.example/WebServices/SoftwareInformation.asmx");
 
                 SoftwareInformationSoapClient softwareInformationSoapClient = new SoftwareInformationSoapClient(binding, endpoint);
                 softwareInformationSoapClient.Open();

@@ -55,6 +55,14 @@ namespace Autodesk.Revit.ApplicationServices
 
         public string SharedParametersFilename { get; set; }
 
+        /// <summary>
+        /// What the session's UIApplication objects share: the active document, the running add-in and the UI events.
+        /// </summary>
+        internal Document ActiveDocument;
+        internal AddInId ActiveAddInId;
+        internal EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs> Idling;
+        internal EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated;
+
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
         public event EventHandler<DocumentClosedEventArgs> DocumentClosed;
         public event EventHandler<DocumentSavedAsEventArgs> DocumentSavedAs;
@@ -108,6 +116,8 @@ namespace Autodesk.Revit.ApplicationServices
                 closing(this, new DocumentClosingEventArgs(doc));
             int id = _documents.IndexOf(doc);
             _documents.Remove(doc);
+            if (ActiveDocument == doc)
+                ActiveDocument = null;
             EventHandler<DocumentClosedEventArgs> closed = DocumentClosed;
             if (closed != null)
                 closed(this, new DocumentClosedEventArgs(id));

@@ -54,8 +54,9 @@ namespace Autodesk.Revit.Creation
         }
 
         /// <summary>A wall from a vertical profile: its lowest horizontal curve is the location line, the profile's height its height.</summary>
-        public Wall NewWall(IList<Curve> profile, WallType wallType, Level level, bool structural, XYZ normal)
+        public Wall NewWall(CurveArray curves, WallType wallType, Level level, bool structural, XYZ normal)
         {
+            List<Curve> profile = curves.Cast<Curve>().ToList();
             List<XYZ> points = profile.SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
             double bottom = points.Min(p => p.Z);
             double top = points.Max(p => p.Z);
@@ -345,6 +346,11 @@ namespace Autodesk.Revit.Creation
             box.Transform = t;
             v.CropBox = box;
             return v;
+        }
+
+        public ViewDrafting NewViewDrafting()
+        {
+            return NewView(new ViewDrafting(), ViewType.DraftingView, NextName("Drafting View"), BuiltInCategory.OST_Views);
         }
 
         public ViewSheet NewViewSheet(FamilySymbol titleBlock)

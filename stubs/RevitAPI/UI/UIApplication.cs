@@ -7,10 +7,11 @@ using Autodesk.Revit.UI.Events;
 
 namespace Autodesk.Revit.UI
 {
+    /// <summary>
+    /// A view of the session: every instance made for the same application shares its active document, add-in and events.
+    /// </summary>
     public class UIApplication
     {
-        private UIDocument _activeUIDocument;
-
         public UIApplication(Autodesk.Revit.ApplicationServices.Application application)
         {
             Application = application;
@@ -20,36 +21,47 @@ namespace Autodesk.Revit.UI
 
         public UIDocument ActiveUIDocument
         {
-            get { return _activeUIDocument; }
+            get { return Application.ActiveDocument != null ? new UIDocument(Application.ActiveDocument) : null; }
         }
 
         /// <summary>
         /// The add-in whose command or application the host is running.
         /// </summary>
-        public AddInId ActiveAddInId { get; internal set; }
+        public AddInId ActiveAddInId
+        {
+            get { return Application.ActiveAddInId; }
+            internal set { Application.ActiveAddInId = value; }
+        }
 
-        public event EventHandler<IdlingEventArgs> Idling;
-        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
+        public event EventHandler<IdlingEventArgs> Idling
+        {
+            add { Application.Idling += value; }
+            remove { Application.Idling -= value; }
+        }
+
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated
+        {
+            add { Application.ViewActivated += value; }
+            remove { Application.ViewActivated -= value; }
+        }
 
         internal void SetActiveDocument(Document document)
         {
-            View previous = _activeUIDocument != null ? _activeUIDocument.ActiveView : null;
-            _activeUIDocument = document != null ? new UIDocument(document) : null;
-            EventHandler<ViewActivatedEventArgs> handler = ViewActivated;
+            View previous = Application.ActiveDocument != null ? Application.ActiveDocument.ActiveView : null;
+            Application.ActiveDocument = document;
+            EventHandler<ViewActivatedEventArgs> handler = Application.ViewActivated;
             if (handler != null && document != null)
-                handler(this, new ViewActivatedEventArgs(document, previous, _activeUIDocument.ActiveView));
+                handler(this, new ViewActivatedEventArgs(document, previous, document.ActiveView));
         }
 
         /// <summary>
-        /// Raises Idling once; the host calls it while it waits on open modeless forms. Returns whether anyone listens.
+        /// Raises Idling once; the host calls it while it waits on open modeless forms.
         /// </summary>
-        internal bool RaiseIdling()
+        internal void RaiseIdling()
         {
-            EventHandler<IdlingEventArgs> handler = Idling;
-            if (handler == null)
-                return false;
-            handler(this, new IdlingEventArgs());
-            return true;
+            EventHandler<IdlingEventArgs> handler = Application.Idling;
+            if (handler != null)
+                handler(this, new IdlingEventArgs());
         }
     }
 
@@ -111,9 +123,9 @@ namespace Autodesk.Revit.UI
 
         public Document Document { get; private set; }
 
-        public Autodesk.Revit.ApplicationServices.Application Application
+        public UIApplication Application
         {
-            get { return Document.Application; }
+            get { return new UIApplication(Document.Application); }
         }
 
         public View ActiveView

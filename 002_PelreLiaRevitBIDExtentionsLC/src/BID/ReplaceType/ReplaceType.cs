@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
-using Ac.Gui.Controls;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.BID.ReplaceType
 {

@@ -129,7 +129,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
                 if(locationCurve.Curve is Line)
                 {
                     var orgPoint = this.GetOrgPoint();
-                    if (endType == Enums.WallEndType.Strart)
+                    if (endType == Enums.WallEndType.Start)
                     {
                         locationCurve.Curve = (Autodesk.Revit.DB.Curve)(commandData.Application.Application.Create.NewLineBound(orgPoint,
                                                         MyGeometry.GetEndPoint(locationCurve.Curve, MyGeometry.CurveSide.End)));

@@ -7,7 +7,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Common;
 using PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins.Enums;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2;
-using PelreLia.Revit.BID.ExtentionsLC.Unsorted;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.BID.WallSplits;
 

@@ -53,7 +53,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
         /// <summary>
         /// Picks the end whose location-curve endpoint lies nearer the point; a tie goes to Start.
         /// </summary>
-        public static WallEndType GetWallEndFromClickedPoint(Wall wall, XYZ point)
+        public static WallEndType GetWallEndFromClickedPoint(this Wall wall, XYZ point)
         {
           Curve wallcurve=  PelreLia.Revit.BID.ExtentionsLC.Common.MyGeometry.GetLocationCurveCurve(wall);
           double vertex1To1Side = MyGeometry.GetEndPoint(wallcurve, 0).DistanceTo(point);

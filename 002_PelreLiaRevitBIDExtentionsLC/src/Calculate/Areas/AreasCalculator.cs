@@ -502,6 +502,17 @@ public class AreasCalculator : IMulticonfigurationController
         }
         return string.Empty;
     }
+    /// <summary>
+    /// The folder whose _multiconfigurationFolder subfolder holds the default configurations.
+    /// </summary>
+    public string GetLibraryLocation()
+    {
+        return ApplicationData.GetApplicationDataAndToolFolder();
+    }
+    public string GetSerializationName()
+    {
+        return _serializationName;
+    }
     public Result LoadConfigurationData(ref List<RelatedElementsList> rel, bool trySelected, ref bool canceled, bool config = false)
     {
         try

@@ -49,7 +49,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 					.Select(s => new { symbol = s, thermalPower = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetObjectTypeAsElement(s).GetParameterValueAsDouble(Power_ParameterName) })
 					.Select(v => new { symbol = v.symbol, thermalPower = v.thermalPower ?? 0 })
 					.OrderBy(o => o.thermalPower)
-					.Select(v => new RadiatorSymbolInfo(v.symbol, v.thermalPower)).ToList();
+					.Select(v => new RadiatorSymbolInfo(v.symbol, v.thermalPower, GetWidth(v.symbol))).ToList();
 
 
 				// Distinct numbers of the rooms holding the devices. Devices with no room are left
@@ -117,8 +117,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 								var tEndPipe = 0.0d;
 
 
-								GetData_LoadAndTemperature(spacesFS, elementInfos[0].elementInfo, out tStartPipe, out tEndPipe);
-								FindRecalculatedPower(fi1.Symbol, out fs, tEndPipe, a5, out var recPower, out thermalPower);
+								double? recPower = null;
+								GetData_LoadAndTemperature(spacesFS, elementInfos[0].elementInfo, ref tStartPipe, ref tEndPipe);
+								FindRecalculatedPower(fi1.Symbol, ref fs, tEndPipe, a5, ref recPower, ref thermalPower);
 								if (recPower != null)
 									powerCard += recPower.Value;
 							}
@@ -159,7 +160,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 							double radiatorWidth = 0;
 							double height = 0;
 							FamilyInstance famInst = ei1.element as FamilyInstance;
-							InsertBeam.Util.GetWidthAndHeight(famInst, out radiatorWidth, out height);
+							InsertBeam.Util.GetWidthAndHeight(famInst, ref radiatorWidth, ref height);
 
 
 							wallsLen += radiatorWidth;
@@ -183,8 +184,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 							ei += 1;
 
 							double? tose = null;
-							double? tSD;
-							GetData_LoadAndTemperature(spacesFS, ei1.elementInfo, out tSD, out t1);
+							double? tSD = null;
+							GetData_LoadAndTemperature(spacesFS, ei1.elementInfo, ref tSD, ref t1);
 							if (tSD != null)
 							{
 								var v1 = tSD.Value;
@@ -239,14 +240,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 								var height = 0.0d;
 
 								var famInst = ei1.elementInfo.Element as FamilyInstance;
-								InsertBeam.Util.GetWidthAndHeight(famInst, out radiatorWidth, out height);
+								InsertBeam.Util.GetWidthAndHeight(famInst, ref radiatorWidth, ref height);
 
 								minimalWidth = radiatorWidth * MinimalRadiatorWidthPercent;
 
 								// Only types no wider than the existing device are kept. They are
 								// ordered by how close their width is to it, then by power.
 								var filteredSymbol = radiatorSymbols.Select(v => new { symbol = v, delta = Math.Abs(radiatorWidth - GetWidth(v.symbol)) })
-									.OrderBy(v => v.delta).ThenBy(v1 => v1.symbol.thermalPower).Where(v1 => GetWidth(v1.symbol) <= radiatorWidth).ToList().Select(v => v.symbol).ToList();
+									.OrderBy(v => v.delta).ThenBy(v1 => v1.symbol.Power).Where(v1 => GetWidth(v1.symbol) <= radiatorWidth).ToList().Select(v => v.symbol).ToList();
 
 								var filteredSymbol1 = filteredSymbol;
 								if (filterByWidth100)
@@ -259,7 +260,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 									// Candidates are tried in order, and the first type for which
 									// FindRecalculatedPower succeeds is taken. With the
 									// power-sorted list this is the weakest type that succeeds.
-									if (FindRecalculatedPower(symbol.symbol, out radiatorFamilySymbol, t1, residualHeatNeeded, out recalculatedThermalPower, out thermalPower))
+									if (FindRecalculatedPower(symbol.symbol, ref radiatorFamilySymbol, t1, residualHeatNeeded, ref recalculatedThermalPower, ref thermalPower))
 										break;
 								}
 
@@ -269,7 +270,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 							{
 								foreach (var symbol in radiatorSymbols)
 								{
-									if (FindRecalculatedPower(symbol.symbol, out radiatorFamilySymbol, t1, residualHeatNeeded, out recalculatedThermalPower, out thermalPower))
+									if (FindRecalculatedPower(symbol.symbol, ref radiatorFamilySymbol, t1, residualHeatNeeded, ref recalculatedThermalPower, ref thermalPower))
 										break;
 								}
 							}

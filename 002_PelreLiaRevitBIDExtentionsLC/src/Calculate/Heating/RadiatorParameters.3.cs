@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Revit.Exchange;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 #endregion
 
@@ -329,8 +328,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                                         .Select(function => new
                                             {function, effektive_power = function.fsL.fs.GetRevitParameterValueAsDouble(Power_ParameterName) + function.min_with_korr / MIN_RADIATOR_LENGTH * 40d})
                                         .OrderBy(function => function.effektive_power).Select(function =>
-                                            new RadiatorSymbolInfo(function.function.fsL.fs, function.function.fsL.length,
-                                                function.effektive_power)).ToList();
+                                            new RadiatorSymbolInfo(function.function.fsL.fs, function.effektive_power,
+                                                function.function.fsL.length)).ToList();
 
                                 List<RadiatorSymbolInfo> filteredRadiatorSymbols = null;
 
@@ -366,7 +365,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                                         // width, then by length. Only lengths greater than the
                                         // window width and at least MinimalRadiatorWidthPercent of
                                         // it are kept.
-                                        filteredRadiatorSymbols = allRadiatorSymbols.Select(r => new {r, rl = r.length})
+                                        filteredRadiatorSymbols = allRadiatorSymbols.Select(r => new {r, rl = r.Length})
                                            .Select(function => new {function, delta = Math.Abs(ww - function.rl)})
                                            .OrderBy(function => function.delta)
                                            .ThenBy(function => function.function.rl)
@@ -377,8 +376,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                                         // window width and reorders them by length ascending.
                                         if (filterByWidth100)
                                         {
-                                            filteredRadiatorSymbols = filteredRadiatorSymbols.Where(x => x.length <= ww)
-                                               .OrderBy(r => r.length).ToList();
+                                            filteredRadiatorSymbols = filteredRadiatorSymbols.Where(x => x.Length <= ww)
+                                               .OrderBy(r => r.Length).ToList();
                                         }
                                     }
                                 }

@@ -8,8 +8,6 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Mechanical;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Calculate.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating.PipeLib;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 {

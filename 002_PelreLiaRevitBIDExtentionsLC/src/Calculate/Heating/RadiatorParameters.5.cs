@@ -241,8 +241,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
             {
                 ElementInfoCS elementInfo = new ElementInfoCS(radiatorElement);
 
-                Autodesk.Revit.DB.SpatialElement roomSpace = ElementInfoCS.GetSpatialElement(elementInfo);
-                var result = GetRoomSpaceZoneTemperature(roomSpace);
+                Autodesk.Revit.DB.SpatialElement roomSpace = ElementInfoCS.GetSpatialElement(elementInfo, false);
+                var result = GetRoomSpaceZoneTemperature(roomSpace, null);
                 if (result != null)
                 {
                     return result.Value;
@@ -263,7 +263,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
             designHeatingLoad = null;
 
             double designHeatingLoad_ = 0;
-            var roomSpace = ElementInfoCS.GetSpatialElement(elementInfo);
+            var roomSpace = ElementInfoCS.GetSpatialElement(elementInfo, false);
             var room = roomSpace as Room;
 
             // 1. designHeatingLoad
@@ -548,7 +548,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                         try
                         {
                             ElementInfoCS _elementInfoCS = new ElementInfoCS(roomEl);
-                            var room_ = ElementInfoCS.GetSpatialElement(_elementInfoCS);
+                            var room_ = ElementInfoCS.GetSpatialElement(_elementInfoCS, false);
                             var roomNumber = room_.Number;
 
 
@@ -559,7 +559,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                                 (from z in new FilteredElementCollector(_document).OfCategory(BuiltInCategory.OST_MechanicalEquipment)
                                      .WhereElementIsNotElementType()
                                  let elementInfoElValue = new ElementInfoCS(z)
-                                 let spatialElement = ElementInfoCS.GetSpatialElement(elementInfoElValue)
+                                 let spatialElement = ElementInfoCS.GetSpatialElement(elementInfoElValue, false)
                                  let spatialNumber = spatialElement != null ? spatialElement.Number : null
                                  let instanceValue = z as FamilyInstance
                                  where instanceValue != null

@@ -96,7 +96,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                             // for this room. A room with no power parameter name is skipped
                             // entirely.
                             Power_ParameterName =
-                            insertedRadiatorDataPersistence2.GetPower_ParameterName(roomNumber, out Delta, out PercentReserv);
+                            insertedRadiatorDataPersistence2.GetPower_ParameterName(roomNumber, ref Delta, ref PercentReserv);
                             if (string.IsNullOrEmpty(Power_ParameterName))
                                 continue;
                             bool addLPParameters = true;
@@ -540,10 +540,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
         {
             FamilyInstance potentialHeatingElementFamyInstance_New = null;
             string LinkedNumber_New = null;
+            checkPoint = null;
+            lpRadiator = null;
             GetInsertedRadiatorData(spatialElement, radiator,
-                                out checkPoint, out lpRadiator,
-                                out  potentialHeatingElementFamyInstance_New,
-                                out   LinkedNumber_New);
+                                ref checkPoint, ref lpRadiator,
+                                ref  potentialHeatingElementFamyInstance_New,
+                                ref   LinkedNumber_New);
         }
 
         #endregion

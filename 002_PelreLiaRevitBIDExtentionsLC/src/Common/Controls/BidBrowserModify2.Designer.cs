@@ -374,9 +374,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         private System.Windows.Forms.ToolStripMenuItem menuItemDistinctValues;
         public System.Windows.Forms.ToolStripMenuItem menuItemChangeValue;
         public System.Windows.Forms.ToolStripMenuItem menuItemDeleteRows;
-        private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
+        public System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
-        private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
+        public System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
         public System.Windows.Forms.Button buttonDrawTable;
         public System.Windows.Forms.Button buttonConfigureGrouping;
         private System.Windows.Forms.ToolStripMenuItem menuItemSort;

@@ -573,7 +573,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             ElementInfoCS elInfo = dr["ZALTEZAElementHid"] as ElementInfoCS;
                             if (elInfo != null)
                             {
-                                ElementInfoCS.GetFamilyAndTypeInfo(elInfo.Element, out family, out type, out categoryName, out elType);
+                                ElementInfoCS.GetFamilyAndTypeInfo(elInfo.Element, ref family, ref type, ref categoryName, ref elType);
 
                                 tn = parent.Nodes.Add(categoryName + ";  ID : " + (elInfo.Element.Id.IntegerValue).ToString());
                                 tt = new TreeViewTag(fieldName, fieldValue, change, tns);

@@ -98,6 +98,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             return DataGridViewUtilities.GetSelectedRows(bidBrowser.dataGridView);
         }
 
+        public List<DataGridViewColumn> GetSelectedColumns()
+        {
+            return bidBrowser.GetSelectedColumns();
+        }
+
         public List<DataGridViewRow> GetAllRows()
         {
             return bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().ToList();
@@ -141,6 +146,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
             }
             return result;
+        }
+
+        public List<ElementInfoCS> GetSelectedElementInfoCSList()
+        {
+            return GetSelectedElementInfoCSs().ToList();
         }
 
         public List<Element> GetSelectedElements()

@@ -167,7 +167,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         private void InitializeComponent()
         {
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
-            this.bidBrowser = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.BidBrowserModify2();
+            this.bidBrowser = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidBrowserModify2();
             this.bidBrowser.SortTreeView = true;
             this.pnDynamicSection123 = new System.Windows.Forms.Panel();
             this.labelElementGrouping = new System.Windows.Forms.Label();

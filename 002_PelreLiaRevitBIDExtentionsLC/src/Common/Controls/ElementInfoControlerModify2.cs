@@ -14,7 +14,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 {
     public class ElementInfoControlerModify2 : ElementInfoControler
     {
-        public DefaultConfigurationControler DefaultConfiguration;
+        public Modify2.Controllers.DefaultConfigurationControler DefaultConfiguration;
         public String LibraryLocation;
         public string groupingFileName = "grouping_Default.xml";
 

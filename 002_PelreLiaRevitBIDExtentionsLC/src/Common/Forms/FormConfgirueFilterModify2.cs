@@ -1,4 +1,4 @@
-using PelreLia.Revit.BID.ExtentionsLC.CalculateValue;
+using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms

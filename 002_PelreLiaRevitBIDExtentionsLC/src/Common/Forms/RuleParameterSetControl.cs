@@ -9,7 +9,7 @@ using Autodesk.Revit.DB;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Properties;
+using PelreLia.Revit.BID.ExtentionsLC.Calculate.Areas;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
 {

@@ -17,5 +17,19 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
         ChangeCutOffset = 9,
         ChangeInsulationThickness = 10,
         Unjoin = 11,
+        /// <summary>
+        /// An opening still to be created for a new linked door or window.
+        /// </summary>
+        CreateNew = 12,
+        // States of the rows in the openings comparison trees.
+        Existing = 13,
+        New = 14,
+        Deleted = 15,
+        Modified = 16,
+        Restored = 17,
+        AddedNew = 18,
+        Accepted = 19,
+        AddedByModelMerge = 20,
+        AddedViewLinks = 21,
     }
 }

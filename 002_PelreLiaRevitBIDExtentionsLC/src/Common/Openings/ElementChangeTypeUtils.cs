@@ -44,29 +44,29 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                 case ElementChangeType.CreateNew:
                     return Ac.Mui.Localization.GetString("globalCaptionCreateNew");
 
-                case ElementChangeType.ModificationPosition:
+                case ElementChangeType.ChangePosition:
                     return Ac.Mui.Localization.GetString("globalCaptionChangePosition");
 
-                case ElementChangeType.ModificationDimensions:
+                case ElementChangeType.ChangeDimension:
                     return Ac.Mui.Localization.GetString("globalCaptionChangeDimension");
 
                 case ElementChangeType.NotFound:
                     // NotFound has a caption but is also absent from NodesWithChanges.
                     return Ac.Mui.Localization.GetString("globalCaptionNotFoundInXml");
 
-                case ElementChangeType.ModificationShape:
+                case ElementChangeType.ChangeForm:
                     return Ac.Mui.Localization.GetString("globalCaptionChangeShape");
 
-                case ElementChangeType.ModificationHost:
+                case ElementChangeType.ChangeHost:
                     return Ac.Mui.Localization.GetString("globalCaptionChangeHost");
 
-                case ElementChangeType.ModificationCutOffset:
+                case ElementChangeType.ChangeCutOffset:
                     return Ac.Mui.Localization.GetString("globalCaptionChangeCutOffset");
 
-                case ElementChangeType.ModificationInsulationThickness:
+                case ElementChangeType.ChangeInsulationThickness:
                     return Ac.Mui.Localization.GetString("globalCaptionChangeInsulThick");
 
-                case ElementChangeType.UnJoin:
+                case ElementChangeType.Unjoin:
                     return Ac.Mui.Localization.GetString("globalCaptionUnjoin");
             }
             return changeType + "";
@@ -143,10 +143,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                 case ElementChangeType.CreateNew:
                     return Color.Green;
 
-                case ElementChangeType.ModificationPosition:
+                case ElementChangeType.ChangePosition:
                     return Color.Orange;
 
-                case ElementChangeType.ModificationDimensions:
+                case ElementChangeType.ChangeDimension:
                     return Color.Blue;
             }
 
@@ -176,11 +176,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                     style.TextColor = Color.Green;
                     break;
 
-                case ElementChangeType.ModificationPosition:
+                case ElementChangeType.ChangePosition:
                     style.TextColor = Color.Orange;
                     break;
 
-                case ElementChangeType.ModificationDimensions:
+                case ElementChangeType.ChangeDimension:
                     style.TextColor = Color.Blue;
                     break;
             }

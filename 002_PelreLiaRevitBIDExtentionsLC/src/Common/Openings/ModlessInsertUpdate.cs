@@ -17,6 +17,7 @@ using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 using Color = System.Drawing.Color;
 using Form = System.Windows.Forms.Form;
+using ModifyModlessFormControls = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 {
@@ -368,7 +369,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                     {
                     }
 
-                    modifyFormModless.Show(new ModifyModlessFormControls.FormWrapper());
+                    modifyFormModless.Show(new FormWrapper());
                 }
                 else
                 {

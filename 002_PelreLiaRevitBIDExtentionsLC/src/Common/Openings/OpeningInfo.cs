@@ -1,8 +1,5 @@
 using System.Xml.Serialization;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Serialization;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Serialization.Revit;
 using PelreLia.Revit.BID.ExtentionsLC.Properties;
-using PelreLia.Revit.BID.ExtentionsLC.SharedParameters;
 using Autodesk.Revit.DB;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Serialization;

@@ -81,7 +81,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
         {
             try
             {
-                Schema schemaExisting = ProjectInfoSchema.GetOrCreateSchema(
+                Schema schemaExisting = MySchema.GetOrCreateSchema(
                     GroupProjectInfoPersistence_SchemaName,
                     new Guid(GroupProjectInfoPersistence_GUID), GroupProjectInfoPersistence_FieldName, GroupProjectInfoPersistence_Documentation);
 

@@ -1,5 +1,4 @@
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Sleeve;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;

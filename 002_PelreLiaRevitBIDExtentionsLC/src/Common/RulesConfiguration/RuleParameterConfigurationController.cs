@@ -124,13 +124,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
                     case RuleParameterConfigurationFieldType.Text:
                         tbc = AddTextBoxColumn(field);
                         break;
-                    case RuleParameterConfigurationFieldType.DropList:
+                    case RuleParameterConfigurationFieldType.ComboBox:
                         tbc = AddComboBoxColumn(field, true);
                         break;
-                    case RuleParameterConfigurationFieldType.YesNo:
+                    case RuleParameterConfigurationFieldType.Boolean:
                         tbc = AddBooleanColumn(field);
                         break;
-                    case RuleParameterConfigurationFieldType.ExtendedDlist:
+                    case RuleParameterConfigurationFieldType.ComboBoxCell:
                         tbc = AddComboBoxColumn(field, false);
                         break;
                 }

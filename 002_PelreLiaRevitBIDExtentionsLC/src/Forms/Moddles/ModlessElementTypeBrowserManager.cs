@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Ac.Mui;
-using Tallenex.Revit.NetworkLicenseLC;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Forms.Moddles
 {

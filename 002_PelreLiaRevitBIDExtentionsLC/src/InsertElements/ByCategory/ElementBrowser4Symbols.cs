@@ -21,6 +21,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
         private readonly FamilySymbolController _familySymbolController = new FamilySymbolController();
 
         /// <summary>
+        /// The family types added to the grid, each with its chosen rule.
+        /// </summary>
+        public List<ElementInfoCS> SymbolElements = new List<ElementInfoCS>();
+
+        /// <summary>
         /// Adds the type buttons beside the grid and starts empty parameter lists for the types'
         /// table.
         /// </summary>
@@ -89,6 +94,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                 row[FamilySymbolController.HostType_ParameterName] = hosting.ToString();
                 row[FamilySymbolController.InsertRule_ParameterName] = rules[0].Name;
 
+                SymbolElements.Add(elementInfo);
                 if (_dataTable == null)
                     _dataTable = row.Table.Clone();
                 DataRow newRow = _dataTable.NewRow();

@@ -1416,6 +1416,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                 new ElementInfoCS(item.Element, true);
             }
 
+            // Each family type of the lower grid is inserted at the selected elements by its
+            // chosen rule.
+            foreach (ElementInfoCS symbolInfo in this.elementBrowserSymbols.SymbolElements)
+            {
+                new Rules.RulesMain(symbolInfo, new List<ElementInfoCS>(selectedElement)).InsertElements();
+            }
+
             DialogResult = DialogResult.OK;
             this.Close();
         }

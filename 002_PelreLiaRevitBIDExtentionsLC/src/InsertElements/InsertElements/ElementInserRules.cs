@@ -128,7 +128,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                 while (true)
                 {
                     var pointsFind = points.Where(item => item.DistanceTo(startCalculatedPoint) < 0.001).ToList();
-                    if ((opt == SEExtensionOption.Start || opt == SEExtensionOption.Both))
+                    if ((opt == SEExtensionOption.Start || opt == SEExtensionOption.StartEnd))
                     {
                         if (pointsFind.Count == 0)
                         {
@@ -151,7 +151,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                 while (true)
                 {
                     var pointsFind = points.Where(item => item.DistanceTo(endCalculatedPoint) < 0.001).ToList();
-                    if ((opt == SEExtensionOption.End || opt == SEExtensionOption.Both))
+                    if ((opt == SEExtensionOption.End || opt == SEExtensionOption.StartEnd))
                     {
                         if (pointsFind.Count == 0)
                         {

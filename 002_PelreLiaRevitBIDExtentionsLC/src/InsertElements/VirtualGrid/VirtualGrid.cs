@@ -289,10 +289,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
             if (_spatialElement == null)
                 return points;
 
-            IList<IList<BoundarySegment>> loops = _spatialElement.GetBoundarySegments(new SpatialElementBoundaryOptions());
+            IList<IList<Autodesk.Revit.DB.BoundarySegment>> loops = _spatialElement.GetBoundarySegments(new SpatialElementBoundaryOptions());
             if (loops != null)
-                foreach (IList<BoundarySegment> loop in loops)
-                    foreach (BoundarySegment segment in loop)
+                foreach (IList<Autodesk.Revit.DB.BoundarySegment> loop in loops)
+                    foreach (Autodesk.Revit.DB.BoundarySegment segment in loop)
                         if (segment.Curve != null)
                             points.AddRange(segment.Curve.Tessellate());
 

@@ -202,7 +202,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 SystemTreeElement w = BuildLine(te.Element, direction);
                 if (w.ConnectorIn != null || w.ConnectorOut != null)
                 {
-                    if (direction.WalkDirection == TreeWalkDirection.Direction.down)
+                    if (direction.WalkDirection == TreeWalkDirection.Direction.Supply)
                     {
                         CalculateSupplyLine(w, false);
                     }
@@ -292,7 +292,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     // upstream.
                     if (connector.Direction == direction.GetFlowIn())
                     {
-                        if (direction.WalkDirection == TreeWalkDirection.Direction.down)
+                        if (direction.WalkDirection == TreeWalkDirection.Direction.Supply)
                         {
                             e.ConnectorIn = connector;
                         }
@@ -313,7 +313,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                                 if (refConnector.Direction == direction.GetFlowOut())
                                 {
                                     SystemTreeElement child = new SystemTreeElement(refConnector.Owner);
-                                    if (direction.WalkDirection == TreeWalkDirection.Direction.down)
+                                    if (direction.WalkDirection == TreeWalkDirection.Direction.Supply)
                                     {
                                         child.ConnectorOut = refConnector;
                                     }

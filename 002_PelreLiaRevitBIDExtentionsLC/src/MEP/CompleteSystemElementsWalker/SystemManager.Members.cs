@@ -107,8 +107,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             {
                 if (c.ConnectorType == ConnectorType.Logical || IsEndConnector(c, locCurve))
                     continue;
-                if (treeWalkDirection != null && c.Direction == treeWalkDirection.GetFlowOut())
-                    continue;
 
                 XYZ projected = locCurve.Project(c.Origin).XYZPoint;
                 double distance = (projected - point).DotProduct(direction);

@@ -239,7 +239,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
 
                    foreach (Connector poc in cm.Connectors)
                    {
-                       var pojin = Common.MyGeometry.GetPointProjectedPerpendicular(kri as Line, poc.Origin);
+                       var pojin = PelreLia.Revit.BID.ExtentionsLC.Common.MyGeometry.GetPointProjectedPerpendicular(kri as Line, poc.Origin);
 
                        // Points at the zero point or at least a full length away are ends, not
                        // taps, and are left out.

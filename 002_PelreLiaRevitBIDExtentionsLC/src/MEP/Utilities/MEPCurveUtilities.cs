@@ -215,7 +215,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                         // Pair spacing threshold: the distance between the first two connectors
                         // plus 0.1. Example: connectors 0.5 apart give 0.6. Any later pair at
                         // least this far apart rolls back the whole pipe's changes.
-                        double dist = l5[0].connector.Origin.DistanceTo(l5[1].connector.Origin) + 0.1;
+                        double pairDistance = l5[0].connector.Origin.DistanceTo(l5[1].connector.Origin) + 0.1;
                         Element curElement = pipeTmp;
                         int i = 0;
                         // A first connector within 0.001 of the start point means the fitting sits
@@ -247,7 +247,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                             Connector ct = l5[i].connector;
                             Connector ct1 = l5[i + 1].connector;
                             double dist1 = ct.Origin.DistanceTo(ct1.Origin);
-                            if (dist1 >= dist)
+                            if (dist1 >= pairDistance)
                             {
                                 SubTransactionUtilities.RollBack(st);
                                 return;

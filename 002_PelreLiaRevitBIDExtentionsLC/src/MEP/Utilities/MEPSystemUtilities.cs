@@ -2392,7 +2392,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
 
                 Reference pickedRef = null;
                 bool cancelled = false;
-                Common.SelectionFilter.ElementCategoryFilter pipeFilter = new Common.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves }, false);
+                PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter.ElementCategoryFilter pipeFilter = new PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves }, false);
                 string message = Localization.GetString("message056");
                 cancelled = false;
 

@@ -578,7 +578,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
 
                 SpatialElementBoundaryOptions options = new SpatialElementBoundaryOptions();
 
-                IList<IList<BoundarySegment>> boundSegments = spatialElement.GetBoundarySegments(options);
+                IList<IList<Autodesk.Revit.DB.BoundarySegment>> boundSegments = spatialElement.GetBoundarySegments(options);
 
                 if (boundSegments != null && boundSegments.Count>0)
                 {

@@ -7,7 +7,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.BidBrowserController
 {
@@ -20,6 +19,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.BidBrowse
         public string SelectedCategoryForFilter;
         public bool FilterDataByCategories;
         public string LevelTitle;
+        /// <summary>
+        /// The classification entries the tree is built from.
+        /// </summary>
+        public List<UniformatEntry> UniformatEntries = new List<UniformatEntry>();
+        public bool UniformatReader;
 
         public override void Init(
                         ExternalCommandData commandData,

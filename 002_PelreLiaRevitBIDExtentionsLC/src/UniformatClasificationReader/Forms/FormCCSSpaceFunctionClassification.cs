@@ -12,7 +12,6 @@ using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.CCSSpaceFunctionClassification;
 using PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.CunecoCCSSpaceFunctionClassification;
-using PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.UniformatClasification;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 

@@ -10,6 +10,7 @@ using Ac.Mui;
 using Autodesk.Revit.DB.Mechanical;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckUtilitiesSelectionMethods;
+using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
 {

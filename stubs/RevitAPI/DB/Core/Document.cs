@@ -186,6 +186,11 @@ namespace Autodesk.Revit.DB
             return Delete(new List<ElementId> { element.Id });
         }
 
+        public ICollection<ElementId> Delete(ElementSet elements)
+        {
+            return Delete(elements.Cast<Element>().Select(e => e.Id).ToList());
+        }
+
         /// <summary>Deletes the elements and all that depend on them (instances of a deleted type, hosted and view-owned elements).</summary>
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
         {

@@ -132,5 +132,16 @@ namespace Autodesk.Revit.DB.Analysis
         internal Polyloop(IEnumerable<XYZ> points) { this.points = new List<XYZ>(points); }
 
         public IList<XYZ> GetPoints() { return new List<XYZ>(points); }
+
+        /// <summary>The area of the planar polygon (half the length of the sum of the cross products of its edges).</summary>
+        public double ComputeArea()
+        {
+            XYZ sum = XYZ.Zero;
+            for (int i = 0; i < points.Count; i++)
+            {
+                sum = sum + points[i].CrossProduct(points[(i + 1) % points.Count]);
+            }
+            return sum.GetLength() / 2.0;
+        }
     }
 }

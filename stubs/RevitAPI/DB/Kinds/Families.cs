@@ -377,6 +377,50 @@ namespace Autodesk.Revit.DB
 
     }
 
+    /// <summary>Family operations: turning a host-based family into a face-based one.</summary>
+    public static class FamilyUtils
+    {
+        private static readonly BuiltInCategory[] FaceHostableCategories =
+        {
+            BuiltInCategory.OST_CommunicationDevices, BuiltInCategory.OST_DataDevices, BuiltInCategory.OST_DuctTerminal,
+            BuiltInCategory.OST_ElectricalEquipment, BuiltInCategory.OST_ElectricalFixtures, BuiltInCategory.OST_FireAlarmDevices,
+            BuiltInCategory.OST_LightingDevices, BuiltInCategory.OST_LightingFixtures, BuiltInCategory.OST_MechanicalEquipment,
+            BuiltInCategory.OST_NurseCallDevices, BuiltInCategory.OST_PlumbingFixtures, BuiltInCategory.OST_SecurityDevices,
+            BuiltInCategory.OST_Sprinklers, BuiltInCategory.OST_TelephoneDevices
+        };
+
+        /// <summary>True for a wall, floor, ceiling or roof hosted family of a device or fixture category that has no instances placed.</summary>
+        public static bool FamilyCanConvertToFaceHostBased(Document document, ElementId familyId)
+        {
+            if (document == null || familyId == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException("A non-optional argument was null.");
+            Family family = document.GetElement(familyId) as Family;
+            if (family == null)
+                return false;
+            Parameter hosting = family.get_Parameter(BuiltInParameter.FAMILY_HOSTING_BEHAVIOR);
+            FamilyHostingBehavior behavior = hosting == null ? FamilyHostingBehavior.None : (FamilyHostingBehavior)hosting.AsInteger();
+            if (behavior == FamilyHostingBehavior.None || behavior == FamilyHostingBehavior.Face)
+                return false;
+            Category category = family.FamilyCategory;
+            if (category == null || !FaceHostableCategories.Any(c => (int)c == category.Id.IntegerValue))
+                return false;
+            return !document.AllElements.OfType<FamilyInstance>().Any(fi => fi.Symbol != null && fi.Symbol.Family != null && fi.Symbol.Family.Id == familyId);
+        }
+
+        /// <summary>Makes the family face-hosted (its FAMILY_HOSTING_BEHAVIOR becomes Face).</summary>
+        public static void ConvertFamilyToFaceHostBased(Document document, ElementId familyId)
+        {
+            if (!FamilyCanConvertToFaceHostBased(document, familyId))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The input familyId cannot be converted to face host based.");
+            Family family = (Family)document.GetElement(familyId);
+            Parameter hosting = family.get_Parameter(BuiltInParameter.FAMILY_HOSTING_BEHAVIOR);
+            bool readOnly = hosting.IsReadOnly;
+            hosting.IsReadOnly = false;
+            hosting.Set((int)FamilyHostingBehavior.Face);
+            hosting.IsReadOnly = readOnly;
+        }
+    }
+
     public class FamilySymbolSet : IEnumerable
     {
         private readonly List<FamilySymbol> _items = new List<FamilySymbol>();

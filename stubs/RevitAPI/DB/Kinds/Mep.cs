@@ -76,6 +76,9 @@ namespace Autodesk.Revit.DB
 
         public string Description { get; internal set; }
 
+        /// <summary>The connector's pressure drop (model file: the Connector's pressureDrop attribute, in internal units).</summary>
+        public double PressureDrop { get; internal set; }
+
         /// <summary>Where the connector is: a curve's end point, else the point given in the model (moved with the owner's location).</summary>
         public XYZ Origin
         {
@@ -204,6 +207,7 @@ namespace Autodesk.Revit.DB
                     {
                         connector.Direction = flow;
                     }
+                    connector.PressureDrop = KindXml.Double(c, "pressureDrop");
                 }
                 else if (curve != null && index < 2)
                 {
@@ -238,6 +242,10 @@ namespace Autodesk.Revit.DB
                         new XAttribute("direction", KindXml.Format(c._direction)), new XAttribute("shape", c.Shape.ToString()),
                         new XAttribute("radius", KindXml.Format(c.Radius)), new XAttribute("width", KindXml.Format(c.Width)),
                         new XAttribute("height", KindXml.Format(c.Height)), new XAttribute("flow", c.Direction.ToString()));
+                    if (c.PressureDrop != 0.0)
+                    {
+                        x.Add(new XAttribute("pressureDrop", KindXml.Format(c.PressureDrop)));
+                    }
                 }
                 if (c.Links.Count > 0)
                 {

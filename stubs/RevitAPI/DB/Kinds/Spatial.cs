@@ -42,6 +42,36 @@ namespace Autodesk.Revit.DB
 
     }
 
+    public class BoundarySegmentArray : IEnumerable
+    {
+        private readonly List<BoundarySegment> _items = new List<BoundarySegment>();
+
+        public int Size { get { return _items.Count; } }
+
+        public bool IsEmpty { get { return _items.Count == 0; } }
+
+        public BoundarySegment this[int index] { get { return _items[index]; } }
+
+        public void Append(BoundarySegment segment) { _items.Add(segment); }
+
+        public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
+    }
+
+    public class BoundarySegmentArrayArray : IEnumerable
+    {
+        private readonly List<BoundarySegmentArray> _items = new List<BoundarySegmentArray>();
+
+        public int Size { get { return _items.Count; } }
+
+        public bool IsEmpty { get { return _items.Count == 0; } }
+
+        public BoundarySegmentArray this[int index] { get { return _items[index]; } }
+
+        public void Append(BoundarySegmentArray array) { _items.Add(array); }
+
+        public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
+    }
+
     /// <summary>
     /// A room, area or space. Its boundary is stored as loops of segments (model file:
     /// &lt;Boundary&gt;&lt;Segment curve="x,y,z;x,y,z" element="id"/&gt;...&lt;/Boundary&gt;, one per loop, outer first);
@@ -121,6 +151,24 @@ namespace Autodesk.Revit.DB
         public double Volume
         {
             get { return Area * UnboundedHeight; }
+        }
+
+        /// <summary>The outer boundary extruded from base to top, as one solid; null without a boundary.</summary>
+        internal GeometryElement ShellGeometry()
+        {
+            if (Loops.Count == 0)
+            {
+                return null;
+            }
+            CurveLoop loop = new CurveLoop();
+            foreach (KeyValuePair<Curve, ElementId> s in Loops[0])
+            {
+                XYZ a = s.Key.GetEndPoint(0);
+                XYZ b = s.Key.GetEndPoint(1);
+                loop.Append(Line.CreateBound(new XYZ(a.X, a.Y, BaseElevation), new XYZ(b.X, b.Y, BaseElevation)));
+            }
+            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, UnboundedHeight);
+            return GeometryElement.Of(this, new GeometryObject[] { solid });
         }
 
         internal double BaseElevation
@@ -337,22 +385,7 @@ namespace Autodesk.Revit.DB.Architecture
         /// <summary>The room as a solid: its outer boundary extruded from base to top.</summary>
         public GeometryElement ClosedShell
         {
-            get
-            {
-                if (Loops.Count == 0)
-                {
-                    return null;
-                }
-                CurveLoop loop = new CurveLoop();
-                foreach (KeyValuePair<Curve, ElementId> s in Loops[0])
-                {
-                    XYZ a = s.Key.GetEndPoint(0);
-                    XYZ b = s.Key.GetEndPoint(1);
-                    loop.Append(Line.CreateBound(new XYZ(a.X, a.Y, BaseElevation), new XYZ(b.X, b.Y, BaseElevation)));
-                }
-                Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, UnboundedHeight);
-                return GeometryElement.Of(this, new GeometryObject[] { solid });
-            }
+            get { return ShellGeometry(); }
         }
     }
 }
@@ -362,6 +395,12 @@ namespace Autodesk.Revit.DB.Mechanical
     public class Space : Autodesk.Revit.DB.SpatialElement
     {
         protected internal Space() { }
+
+        /// <summary>The space as a solid: its outer boundary extruded from base to top.</summary>
+        public GeometryElement ClosedShell
+        {
+            get { return ShellGeometry(); }
+        }
 
         public bool IsPointInSpace(XYZ point)
         {

@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB.Structure
 {
     public enum StructuralType { NonStructural = 0, Beam = 1, Brace = 2, Column = 3, Footing = 4, UnknownFraming = 5 }
 
+    public enum StructuralMaterialType { Undefined = 0, Steel = 1, Concrete = 2, Wood = 3, Other = 4, PrecastConcrete = 5 }
+
     public enum StructuralInstanceUsage
     {
         Undefined = 0, Wall = 1, Column = 2, Girder = 3, Joist = 4, Purlin = 5, Brace = 6, HorizontalBracing = 7,

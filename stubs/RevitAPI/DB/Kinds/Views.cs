@@ -248,6 +248,17 @@ namespace Autodesk.Revit.DB
         protected internal ViewSchedule() { }
     }
 
+    public class ViewDrafting : View
+    {
+        protected internal ViewDrafting() { }
+    }
+
+    /// <summary>A tag annotation placed in a view.</summary>
+    public class MarkedTag : Element
+    {
+        protected internal MarkedTag() { }
+    }
+
     public class TextElement : Element
     {
         protected internal TextElement() { }

@@ -322,6 +322,12 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>A wall placed on a mass face.</summary>
+    public class FaceWall : HostObject
+    {
+        protected internal FaceWall() { }
+    }
+
     /// <summary>Faces of host objects, taken from their geometry.</summary>
     public static class HostObjectUtils
     {

@@ -63,7 +63,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             GUID = builder.Guid;
             SchemaName = builder.Name;
             VendorId = builder.VendorId;
-            ReadAccessLevel = builder.ReadAccessLevel;
             WriteAccessLevel = builder.WriteAccessLevel;
             Documentation = builder.Documentation;
             foreach (FieldBuilder field in builder.Fields)
@@ -76,8 +75,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public string VendorId { get; private set; }
 
-        public AccessLevel ReadAccessLevel { get; private set; }
-
         public AccessLevel WriteAccessLevel { get; private set; }
 
         public string Documentation { get; private set; }
@@ -85,11 +82,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Field GetField(string fieldName)
         {
             return _fields.Find(f => f.FieldName == fieldName);
-        }
-
-        public IList<Field> ListFields()
-        {
-            return new List<Field>(_fields);
         }
 
         public static Schema Lookup(Guid guid)
@@ -101,6 +93,25 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public static IList<Schema> ListSchemas()
         {
             return new List<Schema>(_schemas.Values);
+        }
+
+        /// <summary>
+        /// Removes the schema; the entities stored with it are gone with it (EntityStore hands out only entities of registered schemas).
+        /// </summary>
+        public static void EraseSchemaAndAllEntities(Schema schema, bool overrideWriteAccessWithUserPermission)
+        {
+            if (schema == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException("schema");
+            if (Lookup(schema.GUID) == schema)
+                _schemas.Remove(schema.GUID);
+        }
+
+        /// <summary>
+        /// A new session starts with no schemas.
+        /// </summary>
+        internal static void Clear()
+        {
+            _schemas.Clear();
         }
 
         internal static Schema Create(SchemaBuilder builder)
@@ -196,11 +207,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Schema = schema;
         }
 
-        public Entity(Guid guid)
-            : this(Schema.Lookup(guid))
-        {
-        }
-
         internal Entity(Entity other)
         {
             Schema = other.Schema;
@@ -209,11 +215,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
 
         public Schema Schema { get; private set; }
-
-        public Guid SchemaGUID
-        {
-            get { return Schema != null ? Schema.GUID : Guid.Empty; }
-        }
 
         public bool IsValid()
         {
@@ -287,7 +288,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public static Entity Get(Element element, Schema schema)
         {
             Entity entity;
-            if (schema != null && _entities.GetOrCreateValue(element).TryGetValue(schema.GUID, out entity))
+            if (schema != null && _entities.GetOrCreateValue(element).TryGetValue(schema.GUID, out entity) && Schema.Lookup(schema.GUID) == entity.Schema)
                 return new Entity(entity);
             return new Entity();
         }

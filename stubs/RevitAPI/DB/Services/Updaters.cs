@@ -270,6 +270,14 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>
+        /// A new session starts with no updaters.
+        /// </summary>
+        internal static void Clear()
+        {
+            _registrations.Clear();
+        }
+
         private static List<ElementId> Matching(Registration registration, Document document, ICollection<ElementId> ids, ChangeType changeType, bool deleted)
         {
             List<ElementId> result = new List<ElementId>();

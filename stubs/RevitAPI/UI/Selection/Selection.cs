@@ -126,6 +126,11 @@ namespace Autodesk.Revit.UI.Selection
             Elements = set;
         }
 
+        public Reference PickObject(ObjectType objectType)
+        {
+            return PickObject(objectType, null, null);
+        }
+
         public Reference PickObject(ObjectType objectType, string statusPrompt)
         {
             return PickObject(objectType, null, statusPrompt);

@@ -11,7 +11,6 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
-using Tallenex.Revit.NetworkLicenseLC;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.DataReaderForRooms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 

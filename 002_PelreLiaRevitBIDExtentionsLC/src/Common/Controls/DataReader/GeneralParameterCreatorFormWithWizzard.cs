@@ -10,7 +10,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Utilities.Manager.ParameterDataManager;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.DataReaderForRooms;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader

@@ -177,11 +177,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
                   MyGeometry.VectorDirection gertVectorDirectionRes =
                       MyGeometry.GetVectorDirection(bimElemLocCurveDirection, conSectDirection);
 
-                  // Collinear and contradirectional results are taken as the two sides of the
-                  // beam; any other direction result leaves the slab unused.
+                  // Right and Left results are taken as the two sides of the beam; any other
+                  // direction result leaves the slab unused.
                   switch (gertVectorDirectionRes)
                   {
-                      case MyGeometry.VectorDirection.collinear:
+                      case MyGeometry.VectorDirection.Right:
                           {
 
                               // Strictly greater, so among equal loads on one side the first slab
@@ -194,7 +194,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
                               }
                               break;
                           }
-                      case MyGeometry.VectorDirection.contradirectional:
+                      case MyGeometry.VectorDirection.Left:
                           {
 
                               if (n > minG)

@@ -7,9 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.Attributes;
-using Tallenex.Revit.Licencing;
 
-using Datamodel = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config.Data;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using System.Xml.Serialization;
@@ -29,7 +27,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
         public static void CalculateElevationss(string code, List<Element> elements, string parameterName, ExternalCommandData commandData)
         {
             Ac.Gui.Forms.Progress.ProgressInit(elements.Count);
-            var calc = new CalculateCoordinates(commandData);
+            var calc = new CalculateCoordinates(commandData, false);
             foreach (Element element in elements)
             {
                 Ac.Gui.Forms.Progress.ProgressNext();
@@ -79,7 +77,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
         /// </summary>
         public static void RecalculateElevations(string code, List<Element> elements, string parameterName, ExternalCommandData commandData)
         {
-            var calc = new CalculateCoordinates(commandData);
+            var calc = new CalculateCoordinates(commandData, false);
             foreach (Element element in elements)
             {
                 var parameter = element.get_Parameter(parameterName);

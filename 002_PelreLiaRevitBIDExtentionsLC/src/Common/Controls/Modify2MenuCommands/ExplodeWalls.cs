@@ -4,13 +4,9 @@ using Autodesk.Revit.DB;
 using PelreLia.Revit.BID.ExtentionsLC.Properties;
 using Autodesk.Revit.UI;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common.Forms.SupportForms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Dialogs;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common.SupportClasses;
 using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common.SupportClasses.GeometryReader;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
 {

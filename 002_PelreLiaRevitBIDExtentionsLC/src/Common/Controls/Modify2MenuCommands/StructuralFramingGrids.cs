@@ -15,30 +15,14 @@ using Autodesk.Revit.UI.Selection;
 
 using PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities;
 using PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins;
-using PelreLia.Revit.BID.ExtentionsLC.BID.FloorJoins;
-using PelreLia.Revit.BID.ExtentionsLC.BID.TypeRelations;
 using PelreLia.Revit.BID.ExtentionsLC.BID.FamilyBrowser;
-using PelreLia.Revit.BID.ExtentionsLC.BID.Documentation;
-using PelreLia.Revit.BID.ExtentionsLC.BID.WallAndFloorThickness;
-using PelreLia.Revit.BID.ExtentionsLC.BID.CurtainSystemPanels;
-using PelreLia.Revit.BID.ExtentionsLC.BID.RebarsByAngelText;
-using PelreLia.Revit.BID.ExtentionsLC.BID.StructuralFremingTrusses;
-using PelreLia.Revit.BID.ExtentionsLC.BID.AlignElevations;
-using PelreLia.Revit.BID.ExtentionsLC.BID.FireRating;
-using PelreLia.Revit.BID.ExtentionsLC.BID.DuctDescriptions;
-using PelreLia.Revit.BID.ExtentionsLC.BID.DocumentationByIfc;
-using PelreLia.Revit.BID.ExtentionsLC.BID.Layers;
-using PelreLia.Revit.BID.ExtentionsLC.Ribbon;
 using PelreLia.Revit.BID.ExtentionsLC.Properties;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.MaterialLibrary;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.RevitUtility;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
 using PelreLia.Revit.BID.ExtentionsLC.Common.CategoryConfiguration.ConfigurationControllers;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Models;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands

@@ -8,9 +8,7 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.Attributes;
 
-using Tallenex.Revit.Licencing;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common.Forms.SortForm3CreateFilter;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 

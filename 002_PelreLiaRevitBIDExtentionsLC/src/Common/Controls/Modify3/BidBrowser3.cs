@@ -2323,7 +2323,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                         // The name stays when the controller's
                         // IsAssemblyTypeNameStartingWithString check on the current type name and
                         // astmp is true. Otherwise it is renamed with the same numbered retries.
-                        if (!AssemblyCreationController.IsAssemblyTypeNameStartingWithString(pair.Key.AssemblyTypeName, astmp))
+                        if (!assemblyTest.IsAssemblyTypeNameStartingWithString(pair.Key.AssemblyTypeName, astmp))
                         {
                             pair.Key.AssemblyTypeName = astmp;
                         }

@@ -634,7 +634,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                     // Restores the row filter saved before configuration, so only the rows that
                     // were visible stay shown. Filter failures are ignored and leave the rows
                     // unfiltered.
-                    bidBrowser.FilterRows<object>(delegate(object item)
+                    bidBrowser.FilterRows(delegate(object item)
                     {
                         if (item != null && selectedElementsFromCurrentGridView.Contains(item as ElementInfoCS))
                         {

@@ -394,7 +394,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                     if (o is DataRow)
                     {
                         DataRow row = (DataRow)o;
-                        if (row.Field<Autodesk.Revit.DB.Element>("Element") != null && selectedElementsFromCurrentGridView.Any(k => k.Id.IntegerValue == row.Field<Autodesk.Revit.DB.Element>("Element").Id.IntegerValue))
+                        if (row.Field<Autodesk.Revit.DB.Element>("Element") != null && selectedElementsFromCurrentGridView.Any(k => k.Id == row.Field<Autodesk.Revit.DB.Element>("Element").Id.IntegerValue))
                         {
                             return true;
                         }
@@ -451,7 +451,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                             DataRow row = (DataRow)o;
 
                             if (row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName) != null
-                            && selectedElementsFromCurrentGridView.Any(k => k.Id.IntegerValue == ((Element)row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName)).Id.IntegerValue))
+                            && selectedElementsFromCurrentGridView.Any(k => k.Id == ((Element)row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName)).Id.IntegerValue))
                             {
                                 return true;
                             }
@@ -499,7 +499,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
         {
             _formState = new Modify2State();
             var selectedElementsFromCurrentGridView = GetCurrentGridViewRows();
-            var dgviewState = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.DataGridViewState(this.bidBrowser.dataGridView);
+            var dgviewState = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataGridViewState(this.bidBrowser.dataGridView);
             var oldRowFilter = new List<Serializations.KeyValue>();
             if (this.bidBrowser.sortOBJ.RowFilter != null)
             {
@@ -539,7 +539,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                         {
                             DataRow row = (DataRow)o;
                             if (row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName) != null
-                            && _formState.selectedElementsFromCurrentGridView.Any(k => k.Id.IntegerValue == ((Element)row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName)).Id.IntegerValue))
+                            && _formState.selectedElementsFromCurrentGridView.Any(k => k.Id == ((Element)row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName)).Id.IntegerValue))
                             {
                                 return true;
                             }

@@ -538,13 +538,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             _selectedParametersInfoList = LoadSelectedParameters();
             if (this._selectedParametersInfoList != null)
             {
-                this.selectedParameters = new List<string>(this._selectedParametersInfoList.Select(p => p.name));
+                this.selectedParameters = new List<string>(this._selectedParametersInfoList.Select(p => p.Name));
             }
             else
             {
                 _selectedParametersInfoList = DefaultColumnsInitialization(_selectedParametersInfoList);
                 this.SaveSelectedParameters(_selectedParametersInfoList);
-                this.selectedParameters = new List<string>(this._selectedParametersInfoList.Select(p => p.name));
+                this.selectedParameters = new List<string>(this._selectedParametersInfoList.Select(p => p.Name));
             }
 
             // Special columns are added only after selectedParameters has been set from the saved

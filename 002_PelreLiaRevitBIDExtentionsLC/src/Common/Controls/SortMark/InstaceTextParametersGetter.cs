@@ -11,7 +11,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark
     using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 
     using Ac.Mui;
-    using Label = Ac.Gui.Label;
 
     /// <summary>
     /// Static helpers that build a parameter-picking dialog from the elements of one or more

@@ -36,7 +36,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark
                 return false;
             }
             SMConfig _config = null;
-            var _bic = category.GetBuiltInCategory();
+            var _bic = (BuiltInCategory)category.Id.IntegerValue;
             if (_config == null)
             {
                 _config = new SMConfig(category, parameterName);

@@ -8,7 +8,6 @@ using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common.ModifyXML.Controllers;
 using System.Windows.Forms;
 using Ac.Mui;
 using Ac.Gui.Forms;
@@ -16,9 +15,9 @@ using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.ApplicationServices;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.UI.Selection;
-using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable.TrigerUpdater;
+using PelreLia.Revit.BID.ExtentionsLC.Utilities.TrigerUpdater;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
-using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable.SelectionFilter;
+using PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckInterferenceRun;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
 {
@@ -67,8 +66,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                     Autodesk.Revit.DB.FamilyInstance familyInstance = element as Autodesk.Revit.DB.FamilyInstance;
                     if (familyInstance != null)
                     {
-                        Autodesk.Revit.DB.Mechanical.Space space = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS.GetSpace(familyInstance);
-                        Autodesk.Revit.DB.Architecture.Room room = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS.GetRoom(familyInstance);
+                        Autodesk.Revit.DB.Mechanical.Space space = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetSpace(familyInstance);
+                        Autodesk.Revit.DB.Architecture.Room room = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetRoom(familyInstance);
                         if (space != null || room != null)
                         {
                             Autodesk.Revit.DB.BoundingBoxXYZ boundingBox = null;
@@ -99,13 +98,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                                             List<Solid> solidList = MyGeometry.GetSolids(element);
                                             if (solidList != null && solidList.Count > 0)
                                             {
-                                                PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS hostData = null;
+                                                PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS hostData = null;
                                                 try
                                                 {
                                                     // The host lookup may throw. In that case the host
                                                     // is simply not excluded, and the check still runs
                                                     // against the remaining elements.
-                                                    hostData = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS.GetHostData(familyInstance);
+                                                    hostData = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetHostData(familyInstance);
                                                 }
                                                 catch
                                                 { 
@@ -194,8 +193,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                             Transform elementTransform = familyInstance.GetTransform();
                             if (elementTransform != null && elementTransform.BasisZ != null)
                             {
-                                Autodesk.Revit.DB.Mechanical.Space space = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS.GetSpace(familyInstance);
-                                Autodesk.Revit.DB.Architecture.Room room = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS.GetRoom(familyInstance);
+                                Autodesk.Revit.DB.Mechanical.Space space = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetSpace(familyInstance);
+                                Autodesk.Revit.DB.Architecture.Room room = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetRoom(familyInstance);
                                 if (space != null || room != null)
                                 {
                                     Autodesk.Revit.DB.BoundingBoxXYZ roomSpaceBoundingBox = null;
@@ -277,10 +276,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                                                     Solid solid = Autodesk.Revit.DB.GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, elementTransform.BasisZ, height);
                                                     FilteredElementCollector intersectCollector = new FilteredElementCollector(familyInstance.Document, containedElementIds);
                                                     List<ElementId> excludingList = new List<ElementId>();
-                                                    PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS hostData = null;
+                                                    PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS hostData = null;
                                                     try
                                                     {
-                                                        hostData = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS.GetHostData(familyInstance);
+                                                        hostData = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetHostData(familyInstance);
                                                         if (hostData != null && hostData.HostElement != null && hostData.HostElement.Id != null && hostData.HostElement.Id != ElementId.InvalidElementId)
                                                         {
                                                             excludingList.Add(hostData.HostElement.Id);
@@ -377,7 +376,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                 {
                     // Elements that no longer resolve in the active document are skipped, so the
                     // table can have fewer rows than the dictionary.
-                    Autodesk.Revit.DB.Element currentElement = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document,keyValuePair.Key);
+                    Autodesk.Revit.DB.Element currentElement = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document,keyValuePair.Key);
 
                     if(currentElement!= null)
                     {
@@ -423,7 +422,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
         {
             if (filter == null)
             {
-                filter = new PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable.SelectionFilter.FamilyInstanceFilter();
+                filter = new PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter.FamilyInstanceFilter();
             }
             if (selectedElementFillManager == null)
             {
@@ -739,7 +738,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                 modifyForm._createAdditionalMenuForDataReader = false;
                 modifyForm.MinimizeFormOnAdjustView = true;
                 modifyForm.RefreshActiveViewAfterFormIsActivated = true;
-                modifyForm.FormController = new Controls.Modify2.Controllers.ModifyModlessFormControls.Modify2CommonCommandsForInterference();
+                modifyForm.FormController = new PelreLia.Revit.BID.ExtentionsLC.Utilities.Modify2CommonCommandsForInterference();
                 Modless_MulticonfigurationController formMulticonfigurationController = new Modless_MulticonfigurationController("I_MC");
                 SortFilterController2 modifySortFilterController = new SortFilterController2("I_MC\\_ISF");
                 formMulticonfigurationController.SortFilterController = modifySortFilterController;
@@ -777,7 +776,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                     // The updater is registered only when the modeless form appears, because its
                     // callback refreshes that form.
                     RegisterUpdater();
-                    modifyForm.Show(new Common.Controls.Modify2.Controllers.ModifyModlessFormControls.FormWrapper());
+                    modifyForm.Show(new PelreLia.Revit.BID.ExtentionsLC.Utilities.FormWrapper());
                     try
                     {
                         modifyForm.elementBrowser.bidBrowser.dataGridView.SelectAll();
@@ -946,7 +945,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                             Dictionary<int, int> space_element_dictionary = modifyForm.elementBrowser.bidBrowser.elementSpaceDictionary;
                             // Space membership is refreshed before the rerun, because edits may
                             // have moved elements between rooms or spaces.
-                            Controls.Modify2.Controllers.ModifyModlessFormControls.Modify2CommonCommandsForInterference.UpdateSpaceDependenceOfElemenets(ref space_element_dictionary, modifyForm.elementBrowser.commandData);
+                            PelreLia.Revit.BID.ExtentionsLC.Utilities.Modify2CommonCommandsForInterference.UpdateSpaceDependenceOfElemenets(ref space_element_dictionary, modifyForm.elementBrowser.commandData);
                             InterferenceCheckUtilities interferenceCheckUtilities = new InterferenceCheckUtilities(modifyForm.elementBrowser.commandData);
                             interferenceCheckUtilities.SetSelectedFamilyInstance = retainedElements;
                             interferenceCheckUtilities.InterferenceRunManager = modifyForm.elementBrowser.bidBrowser.InterferenceRunManagerTable;

@@ -4,14 +4,10 @@ using System.IO;
 using System.Windows.Forms;
 using Ac.Gui;
 using Ac.Mui;
-using Ac.Products;
-using Ac.Products.Licence;
-using PelreLia.Revit.BID.ExtentionsLC.Constants;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.Common.FormSettings;
-using PelreLia.Revit.BID.ExtentionsLC.Revit.BidSelectorTree;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck;
 

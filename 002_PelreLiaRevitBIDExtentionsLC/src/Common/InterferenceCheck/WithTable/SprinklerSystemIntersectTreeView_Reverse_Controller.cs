@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Interfaces;
-using PelreLia.Revit.BID.ExtentionsLC.Common.ExtentionsClass.RevitTypes.BidBrowserAdditional;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 using Autodesk.Revit.DB;

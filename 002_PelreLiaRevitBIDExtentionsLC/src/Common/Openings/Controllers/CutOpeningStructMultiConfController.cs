@@ -1,13 +1,8 @@
 using System;
 using System.Windows.Forms;
-using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortElements;
-using PelreLia.Revit.BID.ExtentionsLC.Localization;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.Serializers;
-using Revit = PelreLia.Revit.BIDFramework.Extentions;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 

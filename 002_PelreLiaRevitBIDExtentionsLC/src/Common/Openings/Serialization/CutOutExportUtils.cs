@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Debug;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Openings;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Openings.CutOutManagerModels;
 using Autodesk.Revit.DB;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Serialization

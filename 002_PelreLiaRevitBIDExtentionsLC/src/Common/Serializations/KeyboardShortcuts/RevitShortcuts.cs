@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
-using Autodesk.Revit.ApplicationServices;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.KeyboardShortcuts
@@ -22,7 +21,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.KeyboardShortcut
         /// <summary>
         /// Null when the file is missing or cannot be read.
         /// </summary>
-        public static RevitShortcuts Init(Application app)
+        public static RevitShortcuts Init(Autodesk.Revit.ApplicationServices.Application app)
         {
             try
             {

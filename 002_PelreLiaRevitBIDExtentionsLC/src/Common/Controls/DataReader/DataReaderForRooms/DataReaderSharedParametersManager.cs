@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Ac.Mui;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BimView;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 
 

@@ -24,8 +24,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
         protected Document _document;
 
         /// <summary>
-        /// The grid's context menu; taken from the browser unless a subclass set it before
-        /// InitController.
+        /// The grid's context menu of the browser given to InitController.
         /// </summary>
         protected ContextMenuStrip GridContextMenu;
 
@@ -99,8 +98,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             _elementBrowser = elementBrowser;
             _commandData = elementBrowser.commandData;
             _document = _commandData.Application.ActiveUIDocument.Document;
-            if (GridContextMenu == null)
-                GridContextMenu = elementBrowser.bidBrowser.GridContextMenu;
+            GridContextMenu = elementBrowser.bidBrowser.GridContextMenu;
 
             initSortMark = SetSortMarkMenuVisible(_elementBrowser.GetAllElementsAsElements(), _commandData);
 

@@ -1223,12 +1223,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                     // internal units, before any openings are subtracted.
                     switch(oWallCalculationMetod)
                     { 
-                        case WallCalculationMetod.WallHeightEqualsRoomHeight:
+                        case WallCalculationMetod.Room:
 
                             drow["AreaBrutto"] = Convert.ToDouble(drow["RoomUnboundedHeight"]) * Convert.ToDouble(drow["Length"]);
 
                             break;
-                        case WallCalculationMetod.DifferenceBetweenMaxHorAndMinHorZ:
+                        case WallCalculationMetod.LessWall:
 
                             GetWidthAndHeightInWall(oWall, null, oRoom, ref height, ref height2, drow, ref MaxHeight);
                             double lengthBuf = height2;
@@ -1237,7 +1237,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                             drow["AreaBrutto"] = lengthBuf * Convert.ToDouble(drow["Length"]);
 
                             break;
-                        case WallCalculationMetod.DifferenceBetweenRoofsAndFloorsHorZ:
+                        case WallCalculationMetod.CeilingHeight:
 
                             // The ceiling lookup is used for its side effect of setting MaxHeight,
                             // which then caps the height in GetWidthAndHeightInWall. Its return
@@ -2510,12 +2510,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                                 {
                                     if (d1 < d2)
                                     {
-                                        XYZ p1MX = MyGeometry.GetPointEndPointProjection(ln3, p111);
+                                        XYZ p1MX = MyGeometry.GetPointProjected(ln3, p111);
                                         ln4 = oWallMain.Document.Application.Create.NewLineBound(MyGeometry.GetEndPoint(line1, 0), p1MX);
                                     }
                                     else
                                     {
-                                        XYZ p2MX = MyGeometry.GetPointEndPointProjection(ln3, p211);
+                                        XYZ p2MX = MyGeometry.GetPointProjected(ln3, p211);
                                         ln4 = oWallMain.Document.Application.Create.NewLineBound(MyGeometry.GetEndPoint(line1, 0), p2MX);
                                     }
 

@@ -1,6 +1,4 @@
-using Ac;
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.Controls.SItems;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config
 {

@@ -1,15 +1,10 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Ac.Gui;
-using Ac.Gui.Forms;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.CMControls;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 
-using Marks = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.CMControls.ColumnMarkGenerator;
-using Datamodel = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config.Data;
 using Autodesk.Revit.DB.Structure;
 using System.Xml.Serialization;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.ConfigurationFiles;
-using Ac.Mui;
 
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers

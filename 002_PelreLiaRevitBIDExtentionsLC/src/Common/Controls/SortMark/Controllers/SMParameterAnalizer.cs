@@ -2,12 +2,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Databases;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Utils;
-using Ac.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.BIM.Core.Common.DBSync.SortMark;
-using PelreLia.Revit.BID.ExtentionsLC.BIM.BIMCore.Common.SADBSync;
-using PelreLia.Revit.BID.ExtentionsLC.BIM.Common.SADBSync;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
 {

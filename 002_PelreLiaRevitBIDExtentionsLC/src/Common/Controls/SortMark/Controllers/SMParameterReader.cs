@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Utils;
-using PelreLia.Revit.BID.ExtentionsLC.BIM.BIMCore.Common.SADBSync;
-using PelreLia.Revit.BID.ExtentionsLC.BIM.Common.SADBSync;
-using PelreLia.Revit.BID.Common.Extentions;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
 {

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using System;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Utils;
 using Microsoft.VisualBasic;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers

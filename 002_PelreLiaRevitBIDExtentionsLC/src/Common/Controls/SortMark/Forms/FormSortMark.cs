@@ -238,7 +238,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Forms
             if (SetFormLocationByMouse)
                 MyGUI.SetFormLocationByMouse(this);
             else
-                Common.FormSettings.FormSettingsManagerSortMarkBID.LoadFormData(this);
+                Common.FormSettings.FormSettingsManager.LoadFormData(this);
             this.isLoaded = true;
         }
 
@@ -283,7 +283,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Forms
             //SortMark
             this.SmMarkConfiguratorSortMark.Mark = this.config.Mark;
             this.SmMarkConfiguratorSortMark.Parameter = this.config.PredefinedParameters.ParameterSortMark;
-            this.SmMarkConfiguratorSortMark.AllParameters = this.config.AvailableParametersForMark(this.@params, ignoreParamsByNumber: false);
+            this.SmMarkConfiguratorSortMark.AllParameters = this.config.AvailableParametersForMark(this.@params, false);
 
             //Options
             this.CheckBoxDoNotNumberTheOnlyItemInGroup.Checked = this.config.DoNotNumberTheOnlyItemInGroup;
@@ -310,7 +310,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Forms
         {
             if (this.SetDefaultConfiguration != null)
                 this.SetDefaultConfiguration(sender, e);
-            Common.FormSettings.FormSettingsManagerSortMarkBID.SaveFormData(this);
+            Common.FormSettings.FormSettingsManager.SaveFormData(this);
         }
         #endregion initial
 
@@ -323,7 +323,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Forms
         /// </summary>
         public void RefreshSMParameters()
         {
-            this.SmMarkConfiguratorSortMark.UsedParameters = this.config.AvailableParametersForMark(this.@params, useTempPredefinedFields: true);
+            this.SmMarkConfiguratorSortMark.UsedParameters = this.config.AvailableParametersForMark(this.@params, true);
         }
 
         /// <summary>
@@ -352,6 +352,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Forms
         private void OK_Button_Click(object sender, System.EventArgs e)
         {
             this.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.config.SetToleration(this.SmParameterCollectorSortBy.tbTolerance);
             if (this.SaveConfiguration != null)
                 this.SaveConfiguration(sender, e);
             this.Close();

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 
-namespace PelreLia.Revit.BID.ExtentionsLC.CalculateValue
+namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 {
     /// <summary>
     /// Chooses and orders the fields of a filter (the grouping of the browser tree, or the sort

@@ -1,4 +1,4 @@
-namespace PelreLia.Revit.BID.ExtentionsLC.CalculateValue
+namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 {
     partial class FormConfgirueFilter
     {
