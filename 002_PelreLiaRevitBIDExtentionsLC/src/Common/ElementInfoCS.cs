@@ -14,7 +14,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
     using System.Data;
     using System.Linq;
 
-    public class ElementInfoCS : IEquatable<ElementInfoCS>, ICloneable
+    public partial class ElementInfoCS : IEquatable<ElementInfoCS>, ICloneable
     {
         #region Revit Propreties...
 

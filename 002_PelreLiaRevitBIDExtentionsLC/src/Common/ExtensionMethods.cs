@@ -2,7 +2,7 @@ using System.Data;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common
 {
-    public static class ExtensionMethods
+    public static partial class ExtensionMethods
     {
         public static bool Contains(this DataColumnCollection dcc, string columnName, bool caseSensitive)
         {

@@ -72,7 +72,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
                 List<ElementFilterInfo> dataFilters = new List<ElementFilterInfo>();
                 foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                 {
-                    ElementInfoCS ei = new ElementInfoCS(element);
+                    ElementInfoCS ei = new ElementInfoCS(element, true);
                     // Each filter is built from the current grouping fields, so Id has to be added
                     // before this loop.
                     ElementFilterInfo elemFilter = ElementFilter.GetElementFilterFromElementInfo(ei, targetSettings.FilterSettings.FilteringFields.Select(f => f.FieldName));

@@ -119,7 +119,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
                 _table.Columns.Add(field, typeof(string));
             foreach (Element element in GetElements())
             {
-                var info = new ElementInfoCS(element);
+                var info = new ElementInfoCS(element, true);
                 DataRow row = _table.NewRow();
                 row[ElementInfoColumn] = info;
                 foreach (string field in fields)

@@ -31,7 +31,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             if (string.IsNullOrWhiteSpace(formCaption))
                 formCaption = Ac.Mui.Localization.GetString("commandDecomposeWallsConfiguration");
 
-            var form = new Common.Controls.FormGetValueComboBox(formCaption, typeof(double));
+            var form = new Common.Controls.FormGetValueComboBoxEPP(formCaption, typeof(double));
             // The combo box is bound to the enum values, so SelectedValue holds a
             // DecomposeWallConfigurationType and the cast after OK holds.
             form.comboBoxValues.DataSource = GetConfigurationsDataTable().DefaultView;

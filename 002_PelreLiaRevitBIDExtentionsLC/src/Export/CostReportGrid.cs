@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Ac.Gui.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using Autodesk.Revit.DB.Architecture;
 namespace PelreLia.Revit.BID.ExtentionsLC.Export

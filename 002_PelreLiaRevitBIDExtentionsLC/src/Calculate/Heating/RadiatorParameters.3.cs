@@ -74,7 +74,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                     
                     // The first radiator's spatial element represents the whole room. A room
                     // without one is skipped.
-                    SpatialElement spatialElement = radiatorsList[0].GetSpatialElement(false);
+                    SpatialElement spatialElement = ElementInfoCS.GetSpatialElement(radiatorsList[0], false);
                     if (spatialElement is null)
                         continue;
                     FoundRadiatorsData foundRoomInfo = null;

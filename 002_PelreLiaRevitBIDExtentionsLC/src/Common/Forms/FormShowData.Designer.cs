@@ -20,11 +20,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             this.dataGrid = new System.Windows.Forms.DataGridView();
             this.tableLayoutPanelContainer = new System.Windows.Forms.TableLayoutPanel();
             this._msg = new System.Windows.Forms.Label();
-            this.buttonOk = new System.Windows.Forms.Button();
+            this.TableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
+            this.buttonOK = new System.Windows.Forms.Button();
             this.buttonCancel = new System.Windows.Forms.Button();
             this.tableLayoutPanelMain.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGrid)).BeginInit();
             this.tableLayoutPanelContainer.SuspendLayout();
+            this.TableLayoutPanel1.SuspendLayout();
             this.SuspendLayout();
             // 
             // tableLayoutPanelMain
@@ -70,14 +72,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             // tableLayoutPanelContainer
             // 
             this.tableLayoutPanelContainer.AutoSize = true;
-            this.tableLayoutPanelContainer.ColumnCount = 4;
+            this.tableLayoutPanelContainer.ColumnCount = 3;
             this.tableLayoutPanelContainer.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanelContainer.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanelContainer.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
-            this.tableLayoutPanelContainer.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanelContainer.Controls.Add(this._msg, 0, 0);
-            this.tableLayoutPanelContainer.Controls.Add(this.buttonOk, 2, 0);
-            this.tableLayoutPanelContainer.Controls.Add(this.buttonCancel, 3, 0);
+            this.tableLayoutPanelContainer.Controls.Add(this.TableLayoutPanel1, 2, 0);
             this.tableLayoutPanelContainer.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanelContainer.Name = "tableLayoutPanelContainer";
             this.tableLayoutPanelContainer.RowCount = 1;
@@ -91,14 +91,27 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             this._msg.Name = "_msg";
             this._msg.TabIndex = 0;
             // 
-            // buttonOk
+            // TableLayoutPanel1
             // 
-            this.buttonOk.Name = "buttonOk";
-            this.buttonOk.Size = new System.Drawing.Size(75, 23);
-            this.buttonOk.TabIndex = 1;
-            this.buttonOk.Text = "OK";
-            this.buttonOk.UseVisualStyleBackColor = true;
-            this.buttonOk.Click += new System.EventHandler(this.btOK_Click);
+            this.TableLayoutPanel1.AutoSize = true;
+            this.TableLayoutPanel1.ColumnCount = 2;
+            this.TableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.TableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.TableLayoutPanel1.Controls.Add(this.buttonOK, 0, 0);
+            this.TableLayoutPanel1.Controls.Add(this.buttonCancel, 1, 0);
+            this.TableLayoutPanel1.Name = "TableLayoutPanel1";
+            this.TableLayoutPanel1.RowCount = 1;
+            this.TableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            this.TableLayoutPanel1.TabIndex = 1;
+            // 
+            // buttonOK
+            // 
+            this.buttonOK.Name = "buttonOK";
+            this.buttonOK.Size = new System.Drawing.Size(75, 23);
+            this.buttonOK.TabIndex = 1;
+            this.buttonOK.Text = "OK";
+            this.buttonOK.UseVisualStyleBackColor = true;
+            this.buttonOK.Click += new System.EventHandler(this.btOK_Click);
             // 
             // buttonCancel
             // 
@@ -111,7 +124,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             // 
             // FormShowData
             // 
-            this.AcceptButton = this.buttonOk;
+            this.AcceptButton = this.buttonOK;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.buttonCancel;
@@ -127,6 +140,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             this.tableLayoutPanelMain.ResumeLayout(false);
             this.tableLayoutPanelMain.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGrid)).EndInit();
+            this.TableLayoutPanel1.ResumeLayout(false);
             this.tableLayoutPanelContainer.ResumeLayout(false);
             this.tableLayoutPanelContainer.PerformLayout();
             this.ResumeLayout(false);
@@ -137,7 +151,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
         public System.Windows.Forms.DataGridView dataGrid;
         public System.Windows.Forms.TableLayoutPanel tableLayoutPanelContainer;
         public System.Windows.Forms.Label _msg;
-        private System.Windows.Forms.Button buttonOk;
-        private System.Windows.Forms.Button buttonCancel;
+        public System.Windows.Forms.TableLayoutPanel TableLayoutPanel1;
+        public System.Windows.Forms.Button buttonOK;
+        public System.Windows.Forms.Button buttonCancel;
     }
 }

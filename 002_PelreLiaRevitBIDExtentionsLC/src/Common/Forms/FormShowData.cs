@@ -84,7 +84,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             if (infoOnly)
             {
                 this.buttonCancel.Visible = false;
-                this.CancelButton = this.buttonOk;
+                this.CancelButton = this.buttonOK;
             }
         }
 
@@ -108,15 +108,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
         }
 
         /// <summary>
-        /// fillColumn: index of the column that takes the remaining width.
+        /// fillColumn: index of the column that takes the remaining width (callers pass it as a
+        /// number, 0 or 0d).
         /// </summary>
-        public FormShowData(DataView dataView, string caption, DataGridViewSelectionMode selectionMode, bool[] visibleColumns, int[] columnWidths, string[] columnHeaders, int fillColumn)
+        public FormShowData(DataView dataView, string caption, DataGridViewSelectionMode selectionMode, bool[] visibleColumns, int[] columnWidths, string[] columnHeaders, double fillColumn)
             : this(dataView, caption, selectionMode, visibleColumns, columnWidths, columnHeaders)
         {
-            _fillColumn = fillColumn;
+            _fillColumn = (int)fillColumn;
         }
 
-        public FormShowData(DataView dataView, string caption, DataGridViewSelectionMode selectionMode, bool[] visibleColumns, int[] columnWidths, string[] columnHeaders, int fillColumn, Size formSize, string message = null)
+        public FormShowData(DataView dataView, string caption, DataGridViewSelectionMode selectionMode, bool[] visibleColumns, int[] columnWidths, string[] columnHeaders, double fillColumn, Size formSize, string message = null)
             : this(dataView, caption, selectionMode, visibleColumns, columnWidths, columnHeaders, fillColumn)
         {
             this.Size = formSize;
@@ -305,7 +306,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             }
             if (_closeOnDoubleClick && e.RowIndex >= 0)
             {
-                btOK_Click(this.buttonOk, EventArgs.Empty);
+                btOK_Click(this.buttonOK, EventArgs.Empty);
             }
         }
 

@@ -5,7 +5,6 @@ using Ac.Gui.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Ac.Gui;
 using Ac.Mui;
 using System.Windows;
 using System.Data;

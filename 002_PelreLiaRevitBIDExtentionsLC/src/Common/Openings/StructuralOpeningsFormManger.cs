@@ -12,7 +12,6 @@ using System.Text;
 using System.Windows.Forms;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB.Structure;
-using Ac.Gui.Forms;
 using Ac.Mui;
 using Elem = Autodesk.Revit.DB.Element;
 

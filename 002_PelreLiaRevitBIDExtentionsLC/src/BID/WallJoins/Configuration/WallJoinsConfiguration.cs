@@ -59,7 +59,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins.Configuration
             {
                 formCaption = Localization.GetString("menuItemWallJoinsConfiguration");
             }
-            FormGetValueComboBox frm = new FormGetValueComboBox(formCaption, typeof(double));
+            FormGetValueComboBoxEPP frm = new FormGetValueComboBoxEPP(formCaption, typeof(double));
             frm.comboBoxValues.DataSource = GetShorteningTypesDt().DefaultView;
             frm.comboBoxValues.DisplayMember = "Name";
             frm.comboBoxValues.ValueMember = "ShorteningType";

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Ac.Mui;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.AssignSpaceToZone
 {

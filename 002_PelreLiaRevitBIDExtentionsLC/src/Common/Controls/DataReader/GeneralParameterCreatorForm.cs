@@ -517,7 +517,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader
                                                          SharedParametersGroupName, paramDefs, false, true);
 
                   // These lists hold the outcome of the CheckSharedParameters call just above.
-                  Dictionary<string, Parameter> existingParamDefs = SharedParameters.ExistingParametersList;
+                  List<string> existingParamDefs = SharedParameters.ExistingParametersList;
                   List<string> notCreatedParamDefs = SharedParameters.NotCreatedParameters;
                   forCreationParamDefs = new Dictionary<string, SharedParameters.Definition>();
                   foreach (string parameterName in notCreatedParamDefs)

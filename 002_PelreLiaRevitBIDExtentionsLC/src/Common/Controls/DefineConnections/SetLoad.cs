@@ -215,8 +215,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
               ElementInfoCS.SetParameterValue(bim_el, "Beam_Slab_Good_Coop", goodCooperation);
 
               // A tie, including the case where no slab was found on either side (both still
-              // double.MinValue), takes this branch, so the contradirectional side is written as
-              // g_max and the collinear side as g_min.
+              // double.MinValue), takes this branch, so the Left side is written as g_max and the
+              // Right side as g_min.
               if (minG >= maxG)
               {
                   if (peakreEle != null)

@@ -27,6 +27,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark
         public static string tools4RevitSharedFile = "T4R_SharedParameters.txt";
 
         /// <summary>
+        /// Shared parameter group under which text parameters for elements are created.
+        /// </summary>
+        public static string GLOBAL_PARAMETER_NAME_FOR_ELEMENTS = SortMarkGlobalParameters.SortMarkSharedParameterGroup;
+
+        /// <summary>
         /// This overload lists only Text parameters. It ignores the parameterType setting the other
         /// overloads offer.
         /// </summary>

@@ -8,12 +8,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
         /// <summary>
         /// selectedElements and elementSpaceDictionary are passed by ref and may be replaced. The
         /// two dictionaries before them are passed by value, but they can still be filled in place.
-        /// doc defaults to null.
+        /// doc defaults to null. searchOnlyForElementsWithSameType asks an implementation to look
+        /// only for elements of the selected elements' type.
         /// </summary>
         void FillSpatialElementCategoriesList(Dictionary<int, Dictionary<int, List<Element>>> spatialCategoryElements,
                                                                 Dictionary<int, SpatialElement> spatialElementsDictionary,
                                                                 ref List<Element> selectedElements,
                                                                 ref Dictionary<int, int> elementSpaceDictionary,
-                                                                Document doc = null);
+                                                                Document doc = null,
+                                                                bool searchOnlyForElementsWithSameType = false);
     }
 }

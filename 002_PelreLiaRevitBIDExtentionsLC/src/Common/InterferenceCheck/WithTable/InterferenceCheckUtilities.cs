@@ -9,8 +9,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using System.Windows.Forms;
-using Ac.Mui;
-using Ac.Gui.Forms;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.ApplicationServices;
 using System.Runtime.InteropServices;

@@ -40,7 +40,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
             Dictionary<int, SpatialElement> spatialElementsDictionary,
             ref List<Element> selectedElements,
             ref Dictionary<int, int> elementSpaceDictionary,
-            Document doc = null)
+            Document doc = null,
+            bool searchOnlyForElementsWithSameType = false)
         {
             // A null dictionary is replaced and handed back through ref. selectedElements has no
             // such guard and must not be null.

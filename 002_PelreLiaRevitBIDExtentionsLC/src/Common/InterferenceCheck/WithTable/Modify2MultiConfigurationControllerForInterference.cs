@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Windows.Forms;
-using Ac.Gui;
 using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;

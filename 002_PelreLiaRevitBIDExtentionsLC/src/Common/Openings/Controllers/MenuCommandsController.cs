@@ -9,7 +9,6 @@ using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using Autodesk.Revit.DB;
-using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
 using ElementFilter = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.ElementFilter;
 using Field = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field;

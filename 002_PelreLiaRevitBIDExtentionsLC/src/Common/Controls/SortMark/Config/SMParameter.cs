@@ -128,6 +128,24 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config
             return ID().Value.GetHashCode();
         }
 
+        /// <summary>
+        /// Same parameter by ID, so a parameter read from a saved configuration matches the
+        /// predefined one of the current run.
+        /// </summary>
+        public static bool operator ==(SMParameter a, SMParameter b)
+        {
+            if (ReferenceEquals(a, b))
+                return true;
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return false;
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(SMParameter a, SMParameter b)
+        {
+            return !(a == b);
+        }
+
         public override string ToString()
         {
             return DisplayName;

@@ -1,0 +1,42 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using PelreLia.Revit.BID.ExtentionsLC.GravityPoint;
+using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+
+namespace PelreLia.Revit.BID.ExtentionsLC.Commands
+{
+    [Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class CommandGravityPoint : IExternalCommand
+    {
+        /// <summary>
+        /// Places one gravity-centre marker at the centre of gravity of the whole selection (or of picked
+        /// elements), each part weighted by its material density. The marker family comes from the
+        /// library of the project's unit system; the markers stay only when the user confirms them.
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            Document document = commandData.Application.ActiveUIDocument.Document;
+            string caption = Ac.Mui.Localization.GetString("menuItemInsertGravityPoint");
+            GravityPointManager manager = new GravityPointManager(commandData, caption, true, Utilities.Utilities.GetLibraryLocation(document, App.LibraryLocation));
+
+            Transaction transaction = TransactionUtilities.Start(document, caption);
+            if (!manager.CheckIfAnyGenericFamilyIsAvailableForInsertionAsGravityPoint())
+            {
+                TransactionUtilities.RollBack(transaction);
+                return Result.Failed;
+            }
+            if (!manager.RetrieveOrPromptToGetSelectedElements())
+            {
+                TransactionUtilities.RollBack(transaction);
+                return Result.Cancelled;
+            }
+            Result result = manager.InsertGravityPointsByMass();
+            if (result == Result.Succeeded)
+                TransactionUtilities.Commit(transaction);
+            else
+                TransactionUtilities.RollBack(transaction);
+            return result;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using PelreLia.Revit.BID.ExtentionsLC.IFC;
+
+namespace PelreLia.Revit.BID.ExtentionsLC.Commands
+{
+    [Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class CommandIfcToPipes : IExternalCommand
+    {
+        /// <summary>
+        /// Replaces the selected (or picked) IFC-imported pipe instances with native pipes of the same
+        /// size and path, deleting the sources if the user says so. Each pipe runs in its own
+        /// transaction.
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            return new IfcInsertElements(commandData).InsertMepCurves(BuiltInCategory.OST_PipeCurves, Ac.Mui.Localization.GetString("CommandIfcToPipes"));
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using PelreLia.Revit.BID.ExtentionsLC.Forms;
+
+namespace PelreLia.Revit.BID.ExtentionsLC.Commands
+{
+    [Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class CommandResizeWindowByAssembly : IExternalCommand
+    {
+        /// <summary>
+        /// Resizes each selected window or door to the size of the assembly type it is linked to, where the two
+        /// differ. Each change runs in its own transaction.
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            List<int> selectedWindowsIds = new List<int>();
+            foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
+            {
+                if (element is FamilyInstance)
+                    selectedWindowsIds.Add(element.Id.IntegerValue);
+            }
+            if (selectedWindowsIds.Count == 0)
+            {
+                message = Ac.Mui.Localization.GetString("messageSelectOnlyFamilyInstances");
+                return Result.Failed;
+            }
+            CategoryBrowserController controller = new CategoryBrowserController();
+            controller.Initialize(commandData);
+            controller.ResizeWindowByAssembly(selectedWindowsIds);
+            return Result.Succeeded;
+        }
+    }
+}
