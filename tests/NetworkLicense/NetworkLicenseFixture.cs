@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Threading;
-using System.Windows.Forms;
 using Tallenex.Products;
 using Xunit;
 
@@ -30,29 +27,6 @@ namespace Tests.NetworkLicense
             string productFile = Path.Combine(Path.GetDirectoryName(typeof(NetworkLicenseFixture).Assembly.Location), "Tallenex.Revit.NetworkLicenseLC.Product.xml");
             CurrentPackage.Load(productFile);
             CurrentComponent.Load(productFile);
-        }
-
-        /// <summary>
-        /// Runs act on the first form of type T that shows, on the form's own thread (the host runs
-        /// commands on a thread of its own): the way a test answers a modal dialog.
-        /// </summary>
-        public static void WhenShown<T>(Action<T> act) where T : Form
-        {
-            Thread watcher = new Thread(() =>
-            {
-                for (int i = 0; i < 300; i++)
-                {
-                    T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
-                    if (form != null)
-                    {
-                        form.BeginInvoke((Action)(() => act(form)));
-                        return;
-                    }
-                    Thread.Sleep(100);
-                }
-            });
-            watcher.IsBackground = true;
-            watcher.Start();
         }
 
         public void Dispose()

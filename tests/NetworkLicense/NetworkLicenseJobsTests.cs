@@ -62,7 +62,7 @@ namespace Tests.NetworkLicense
         [Fact]
         public void LicenceFileLocationKeepsTheChosenFolder()
         {
-            NetworkLicenseFixture.WhenShown<FormLicenseFileLocation>(form =>
+            Dialogs.WhenShown<FormLicenseFileLocation>(form =>
             {
                 form.Controls.Find("textBoxLicensePath", true)[0].Text = Path.Combine(fixture.LicenceFolder, "chosen.lic");
                 form.AcceptButton.PerformClick();
@@ -123,7 +123,7 @@ namespace Tests.NetworkLicense
         {
             NetworkLicenseManager.LicensePath = LicenceFile;
             string shown = null;
-            NetworkLicenseFixture.WhenShown<FormAbout>(form =>
+            Dialogs.WhenShown<FormAbout>(form =>
             {
                 shown = form.Controls.Find("labelProduct", true)[0].Text + "\n" + form.Controls.Find("labelLicensePath", true)[0].Text;
                 form.AcceptButton.PerformClick();

@@ -1,0 +1,33 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    public static class Dialogs
+    {
+        /// <summary>
+        /// Runs act on the first form of type T that shows, on the form's own thread (the host runs
+        /// commands on a thread of its own): the way a test answers a modal dialog.
+        /// </summary>
+        public static void WhenShown<T>(Action<T> act) where T : Form
+        {
+            Thread watcher = new Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
+                    if (form != null)
+                    {
+                        form.BeginInvoke((Action)(() => act(form)));
+                        return;
+                    }
+                    Thread.Sleep(100);
+                }
+            });
+            watcher.IsBackground = true;
+            watcher.Start();
+        }
+    }
+}
