@@ -21,12 +21,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Commands
             GravityPointManager manager = new GravityPointManager(commandData, caption, true, Utilities.Utilities.GetLibraryLocation(document, App.LibraryLocation));
 
             Transaction transaction = TransactionUtilities.Start(document, caption);
-            if (!manager.CheckIfAnyGenericFamilyIsAvailableForInsertionAsGravityPoint())
-            {
-                TransactionUtilities.RollBack(transaction);
-                return Result.Failed;
-            }
-            if (!manager.RetrieveOrPromptToGetSelectedElements())
+            // Without the marker family (its loader has told the user why) or without elements
+            // there is nothing to place.
+            if (!manager.CheckIfAnyGenericFamilyIsAvailableForInsertionAsGravityPoint() || !manager.RetrieveOrPromptToGetSelectedElements())
             {
                 TransactionUtilities.RollBack(transaction);
                 return Result.Cancelled;

@@ -70,10 +70,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MSProject
         public void Create()
         {
             _tasks.Clear();
-            var rows = _table.Rows.Cast<DataRow>()
+            IOrderedEnumerable<DataRow> ordered = _table.Rows.Cast<DataRow>()
                 .Where(r => r.RowState != DataRowState.Deleted)
-                .OrderBy(r => FieldValue(r, "BID_Phase"))
-                .ToList();
+                .OrderBy(r => FieldValue(r, "BID_Phase"));
+            foreach (string field in _groupingFields)
+            {
+                string groupingField = field;
+                ordered = ordered.ThenBy(r => FieldValue(r, groupingField));
+            }
+            var rows = ordered.ToList();
             int depth = _groupingFields.Length - 1;
             var open = new string[depth];
             foreach (DataRow row in rows)

@@ -69,6 +69,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Areas
                         column.HeaderText = VisibleColumnsHeaders[index];
                 }
             }
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            // Selected once the grid is on screen, since showing it selects its current (first)
+            // row.
             DataTable selected = _dataSet.Tables[_selectedTableName];
             dataGridView.ClearSelection();
             foreach (DataGridViewRow row in dataGridView.Rows)
