@@ -349,6 +349,9 @@ namespace RevitHost
 
         private static void WaitForModelessForms(UIApplication uiApplication)
         {
+            // Revit raises Idling after a command too: add-ins show their modeless windows from it.
+            for (int i = 0; i < 10 && System.Windows.Forms.Application.OpenForms.Count == 0 && uiApplication.HasIdlingHandlers; i++)
+                uiApplication.RaiseIdling();
             if (System.Windows.Forms.Application.OpenForms.Count == 0)
                 return;
             System.Windows.Forms.Timer idle = new System.Windows.Forms.Timer { Interval = 100 };

@@ -10,8 +10,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Commands
     public class CommandWallBasedToFaceBased : IExternalCommand
     {
         /// <summary>
-        /// Makes the family of each selected wall-hosted instance face-hosted, where Revit allows
-        /// it.
+        /// Makes each selected wall-hosted family face-hosted, where Revit allows it (only a family
+        /// with no instances placed: select it or its types in the project browser).
         /// </summary>
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -19,9 +19,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Commands
             List<Family> families = new List<Family>();
             foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
             {
-                FamilyInstance familyInstance = element as FamilyInstance;
-                if (familyInstance != null && !families.Exists(f => f.Id.IntegerValue == familyInstance.Symbol.Family.Id.IntegerValue))
-                    families.Add(familyInstance.Symbol.Family);
+                Family family = element as Family;
+                if (element is FamilyInstance)
+                    family = ((FamilyInstance)element).Symbol.Family;
+                else if (element is FamilySymbol)
+                    family = ((FamilySymbol)element).Family;
+                if (family != null && !families.Exists(f => f.Id.IntegerValue == family.Id.IntegerValue))
+                    families.Add(family);
             }
             if (families.Count == 0)
             {

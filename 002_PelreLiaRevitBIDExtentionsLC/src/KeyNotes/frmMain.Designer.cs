@@ -48,6 +48,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.KeyNotes
             this.treeViewKeyNotes.Name = "treeViewKeyNotes";
             this.treeViewKeyNotes.Size = new System.Drawing.Size(460, 382);
             this.treeViewKeyNotes.TabIndex = 2;
+            this.treeViewKeyNotes.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeViewKeyNotes_AfterSelect);
             //
             // buttonOK
             //

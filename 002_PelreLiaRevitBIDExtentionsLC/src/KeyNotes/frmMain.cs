@@ -17,6 +17,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.KeyNotes
         private readonly string _keys;
         private readonly List<KeyNote> _keyNotes = new List<KeyNote>();
 
+        /// <summary>
+        /// Kept apart from the tree, which may forget its selection once the dialog is closed.
+        /// </summary>
+        private KeyNote _selectedKeyNote;
+
         public frmMain(string searchString, string keyString, string path)
         {
             InitializeComponent();
@@ -27,7 +32,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.KeyNotes
 
         public KeyNote GetSelectedKeyNote()
         {
-            return treeViewKeyNotes.SelectedNode != null ? treeViewKeyNotes.SelectedNode.Tag as KeyNote : null;
+            return _selectedKeyNote;
+        }
+
+        private void treeViewKeyNotes_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            _selectedKeyNote = e.Node != null ? e.Node.Tag as KeyNote : null;
         }
 
         private void frmMain_Load(object sender, EventArgs e)

@@ -57,6 +57,11 @@ namespace Autodesk.Revit.UI
         /// <summary>
         /// Raises Idling once; the host calls it while it waits on open modeless forms.
         /// </summary>
+        internal bool HasIdlingHandlers
+        {
+            get { return Application.Idling != null; }
+        }
+
         internal void RaiseIdling()
         {
             EventHandler<IdlingEventArgs> handler = Application.Idling;

@@ -176,6 +176,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public BidBrowser()
         {
             InitializeComponent();
+            // The grid's handle is made before any data is bound: a grid bound without a handle is
+            // bound again when its handle is made, which drops the column settings (hidden columns).
+            IntPtr gridHandle = this.dataGridView.Handle;
             // Site is not yet assigned during construction, so DesignMode reads false here.
             if (!this.DesignMode)
             {

@@ -146,6 +146,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public BidBrowserModify2()
         {
             InitializeComponent();
+            // The grid's handle is made before any data is bound: a grid bound without a handle is
+            // bound again when its handle is made, which drops the column settings (hidden columns).
+            IntPtr gridHandle = dataGridView.Handle;
 
             if (!this.DesignMode)
             {

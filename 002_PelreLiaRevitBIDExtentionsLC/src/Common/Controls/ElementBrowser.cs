@@ -84,8 +84,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
             SetSelectedParameters(parameters);
 
-            _bem = new BidBrowserElementManager(form, bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection);
             bidBrowser.Init(commandData, _dataTable, selectedParameters, controler);
+            // The element manager adds the selection commands (refresh view, show by id, isolate,
+            // unhide) to the grid menu and the dynamic section box to the panel, once per control.
+            if (_bem == null)
+            {
+                _bem = new BidBrowserElementManager(form, bidBrowser, "ZALTEZAElementHid", commandData, pnDynamicSection);
+                _bem.GenerateElementSelectionFunction();
+            }
             return true;
         }
 

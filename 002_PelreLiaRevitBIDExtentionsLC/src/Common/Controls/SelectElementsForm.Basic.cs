@@ -44,6 +44,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
             this.commonParameters = commonParameters;
             this.selectedParameters = selectedParameters;
+            // The grids' handles are made before their data is bound: a grid bound without a
+            // handle is bound again when its handle is made, which drops the column settings.
+            System.IntPtr handle = dgSelected.Handle;
+            handle = dgAvailable.Handle;
             InitDataSources();
         }
 
@@ -439,6 +443,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         /// </summary>
         protected virtual void dgSelected_CellFormatting(object sender, System.Windows.Forms.DataGridViewCellFormattingEventArgs e) {
             var grid = (System.Windows.Forms.DataGridView)sender;
+            // While the grid rebinds (its columns removed and generated again) Gray may be gone.
+            if (!grid.Columns.Contains("Gray")) {
+                return;
+            }
             var value = (bool)grid.Rows[e.RowIndex].Cells["Gray"].Value;
             if (value) {
                 e.CellStyle.BackColor = System.Drawing.Color.LightGray;

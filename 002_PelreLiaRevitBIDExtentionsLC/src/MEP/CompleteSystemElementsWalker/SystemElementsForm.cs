@@ -80,6 +80,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
         public SystemElementsForm(Autodesk.Revit.UI.ExternalCommandData commandData, bool readOnly, string text)
         {
             InitializeComponent();
+            // The grid's handle is made before any binding, so a later handle creation (Mono
+            // binds again then) does not drop the column settings made after binding.
+            IntPtr gridHandle = dataGridView.Handle;
 
             Ac.Mui.Localization.SetControlsText(this);
 

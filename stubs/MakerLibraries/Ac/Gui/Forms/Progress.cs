@@ -74,21 +74,18 @@ namespace Ac.Gui.Forms
             Hide(false);
         }
 
-        /// <summary>Hides the window; closeWindow also closes it (the next Show opens a new one).
-        /// The state, and whether the user cancelled, are kept.</summary>
+        /// <summary>Hides the window by closing it, with or without closeWindow: a window left open
+        /// but hidden would count as an open tool window for the host. The next Show opens a new one;
+        /// the state, and whether the user cancelled, are kept.</summary>
         public static void Hide(bool closeWindow)
         {
             if (form == null || form.IsDisposed)
                 return;
             form.Hide();
-            if (closeWindow)
-            {
-                form.CancelClicked -= Form_CancelClicked;
-                form.Close();
-                form.Dispose();
-                form = null;
-            }
-            Pump(true);
+            form.CancelClicked -= Form_CancelClicked;
+            form.Close();
+            form.Dispose();
+            form = null;
         }
 
         public static void SetStatus(string text)
