@@ -1,7 +1,7 @@
 // Stand-in for the host program (Revit): does what Revit does for an add-in. It reads the .addin manifests,
 // starts each external application and prints the ribbon it built, opens the model with a preset selection and
-// preset picks, runs one external command by class name, prints its result, message and the document's changes,
-// saves the model and shuts the applications down.
+// preset picks, runs one external command by class name, prints its result, message, the selection (when the
+// command changed it) and the document's changes, saves the model and shuts the applications down.
 // Command line: RevitHost.exe <manifest.addin or folder of them>... [--model model.xml] [--select 5,7] [--pick 12] [--pick 12@1,2,0]
 //   [--pick 5,7] [--pick 3.0,4.0,0] [--command Full.Class.Name or ClassName] [--save out.xml]
 // Each --pick answers the next picking prompt: an element id (optionally @ the clicked point), ids for PickObjects
@@ -299,6 +299,7 @@ namespace RevitHost
             {
                 Document document = uiApplication.ActiveUIDocument.Document;
                 int changesBefore = document.ChangeLog.Count;
+                string selectionBefore = SelectionText(uiApplication);
                 string message = "";
                 ElementSet elements = new ElementSet();
                 // A command in automatic mode runs inside one transaction, kept only when it succeeds.
@@ -332,6 +333,9 @@ namespace RevitHost
                 if (elements.Size > 0)
                     output.WriteLine("Elements: " + string.Join(",", elements.Cast<Element>().Select(e => e.Id.IntegerValue.ToString(CultureInfo.InvariantCulture)).ToArray()));
                 WaitForModelessForms(uiApplication);
+                string selectionAfter = SelectionText(uiApplication);
+                if (selectionAfter != selectionBefore)
+                    output.WriteLine("Selection: " + selectionAfter);
                 foreach (string change in document.ChangeLog.Skip(changesBefore))
                     output.WriteLine(change);
             };
@@ -345,6 +349,13 @@ namespace RevitHost
                 thread.Join();
             }
             return ok;
+        }
+
+        /// <summary>The selected ids in ascending order, comma-separated.</summary>
+        private static string SelectionText(UIApplication uiApplication)
+        {
+            return string.Join(",", uiApplication.ActiveUIDocument.Selection.GetElementIds().Select(id => id.IntegerValue).OrderBy(i => i)
+                .Select(i => i.ToString(CultureInfo.InvariantCulture)).ToArray());
         }
 
         private static void WaitForModelessForms(UIApplication uiApplication)

@@ -1,6 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters;
+using PelreLia.Revit.BID.ExtentionsLC.ElementsFilter;
+using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using Xunit;
 
 namespace Tests.BID
@@ -8,8 +16,26 @@ namespace Tests.BID
     /// <summary>
     /// The standalone architecture, BIM and documentation commands of part 002 as the host program runs them.
     /// </summary>
-    public class ArchitectureJobsTests
+    public class ArchitectureJobsTests : IDisposable
     {
+        private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string configHome = Path.Combine(Path.GetTempPath(), "ArchitectureJobsTests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Each test starts with no saved settings (under Mono the application data folder follows XDG_CONFIG_HOME).
+        /// </summary>
+        public ArchitectureJobsTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+            if (Directory.Exists(configHome))
+                Directory.Delete(configHome, true);
+        }
+
         /// <summary>Answers the parameter picker (FormShowData) with the row of the named parameter.</summary>
         private static void PickParameter(string name)
         {
@@ -67,12 +93,13 @@ namespace Tests.BID
         {
             Dialogs.WhenShown<Form>(form => form.Close());
             string output = BidHost.Run(HeatWall, "CommandWallTypeHeatCapacity", 0, "--select", "5");
-            System.IO.File.WriteAllText("/tmp/tarch/last.txt", output);
-            Assert.Equal("", output);
+            // 0.1 m of each face counts: outside 0.1 m of concrete (0.84 x 2000 kg/m³ / 0.01), inside insulation at once.
+            Assert.Contains("changed 3 Type Comments: \"C:\" -> \"C:\n Search Depth = 0.1 ki = (  ) = 0\n Search Depth = 0.1 ke = ( (0.84 * 200000*0.1) ) = 16800\"", output.Replace("\r\n", "\n"));
         }
 
         // A room of 10 x 10 ft with a door of 3 x 7 ft in its south wall, a window of 4 x 5 ft in its north wall,
-        // and a floor under it.
+        // a floor of parquet on concrete under it,
+        // and the room parameters the room commands write.
         private const string Room = @"<Model title=""Rooms"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls"">
@@ -84,19 +111,33 @@ namespace Tests.BID
   <Element id=""4"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
     <Location curve=""10,10,0;0,10,0""/>
   </Element>
-  <Element id=""5"" class=""FamilySymbol"" name=""Door"" category=""OST_Doors""/>
+  <Element id=""11"" class=""Family"" name=""Single Door"" category=""OST_Doors""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Door"" category=""OST_Doors"" family=""11""/>
   <Element id=""6"" class=""FamilyInstance"" name=""Door"" category=""OST_Doors"" type=""5"" level=""1"">
     <Location point=""5,0,0""/>
     <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
     <Parameter name=""Width"" builtin=""FAMILY_WIDTH_PARAM"" storage=""Double"">3</Parameter>
     <Parameter name=""Height"" builtin=""FAMILY_HEIGHT_PARAM"" storage=""Double"">7</Parameter>
   </Element>
-  <Element id=""7"" class=""FamilySymbol"" name=""Window"" category=""OST_Windows""/>
+  <Element id=""12"" class=""Family"" name=""Fixed Window"" category=""OST_Windows""/>
+  <Element id=""7"" class=""FamilySymbol"" name=""Window"" category=""OST_Windows"" family=""12""/>
   <Element id=""8"" class=""FamilyInstance"" name=""Window"" category=""OST_Windows"" type=""7"" level=""1"">
     <Location point=""5,10,3""/>
     <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">4</Parameter>
     <Parameter name=""Width"" builtin=""FAMILY_WIDTH_PARAM"" storage=""Double"">4</Parameter>
     <Parameter name=""Height"" builtin=""FAMILY_HEIGHT_PARAM"" storage=""Double"">5</Parameter>
+  </Element>
+  <Element id=""30"" class=""Material"" name=""Concrete"" category=""OST_Materials""/>
+  <Element id=""31"" class=""Material"" name=""Parquet"" category=""OST_Materials""/>
+  <Element id=""32"" class=""FloorType"" name=""Floor"" category=""OST_Floors"">
+    <Layer function=""Finish1"" width=""0.1"" material=""31""/>
+    <Layer function=""Structure"" width=""0.4"" material=""30""/>
+  </Element>
+  <Element id=""33"" class=""Floor"" name=""Floor"" category=""OST_Floors"" type=""32"" level=""1"">
+    <Parameter name=""Height Offset From Level"" builtin=""FLOOR_HEIGHTABOVELEVEL_PARAM"" storage=""Double"">0.5</Parameter>
+    <Boundary>
+      <Segment curve=""0,0,0;10,0,0""/><Segment curve=""10,0,0;10,10,0""/><Segment curve=""10,10,0;0,10,0""/><Segment curve=""0,10,0;0,0,0""/>
+    </Boundary>
   </Element>
   <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
     <Location point=""5,5,0""/>
@@ -122,11 +163,12 @@ namespace Tests.BID
                     if (name == "RoomParameter") row.Cells["Value"].Value = "Opening Area";
                     if (name == "RoomParameter4FloorAltitude") row.Cells["Value"].Value = "Floor Top";
                     if (name == "RoomParameter4FloorAltitudeRough") row.Cells["Value"].Value = "Floor Rough";
+                    if (name == "FloorsMaterial")
+                        ((RuleParameter)row.Cells["RuleParameter"].Value).DataSource.ValueStrings = new List<string> { "Concrete" };
                 }
                 form.AcceptButton.PerformClick();
             });
-            string output = BidHost.Run(Room, "CommandRoomOpeningAreasConfiguration", 0);
-            System.IO.File.WriteAllText("/tmp/tarch/last.txt", output);
+            BidHost.Run(Room, "CommandRoomOpeningAreasConfiguration", 0);
         }
 
         [Fact]
@@ -134,17 +176,208 @@ namespace Tests.BID
         {
             ConfigureRoomCommands();
             string output = BidHost.Run(Room, "CommandRoomOpeningAreas", 0, "--select", "10");
-            System.IO.File.AppendAllText("/tmp/tarch/last.txt", output);
-            Assert.Equal("", output);
+            // 3 x 7 + 4 x 5 ft²
+            Assert.Contains("changed 10 Opening Area: \"0\" -> \"41\"", output);
         }
 
         [Fact]
-        public void TotalMassWritesTheMassOfAllLayers()
+        public void RoomFloorElevationsWritesTheTopAndTheRoughFloor()
+        {
+            ConfigureRoomCommands();
+            string output = BidHost.Run(Room, "CommandRoomFloorElevations", 0, "--select", "10");
+            // The top of the floor, and the top of its concrete under 0.1 ft of parquet.
+            Assert.Contains("changed 10 Floor Top: \"0\" -> \"0.5\"", output);
+            Assert.Contains("changed 10 Floor Rough: \"0\" -> \"0.4\"", output);
+        }
+
+        // Three walls, two of one type and one of another.
+        private const string ThreeWalls = @"<Model title=""Walls"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Thin"" category=""OST_Walls""><Layer width=""0.5""/></Element>
+  <Element id=""3"" class=""WallType"" name=""Thick"" category=""OST_Walls""><Layer width=""1""/></Element>
+  <Element id=""4"" class=""Wall"" name=""Thin"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;10,0,0""/></Element>
+  <Element id=""5"" class=""Wall"" name=""Thin"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,5,0;10,5,0""/></Element>
+  <Element id=""6"" class=""Wall"" name=""Thick"" category=""OST_Walls"" type=""3"" level=""1""><Location curve=""0,9,0;10,9,0""/></Element>
+</Model>";
+
+        [Fact]
+        public void AnalyseQuantitiesGroupsTheCategoryByType()
+        {
+            string rows = null;
+            Dialogs.WhenShown<FormAnalyseQuantities1>(form =>
+            {
+                DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
+                rows = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Category"].Value + " " + r.Cells["Type"].Value).OrderBy(r => r));
+                form.AcceptButton.PerformClick();
+            });
+            BidHost.Run(ThreeWalls, "CommandAnalyseQuantities", 0, "--select", "4");
+            Assert.Equal("Walls Thick;Walls Thin", rows);
+        }
+
+        [Fact]
+        public void FilterElementsSelectsTheChosenDoor()
+        {
+            string rows = null;
+            Dialogs.WhenShown<FormElementFiltering>(form =>
+            {
+                DataGridView grid = (DataGridView)form.Controls.Find("dataGridViewElements", true)[0];
+                rows = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Category"].Value.ToString()).Distinct());
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Type"].Value == "Door").Selected = true;
+                ((Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+            });
+            string output = BidHost.Run(Room, "CommandFilterElements", 0);
+            // With no saved filter the dialog lists the doors; the row chosen replaces the selection.
+            Assert.Equal("Doors", rows);
+            Assert.Contains("Selection: 6", output);
+        }
+
+        private const string Beam = @"<Model title=""Assembly"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Family"" name=""Beam"" category=""OST_StructuralFraming""/>
+  <Element id=""3"" class=""FamilySymbol"" name=""B1"" category=""OST_StructuralFraming"" family=""2""/>
+  <Element id=""4"" class=""FamilyInstance"" name=""B1"" category=""OST_StructuralFraming"" type=""3"" level=""1"">
+    <Location point=""0,0,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">B-01</Parameter>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void CreateAssembliesMakesANamedAssemblyWithViewsAndSheet()
+        {
+            string output = BidHost.Run(Beam, "CommandCreateAssemblies", 0, "--select", "4");
+            Assert.Contains("added 7 AssemblyInstance", output);
+            Assert.Contains("changed 7 Name: \"Assembly 1\" -> \"B-01\"", output);
+            Assert.Contains("added 8 View3D \"B-01 - 3D Ortho\"", output);
+            Assert.Contains("added 14 ViewSheet \"B-01 - Sheet\"", output);
+        }
+
+        // A 3 ft door in a wall with a 1 ft structural layer, and two lintel types of 4 and 6 ft.
+        private const string DoorAndLintels = @"<Model title=""Lintel"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""><Layer function=""Structure"" width=""1"" material=""-1""/></Element>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;20,0,0""/></Element>
+  <Element id=""11"" class=""Family"" name=""Single Door"" category=""OST_Doors""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Door"" category=""OST_Doors"" family=""11""/>
+  <Element id=""6"" class=""FamilyInstance"" name=""Door"" category=""OST_Doors"" type=""5"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+    <Parameter name=""Width"" builtin=""FAMILY_WIDTH_PARAM"" storage=""Double"">3</Parameter>
+    <Parameter name=""Height"" builtin=""FAMILY_HEIGHT_PARAM"" storage=""Double"">7</Parameter>
+  </Element>
+  <Element id=""20"" class=""Family"" name=""Lintel"" category=""OST_StructuralFraming""/>
+  <Element id=""21"" class=""FamilySymbol"" name=""L 6"" category=""OST_StructuralFraming"" family=""20"">
+    <Parameter name=""Length"" storage=""Double"">6</Parameter><Parameter name=""b"" storage=""Double"">1</Parameter><Parameter name=""MinSupport"" storage=""Double"">0.5</Parameter>
+  </Element>
+  <Element id=""22"" class=""FamilySymbol"" name=""L 4"" category=""OST_StructuralFraming"" family=""20"">
+    <Parameter name=""Length"" storage=""Double"">4</Parameter><Parameter name=""b"" storage=""Double"">1</Parameter><Parameter name=""MinSupport"" storage=""Double"">0.5</Parameter>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void InsertLintelPlacesTheShortestFittingTypeOverTheDoor()
+        {
+            Dialogs.WhenShown<CategoryBrowserForm>(form =>
+            {
+                TreeView tree = (TreeView)form.Controls.Find("familyTree", true)[0];
+                tree.ExpandAll();
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).SelectMany(f => f.Nodes.Cast<TreeNode>()).First(t => t.Text == "L 6");
+                ((Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+            });
+            string output = BidHost.Run(DoorAndLintels, "CommandInsertLintel", 0, "--select", "6");
+            Assert.Contains("added 24 FamilyInstance \"L 4\"", output);
+            Assert.Contains("changed 24 Location: \"5,0,7\"", output);
+        }
+
+        // A window of type 1000 x 1500 mm linked to an assembly type of 1200 x 1500 mm; the instance holds no size of its own.
+        private const string WindowAndAssembly = @"<Model title=""Window"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""><Layer function=""Structure"" width=""1"" material=""-1""/></Element>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;20,0,0""/></Element>
+  <Element id=""20"" class=""Family"" name=""Assembly Window"" category=""OST_Windows""/>
+  <Element id=""21"" class=""FamilySymbol"" name=""A 1200x1500"" category=""OST_Windows"" family=""20"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">3.937007874</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">4.921259843</Parameter>
+  </Element>
+  <Element id=""11"" class=""Family"" name=""Fixed Window"" category=""OST_Windows""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""W 1000x1500"" category=""OST_Windows"" family=""11"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">3.280839895</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">4.921259843</Parameter>
+    <Parameter name=""assembly"" storage=""ElementId"">21</Parameter>
+  </Element>
+  <Element id=""6"" class=""FamilyInstance"" name=""W 1000x1500"" category=""OST_Windows"" type=""5"" level=""1"">
+    <Location point=""5,0,3""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">0</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">0</Parameter>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void ResizeWindowByAssemblyGivesTheWindowATypeOfTheAssemblySize()
+        {
+            string output = BidHost.Run(WindowAndAssembly, "CommandResizeWindowByAssembly", 0, "--select", "6");
+            Assert.Contains("added 23 FamilySymbol \"1200x1500\"", output);
+            Assert.Contains("changed 23 Width: \"3.280839895\" -> \"3.937007874", output);
+            Assert.Contains("changed 6 Type: \"5\" -> \"23\"", output);
+        }
+
+        // A wall and a title block.
+        private const string WallAndTitleBlock = @"<Model title=""Blueprint"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""><Layer function=""Structure"" width=""1"" material=""-1""/></Element>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;10,0,0""/></Element>
+  <Element id=""4"" class=""Family"" name=""A3"" category=""OST_TitleBlocks""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""A3 Landscape"" category=""OST_TitleBlocks"" family=""4""/>
+</Model>";
+
+        [Fact]
+        public void BlueprintSheetsShowEachSelectedElementFromThreeSides()
+        {
+            Exception error = null;
+            Dialogs.WhenShown<CreateBuePrintForm>(form =>
+            {
+                ((TextBox)form.Controls.Find("textBoxScale", true)[0]).Text = "50";
+                ((TextBox)form.Controls.Find("textBoxSheetName", true)[0]).Text = "Blueprints";
+                form.AcceptButton.PerformClick();
+            });
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                try
+                {
+                    DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                    grid.SelectAll();
+                    ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                    menu.Show(grid, 1, 1);
+                    ToolStripItem item = menu.Items["miCreateBluePrint"];
+                    menu.Close();
+                    item.PerformClick();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                form.buttonOK.PerformClick();
+            });
+            string output = BidHost.Run(WallAndTitleBlock, "CommandElementBrowser", 0, "--select", "3");
+            Assert.Null(error);
+            Assert.Contains("\"Front - 3\"", output);
+            Assert.Contains("\"Side - 3\"", output);
+            Assert.Contains("\"Top - 3\"", output);
+            Assert.Contains("ViewSheet", output);
+        }
+
+        // 5 ft³ of the structural layer weigh 50, 5 ft³ of insulation 5 (force units); the mass is written in tonnes,
+        // the volume in m³.
+        [Theory]
+        [InlineData("CommandTotalMass", "0.00170945")]
+        [InlineData("CommandStructureMass", "0.00155404")]
+        [InlineData("CommandStructureVolume", "0.14158")]
+        public void LayerMassAndVolumeAreWrittenIntoTheChosenParameter(string command, string value)
         {
             PickParameter("Mass");
-            string output = BidHost.Run(LayeredWall, "CommandTotalMass", 0, "--select", "5");
-            System.IO.File.WriteAllText("/tmp/tarch/last.txt", output);
-            Assert.Equal("", output);
+            string output = BidHost.Run(LayeredWall, command, 0, "--select", "5");
+            Assert.Contains("changed 5 Mass: \"0\" -> \"" + value, output);
         }
     }
 }

@@ -50,8 +50,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Commands
                 form.Controls.Add(buttons);
                 if (form.ShowDialog() != DialogResult.OK)
                     return Result.Cancelled;
+                // Saved before the form (and the grid with it) is disposed.
+                controller.Serialize(rulesControl.dgData);
             }
-            controller.Serialize(rulesControl.dgData);
             return Result.Succeeded;
         }
     }

@@ -18,6 +18,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Commands
             string caption = Ac.Mui.Localization.GetString("CommandRoomOpeningAreas");
             Transaction transaction = TransactionUtilities.Start(commandData.Application.ActiveUIDocument.Document, caption);
             Result result = new AreasCalculator(commandData, caption).CommandUpdateArea();
+            // The calculator leaves its progress window up when it ends.
+            Ac.Gui.Forms.Progress.Hide();
             if (result == Result.Succeeded)
                 TransactionUtilities.Commit(transaction);
             else

@@ -14,8 +14,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
     }
 
     /// <summary>
-    /// Uses the main window of the current process, which inside the host is its main window; it
-    /// can be zero if no main window exists yet.
+    /// Uses the main window of the current process, which inside the host is its main window.
     /// </summary>
     public FormWrapper()
     {
@@ -26,6 +25,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
     {
       Process p = Process.GetCurrentProcess();
       System.IntPtr h = p.MainWindowHandle;
+      // With no main window (zero handle) a plain window stands in as the owner: Mono's Form.Show(owner) needs a real control.
+      if (h == IntPtr.Zero)
+        h = new Control().Handle;
       return h;
     }
 

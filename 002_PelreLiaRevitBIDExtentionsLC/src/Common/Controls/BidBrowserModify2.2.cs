@@ -143,6 +143,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         /// Setup is skipped in the designer because localization and the runtime dictionaries are
         /// not available there.
         /// </summary>
+        private FormulaCalculator.FormulaCalculator _formulaCalculator;
+
         public BidBrowserModify2()
         {
             InitializeComponent();
@@ -164,6 +166,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 buttonExport2Excel.Enabled = false;
                 buttonDrawTable.Enabled = false;
                 cmGrid.Enabled = false;
+                cmGrid.Items.Add("Export to MS Project", null, (s, e) => new MSProject.ExportMain().ExportToMSProject((DataTable)dataGridView.DataSource));
+                cmGrid.Items.Add("Cost report", null, (s, e) => new Export.CostReportGrid().Export(_document, dataGridView, ProgramData.GetFullPath("Jobs")));
             }
         }
 
@@ -209,6 +213,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
 
             UpdateTree();
+
+            if (_formulaCalculator == null)
+                _formulaCalculator = FormulaCalculator.FormulaCalculator.Init(commandData, "FormulaCalculator.xml", ref cmGrid);
 
             buttonConfigureGrouping.Enabled = true;
             buttonExport2Excel.Enabled = true;

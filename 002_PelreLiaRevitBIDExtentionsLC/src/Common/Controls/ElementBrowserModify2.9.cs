@@ -70,6 +70,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             miCalculateValue.Click += new EventHandler(this.miCalculateValue_Click);
             bidBrowser.GridContextMenu.Items.Add(miCalculateValue);
 
+            // Blueprint sheets of the selected elements
+            miCreateBluePrint = new ToolStripMenuItem();
+            miCreateBluePrint.Name = "miCreateBluePrint";
+            miCreateBluePrint.Size = new System.Drawing.Size(203, 22);
+            miCreateBluePrint.Text = Localization.GetString("menuItemCreateBluePrint");
+            miCreateBluePrint.Click += new EventHandler(this.miCreateBluePrint_Click);
+            bidBrowser.GridContextMenu.Items.Add(miCreateBluePrint);
+
             // Despite the variable name, this is the first separator's index; the extra item is
             // inserted right after it.
             int lastMenuSeparatorIndex = FormsUtilities.GetFirstMenuSeparatorIndex(this.BidBrowser.GridContextMenu.Items);

@@ -209,6 +209,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             if (table != null)
             {
                 table.Columns.Add("Total", typeof(bool));
+                // The grid makes no column for one added to its bound table (Mono): bind it again.
+                f.dgSelected.DataSource = null;
+                f.dgSelected.DataSource = table;
                 f.dgSelected.SelectionMode = DataGridViewSelectionMode.CellSelect;
                 // The grid is made editable, then every column is locked and only Total is
                 // unlocked, so per-cell locks decide which rows can be ticked.

@@ -34,6 +34,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
         }
 
         /// <summary>
+        /// A row the user starts in the grid gets the controller's defaults (key, parameter set).
+        /// </summary>
+        private void dgData_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
+        {
+            if (Controller != null && dgData.CurrentCell != null)
+            {
+                Controller.RowsAdded(sender, e);
+            }
+        }
+
+        /// <summary>
         /// Commits combo box and check box edits at once, so CellValueChanged follows the choice.
         /// </summary>
         private void dgData_CurrentCellDirtyStateChanged(object sender, EventArgs e)

@@ -788,6 +788,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 			}
 			Ac.Gui.Forms.Progress.SetComment("");
 			Ac.Gui.Forms.Progress.ProgressMargue();
+			Ac.Gui.Forms.Progress.Hide();
 			return Result.Succeeded;
 		}
 

@@ -53,8 +53,54 @@ namespace Autodesk.Revit.DB
         private MEPModel _mepModel;
         internal readonly List<Connector> OwnConnectors = new List<Connector>();
         internal ElementId SuperComponentId = ElementId.InvalidElementId;
+        internal readonly List<XElement> Shapes = new List<XElement>();
 
         protected internal FamilyInstance() { }
+
+        /// <summary>
+        /// The instance's own solids, when the model gives it shapes (in model coordinates): &lt;Box min="x,y,z" max="x,y,z"/&gt;
+        /// (six planar faces) and &lt;Cylinder start="x,y,z" end="x,y,z" radius="r"/&gt; (two planar ends, two cylindrical halves).
+        /// </summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            if (Shapes.Count == 0)
+            {
+                return base.get_Geometry(options);
+            }
+            List<GeometryObject> solids = new List<GeometryObject>();
+            foreach (XElement shape in Shapes)
+            {
+                CurveLoop loop = new CurveLoop();
+                XYZ direction;
+                double length;
+                if (shape.Name == "Box")
+                {
+                    XYZ min = KindXml.Point((string)shape.Attribute("min"));
+                    XYZ max = KindXml.Point((string)shape.Attribute("max"));
+                    XYZ[] c = { min, new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z) };
+                    for (int i = 0; i < 4; i++)
+                    {
+                        loop.Append(Line.CreateBound(c[i], c[(i + 1) % 4]));
+                    }
+                    direction = XYZ.BasisZ;
+                    length = max.Z - min.Z;
+                }
+                else
+                {
+                    XYZ start = KindXml.Point((string)shape.Attribute("start"));
+                    XYZ end = KindXml.Point((string)shape.Attribute("end"));
+                    double radius = KindXml.Double(shape, "radius");
+                    direction = (end - start).Normalize();
+                    length = start.DistanceTo(end);
+                    XYZ x = (Math.Abs(direction.Z) > 0.9 ? XYZ.BasisX : XYZ.BasisZ).CrossProduct(direction).Normalize();
+                    XYZ y = direction.CrossProduct(x);
+                    loop.Append(Arc.Create(start, radius, 0.0, Math.PI, x, y));
+                    loop.Append(Arc.Create(start, radius, Math.PI, 2.0 * Math.PI, x, y));
+                }
+                solids.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, direction, length));
+            }
+            return GeometryElement.Of(this, solids.ToArray());
+        }
 
         public FamilySymbol Symbol
         {
@@ -247,11 +293,13 @@ namespace Autodesk.Revit.DB
                 StructuralType = st;
             }
             Connector.ReadAll(e, this);
+            Shapes.AddRange(e.Elements().Where(x => x.Name == "Box" || x.Name == "Cylinder").Select(x => new XElement(x)));
         }
 
         protected internal override void WriteXml(XElement e)
         {
             base.WriteXml(e);
+            e.Add(Shapes.Select(x => new XElement(x)));
             if (_facingFlipped)
             {
                 e.SetAttributeValue("facingFlipped", true);

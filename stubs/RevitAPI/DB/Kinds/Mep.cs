@@ -202,12 +202,6 @@ namespace Autodesk.Revit.DB
                     string dir = (string)c.Attribute("direction");
                     connector = fi.AddConnector(domain, KindXml.Point((string)c.Attribute("origin") ?? "0,0,0"), dir == null ? XYZ.BasisZ : KindXml.Point(dir),
                         shape, KindXml.Double(c, "radius"), KindXml.Double(c, "width"), KindXml.Double(c, "height"));
-                    FlowDirectionType flow;
-                    if (Enum.TryParse((string)c.Attribute("flow") ?? "", out flow))
-                    {
-                        connector.Direction = flow;
-                    }
-                    connector.PressureDrop = KindXml.Double(c, "pressureDrop");
                 }
                 else if (curve != null && index < 2)
                 {
@@ -218,6 +212,12 @@ namespace Autodesk.Revit.DB
                     break;
                 }
                 index++;
+                FlowDirectionType flow;
+                if (Enum.TryParse((string)c.Attribute("flow") ?? "", out flow))
+                {
+                    connector.Direction = flow;
+                }
+                connector.PressureDrop = KindXml.Double(c, "pressureDrop");
                 string links = (string)c.Attribute("connectedTo");
                 if (string.IsNullOrEmpty(links))
                 {
@@ -242,10 +242,14 @@ namespace Autodesk.Revit.DB
                         new XAttribute("direction", KindXml.Format(c._direction)), new XAttribute("shape", c.Shape.ToString()),
                         new XAttribute("radius", KindXml.Format(c.Radius)), new XAttribute("width", KindXml.Format(c.Width)),
                         new XAttribute("height", KindXml.Format(c.Height)), new XAttribute("flow", c.Direction.ToString()));
-                    if (c.PressureDrop != 0.0)
-                    {
-                        x.Add(new XAttribute("pressureDrop", KindXml.Format(c.PressureDrop)));
-                    }
+                }
+                else if (c.Direction != FlowDirectionType.Bidirectional)
+                {
+                    x.Add(new XAttribute("flow", c.Direction.ToString()));
+                }
+                if (c.PressureDrop != 0.0)
+                {
+                    x.Add(new XAttribute("pressureDrop", KindXml.Format(c.PressureDrop)));
                 }
                 if (c.Links.Count > 0)
                 {
@@ -459,7 +463,7 @@ namespace Autodesk.Revit.DB
         protected internal override void WriteXml(XElement e)
         {
             base.WriteXml(e);
-            if (EndConnectors.Any(c => c.Links.Count > 0))
+            if (EndConnectors.Any(c => c.Links.Count > 0 || c.Direction != FlowDirectionType.Bidirectional || c.PressureDrop != 0.0))
             {
                 Connector.WriteAll(e, EndConnectors);
             }

@@ -52,7 +52,27 @@ namespace Autodesk.Revit.DB
 
         public bool IsTemplate { get; internal set; }
 
-        public ViewDetailLevel DetailLevel { get; set; }
+        /// <summary>Kept, as in Revit, in the view's integer parameter VIEW_DETAIL_LEVEL (Coarse for a new view).</summary>
+        public ViewDetailLevel DetailLevel
+        {
+            get
+            {
+                Parameter p = get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL);
+                return p == null ? ViewDetailLevel.Coarse : (ViewDetailLevel)p.AsInteger();
+            }
+            set
+            {
+                Parameter p = get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL);
+                if (p == null)
+                {
+                    AddParameter("Detail Level", BuiltInParameter.VIEW_DETAIL_LEVEL, StorageType.Integer, (int)value);
+                }
+                else
+                {
+                    p.Set((int)value);
+                }
+            }
+        }
 
         public ElementId AssociatedAssemblyInstanceId { get; internal set; }
 
@@ -141,6 +161,10 @@ namespace Autodesk.Revit.DB
             {
                 HiddenIds.Add(new ElementId((int)h.Attribute("id")));
             }
+            if (get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL) == null)
+            {
+                DetailLevel = ViewDetailLevel.Coarse;
+            }
         }
 
         protected internal override void WriteXml(XElement e)
@@ -172,6 +196,7 @@ namespace Autodesk.Revit.DB
             Scale = 100;
             AssociatedAssemblyInstanceId = ElementId.InvalidElementId;
             Name = name;
+            DetailLevel = ViewDetailLevel.Coarse;
         }
     }
 
@@ -282,7 +307,16 @@ namespace Autodesk.Revit.DB
 
         public double Width { get; set; }
 
-        public TextAlignFlags Align { get; internal set; }
+        /// <summary>Kept, as in Revit, in the note's integer parameter TEXT_ALIGN_VERT_HORZ.</summary>
+        public TextAlignFlags Align
+        {
+            get
+            {
+                Parameter p = get_Parameter(BuiltInParameter.TEXT_ALIGN_VERT_HORZ);
+                return p == null ? TextAlignFlags.TEF_ALIGN_LEFT : (TextAlignFlags)p.AsInteger();
+            }
+            internal set { AddParameter("Horizontal Align", BuiltInParameter.TEXT_ALIGN_VERT_HORZ, StorageType.Integer, (int)value); }
+        }
 
         public TextNoteType TextNoteType
         {
@@ -294,6 +328,10 @@ namespace Autodesk.Revit.DB
         {
             base.ReadXml(e);
             Text = (string)e.Attribute("text");
+            if (get_Parameter(BuiltInParameter.TEXT_ALIGN_VERT_HORZ) == null)
+            {
+                Align = TextAlignFlags.TEF_ALIGN_LEFT;
+            }
         }
 
         protected internal override void WriteXml(XElement e)

@@ -385,14 +385,69 @@ namespace Autodesk.Revit.DB
         protected internal CeilingAndFloor() { }
     }
 
+    /// <summary>
+    /// A floor: its boundary loops (model file: &lt;Boundary&gt;&lt;Segment curve="x,y,z;x,y,z"/&gt;...&lt;/Boundary&gt;, outer first)
+    /// give a slab whose top lies at the level's elevation plus FLOOR_HEIGHTABOVELEVEL_PARAM and whose thickness is
+    /// its type's compound structure width.
+    /// </summary>
     public class Floor : CeilingAndFloor
     {
+        internal readonly List<List<Curve>> Loops = new List<List<Curve>>();
+
         protected internal Floor() { }
 
         public FloorType FloorType
         {
             get { return Document == null ? null : Document.GetElement(GetTypeId()) as FloorType; }
             set { ChangeTypeId(value.Id); }
+        }
+
+        /// <summary>The slab as one solid; none without a boundary or a type of some width.</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            FloorType type = FloorType;
+            double thickness = type == null || type.Structure == null ? 0.0 : type.Structure.GetWidth();
+            if (Loops.Count == 0 || thickness <= 0)
+            {
+                return base.get_Geometry(options);
+            }
+            Level level = Document.GetElement(LevelId) as Level;
+            Parameter offset = get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM);
+            double bottom = (level == null ? 0.0 : level.Elevation) + (offset == null ? 0.0 : offset.AsDouble()) - thickness;
+            List<CurveLoop> profile = new List<CurveLoop>();
+            foreach (List<Curve> loop in Loops)
+            {
+                CurveLoop curveLoop = new CurveLoop();
+                foreach (Curve c in loop)
+                {
+                    XYZ a = c.GetEndPoint(0);
+                    XYZ b = c.GetEndPoint(1);
+                    curveLoop.Append(Line.CreateBound(new XYZ(a.X, a.Y, bottom), new XYZ(b.X, b.Y, bottom)));
+                }
+                profile.Add(curveLoop);
+            }
+            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(profile, XYZ.BasisZ, thickness);
+            return GeometryElement.Of(this, new GeometryObject[] { solid });
+        }
+
+        protected internal override void ReadXml(XElement e)
+        {
+            base.ReadXml(e);
+            foreach (XElement b in e.Elements("Boundary"))
+            {
+                Loops.Add(b.Elements("Segment").Select(s => ((string)s.Attribute("curve")).Split(';'))
+                    .Select(pts => (Curve)Line.CreateBound(KindXml.Point(pts[0]), KindXml.Point(pts[1]))).ToList());
+            }
+        }
+
+        protected internal override void WriteXml(XElement e)
+        {
+            base.WriteXml(e);
+            foreach (List<Curve> loop in Loops)
+            {
+                e.Add(new XElement("Boundary", loop.Select(c => new XElement("Segment",
+                    new XAttribute("curve", KindXml.Format(c.GetEndPoint(0)) + ";" + KindXml.Format(c.GetEndPoint(1)))))));
+            }
         }
     }
 

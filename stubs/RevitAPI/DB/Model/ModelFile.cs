@@ -2,6 +2,7 @@
 //
 // <Model title="Office" units="METRIC" activeView="20">
 //   <ProjectPosition eastWest="0" northSouth="0" elevation="0" angle="0"/>
+//   <VolumeCalculation roomAreaBoundaryLocation="Center"/>   (optional; WallFinish by default)
 //   <FormatOptions unitType="UT_Length" units="DUT_MILLIMETERS"/>
 //   <Binding name="Fire Rating" guid="..." type="Text" kind="Instance" group="PG_DATA" categories="OST_Walls OST_Doors"/>
 //   <Element id="5" class="Wall" name="Basic Wall" category="OST_Walls" type="3" level="2">
@@ -43,6 +44,11 @@ namespace Autodesk.Revit.DB
             XElement position = root.Element("ProjectPosition");
             if (position != null)
                 doc.ActiveProjectLocation.Position = new ProjectPosition(Num(position, "eastWest"), Num(position, "northSouth"), Num(position, "elevation"), Num(position, "angle"));
+
+            XElement volume = root.Element("VolumeCalculation");
+            if (volume != null)
+                doc.Settings.VolumeCalculationSetting.VolumeCalculationOptions.RoomAreaBoundaryLocation =
+                    ParseEnum((string)volume.Attribute("roomAreaBoundaryLocation"), BoundaryLocationType.WallFinish);
 
             foreach (XElement fo in root.Elements("FormatOptions"))
                 doc.ProjectUnit.set_FormatOptions(ParseEnum((string)fo.Attribute("unitType"), UnitType.UT_Undefined),
@@ -152,6 +158,8 @@ namespace Autodesk.Revit.DB
             ProjectPosition pp = ActiveProjectLocation.Position;
             root.Add(new XElement("ProjectPosition", new XAttribute("eastWest", pp.EastWest), new XAttribute("northSouth", pp.NorthSouth),
                 new XAttribute("elevation", pp.Elevation), new XAttribute("angle", pp.Angle)));
+            root.Add(new XElement("VolumeCalculation",
+                new XAttribute("roomAreaBoundaryLocation", Settings.VolumeCalculationSetting.VolumeCalculationOptions.RoomAreaBoundaryLocation)));
             foreach (UnitType ut in Enum.GetValues(typeof(UnitType)))
                 if (ut >= 0)
                     root.Add(new XElement("FormatOptions", new XAttribute("unitType", ut), new XAttribute("units", ProjectUnit.get_FormatOptions(ut).Units)));

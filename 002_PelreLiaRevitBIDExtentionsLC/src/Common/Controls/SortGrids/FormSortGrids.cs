@@ -343,6 +343,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortGrids
         public FormSortGrids()
         {
             InitializeComponent();
+            // The grid's handle first: Mono's grid makes its columns from the data source only once it has one (read on Load).
+            IntPtr gridHandle = dgvData.Handle;
             if (this.DesignMode == false)
             {
                 this.HelpRequested += OpenHelp;
@@ -983,6 +985,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortGrids
                     row["OrientationML"] = Ac.Mui.Localization.GetString("globalCaption" + row["Orientation"].ToString(), row["Orientation"].ToString());
                 }
             }
+            // Bound again so the grid shows the two new columns (Mono's grid does not add them by itself).
+            this.dgvData.DataSource = null;
+            this.dgvData.DataSource = this.dtGridData;
             this.dgvData.Columns["NewName"].HeaderText = Ac.Mui.Localization.GetString("globalCaptionNewName");
             this.dgvData.Columns["Name"].HeaderText = Ac.Mui.Localization.GetString("globalCaptionName");
             this.dgvData.Columns["CurveTypeML"].HeaderText = Ac.Mui.Localization.GetString("globalCaptionCurveType");

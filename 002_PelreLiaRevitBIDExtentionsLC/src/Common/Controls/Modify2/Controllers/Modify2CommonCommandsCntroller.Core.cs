@@ -99,6 +99,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             _commandData = elementBrowser.commandData;
             _document = _commandData.Application.ActiveUIDocument.Document;
             GridContextMenu = elementBrowser.bidBrowser.GridContextMenu;
+            // The library (sort-mark configurations, ...) is the browser's unless the starter gave one.
+            if (string.IsNullOrEmpty(LibraryLocation))
+                LibraryLocation = elementBrowser.BidLibraryLocation;
 
             initSortMark = SetSortMarkMenuVisible(_elementBrowser.GetAllElementsAsElements(), _commandData);
 

@@ -1,0 +1,334 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using Xunit;
+
+namespace Tests.BID
+{
+    /// <summary>
+    /// The element browser (J01 modal, J02 modeless), its Draw Table button (J03) and the context-menu
+    /// jobs J04–J12: the browser is opened through its command, the rows are selected in the grid, the
+    /// menu item is clicked, the job's own dialog is answered and the browser is closed with OK.
+    /// </summary>
+    public class BrowserJobsTests
+    {
+        private const string Walls = @"<Model title=""Browser"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;10,0,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">W1</Parameter>
+  </Element>
+  <Element id=""4"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;0,10,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">W2</Parameter>
+  </Element>
+</Model>";
+
+        /// <summary>
+        /// Opens the browser through command on the selection; once it shows, act works on it (on
+        /// the form's thread) and then OK ends it (the modeless browser's OK is its Cancel button,
+        /// relabelled).
+        /// </summary>
+        private static string RunBrowser(string model, string command, string select, Action<MODIFY2_TEST> act, params string[] hostArguments)
+        {
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                act(form);
+                (form.buttonOK.Visible ? form.buttonOK : form.buttonCancel).PerformClick();
+            });
+            return BidHost.Run(model, command, 0, new[] { "--select", select }.Concat(hostArguments).ToArray());
+        }
+
+        /// <summary>
+        /// Puts the current cell into column (all rows selected), opens the grid menu and clicks
+        /// the item (with columnOnly, only that column's cells stay selected); answer (if any) is
+        /// set to answer the job's own dialog.
+        /// </summary>
+        private static string RunMenuItem(string model, string select, string column, string item, Action answer = null, bool columnOnly = false, params string[] hostArguments)
+        {
+            return RunBrowser(model, "CommandElementBrowser", select, form =>
+            {
+                DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                grid.CurrentCell = grid.Rows[0].Cells[column];
+                grid.SelectAll();
+                if (columnOnly)
+                    foreach (DataGridViewCell cell in grid.SelectedCells.Cast<DataGridViewCell>().Where(c => c.OwningColumn.Name != column).ToList())
+                        cell.Selected = false;
+                ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                menu.Show(grid, 1, 1);
+                ToolStripMenuItem menuItem = (ToolStripMenuItem)menu.Items.Find(item, true).Single();
+                menu.Close();
+                if (answer != null) answer();
+                menuItem.PerformClick();
+            }, hostArguments);
+        }
+
+        /// <summary>
+        /// Dialogs.WhenShown for a form class the tests can't name (internal): found by its class name.
+        /// </summary>
+        private static void WhenShown(string formClass, Action<Form> act)
+        {
+            Thread watcher = new Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formClass && f.IsHandleCreated && f.Visible);
+                    if (form != null)
+                    {
+                        form.BeginInvoke((Action)(() => act(form)));
+                        return;
+                    }
+                    Thread.Sleep(100);
+                }
+            });
+            watcher.IsBackground = true;
+            watcher.Start();
+        }
+
+        private static void SetCell(MODIFY2_TEST form, int row, string column, object value)
+        {
+            form.elementBrowser.bidBrowser.dataGridView.Rows[row].Cells[column].Value = value;
+        }
+
+        [Fact]
+        public void BrowserWritesAnEditedValueToTheModel()
+        {
+            string output = RunBrowser(Walls, "CommandElementBrowser", "3,4", form => SetCell(form, 0, "Mark", "X9"));
+            Assert.True(output.Contains("changed 3 Mark: \"W1\" -> \"X9\""), output);
+        }
+
+        [Fact]
+        public void ModelessBrowserWritesAnEditedValueToTheModel()
+        {
+            string output = RunBrowser(Walls, "CommandElementBrowserModeless", "3,4", form => SetCell(form, 1, "Mark", "X8"));
+            Assert.True(output.Contains("changed 4 Mark: \"W2\" -> \"X8\""), output);
+        }
+    
+        /// <summary>
+        /// Runs the menu item with --save and returns the saved model.
+        /// </summary>
+        private static string RunMenuItemAndSave(string model, string select, string column, string item, Action answer = null)
+        {
+            string saved = Path.Combine(Path.GetTempPath(), "bid-saved-" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                string output = RunMenuItem(model, select, column, item, answer, false, "--save", saved);
+                Assert.True(File.Exists(saved), output);
+                return File.ReadAllText(saved);
+            }
+            finally
+            {
+                File.Delete(saved);
+            }
+        }
+
+        [Theory]
+        [InlineData("menuItemDisallowWallJoinsAtEnd", "", "false")]
+        [InlineData("menuItemAllowWallJoinsAtEnd", "join0=\"false\" join1=\"false\"", null)]
+        public void WallJoinsAtBothEndsAreAllowedOrDisallowed(string item, string before, string after)
+        {
+            string model = Walls.Replace("level=\"1\">", "level=\"1\" " + before + ">");
+            XElement wall = XDocument.Parse(RunMenuItemAndSave(model, "3", "Mark", item)).Root.Elements("Element").Single(e => (string)e.Attribute("id") == "3");
+            Assert.Equal(after, (string)wall.Attribute("join0"));
+            Assert.Equal(after, (string)wall.Attribute("join1"));
+        }
+    
+        private const string Doors = @"<Model title=""Browser"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;20,0,0""/>
+  </Element>
+  <Element id=""11"" class=""Family"" name=""Single Door"" category=""OST_Doors""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Door"" category=""OST_Doors"" family=""11"">
+    <Parameter name=""IFC Predefined Type"" builtin=""IFC_EXPORT_PREDEFINEDTYPE"" storage=""String"">SingleSwingLeft</Parameter>
+  </Element>
+  <Element id=""6"" class=""FamilyInstance"" name=""Door"" category=""OST_Doors"" type=""5"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+  </Element>
+  <Element id=""7"" class=""FamilyInstance"" name=""Door"" category=""OST_Doors"" type=""5"" level=""1"" handFlipped=""true"">
+    <Location point=""15,0,0""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+  </Element>
+</Model>";
+
+        /// <summary>
+        /// Answers the swing-direction / flip settings dialog with the two texts to write.
+        /// </summary>
+        private static void AnswerSwingDialog(string left, string right)
+        {
+            Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SwingDirection.Forms.FormSDConfig>(form =>
+            {
+                form.Controls.Find("TextBoxMarkLeft", true).Single().Text = left;
+                form.Controls.Find("TextBoxMarkRight", true).Single().Text = right;
+                ((Button)form.Controls.Find("ButtonOK", true).Single()).PerformClick();
+            });
+        }
+
+        [Fact]
+        public void WriteFlipOrientationMarksTheMirroredDoor()
+        {
+            string output = RunMenuItem(Doors, "6,7", "Mark", "menuItemWriteHandFlipOrientation", () => AnswerSwingDialog("Plain", "Mirrored"));
+            Assert.True(output.Contains("changed 6 Mark: \"\" -> \"Plain\"") && output.Contains("changed 7 Mark: \"\" -> \"Mirrored\""), output);
+        }
+
+        [Fact]
+        public void SwingDirectionMarksEachDoorFromItsOperationAndMirroring()
+        {
+            string output = RunMenuItem(Doors, "6,7", "Mark", "menuItemSetSwingDirection", () => AnswerSwingDialog("L", "R"));
+            Assert.True(output.Contains("changed 6 Mark: \"\" -> \"R\"") && output.Contains("changed 7 Mark: \"\" -> \"L\""), output);
+        }
+    
+        [Fact]
+        public void SortMarkNumbersTheWallsByTheChosenParameter()
+        {
+            string output = RunMenuItem(Walls, "3,4", "Mark", "menuItemSortMark", () =>
+                WhenShown("FormSortMark", form =>
+                {
+                    ((TabControl)form.Controls.Find("TabControl1", true).Single()).SelectedIndex = 1;
+                    Control numberBy = form.Controls.Find("SmParameterCollectorNumberBy", true).Single();
+                    ListBox all = (ListBox)numberBy.Controls.Find("listBoxAll", true).Single();
+                    all.SelectedIndex = all.Items.Cast<object>().ToList().FindIndex(x => x.ToString() == "Instance: Mark");
+                    ((Button)numberBy.Controls.Find("buttonAdd", true).Single()).PerformClick();
+                    ((Button)form.Controls.Find("ButtonOK", true).Single()).PerformClick();
+                }), true);
+            Assert.True(output.Contains("changed 3 Mark: \"W1\" -> \"1\"") && output.Contains("changed 4 Mark: \"W2\" -> \"2\""), output);
+        }
+    
+        private const string Grids = @"<Model title=""Grids"">
+  <Element id=""1"" class=""Grid"" name=""X"" category=""OST_Grids""><Location curve=""0,0,0;0,30,0""/></Element>
+  <Element id=""2"" class=""Grid"" name=""Y"" category=""OST_Grids""><Location curve=""10,0,0;10,30,0""/></Element>
+  <Element id=""3"" class=""Grid"" name=""Z"" category=""OST_Grids""><Location curve=""20,0,0;20,30,0""/></Element>
+</Model>";
+
+        [Fact]
+        public void SortGridsRenamesTheGridsInSequence()
+        {
+            string output = RunMenuItem(Grids, "1,2,3", "Level", "menuItemSortMark", () =>
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortGrids.FormSortGrids>(form =>
+                {
+                    foreach (DataGridViewRow row in ((DataGridView)form.Controls.Find("dgvData", true).Single()).Rows)
+                        row.Selected = true;
+                    form.Controls.Find("tbtbMarkSymbol", true).Single().Text = "A";
+                    ((Button)form.Controls.Find("buttonMark", true).Single()).PerformClick();
+                    ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+                }));
+            Assert.True(output.Contains("-> \"A\"") && output.Contains("-> \"B\"") && output.Contains("-> \"C\""), output);
+        }
+    
+        private const string CompoundWall = @"<Model title=""Explode"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""30"" class=""Material"" name=""Concrete"" category=""OST_Materials""/>
+  <Element id=""31"" class=""Material"" name=""Plaster"" category=""OST_Materials""/>
+  <Element id=""2"" class=""WallType"" name=""Compound"" category=""OST_Walls"">
+    <Parameter name=""Type Name"" builtin=""SYMBOL_NAME_PARAM"" storage=""String"">Compound</Parameter>
+    <Layer function=""Finish1"" width=""0.1"" material=""31""/>
+    <Layer function=""Structure"" width=""0.6"" material=""30""/>
+  </Element>
+  <Element id=""3"" class=""Wall"" name=""Compound"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;10,0,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">W1</Parameter>
+    <Parameter name=""Top Constraint"" builtin=""WALL_HEIGHT_TYPE"" storage=""ElementId"">-1</Parameter>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">10</Parameter>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void ExplodeWallReplacesTheCompoundWallByOneWallPerLayer()
+        {
+            string output = RunMenuItem(CompoundWall, "3", "Mark", "menuItemExplodeWall", null, true);
+            Assert.True(output.Contains("deleted 3\n") || output.Contains("deleted 3\r"), output);
+            Assert.True(output.Contains("Wall \"Plaster 30.48 mm\"") && output.Contains("Wall \"Concrete 182.88 mm\""), output);
+        }
+    
+        [Fact]
+        public void ChangeTypeGivesTheDoorsTheChosenTypeOfTheirFamily()
+        {
+            string model = Doors.Replace("<Element id=\"6\"", "<Element id=\"8\" class=\"FamilySymbol\" name=\"Wide Door\" category=\"OST_Doors\" family=\"11\"/>\n  <Element id=\"6\"");
+            string output = RunMenuItem(model, "6,7", "Mark", "menuItemChangeType", () =>
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Common.Forms.FormShowData>(form =>
+                {
+                    foreach (DataGridViewRow row in form.dataGrid.Rows)
+                        row.Selected = (string)row.Cells["FamilySymbolName"].Value == "Wide Door";
+                    form.buttonOK.PerformClick();
+                }));
+            Assert.True(output.Contains("changed 6 Type: \"5\" -> \"8\"") && output.Contains("changed 7 Type: \"5\" -> \"8\""), output);
+        }
+    
+        [Fact]
+        public void DrawTableDrawsTheGridAsTextNotesInANewDraftingView()
+        {
+            string model = Walls.Replace("<Element id=\"1\" class=\"Level\"", @"<Element id=""9"" class=""TextNoteType"" name=""2.5mm Arial"" category=""OST_TextNotes"">
+    <Parameter name=""Text Size"" builtin=""TEXT_SIZE"" storage=""Double"">0.0082</Parameter>
+    <Parameter name=""Text Font"" builtin=""TEXT_FONT"" storage=""String"">Arial</Parameter>
+  </Element>
+  <Element id=""1"" class=""Level""");
+            string output = RunBrowser(model, "CommandElementBrowser", "3,4", form =>
+            {
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.DrawDataTable.TableDataFormatForm>(table =>
+                    ((Button)table.Controls.Find("buttonOK", true).Single()).PerformClick());
+                WhenShown("MessageBoxForm", message => message.Close());
+                ((Button)form.Controls.Find("buttonDrawTable", true).Single()).PerformClick();
+            });
+            // One drafting view; a note per header cell and per cell of the two rows (the footer is empty).
+            Assert.True(output.Contains("ViewDrafting \"Drafting View 1\"") && output.Contains("Name: \"Drafting View 1\" -> \"Draw Table\""), output);
+            Assert.True(output.Split('\n').Count(line => line.Contains("TextNote \"Text\"")) == 6, output);
+        }
+    
+        /// <summary>
+        /// Answers the family browser of the replace jobs: picks the type named typeName, keeps the
+        /// new type's own dimensions and confirms.
+        /// </summary>
+        private static void AnswerCategoryBrowser(string typeName)
+        {
+            Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Forms.CategoryBrowserForm>(form =>
+            {
+                TreeView tree = (TreeView)form.Controls.Find("familyTree", true).Single();
+                tree.ExpandAll();
+                Func<TreeNodeCollection, TreeNode> find = null;
+                find = nodes => nodes.Cast<TreeNode>().Select(n => n.Text == typeName ? n : find(n.Nodes)).FirstOrDefault(n => n != null);
+                tree.SelectedNode = find(tree.Nodes);
+                CheckBox keepOldDimensions = (CheckBox)form.Controls.Find("checkBoxKeepOldDimensions", true).Single();
+                keepOldDimensions.Checked = false;
+                ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+            });
+        }
+
+        [Fact]
+        public void ReplaceDoorPutsTheChosenDoorTypeInPlace()
+        {
+            string model = Doors.Replace("<Element id=\"11\" class=\"Family\" name=\"Single Door\" category=\"OST_Doors\"/>", @"<Element id=""11"" class=""Family"" name=""Single Door"" category=""OST_Doors""><Parameter name=""Host"" builtin=""FAMILY_HOSTING_BEHAVIOR"" storage=""Integer"">1</Parameter></Element>
+  <Element id=""12"" class=""Family"" name=""Double Door"" category=""OST_Doors""><Parameter name=""Host"" builtin=""FAMILY_HOSTING_BEHAVIOR"" storage=""Integer"">1</Parameter></Element>
+  <Element id=""8"" class=""FamilySymbol"" name=""Double"" category=""OST_Doors"" family=""12""/>");
+            string output = RunMenuItem(model, "6,7", "Mark", "menuItemReplaceDoor", () => AnswerCategoryBrowser("Double"), true);
+            Assert.True(output.Contains("changed 6 Type: \"5\" -> \"8\"") && output.Contains("changed 7 Type: \"5\" -> \"8\""), output);
+        }
+    
+        private const string Furniture = @"<Model title=""Browser"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""11"" class=""Family"" name=""Desk"" category=""OST_Furniture""><Parameter name=""Host"" builtin=""FAMILY_HOSTING_BEHAVIOR"" storage=""Integer"">0</Parameter></Element>
+  <Element id=""12"" class=""Family"" name=""Table"" category=""OST_Furniture""><Parameter name=""Host"" builtin=""FAMILY_HOSTING_BEHAVIOR"" storage=""Integer"">0</Parameter></Element>
+  <Element id=""5"" class=""FamilySymbol"" name=""Desk 120"" category=""OST_Furniture"" family=""11""/>
+  <Element id=""8"" class=""FamilySymbol"" name=""Round Table"" category=""OST_Furniture"" family=""12""/>
+  <Element id=""6"" class=""FamilyInstance"" name=""Desk"" category=""OST_Furniture"" type=""5"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">D1</Parameter>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void ReplaceTypeGivesTheInstanceATypeOfAnotherFamily()
+        {
+            string output = RunMenuItem(Furniture, "6", "Mark", "menuItemReplaceType", () => AnswerCategoryBrowser("Round Table"), true);
+            Assert.True(output.Contains("changed 6 Type: \"5\" -> \"8\""), output);
+        }
+    }
+}

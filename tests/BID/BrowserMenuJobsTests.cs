@@ -1,0 +1,314 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Forms;
+using Xunit;
+
+namespace Tests.BID
+{
+    /// <summary>
+    /// The element browser's context-menu jobs J13–J26: the browser is opened through
+    /// CommandElementBrowser, the rows are selected in the grid, the menu item is clicked and the
+    /// browser is closed with OK.
+    /// </summary>
+    public class BrowserMenuJobsTests : IDisposable
+    {
+        private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string configHome = Path.Combine(Path.GetTempPath(), "BrowserMenuJobsTests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Each test starts with no saved settings (under Mono the application data folder follows XDG_CONFIG_HOME).
+        /// </summary>
+        public BrowserMenuJobsTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+            if (Directory.Exists(configHome))
+                Directory.Delete(configHome, true);
+        }
+
+        /// <summary>Answers the parameter picker (FormShowData) with the row of the named parameter.</summary>
+        private static void PickParameter(string name)
+        {
+            Dialogs.WhenShown<FormShowData>(form =>
+            {
+                DataGridViewRow row = form.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == name);
+                form.dataGrid.ClearSelection();
+                row.Selected = true;
+                form.buttonOK.PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Opens the browser on the selection, puts the current cell into column (all rows
+        /// selected), opens the grid menu and clicks the item; then answers the job's own dialog
+        /// (if any) through answer, and ends the browser with OK.
+        /// </summary>
+        private static string RunMenuItem(string model, string select, string column, string item, Action answer = null, bool allRows = true, params string[] hostArguments)
+        {
+            Exception error = null;
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                try
+                {
+                    DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                    grid.CurrentCell = column != null ? grid.Rows[0].Cells[column] : grid.Rows[0].Cells.Cast<DataGridViewCell>().First(c => c.Visible);
+                    if (allRows) grid.SelectAll();
+                    ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                    menu.Show(grid, 1, 1);
+                    ToolStripMenuItem menuItem = Find(menu.Items, item);
+                    menu.Close();
+                    if (answer != null) answer();
+                    menuItem.PerformClick();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                form.buttonOK.PerformClick();
+            });
+            string output = BidHost.Run(model, "CommandElementBrowser", 0, new[] { "--select", select }.Concat(hostArguments).ToArray());
+            if (error != null) throw new Exception(output, error);
+            return output;
+        }
+
+        /// <summary>Answers the next message box with OK.</summary>
+        private static void CloseMessageBox()
+        {
+            new System.Threading.Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (box != null)
+                    {
+                        box.BeginInvoke((Action)(() => box.Close()));
+                        return;
+                    }
+                    System.Threading.Thread.Sleep(100);
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        private static ToolStripMenuItem Find(ToolStripItemCollection items, string name)
+        {
+            foreach (ToolStripMenuItem menuItem in items.OfType<ToolStripMenuItem>())
+            {
+                ToolStripMenuItem found = menuItem.Name == name ? menuItem : Find(menuItem.DropDownItems, name);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        private const string Walls = @"<Model title=""Browser"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;10,0,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+  </Element>
+  <Element id=""4"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;0,10,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void CalculateOrientationWritesTheCompassDirectionOfEachWall()
+        {
+            string output = RunMenuItem(Walls, "3,4", "Mark", "menuItemCalculateOrientation");
+            Assert.True(output.Contains("changed 3 Mark: \"\" -> \"N\"") && output.Contains("changed 4 Mark: \"\" -> \"W\""), output);
+        }
+
+        [Fact]
+        public void CalculateCoordinatesWritesTheSharedStartPoint()
+        {
+            string output = RunMenuItem(Walls.Replace("<Element id=\"1\"", "<ProjectPosition eastWest=\"100\" northSouth=\"200\" elevation=\"0\" angle=\"0\"/>\n  <Element id=\"1\"").Replace("0,0,0;10,0,0", "3,4,0;10,4,0"), "3", "Mark", "menuItemSharedByStartPoint");
+            Assert.True(output.Contains("changed 3 Mark: \"\" -> \"31394 mm;62179 mm\""), output);
+        }
+
+        [Fact]
+        public void CalculateElevationsWritesTheProjectTop()
+        {
+            string output = RunMenuItem(Walls.Replace("<Parameter name=\"Mark\"", "<Parameter name=\"Top\" storage=\"Double\" type=\"Length\">0</Parameter>\n    <Parameter name=\"Mark\""), "3", "Mark", "menuItemCalculateElevationsProjectTop", () => PickParameter("Top"));
+            Assert.True(output.Contains("changed 3 Top: \"0\" -> \"10\""), output);
+        }
+
+        [Fact]
+        public void SetFramingLocationMarkWritesTheGridsAtTheBeamEnds()
+        {
+            const string model = @"<Model title=""Beams"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Grid"" name=""A"" category=""OST_Grids""><Location curve=""0,-5,0;0,5,0""/></Element>
+  <Element id=""3"" class=""Grid"" name=""B"" category=""OST_Grids""><Location curve=""10,-5,0;10,5,0""/></Element>
+  <Element id=""7"" class=""Family"" name=""Beam"" category=""OST_StructuralFraming""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Beam"" category=""OST_StructuralFraming"" family=""7""/>
+  <Element id=""5"" class=""FamilyInstance"" name=""Beam"" category=""OST_StructuralFraming"" type=""4"" level=""1"">
+    <Location curve=""0,0,3;10,0,3""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+  </Element>
+  <Element id=""6"" class=""FamilyInstance"" name=""Beam"" category=""OST_StructuralFraming"" type=""4"" level=""1"">
+    <Location curve=""10,0,3;10,8,3""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+  </Element>
+</Model>";
+            string output = RunMenuItem(model, "5,6", "Mark", "menuItemSetFramingLocationMarkEnd");
+            Assert.True(output.Contains("changed 5 Mark: \" \" -> \"B\"") && !output.Contains("changed 6 Mark: \" \" ->"), output);
+        }
+
+        [Fact]
+        public void CopyHostElementMarkWritesTheWallMarkIntoItsDoors()
+        {
+            const string model = @"<Model title=""Doors"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;10,0,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">W1</Parameter>
+  </Element>
+  <Element id=""4"" class=""Family"" name=""Door"" category=""OST_Doors""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Door"" category=""OST_Doors"" family=""4""/>
+  <Element id=""6"" class=""FamilyInstance"" name=""Door"" category=""OST_Doors"" type=""5"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">D1</Parameter>
+  </Element>
+</Model>";
+            string output = RunMenuItem(model, "6", "Mark", "menuItemCopyHostElementMark");
+            Assert.True(output.Contains("changed 6 Mark: \"D1\" -> \"W1\""), output);
+        }
+
+        [Fact]
+        public void DrawAreaBoundariesTurnsDetailLinesIntoAreaBoundaryLines()
+        {
+            const string model = @"<Model title=""Areas"" activeView=""3"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""AreaScheme"" name=""Gross Building""/>
+  <Element id=""3"" class=""ViewPlan"" name=""Area Plan L1"" viewType=""AreaPlan"" level=""1""/>
+  <Element id=""4"" class=""DetailCurve"" name=""Lines"" category=""OST_Lines"" ownerView=""3"">
+    <Location curve=""0,0,0;10,0,0""/>
+  </Element>
+</Model>";
+            string output = RunMenuItem(model, "4", null, "menuItemDrawAreaBoundaries", CloseMessageBox);
+            Assert.True(output.Contains("added 7 ModelLine \"Area Boundary\"") && output.Contains("deleted 4"), output);
+        }
+
+        [Fact]
+        public void SetZoneMovesTheSpacesAndDeletesTheZoneLeftEmpty()
+        {
+            const string model = @"<Model title=""Zones"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""3"" class=""Mechanical.Zone"" name=""Z1"" category=""OST_HVAC_Zones""><Space id=""5""/></Element>
+  <Element id=""4"" class=""Mechanical.Zone"" name=""Z2"" category=""OST_HVAC_Zones""><Space id=""6""/></Element>
+  <Element id=""5"" class=""Mechanical.Space"" name=""S1"" category=""OST_MEPSpaces"" level=""1""><Location point=""1,1,0""/></Element>
+  <Element id=""6"" class=""Mechanical.Space"" name=""S2"" category=""OST_MEPSpaces"" level=""1""><Location point=""5,1,0""/></Element>
+</Model>";
+            string output = RunMenuItem(model, "5", null, "menuItemSetZone", () => Dialogs.WhenShown<FormListSelector>(form =>
+            {
+                ((ListBox)form.Controls.Find("listBoxItems", true).Single()).SelectedItem = "Z2";
+                ((Button)form.AcceptButton).PerformClick();
+            }), true, "--save", Path.Combine(configHome, "zones.xml"));
+            string saved = File.ReadAllText(Path.Combine(configHome, "zones.xml"));
+            Assert.True(output.Contains("deleted 3") && System.Text.RegularExpressions.Regex.IsMatch(saved, "name=\"Z2\"[^>]*>\\s*<Space id=\"6\" />\\s*<Space id=\"5\" />"), output + saved);
+        }
+
+
+        [Fact]
+        public void InsertGravityPointPlacesTheChosenMarkerAtTheCentre()
+        {
+            const string model = @"<Model title=""Gravity"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls"">
+    <Layer function=""Structure"" width=""1""/>
+  </Element>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;10,0,0""/>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">4</Parameter>
+  </Element>
+  <Element id=""4"" class=""Family"" name=""Gravity Center"" category=""OST_GenericModel""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""std"" category=""OST_GenericModel"" family=""4""/>
+</Model>";
+            string output = RunMenuItem(model, "3", null, "menuItemInsertGravityPoint", () =>
+            {
+                CloseMessageBox();
+                Dialogs.WhenShown<CategoryBrowserForm>(form =>
+            {
+                ListView types = (ListView)form.Controls.Find("ListViewImages", true).Single();
+                types.Items[0].Selected = true;
+                ((Button)form.AcceptButton).PerformClick();
+            });
+            });
+            // The wall's centre: halfway along its 10 ft and up its 4 ft.
+            Assert.True(output.Contains("added 7 FamilyInstance \"std\"") && System.Text.RegularExpressions.Regex.IsMatch(output, "changed 7 Location: .* -> \"(5|4\\.9999+\\d*),0,(2|1\\.9999+\\d*)\""), output);
+        }
+
+        [Fact]
+        public void CalculateAreasWritesTheOpeningAreaOfEachDoor()
+        {
+            const string model = @"<Model title=""Openings"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""0,0,0;20,0,0""/>
+  </Element>
+  <Element id=""4"" class=""Family"" name=""Door"" category=""OST_Doors""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Door"" category=""OST_Doors"" family=""4""/>
+  <Element id=""6"" class=""FamilyInstance"" name=""Door"" category=""OST_Doors"" type=""5"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+    <Parameter name=""Width"" builtin=""FAMILY_WIDTH_PARAM"" storage=""Double"">3</Parameter>
+    <Parameter name=""Height"" builtin=""FAMILY_HEIGHT_PARAM"" storage=""Double"">7</Parameter>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+    <Parameter name=""Opening Area"" storage=""Double"" type=""Area"">0</Parameter>
+  </Element>
+  <Element id=""7"" class=""FamilyInstance"" name=""Door"" category=""OST_Doors"" type=""5"" level=""1"">
+    <Location point=""15,0,0""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+    <Parameter name=""Width"" builtin=""FAMILY_WIDTH_PARAM"" storage=""Double"">2</Parameter>
+    <Parameter name=""Height"" builtin=""FAMILY_HEIGHT_PARAM"" storage=""Double"">5</Parameter>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+    <Parameter name=""Opening Area"" storage=""Double"" type=""Area"">0</Parameter>
+  </Element>
+</Model>";
+            string output = RunMenuItem(model, "6", "Mark", "menuItemCalculateAreas", () => PickParameter("Opening Area"), false);
+            Assert.True(output.Contains("changed 6 Opening Area: \"0\" -> \"21\"") && output.Contains("changed 7 Opening Area: \"0\" -> \"10\""), output);
+        }
+
+        [Fact]
+        public void CreateParametersAddsTheFileColumnsAndWritesTheChosenRow()
+        {
+            // A data file for walls (category and parameter group from its name), one text column.
+            Directory.CreateDirectory(configHome);
+            string file = Path.Combine(configHome, "Fire.PG_TEXT.OST_Walls.csv");
+            File.WriteAllText(file, "Type##Text,Fire Rating##Text\nA,EI 30\nB,EI 60\n");
+            Exception error = null;
+            Dialogs.WhenShown<GeneralParameterCreatorForm>(form =>
+            {
+                try
+                {
+                    form.dataReader.OpenFileFromString(file);
+                    DataGridView rows = form.dataReader.bidBrowser.dataGridView;
+                    rows.ClearSelection();
+                    rows.Rows[1].Selected = true;
+                    CloseMessageBox();
+                    ((Button)form.Controls.Find("buttonCreateProjectParameters", true).Single()).PerformClick();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+            });
+            string output = BidHost.Run(Walls, "CommandCreateParameters", 0, "--select", "3");
+            Assert.True(error == null && output.Contains("changed 3 Fire Rating: \"\" -> \"EI 60\"") && !output.Contains("changed 4 Fire Rating"), output + error);
+        }
+    }
+}

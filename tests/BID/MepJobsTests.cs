@@ -1,0 +1,241 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters;
+using PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker;
+using Xunit;
+
+namespace Tests.BID
+{
+    /// <summary>
+    /// The MEP and insertion commands of part 002 (section D) as the host program runs them.
+    /// </summary>
+    public class MepJobsTests
+    {
+        // A heating line as the host's connectors carry it: a boiler (20) feeds a valve (21) that feeds a radiator (22).
+        private const string HeatingLine = @"<Model title=""Heating"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Family"" name=""Heating"" category=""OST_MechanicalEquipment""/>
+  <Element id=""3"" class=""FamilySymbol"" name=""Boiler"" category=""OST_MechanicalEquipment"" family=""2""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Valve"" category=""OST_PipeAccessory"" family=""2""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Radiator"" category=""OST_MechanicalEquipment"" family=""2""/>
+  <Element id=""20"" class=""FamilyInstance"" name=""Boiler"" category=""OST_MechanicalEquipment"" type=""3"" level=""1"">
+    <Location point=""0,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Connector origin=""1,0,0"" flow=""Out"" connectedTo=""21:0""/>
+  </Element>
+  <Element id=""21"" class=""FamilyInstance"" name=""Valve"" category=""OST_PipeAccessory"" type=""4"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Connector origin=""4,0,0"" flow=""In"" connectedTo=""20:0""/>
+    <Connector origin=""6,0,0"" flow=""Out"" pressureDrop=""5"" connectedTo=""22:0""/>
+  </Element>
+  <Element id=""22"" class=""FamilyInstance"" name=""Radiator"" category=""OST_MechanicalEquipment"" type=""5"" level=""1"">
+    <Location point=""10,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Parameter name=""Pressure Drop"" builtin=""ROHC_PRESSURE_DROP"" storage=""Double"">3</Parameter>
+    <Connector origin=""9,0,0"" flow=""In"" connectedTo=""21:1""/>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void SystemBrowserShowsTheTreeWithPressureAndLineDrops()
+        {
+            string nodes = null;
+            Dialogs.WhenShown<SystemElementsForm>(form =>
+            {
+                TreeView tree = form.Controls.Find("treeViewIn", true).OfType<TreeView>().First();
+                nodes = string.Join("|", Flatten(tree.Nodes).Select(n => n.Text));
+                form.Close();
+            });
+            string output = BidHost.Run(HeatingLine, "CommandSystemBrowser", 0, "--select", "22");
+            Assert.Contains("Result: Cancelled", output);
+            // Walked from the radiator back to the boiler; each node's line drop sums the drops downstream of it.
+            Assert.Equal("Mechanical Equipment: PD=9.843;  LPD=0; NPF=0;|Pipe Accessories: PD=16.404;  LPD=9.843; NPF=0;|Mechanical Equipment: PD=0;  LPD=26.247; NPF=0;", nodes);
+        }
+
+        // A two-circuit heating network: the boiler's supply (20) feeds through a tee (23) two radiators with
+        // balancing valves, 26 (drop 2 on each side) and 27 (drop 6 on each side), which return through a tee (31)
+        // to the boiler's return (30).
+        private const string TwoCircuits = @"<Model title=""Balancing"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Family"" name=""Heating"" category=""OST_MechanicalEquipment""/>
+  <Element id=""3"" class=""FamilySymbol"" name=""Boiler"" category=""OST_MechanicalEquipment"" family=""2""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Radiator"" category=""OST_MechanicalEquipment"" family=""2""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Tee"" category=""OST_PipeFitting"" family=""2""/>
+  <Element id=""20"" class=""FamilyInstance"" name=""Boiler"" category=""OST_MechanicalEquipment"" type=""3"" level=""1"">
+    <Location point=""0,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
+    <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
+    <Connector origin=""0,0,0"" flow=""Out"" connectedTo=""23:0""/>
+  </Element>
+  <Element id=""23"" class=""FamilyInstance"" name=""Tee"" category=""OST_PipeFitting"" type=""5"" level=""1"">
+    <Location point=""1,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
+    <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
+    <Connector origin=""1,0,0"" flow=""In"" connectedTo=""20:0""/>
+    <Connector origin=""1,0,0"" flow=""Out"" connectedTo=""26:0""/>
+    <Connector origin=""1,0,0"" flow=""Out"" connectedTo=""27:0""/>
+  </Element>
+  <Element id=""26"" class=""FamilyInstance"" name=""Radiator"" category=""OST_MechanicalEquipment"" type=""4"" level=""1"">
+    <Location point=""3,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
+    <Parameter name=""Pressure Drop B"" storage=""Double"">0</Parameter>
+    <Connector origin=""3,0,0"" flow=""In"" pressureDrop=""2"" connectedTo=""23:1""/>
+    <Connector origin=""3,0,0"" flow=""Out"" pressureDrop=""2"" connectedTo=""31:1""/>
+  </Element>
+  <Element id=""27"" class=""FamilyInstance"" name=""Radiator"" category=""OST_MechanicalEquipment"" type=""4"" level=""1"">
+    <Location point=""3,2,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
+    <Parameter name=""Pressure Drop B"" storage=""Double"">0</Parameter>
+    <Connector origin=""3,2,0"" flow=""In"" pressureDrop=""6"" connectedTo=""23:2""/>
+    <Connector origin=""3,2,0"" flow=""Out"" pressureDrop=""6"" connectedTo=""31:2""/>
+  </Element>
+  <Element id=""31"" class=""FamilyInstance"" name=""Tee"" category=""OST_PipeFitting"" type=""5"" level=""1"">
+    <Location point=""4,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Return</Parameter>
+    <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
+    <Connector origin=""4,0,0"" flow=""Out"" connectedTo=""30:0""/>
+    <Connector origin=""4,0,0"" flow=""In"" connectedTo=""26:1""/>
+    <Connector origin=""4,0,0"" flow=""In"" connectedTo=""27:1""/>
+  </Element>
+  <Element id=""30"" class=""FamilyInstance"" name=""Boiler"" category=""OST_MechanicalEquipment"" type=""3"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Return</Parameter>
+    <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
+    <Connector origin=""5,0,0"" flow=""In"" connectedTo=""31:0""/>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void BalancingGivesTheLighterCircuitTheDifference()
+        {
+            string output = BidHost.Run(TwoCircuits, "CommandBalanceSystem", 0, "--pick", "20", "--pick", "30");
+            Assert.Contains("changed 26 Pressure Drop B: \"0\" -> \"4\"", output);
+            Assert.DoesNotContain("changed 27 Pressure Drop B", output);
+        }
+
+        private const string Empty = @"<Model title=""Rules"" units=""METRIC""/>";
+
+        [Fact]
+        public void InterferenceRulesAreSavedOnOK()
+        {
+            string saved = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "BID Extensions", "Revit 2016\\_InterferenceCheck_RuleParameterConfiguration.xml");
+            System.IO.File.Delete(saved);
+            Dialogs.WhenShown<Form>(form =>
+            {
+                DataGridView grid = form.Controls.Find("dgData", true).OfType<DataGridView>().First();
+                // As a user types a rule into the new row: a name, the category and the related one,
+                // a point-based insert with a prism around it, active.
+                grid.CurrentCell = grid.Rows[0].Cells["RuleName"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "Sprinkler clearance";
+                grid.NotifyCurrentCellDirty(true);
+                grid.EndEdit();
+                DataGridViewRow row = grid.Rows[0];
+                // Mono's grid moves the current cell to the next new row before RowsAdded, so the row's
+                // key and parameter set are given here as the controller gives them on .NET.
+                row.Cells["Guid"].Value = System.Guid.NewGuid().ToString();
+                row.Cells["RuleParameterSet"].Value = new RuleParameterSet { RuleParameters = new System.Collections.Generic.List<RuleParameter>() };
+                row.Cells["RelatedCategory"].Value = (int)Autodesk.Revit.DB.BuiltInCategory.OST_Sprinklers;
+                row.Cells["InsertFamilyType"].Value = 0;
+                row.Cells["RelatedCategory1"].Value = 0;
+                row.Cells["Shape"].Value = 1;
+                row.Cells["Active"].Value = true;
+                form.AcceptButton.PerformClick();
+            });
+            string output = BidHost.Run(Empty, "CommandInterferenceRules", 0);
+            Assert.Contains("Result: Succeeded", output);
+            Assert.Contains("<RuleName>Sprinkler clearance</RuleName>", System.IO.File.ReadAllText(saved));
+        }
+
+        // A sprinkler branch: a valve (20) feeds a tee (21) with two heads (22, 23).
+        private const string SprinklerBranch = @"<Model title=""Sprinklers"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Family"" name=""Fire"" category=""OST_PipeFitting""/>
+  <Element id=""3"" class=""FamilySymbol"" name=""Valve"" category=""OST_PipeAccessory"" family=""2""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Tee"" category=""OST_PipeFitting"" family=""2""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Head"" category=""OST_Sprinklers"" family=""2""/>
+  <Element id=""20"" class=""FamilyInstance"" name=""Valve"" category=""OST_PipeAccessory"" type=""3"" level=""1"">
+    <Location point=""0,0,10""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
+    <Connector origin=""0,0,10"" flow=""Out"" connectedTo=""21:0""/>
+  </Element>
+  <Element id=""21"" class=""FamilyInstance"" name=""Tee"" category=""OST_PipeFitting"" type=""4"" level=""1"">
+    <Location point=""5,0,10""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
+    <Connector origin=""5,0,10"" flow=""In"" connectedTo=""20:0""/>
+    <Connector origin=""5,0,10"" flow=""Out"" connectedTo=""22:0""/>
+    <Connector origin=""5,0,10"" flow=""Out"" connectedTo=""23:0""/>
+  </Element>
+  <Element id=""22"" class=""FamilyInstance"" name=""Head"" category=""OST_Sprinklers"" type=""5"" level=""1"">
+    <Location point=""10,0,10""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
+    <Connector origin=""10,0,10"" flow=""In"" connectedTo=""21:1""/>
+  </Element>
+  <Element id=""23"" class=""FamilyInstance"" name=""Head"" category=""OST_Sprinklers"" type=""5"" level=""1"">
+    <Location point=""5,5,10""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
+    <Connector origin=""5,5,10"" flow=""In"" connectedTo=""21:2""/>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void SprinklerDesignPointsBindTheirParametersToPipeFittings()
+        {
+            Dialogs.WhenShown<Form>(form => form.Close());
+            string saved = System.IO.Path.GetTempFileName();
+            string output = BidHost.Run(SprinklerBranch, "CommandSprinklerDesignPoints", 0, "--pick", "20", "--save", saved);
+            string model = System.IO.File.ReadAllText(saved);
+            System.IO.File.Delete(saved);
+            Assert.Contains("Result: Succeeded", output);
+            foreach (string name in new[] { "NPF", "Range Connection Type", "Range Number", "Range Sprinklers Count", "Design Point" })
+                Assert.Contains("<Binding name=\"" + name + "\"", model);
+        }
+
+        // A round duct along x at 8 ft with a hanger (30) on it facing +y, and a wall 1 ft thick along y = 6.
+        private const string DuctHangerWall = @"<Model title=""Hangers"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls"">
+    <Layer function=""Structure"" width=""1"" material=""-1""/>
+  </Element>
+  <Element id=""3"" class=""Mechanical.DuctType"" name=""Round"" category=""OST_DuctCurves""/>
+  <Element id=""4"" class=""Family"" name=""Hanger"" category=""OST_StructConnections""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Hanger"" category=""OST_StructConnections"" family=""4""/>
+  <Element id=""10"" class=""Mechanical.Duct"" name=""Round"" category=""OST_DuctCurves"" type=""3"" level=""1"">
+    <Location curve=""0,0,8;20,0,8""/>
+    <Parameter name=""Diameter"" builtin=""RBS_CURVE_DIAMETER_PARAM"" storage=""Double"">1</Parameter>
+  </Element>
+  <Element id=""30"" class=""FamilyInstance"" name=""Hanger"" category=""OST_StructConnections"" type=""5"" level=""1"">
+    <Location point=""10,0,8"" rotation=""0""/>
+    <Parameter name=""Host Id"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">10</Parameter>
+    <Parameter name=""Distance to Wall"" storage=""Double"" type=""Length"">0</Parameter>
+  </Element>
+  <Element id=""40"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""-5,6,0;25,6,0""/>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void HangerGetsItsDistanceToThePickedWall()
+        {
+            string output = BidHost.Run(DuctHangerWall, "CommandHangers", 0, "--select", "30", "--pick", "40@10,6,5");
+            // From the duct's axis to the wall's near face: 6 - 0.5.
+            Match change = Regex.Match(output, "changed 30 Distance to Wall: \"0\" -> \"([0-9.]+)\"");
+            Assert.True(change.Success, output);
+            Assert.Equal(5.5, double.Parse(change.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 6);
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                yield return n;
+                foreach (TreeNode c in Flatten(n.Nodes))
+                    yield return c;
+            }
+        }
+    }
+}
