@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using Xunit;
@@ -309,6 +310,60 @@ namespace Tests.BID
             });
             string output = BidHost.Run(Walls, "CommandCreateParameters", 0, "--select", "3");
             Assert.True(error == null && output.Contains("changed 3 Fire Rating: \"\" -> \"EI 60\"") && !output.Contains("changed 4 Fire Rating"), output + error);
+        }
+
+        [Fact]
+        public void ShowRoomDataListsTheWallSegmentsOfTheRoom()
+        {
+            const string model = @"<Model title=""Rooms"">
+  <VolumeCalculation roomAreaBoundaryLocation=""Center""/>
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels"">
+    <Parameter name=""Elevation"" builtin=""LEVEL_ELEV"" storage=""Double"">0</Parameter>
+  </Element>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;10,0,0""/>
+    <Parameter name=""Base Offset"" builtin=""WALL_BASE_OFFSET"" storage=""Double"">0</Parameter>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">10</Parameter>
+  </Element>
+  <Element id=""4"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""10,10,0;0,10,0""/>
+    <Parameter name=""Base Offset"" builtin=""WALL_BASE_OFFSET"" storage=""Double"">0</Parameter>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">10</Parameter>
+  </Element>
+  <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
+    <Location point=""5,5,0""/>
+    <Parameter name=""Name"" builtin=""ROOM_NAME"" storage=""String"">Office</Parameter>
+    <Boundary>
+      <Segment curve=""0,0,0;10,0,0"" element=""3""/><Segment curve=""10,0,0;10,10,0""/>
+      <Segment curve=""10,10,0;0,10,0"" element=""4""/><Segment curve=""0,10,0;0,0,0""/>
+    </Boundary>
+  </Element>
+</Model>";
+            string rows = null;
+            string output = RunMenuItem(model, "10", null, "menuItemShowRoomDataLessWall", () => Dialogs.WhenShown<FormShowRoomsData>(form =>
+            {
+                DataGridView segments = (DataGridView)form.Controls.Find("dataGridViewSegments", true).Single();
+                rows = string.Join("\n", segments.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", new[] { "WallId", "Length", "AreaBrutto" }.Select(c => r.Cells.Cast<DataGridViewCell>().Single(x => x.OwningColumn.DataPropertyName == c).Value))));
+                form.Close();
+            }));
+            // 10 ft walls, 10 ft high: 3048 mm long, 100 sq ft (9.290304 m2) each; the unbounded segments give no rows.
+            Assert.True(rows == "3|3048|9.290304\n4|3048|9.290304", output + rows);
+        }
+
+        [Fact]
+        public void CopyValueWritesTheChosenColumnIntoTheTags()
+        {
+            const string model = @"<Model title=""Tags"">
+  <Element id=""20"" class=""MarkedTag"" name=""Tag"" category=""OST_GenericModel"">
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">D1</Parameter>
+    <Parameter name=""Level"" storage=""String"">L1</Parameter>
+  </Element>
+  <Element id=""21"" class=""MarkedTag"" name=""Tag"" category=""OST_GenericModel"">
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">D2</Parameter>
+    <Parameter name=""Level"" storage=""String"">L2</Parameter>
+  </Element>
+</Model>";
+            string output = RunMenuItem(model, "20,21", "Mark", "menuItemCopyValue", () => PickParameter("Level"));
+            Assert.True(output.Contains("changed 20 Mark: \"D1\" -> \"L1\"") && output.Contains("changed 21 Mark: \"D2\" -> \"L2\""), output);
         }
     }
 }

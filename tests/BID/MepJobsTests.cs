@@ -228,6 +228,59 @@ namespace Tests.BID
             Assert.Equal(5.5, double.Parse(change.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 6);
         }
 
+        // A window (8) in the north wall (4) of a room (10) that needs 20000 of heat, and a wall-hosted radiator type (9)
+        // of power 30000 rated for the room temperature (20 °C).
+        private const string WindowAndRadiator = @"<Model title=""Heating"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""><Layer function=""Structure"" width=""0.5"" material=""-1""/></Element>
+  <Element id=""4"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,10,0;10,10,0""/></Element>
+  <Element id=""12"" class=""Family"" name=""Fixed Window"" category=""OST_Windows""/>
+  <Element id=""7"" class=""FamilySymbol"" name=""Window"" category=""OST_Windows"" family=""12""/>
+  <Element id=""8"" class=""FamilyInstance"" name=""Window"" category=""OST_Windows"" type=""7"" level=""1"">
+    <Location point=""5,10,3""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">4</Parameter>
+    <Parameter name=""Width"" builtin=""FAMILY_WIDTH_PARAM"" storage=""Double"">4</Parameter>
+    <Parameter name=""Room"" builtin=""ROOM_ID_PARAM"" storage=""ElementId"">10</Parameter>
+  </Element>
+  <Element id=""13"" class=""Family"" name=""Panel Radiator"" category=""OST_MechanicalEquipment"">
+    <Parameter name=""Host"" builtin=""FAMILY_HOSTING_BEHAVIOR"" storage=""Integer"">1</Parameter>
+  </Element>
+  <Element id=""9"" class=""FamilySymbol"" name=""Radiator"" category=""OST_MechanicalEquipment"" family=""13"">
+    <Parameter name=""Power"" storage=""Double"" type=""HVACPower"">30000</Parameter>
+    <Parameter name=""Temperature-Values"" storage=""String"">75;65;20</Parameter>
+    <Parameter name=""Factor"" storage=""Double"">1</Parameter>
+    <Parameter name=""Width"" builtin=""FAMILY_WIDTH_PARAM"" storage=""Double"">3</Parameter>
+  </Element>
+  <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
+    <Location point=""5,5,0""/>
+    <Parameter name=""Design Heating Load"" storage=""Double"" type=""HVACHeatingLoad"">20000</Parameter>
+    <Parameter name=""Number"" builtin=""ROOM_NUMBER"" storage=""String"">1</Parameter>
+    <Parameter name=""θit"" storage=""Double"" type=""Temperature"">293.15</Parameter>
+    <Boundary>
+      <Segment curve=""0,0,0;10,0,0""/><Segment curve=""10,0,0;10,10,0""/>
+      <Segment curve=""10,10,0;0,10,0"" element=""4""/><Segment curve=""0,10,0;0,0,0""/>
+    </Boundary>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void InsertElementsPlacesARadiatorUnderTheWindow()
+        {
+            Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.InsertElements>(form =>
+            {
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Forms.CategoryBrowserForm>(browser =>
+                {
+                    TreeView families = browser.Controls.Find("familyTree", true).OfType<TreeView>().First();
+                    families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Radiator");
+                    browser.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+                });
+                form.Controls.Find("buttonAdd", true).OfType<Button>().First().PerformClick();
+                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+            });
+            string output = BidHost.Run(WindowAndRadiator, "CommandInsertElements", 0, "--select", "8");
+            Assert.Contains("added 15 FamilyInstance \"Radiator\"", output);
+        }
+
         private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
         {
             foreach (TreeNode n in nodes)

@@ -1410,7 +1410,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
-            HashSet<ElementInfoCS> selectedElement = this.elementBrowser.selectedElements;
+            // The browser empties its selectedElements once it has filtered the grid to them, so
+            // the hosts are the elements of the rows the grid shows.
+            HashSet<ElementInfoCS> selectedElement = this.elementBrowser.GetCurrentGridViewRows();
             foreach (ElementInfoCS item in selectedElement)
             {
                 new ElementInfoCS(item.Element, true);
