@@ -227,17 +227,8 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public class CategorySetIterator : IEnumerator
+    public class CategorySetIterator : ListIterator
     {
-        private readonly List<Category> _items;
-        private int _index = -1;
-
-        internal CategorySetIterator(List<Category> items) { _items = items; }
-
-        public object Current { get { return _items[_index]; } }
-
-        public bool MoveNext() { return ++_index < _items.Count; }
-
-        public void Reset() { _index = -1; }
+        internal CategorySetIterator(List<Category> items) : base(items) { }
     }
 }

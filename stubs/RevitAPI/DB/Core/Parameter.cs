@@ -266,17 +266,8 @@ namespace Autodesk.Revit.DB
         public ParameterSetIterator ForwardIterator() { return new ParameterSetIterator(_items); }
     }
 
-    public class ParameterSetIterator : IEnumerator
+    public class ParameterSetIterator : ListIterator
     {
-        private readonly List<Parameter> _items;
-        private int _index = -1;
-
-        internal ParameterSetIterator(List<Parameter> items) { _items = items; }
-
-        public object Current { get { return _items[_index]; } }
-
-        public bool MoveNext() { return ++_index < _items.Count; }
-
-        public void Reset() { _index = -1; }
+        internal ParameterSetIterator(List<Parameter> items) : base(items) { }
     }
 }

@@ -39,18 +39,9 @@ namespace Autodesk.Revit.DB
         public ElementSetIterator ForwardIterator() { return new ElementSetIterator(Items); }
     }
 
-    public class ElementSetIterator : IEnumerator
+    public class ElementSetIterator : ListIterator
     {
-        private readonly List<Element> _items;
-        private int _index = -1;
-
-        internal ElementSetIterator(List<Element> items) { _items = new List<Element>(items); }
-
-        public object Current { get { return _items[_index]; } }
-
-        public bool MoveNext() { return ++_index < _items.Count; }
-
-        public void Reset() { _index = -1; }
+        internal ElementSetIterator(List<Element> items) : base(new List<Element>(items)) { }
     }
 
     public class ElementArray : IEnumerable

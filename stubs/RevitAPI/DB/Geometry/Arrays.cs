@@ -29,13 +29,13 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() { return Items.GetEnumerator(); }
     }
 
-    /// <summary>Common body of the host's array iterators.</summary>
-    public abstract class GeometryArrayIterator : IEnumerator
+    /// <summary>Common body of the host's array and set iterators.</summary>
+    public abstract class ListIterator : IEnumerator
     {
         private readonly IList items;
         private int position = -1;
 
-        internal GeometryArrayIterator(IList items) { this.items = items; }
+        internal ListIterator(IList items) { this.items = items; }
 
         public object Current { get { return items[position]; } }
         public bool MoveNext() { return ++position < items.Count; }
@@ -49,7 +49,7 @@ namespace Autodesk.Revit.DB
         public CurveArrayIterator ForwardIterator() { return new CurveArrayIterator(Items); }
     }
 
-    public class CurveArrayIterator : GeometryArrayIterator
+    public class CurveArrayIterator : ListIterator
     {
         internal CurveArrayIterator(IList items) : base(items) { }
     }
@@ -61,7 +61,7 @@ namespace Autodesk.Revit.DB
         public FaceArrayIterator ForwardIterator() { return new FaceArrayIterator(Items); }
     }
 
-    public class FaceArrayIterator : GeometryArrayIterator
+    public class FaceArrayIterator : ListIterator
     {
         internal FaceArrayIterator(IList items) : base(items) { }
     }
@@ -73,7 +73,7 @@ namespace Autodesk.Revit.DB
         public EdgeArrayIterator ForwardIterator() { return new EdgeArrayIterator(Items); }
     }
 
-    public class EdgeArrayIterator : GeometryArrayIterator
+    public class EdgeArrayIterator : ListIterator
     {
         internal EdgeArrayIterator(IList items) : base(items) { }
     }
@@ -85,7 +85,7 @@ namespace Autodesk.Revit.DB
         public EdgeArrayArrayIterator ForwardIterator() { return new EdgeArrayArrayIterator(Items); }
     }
 
-    public class EdgeArrayArrayIterator : GeometryArrayIterator
+    public class EdgeArrayArrayIterator : ListIterator
     {
         internal EdgeArrayArrayIterator(IList items) : base(items) { }
     }
@@ -97,7 +97,7 @@ namespace Autodesk.Revit.DB
         public GeometryObjectArrayIterator ForwardIterator() { return new GeometryObjectArrayIterator(Items); }
     }
 
-    public class GeometryObjectArrayIterator : GeometryArrayIterator
+    public class GeometryObjectArrayIterator : ListIterator
     {
         internal GeometryObjectArrayIterator(IList items) : base(items) { }
     }

@@ -505,28 +505,9 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class FamilySymbolSetIterator : IEnumerator
+    public class FamilySymbolSetIterator : ListIterator
     {
-        private readonly List<FamilySymbol> _items;
-        private int _index = -1;
-
-        internal FamilySymbolSetIterator(List<FamilySymbol> items)
-        {
-            _items = items;
-        }
-
-        public object Current { get { return _items[_index]; } }
-
-        public bool MoveNext()
-        {
-            _index++;
-            return _index < _items.Count;
-        }
-
-        public void Reset()
-        {
-            _index = -1;
-        }
+        internal FamilySymbolSetIterator(List<FamilySymbol> items) : base(items) { }
     }
 
     /// <summary>The parameters of a family document.</summary>

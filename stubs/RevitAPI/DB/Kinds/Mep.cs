@@ -306,28 +306,9 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ConnectorSetIterator : IEnumerator
+    public class ConnectorSetIterator : ListIterator
     {
-        private readonly List<Connector> _items;
-        private int _index = -1;
-
-        internal ConnectorSetIterator(List<Connector> items)
-        {
-            _items = items;
-        }
-
-        public object Current { get { return _items[_index]; } }
-
-        public bool MoveNext()
-        {
-            _index++;
-            return _index < _items.Count;
-        }
-
-        public void Reset()
-        {
-            _index = -1;
-        }
+        internal ConnectorSetIterator(List<Connector> items) : base(items) { }
     }
 
     /// <summary>The connectors of one element.</summary>
