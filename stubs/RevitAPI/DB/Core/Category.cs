@@ -117,6 +117,7 @@ namespace Autodesk.Revit.DB
                 case BuiltInCategory.OST_PipeFitting: return "Pipe Fittings";
                 case BuiltInCategory.OST_CableTrayFitting: return "Cable Tray Fittings";
                 case BuiltInCategory.OST_ConduitFitting: return "Conduit Fittings";
+                case BuiltInCategory.OST_AreaSchemeLines: return "Area Boundary";
                 case BuiltInCategory.INVALID: return "";
             }
             string raw = category.ToString();

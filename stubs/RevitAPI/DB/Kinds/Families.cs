@@ -118,6 +118,13 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Deleting its host (or its type or view) deletes the instance, as the host deletes the doors and windows it hosts.</summary>
+        internal override bool DependsOn(ElementId id)
+        {
+            Parameter p = get_Parameter(BuiltInParameter.HOST_ID_PARAM);
+            return base.DependsOn(id) || (p != null && p.AsElementId() == id);
+        }
+
         public Reference HostFace
         {
             get { return null; }
@@ -182,7 +189,7 @@ namespace Autodesk.Revit.DB
             get { return Document == null || SuperComponentId == ElementId.InvalidElementId ? null : Document.GetElement(SuperComponentId); }
         }
 
-        /// <summary>Nested instances belonging to this one.</summary>
+        /// <summary>Nested instances belonging to this one; null when it has none.</summary>
         public ElementSet SubComponents
         {
             get
@@ -199,7 +206,7 @@ namespace Autodesk.Revit.DB
                         }
                     }
                 }
-                return set;
+                return set.IsEmpty ? null : set;
             }
         }
 
@@ -382,9 +389,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>A loaded family: the set of its symbols.</summary>
+    /// <summary>A loaded family: the set of its symbols. The family element itself has no category: its category is FamilyCategory.</summary>
     public class Family : Element
     {
+        private BuiltInCategory _familyCategory = BuiltInCategory.INVALID;
+
         protected internal Family() { }
 
         public FamilySymbolSet Symbols
@@ -406,20 +415,36 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>The category of the family's symbols (a family element itself has none).</summary>
+        /// <summary>The family's category as the model file names it, else the category of its symbols.</summary>
         public Category FamilyCategory
         {
             get
             {
-                if (Category != null)
+                if (Document != null && _familyCategory != BuiltInCategory.INVALID)
                 {
-                    return Category;
+                    return Document.Settings.Categories.get_Item(_familyCategory);
                 }
                 foreach (FamilySymbol fs in Symbols)
                 {
                     return fs.Category;
                 }
                 return null;
+            }
+        }
+
+        protected internal override void ReadXml(XElement e)
+        {
+            base.ReadXml(e);
+            _familyCategory = BuiltInCategory;
+            SetCategory(BuiltInCategory.INVALID);
+        }
+
+        protected internal override void WriteXml(XElement e)
+        {
+            base.WriteXml(e);
+            if (_familyCategory != BuiltInCategory.INVALID)
+            {
+                e.SetAttributeValue("category", _familyCategory);
             }
         }
 
