@@ -133,7 +133,7 @@ namespace Tests.BID
         public void CalculateCoordinatesWritesTheSharedStartPoint()
         {
             string output = RunMenuItem(Walls.Replace("<Element id=\"1\"", "<ProjectPosition eastWest=\"100\" northSouth=\"200\" elevation=\"0\" angle=\"0\"/>\n  <Element id=\"1\"").Replace("0,0,0;10,0,0", "3,4,0;10,4,0"), "3", "Mark", "menuItemSharedByStartPoint");
-            Assert.True(output.Contains("changed 3 Mark: \"\" -> \"31394 mm;62179 mm\""), output);
+            Assert.True(output.Contains("changed 3 Mark: \"\" -> \"31394;62179\""), output);
         }
 
         [Fact]

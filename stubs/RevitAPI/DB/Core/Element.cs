@@ -129,6 +129,7 @@ namespace Autodesk.Revit.DB
             {
                 ParameterSet set = new ParameterSet();
                 foreach (Parameter p in _parameters) set.Insert(p);
+                foreach (Parameter p in Given()) set.Insert(p);
                 return set;
             }
         }
@@ -137,12 +138,51 @@ namespace Autodesk.Revit.DB
 
         public Parameter get_Parameter(BuiltInParameter parameterId)
         {
-            return _parameters.FirstOrDefault(p => p.BuiltIn == parameterId && parameterId != BuiltInParameter.INVALID);
+            if (parameterId == BuiltInParameter.INVALID) return null;
+            return _parameters.FirstOrDefault(p => p.BuiltIn == parameterId) ?? GivenParameter(parameterId);
         }
 
         public Parameter get_Parameter(string name)
         {
-            return _parameters.FirstOrDefault(p => p.Definition.Name == name);
+            return _parameters.FirstOrDefault(p => p.Definition.Name == name) ?? Given().FirstOrDefault(p => p.Definition.Name == name);
+        }
+
+        // ---- the parameters the host gives though the model file names none ----
+
+        private static readonly BuiltInParameter[] GivenIds =
+        {
+            BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.CURVE_ELEM_LENGTH, BuiltInParameter.WALL_ATTR_WIDTH_PARAM,
+            BuiltInParameter.WINDOW_WIDTH, BuiltInParameter.WINDOW_HEIGHT, BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM,
+            BuiltInParameter.ROOM_PHASE, BuiltInParameter.ROOM_PHASE_ID, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR
+        };
+
+        private IEnumerable<Parameter> Given()
+        {
+            return GivenIds.Where(id => !_parameters.Any(p => p.BuiltIn == id)).Select(GivenParameter).Where(p => p != null);
+        }
+
+        /// <summary>
+        /// The parameter of that id the host gives an element of this kind that stores none, else null: an empty Mark on
+        /// instances and host objects here, kinds add theirs. Computed ones are read-only; a set value is kept.
+        /// </summary>
+        internal virtual Parameter GivenParameter(BuiltInParameter bip)
+        {
+            return bip == BuiltInParameter.ALL_MODEL_MARK && (this is FamilyInstance || this is HostObject) ? Given("Mark", bip, StorageType.String, "", false) : null;
+        }
+
+        internal Parameter Given(string name, BuiltInParameter bip, StorageType st, object value, bool readOnly)
+        {
+            Parameter p = new Parameter(this, new InternalDefinition(name, bip, Parameter.DefaultTypeOf(bip, st), BuiltInParameterGroup.INVALID), st, value);
+            p.IsReadOnly = readOnly;
+            p.Given = true;
+            return p;
+        }
+
+        /// <summary>Keeps a given parameter once a value is set on it.</summary>
+        internal void Keep(Parameter given)
+        {
+            _parameters.RemoveAll(p => p.BuiltIn == given.BuiltIn);
+            _parameters.Add(given);
         }
 
         public Parameter get_Parameter(Definition definition)

@@ -30,6 +30,9 @@ namespace Autodesk.Revit.DB
 
         public bool HasValue { get; private set; }
 
+        /// <summary>True for a parameter the host gives that its element does not keep yet (Element.GivenParameter).</summary>
+        internal bool Given { get; set; }
+
         internal BuiltInParameter BuiltIn
         {
             get { InternalDefinition d = Definition as InternalDefinition; return d == null ? BuiltInParameter.INVALID : d.BuiltInParameter; }
@@ -140,6 +143,7 @@ namespace Autodesk.Revit.DB
             string oldText = ValueText;
             _value = value;
             HasValue = true;
+            KeepGiven();
             if (Element != null && Element.Document != null && !Equals(old, value))
                 Element.Document.NoteModified(Element, Definition.Name, oldText, ValueText, () => { _value = old; HasValue = oldHasValue; });
             return true;
@@ -167,6 +171,16 @@ namespace Autodesk.Revit.DB
         {
             _value = Normalize(StorageType, value);
             HasValue = value != null;
+            KeepGiven();
+        }
+
+        private void KeepGiven()
+        {
+            if (Given && Element != null)
+            {
+                Given = false;
+                Element.Keep(this);
+            }
         }
 
         internal Parameter CopyTo(Element owner)

@@ -167,12 +167,15 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>A value as the host shows it by default: lengths without their unit symbol, other units with it.</summary>
         internal static string Format(double internalValue, DisplayUnitType dut)
         {
             double shown = ToDisplay(internalValue, dut);
             int digits = dut == DisplayUnitType.DUT_MILLIMETERS ? 0 : 2;
+            bool length = dut == DisplayUnitType.DUT_METERS || dut == DisplayUnitType.DUT_MILLIMETERS || dut == DisplayUnitType.DUT_DECIMAL_FEET
+                || dut == DisplayUnitType.DUT_DECIMAL_INCHES || dut == DisplayUnitType.DUT_FRACTIONAL_INCHES;
             return Math.Round(shown, digits).ToString("0." + new string('#', Math.Max(digits, 1)), CultureInfo.InvariantCulture)
-                .TrimEnd('.') + Symbol(dut);
+                .TrimEnd('.') + (length ? "" : Symbol(dut));
         }
 
         /// <summary>Reads a number typed in display units (the unit symbol may follow); false when it is no number.</summary>

@@ -118,6 +118,17 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The host gives an instance its host's id as INSTANCE_SKETCH_BASED_ID_PARAM, and a door or window its size.</summary>
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            if (bip == BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM)
+            {
+                Element host = Host;
+                return Given("Host Id", bip, StorageType.ElementId, host == null ? ElementId.InvalidElementId : host.Id, true);
+            }
+            return FamilySymbol.SizeParameter(this, bip) ?? base.GivenParameter(bip);
+        }
+
         /// <summary>Deleting its host (or its type or view) deletes the instance, as the host deletes the doors and windows it hosts.</summary>
         internal override bool DependsOn(ElementId id)
         {
@@ -366,6 +377,32 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            return SizeParameter(this, bip) ?? base.GivenParameter(bip);
+        }
+
+        /// <summary>
+        /// A door's or window's width or height: the host answers WINDOW_WIDTH and FAMILY_WIDTH_PARAM (and the heights) with
+        /// its one "Width" ("Height") parameter, whichever the model file names; 0 when it names none.
+        /// </summary>
+        internal static Parameter SizeParameter(Element e, BuiltInParameter bip)
+        {
+            if (e.BuiltInCategory != BuiltInCategory.OST_Doors && e.BuiltInCategory != BuiltInCategory.OST_Windows)
+            {
+                return null;
+            }
+            bool width = bip == BuiltInParameter.WINDOW_WIDTH || bip == BuiltInParameter.FAMILY_WIDTH_PARAM;
+            if (!width && bip != BuiltInParameter.WINDOW_HEIGHT && bip != BuiltInParameter.FAMILY_HEIGHT_PARAM)
+            {
+                return null;
+            }
+            BuiltInParameter other = width
+                ? (bip == BuiltInParameter.WINDOW_WIDTH ? BuiltInParameter.FAMILY_WIDTH_PARAM : BuiltInParameter.WINDOW_WIDTH)
+                : (bip == BuiltInParameter.WINDOW_HEIGHT ? BuiltInParameter.FAMILY_HEIGHT_PARAM : BuiltInParameter.WINDOW_HEIGHT);
+            return e.ParameterList.FirstOrDefault(p => p.BuiltIn == other) ?? e.Given(width ? "Width" : "Height", bip, StorageType.Double, 0.0, false);
+        }
+
         public override ElementType Duplicate(string name)
         {
             FamilySymbol copy = (FamilySymbol)base.Duplicate(name);
@@ -430,6 +467,18 @@ namespace Autodesk.Revit.DB
                 }
                 return null;
             }
+        }
+
+        /// <summary>The host gives every family its hosting: doors and windows are wall-hosted, other families here hosted by nothing.</summary>
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            if (bip == BuiltInParameter.FAMILY_HOSTING_BEHAVIOR)
+            {
+                Category c = FamilyCategory;
+                bool inWall = c != null && (c.BuiltInCategory == BuiltInCategory.OST_Doors || c.BuiltInCategory == BuiltInCategory.OST_Windows);
+                return Given("Host", bip, StorageType.Integer, (int)(inWall ? FamilyHostingBehavior.Wall : FamilyHostingBehavior.None), true);
+            }
+            return base.GivenParameter(bip);
         }
 
         protected internal override void ReadXml(XElement e)

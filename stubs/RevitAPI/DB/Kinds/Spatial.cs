@@ -89,6 +89,19 @@ namespace Autodesk.Revit.DB
             set { AddParameter("Number", BuiltInParameter.ROOM_NUMBER, StorageType.String, value); }
         }
 
+        /// <summary>The host gives a room or space its phase (Phase and Phase Id): the one the model file names, else the last phase.</summary>
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            if (bip != BuiltInParameter.ROOM_PHASE && bip != BuiltInParameter.ROOM_PHASE_ID || Document == null)
+            {
+                return base.GivenParameter(bip);
+            }
+            Parameter named = ParameterList.FirstOrDefault(p => p.BuiltIn == BuiltInParameter.ROOM_PHASE || p.BuiltIn == BuiltInParameter.ROOM_PHASE_ID);
+            Phase last = Document.AllElements.OfType<Phase>().LastOrDefault();
+            ElementId phase = named != null ? named.AsElementId() : last == null ? ElementId.InvalidElementId : last.Id;
+            return Given(bip == BuiltInParameter.ROOM_PHASE ? "Phase" : "Phase Id", bip, StorageType.ElementId, phase, true);
+        }
+
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
             return Loops.Select(l => (IList<BoundarySegment>)l.Select(s => new BoundarySegment(Document, s.Key, s.Value)).ToList()).ToList();

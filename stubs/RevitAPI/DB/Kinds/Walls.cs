@@ -107,6 +107,17 @@ namespace Autodesk.Revit.DB
             set { ChangeTypeId(value.Id); }
         }
 
+        /// <summary>The wall's length, which the host gives from its location curve.</summary>
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            LocationCurve lc = Location as LocationCurve;
+            if (bip == BuiltInParameter.CURVE_ELEM_LENGTH && lc != null && lc.Curve != null)
+            {
+                return Given("Length", bip, StorageType.Double, lc.Curve.Length, true);
+            }
+            return base.GivenParameter(bip);
+        }
+
         /// <summary>Width of the wall: that of its type.</summary>
         public double Width
         {
@@ -268,6 +279,16 @@ namespace Autodesk.Revit.DB
                 Parameter p = get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM);
                 return p == null ? 0.0 : p.AsDouble();
             }
+        }
+
+        /// <summary>The type's width, which the host gives from its layers.</summary>
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            if (bip == BuiltInParameter.WALL_ATTR_WIDTH_PARAM && Structure != null && Structure.LayerCount > 0)
+            {
+                return Given("Width", bip, StorageType.Double, Structure.GetWidth(), true);
+            }
+            return base.GivenParameter(bip);
         }
 
         public WallFunction Function
