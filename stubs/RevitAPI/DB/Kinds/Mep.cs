@@ -425,6 +425,39 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The pipe or duct as one solid: its round (diameter) or rectangular (width by height) section along its straight location curve.</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            LocationCurve lc = Location as LocationCurve;
+            double d = Diameter;
+            if (lc == null || lc.Curve == null || (d <= 0 && (Width <= 0 || Height <= 0)))
+            {
+                return base.get_Geometry(options);
+            }
+            XYZ start = lc.Curve.GetEndPoint(0);
+            XYZ direction = (lc.Curve.GetEndPoint(1) - start).Normalize();
+            XYZ x = (Math.Abs(direction.Z) > 0.9 ? XYZ.BasisX : XYZ.BasisZ).CrossProduct(direction).Normalize();
+            XYZ y = direction.CrossProduct(x);
+            CurveLoop loop = new CurveLoop();
+            if (d > 0)
+            {
+                loop.Append(Arc.Create(start, d / 2.0, 0.0, Math.PI, x, y));
+                loop.Append(Arc.Create(start, d / 2.0, Math.PI, 2.0 * Math.PI, x, y));
+            }
+            else
+            {
+                XYZ w = x * (Width / 2.0);
+                XYZ h = y * (Height / 2.0);
+                XYZ[] c = { start - w - h, start + w - h, start + w + h, start - w + h };
+                for (int i = 0; i < 4; i++)
+                {
+                    loop.Append(Line.CreateBound(c[i], c[(i + 1) % 4]));
+                }
+            }
+            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, direction, lc.Curve.Length);
+            return GeometryElement.Of(this, new GeometryObject[] { solid });
+        }
+
         private double ParamDouble(BuiltInParameter first, BuiltInParameter second)
         {
             Parameter p = get_Parameter(first);

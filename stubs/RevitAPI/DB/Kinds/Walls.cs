@@ -401,40 +401,33 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class CeilingAndFloor : HostObject
-    {
-        protected internal CeilingAndFloor() { }
-    }
-
     /// <summary>
-    /// A floor: its boundary loops (model file: &lt;Boundary&gt;&lt;Segment curve="x,y,z;x,y,z"/&gt;...&lt;/Boundary&gt;, outer first)
-    /// give a slab whose top lies at the level's elevation plus FLOOR_HEIGHTABOVELEVEL_PARAM and whose thickness is
-    /// its type's compound structure width.
+    /// A floor or ceiling: its boundary loops (model file: &lt;Boundary&gt;&lt;Segment curve="x,y,z;x,y,z"/&gt;...&lt;/Boundary&gt;, outer
+    /// first) give a slab as thick as its type's compound structure, placed by its level and height offset.
     /// </summary>
-    public class Floor : CeilingAndFloor
+    public class CeilingAndFloor : HostObject
     {
         internal readonly List<List<Curve>> Loops = new List<List<Curve>>();
 
-        protected internal Floor() { }
+        protected internal CeilingAndFloor() { }
 
-        public FloorType FloorType
+        /// <summary>The slab's bottom elevation from its level's elevation and its thickness.</summary>
+        internal virtual double Bottom(double levelElevation, double thickness)
         {
-            get { return Document == null ? null : Document.GetElement(GetTypeId()) as FloorType; }
-            set { ChangeTypeId(value.Id); }
+            return levelElevation;
         }
 
         /// <summary>The slab as one solid; none without a boundary or a type of some width.</summary>
         public override GeometryElement get_Geometry(Options options)
         {
-            FloorType type = FloorType;
+            HostObjAttributes type = Document == null ? null : Document.GetElement(GetTypeId()) as HostObjAttributes;
             double thickness = type == null || type.Structure == null ? 0.0 : type.Structure.GetWidth();
             if (Loops.Count == 0 || thickness <= 0)
             {
                 return base.get_Geometry(options);
             }
             Level level = Document.GetElement(LevelId) as Level;
-            Parameter offset = get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM);
-            double bottom = (level == null ? 0.0 : level.Elevation) + (offset == null ? 0.0 : offset.AsDouble()) - thickness;
+            double bottom = Bottom(level == null ? 0.0 : level.Elevation, thickness);
             List<CurveLoop> profile = new List<CurveLoop>();
             foreach (List<Curve> loop in Loops)
             {
@@ -472,14 +465,39 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>A floor: its top lies at the level's elevation plus FLOOR_HEIGHTABOVELEVEL_PARAM.</summary>
+    public class Floor : CeilingAndFloor
+    {
+        protected internal Floor() { }
+
+        public FloorType FloorType
+        {
+            get { return Document == null ? null : Document.GetElement(GetTypeId()) as FloorType; }
+            set { ChangeTypeId(value.Id); }
+        }
+
+        internal override double Bottom(double levelElevation, double thickness)
+        {
+            Parameter offset = get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM);
+            return levelElevation + (offset == null ? 0.0 : offset.AsDouble()) - thickness;
+        }
+    }
+
     public class FloorType : HostObjAttributes
     {
         protected internal FloorType() { }
     }
 
+    /// <summary>A ceiling: its bottom lies at the level's elevation plus CEILING_HEIGHTABOVELEVEL_PARAM.</summary>
     public class Ceiling : CeilingAndFloor
     {
         protected internal Ceiling() { }
+
+        internal override double Bottom(double levelElevation, double thickness)
+        {
+            Parameter offset = get_Parameter(BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM);
+            return levelElevation + (offset == null ? 0.0 : offset.AsDouble());
+        }
     }
 
     public class RoofBase : HostObject
