@@ -1,10 +1,12 @@
 // Stand-in for the host program (Revit): does what Revit does for an add-in. It reads the .addin manifests,
-// starts each external application and prints the ribbon it built, opens the model with a preset selection and
-// preset picks, runs one external command by class name, prints its result, message, the selection (when the
-// command changed it) and the document's changes, saves the model and shuts the applications down.
+// starts each external application and prints the ribbon it built and the manifests' commands (Add-Ins > External
+// Tools), opens the model with a preset selection and preset picks, runs the external commands by class name one
+// after another in the same session, prints each one's result, message, the selection (when the command changed it)
+// and the document's changes, saves the model and shuts the applications down.
 // Command line: RevitHost.exe <manifest.addin or folder of them>... [--model model.xml] [--select 5,7] [--pick 12] [--pick 12@1,2,0]
 //   [--pick 5,7] [--pick 3.0,4.0,0] [--command Full.Class.Name or ClassName] [--save out.xml]
-// Each --pick answers the next picking prompt: an element id (optionally @ the clicked point), ids for PickObjects
+// --command may be given more than once: the commands run in that order and share the picks, as a user runs them
+// one after another in Revit. Each --pick answers the next picking prompt: an element id (optionally @ the clicked point), ids for PickObjects
 // or a rectangle, or a point x,y,z (feet). Exit code 0; 1 when something threw or the command failed; 2 for bad args.
 using System;
 using System.Collections.Generic;
@@ -24,7 +26,7 @@ namespace RevitHost
 {
     public static class Host
     {
-        public const string Usage = "RevitHost.exe <manifest.addin>... [--model model.xml] [--select 5,7] [--pick 12] [--pick 3.0,4.0,0] [--command Full.Class.Name] [--save out.xml]";
+        public const string Usage = "RevitHost.exe <manifest.addin>... [--model model.xml] [--select 5,7] [--pick 12] [--pick 3.0,4.0,0] [--command Full.Class.Name]... [--save out.xml]";
 
         /// <summary>
         /// One &lt;AddIn&gt; entry of a manifest.
@@ -33,6 +35,7 @@ namespace RevitHost
         {
             public string Type;
             public string Name;
+            public string Text;
             public string FullClassName;
             public AddInId AddInId;
             public Assembly Assembly;
@@ -44,7 +47,7 @@ namespace RevitHost
             public readonly List<string> Picks = new List<string>();
             public string Model;
             public string Select;
-            public string Command;
+            public readonly List<string> Commands = new List<string>();
             public string Save;
         }
 
@@ -101,7 +104,7 @@ namespace RevitHost
                     case "--model": options.Model = value; break;
                     case "--select": options.Select = value; break;
                     case "--pick": options.Picks.Add(value); break;
-                    case "--command": options.Command = value; break;
+                    case "--command": options.Commands.Add(value); break;
                     case "--save": options.Save = value; break;
                     default: return null;
                 }
@@ -114,6 +117,7 @@ namespace RevitHost
             // Each run is a new session: no updaters or schemas are left from an earlier one in this process.
             UpdaterRegistry.Clear();
             Autodesk.Revit.DB.ExtensibleStorage.Schema.Clear();
+            UIApplication.ClearPostedRequests();
             AppDomain.CurrentDomain.AssemblyResolve -= ResolveFromAddInFolders;
             AppDomain.CurrentDomain.AssemblyResolve += ResolveFromAddInFolders;
             List<AddIn> addIns = new List<AddIn>();
@@ -137,6 +141,7 @@ namespace RevitHost
                 started.Add(new KeyValuePair<AddIn, IExternalApplication>(addIn, externalApplication));
             }
             PrintRibbon(controlledApplication, output);
+            PrintExternalTools(addIns, output);
 
             // The model, its selection and the picks to come.
             Document document = options.Model != null ? application.OpenDocumentFile(options.Model) : application.NewProjectDocument(null);
@@ -148,10 +153,12 @@ namespace RevitHost
             foreach (string pick in options.Picks)
                 Selection.QueuePick(pick);
 
-            if (options.Command != null)
+            foreach (string name in options.Commands)
             {
                 AddIn owner;
-                Type commandType = FindCommand(addIns, options.Command, out owner);
+                Type commandType = FindCommand(addIns, name, out owner);
+                if (options.Commands.Count > 1)
+                    output.WriteLine("Command: " + commandType.FullName);
                 uiApplication.ActiveAddInId = owner.AddInId;
                 if (!RunCommand(commandType, uiApplication, output))
                     exitCode = 1;
@@ -207,7 +214,8 @@ namespace RevitHost
                     AddInId = new AddInId(id != null ? new Guid(id) : Guid.Empty),
                     Assembly = Assembly.LoadFrom(assemblyPath)
                 };
-                addIn.Name = (string)entry.Element("Name") ?? (string)entry.Element("Text") ?? addIn.FullClassName;
+                addIn.Text = (string)entry.Element("Text");
+                addIn.Name = (string)entry.Element("Name") ?? addIn.Text ?? addIn.FullClassName;
                 yield return addIn;
             }
         }
@@ -224,6 +232,19 @@ namespace RevitHost
                         PrintItem(item, "    ", output);
                 }
             }
+        }
+
+        /// <summary>
+        /// Revit lists the manifests' commands under Add-Ins > External Tools, by their Text.
+        /// </summary>
+        private static void PrintExternalTools(List<AddIn> addIns, TextWriter output)
+        {
+            List<AddIn> commands = addIns.Where(a => a.Type == "Command").ToList();
+            if (commands.Count == 0)
+                return;
+            output.WriteLine("External Tools:");
+            foreach (AddIn command in commands)
+                output.WriteLine("  " + (command.Text ?? command.FullClassName) + " -> " + command.FullClassName);
         }
 
         private static void PrintItem(RibbonItem item, string indent, TextWriter output)
@@ -330,6 +351,7 @@ namespace RevitHost
                     ok = false;
                 }
                 output.WriteLine("Message: " + message);
+                UIApplication.RunPostedRequests();
                 if (elements.Size > 0)
                     output.WriteLine("Elements: " + string.Join(",", elements.Cast<Element>().Select(e => e.Id.IntegerValue.ToString(CultureInfo.InvariantCulture)).ToArray()));
                 WaitForModelessForms(uiApplication);
@@ -362,12 +384,16 @@ namespace RevitHost
         {
             // Revit raises Idling after a command too: add-ins show their modeless windows from it.
             for (int i = 0; i < 10 && System.Windows.Forms.Application.OpenForms.Count == 0 && uiApplication.HasIdlingHandlers; i++)
+            {
                 uiApplication.RaiseIdling();
+                UIApplication.RunPostedRequests();
+            }
             if (System.Windows.Forms.Application.OpenForms.Count == 0)
                 return;
             System.Windows.Forms.Timer idle = new System.Windows.Forms.Timer { Interval = 100 };
             idle.Tick += (sender, e) =>
             {
+                UIApplication.RunPostedRequests();
                 if (System.Windows.Forms.Application.OpenForms.Count == 0)
                     System.Windows.Forms.Application.ExitThread();
                 else

@@ -1,6 +1,7 @@
 // Stand-in for the host's API (Revit), written from the add-in's calls: the session (UIApplication), the session during start-up (UIControlledApplication) and the active document's UI (UIDocument).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Events;
@@ -67,6 +68,31 @@ namespace Autodesk.Revit.UI
             EventHandler<IdlingEventArgs> handler = Application.Idling;
             if (handler != null)
                 handler(this, new IdlingEventArgs());
+        }
+
+        private static readonly Queue<Action> _posted = new Queue<Action>();
+
+        /// <summary>
+        /// Requests an add-in posted: Revit runs them once control returns to it, after the command or the event handler.
+        /// </summary>
+        internal static void Post(Action request)
+        {
+            _posted.Enqueue(request);
+        }
+
+        /// <summary>
+        /// Runs the posted requests; the host calls it when a command returns and between the idle rounds of modeless windows.
+        /// </summary>
+        internal static void RunPostedRequests()
+        {
+            while (_posted.Count > 0)
+                _posted.Dequeue()();
+        }
+
+        /// <summary>A new session posts nothing left from an earlier one.</summary>
+        internal static void ClearPostedRequests()
+        {
+            _posted.Clear();
         }
     }
 
@@ -188,6 +214,55 @@ namespace Autodesk.Revit.UI
             }
             if (placed == 0)
                 throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user cancelled the placement.");
+        }
+
+        /// <summary>
+        /// Posts the placement of the type, run when control returns to the host. A family symbol is placed as
+        /// PromptForFamilyInstancePlacement does; a wall, pipe or duct type draws its curves from one point pick to
+        /// the next, chained, on the active view's level (else the lowest level). Ends with no point pick left.
+        /// </summary>
+        public void PostRequestForElementTypePlacement(ElementType elementType)
+        {
+            if (elementType == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException("elementType");
+            FamilySymbol symbol = elementType as FamilySymbol;
+            if (symbol == null && !(elementType is WallType) && !(elementType is Autodesk.Revit.DB.Plumbing.PipeType) && !(elementType is Autodesk.Revit.DB.Mechanical.DuctType))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element type can't be placed.");
+            Document document = Document;
+            UIApplication.Post(() =>
+            {
+                if (symbol != null)
+                {
+                    try
+                    {
+                        PromptForFamilyInstancePlacement(symbol);
+                    }
+                    catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                    {
+                    }
+                    return;
+                }
+                View view = document.ActiveView;
+                Level level = view != null && view.GenLevel != null ? view.GenLevel
+                    : new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).FirstOrDefault();
+                XYZ start;
+                if (!Autodesk.Revit.UI.Selection.Selection.TryTakePoint("Place " + elementType.Name + ": start point", out start))
+                    return;
+                XYZ end;
+                while (Autodesk.Revit.UI.Selection.Selection.TryTakePoint("Place " + elementType.Name + ": next point", out end))
+                {
+                    Transaction transaction = new Transaction(document, "Place " + elementType.Name);
+                    transaction.Start();
+                    if (elementType is WallType)
+                        document.Create.NewWall(Line.CreateBound(start, end), (WallType)elementType, level, 10.0, start.Z - (level == null ? 0.0 : level.Elevation), false, false);
+                    else if (elementType is Autodesk.Revit.DB.Plumbing.PipeType)
+                        document.Create.NewPipe(start, end, (Autodesk.Revit.DB.Plumbing.PipeType)elementType);
+                    else
+                        document.Create.NewDuct(start, end, (Autodesk.Revit.DB.Mechanical.DuctType)elementType);
+                    transaction.Commit();
+                    start = end;
+                }
+            });
         }
     }
 }

@@ -10,6 +10,8 @@
 //     <Parameter name="Mark" builtin="ALL_MODEL_MARK" storage="String">A1</Parameter>
 //   </Element>
 //   <Element id="7" class="FamilyInstance" ...><Location point="1,2,0" rotation="0"/></Element>
+//   <Schema guid="..." name="Notes"><Field name="Text" type="String"/></Schema>   (extensible storage, see StorageXml)
+//   <Element id="1" class="ProjectInfo" ...><Entity schema="guid"><Field name="Text">note</Field></Entity></Element>
 // </Model>
 //
 // Lengths are in feet and angles in radians (the host's internal units). `class` is the kind's name inside
@@ -22,11 +24,15 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
     public partial class Document
     {
+        /// <summary>The extensible-storage schemas the model holds (declared in its file or of entities set on its elements).</summary>
+        internal readonly System.Collections.Generic.HashSet<Guid> StoredSchemas = new System.Collections.Generic.HashSet<Guid>();
+
         /// <summary>Reads a model file.</summary>
         public static Document Open(string path)
         {
@@ -55,6 +61,7 @@ namespace Autodesk.Revit.DB
                     new FormatOptions(ParseEnum((string)fo.Attribute("units"), DisplayUnitType.DUT_GENERAL)));
 
             foreach (XElement b in root.Elements("Binding")) doc.ReadBinding(b);
+            foreach (XElement schema in root.Elements("Schema")) EntityStore.Hold(doc, StorageXml.ReadSchema(schema).GUID);
 
             ProjectInfo defaultInfo = doc.ProjectInformation;
             if (defaultInfo != null) doc._elements.Remove(defaultInfo.Id.IntegerValue);
@@ -135,6 +142,7 @@ namespace Autodesk.Revit.DB
                 }
                 parameter.IsReadOnly = (bool?)p.Attribute("readonly") ?? false;
             }
+            foreach (XElement entity in x.Elements("Entity")) EntityStore.Load(e, StorageXml.ReadEntity(entity));
             e.ReadXml(x);
         }
 
@@ -174,6 +182,7 @@ namespace Autodesk.Revit.DB
                     new XAttribute("categories", eb == null ? "" : string.Join(" ", eb.Categories.Cast<Category>().Select(c => c.BuiltInCategory.ToString()))));
                 root.Add(b);
             }
+            foreach (Schema schema in StoredSchemas.Select(Schema.Lookup).Where(sc => sc != null)) root.Add(StorageXml.WriteSchema(schema));
             foreach (Element e in AllElements) root.Add(WriteElement(e));
             new XDocument(root).Save(path);
         }
@@ -207,6 +216,7 @@ namespace Autodesk.Revit.DB
                 px.Value = p.ValueText;
                 x.Add(px);
             }
+            foreach (Entity entity in EntityStore.Of(e)) x.Add(StorageXml.WriteEntity(entity));
             e.WriteXml(x);
             return x;
         }

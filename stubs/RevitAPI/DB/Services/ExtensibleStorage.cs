@@ -1,7 +1,12 @@
 // Stand-in for the host's API (Revit), written from the add-in's calls: extensible storage (schemas kept by GUID, their fields, and the entities stored on elements).
+// As in Revit, a model keeps the schemas of its entities: the model file holds them (StorageXml), opening it loads them into the session.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Xml.Linq;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
@@ -12,14 +17,24 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         Application = 3
     }
 
+    /// <summary>How a field holds its values: one value, a list of them, or a map from keys to them.</summary>
+    internal enum ContainerType
+    {
+        Simple,
+        Array,
+        Map
+    }
+
     public class Field
     {
-        internal Field(Schema schema, string fieldName, Type valueType, UnitType unitType)
+        internal Field(Schema schema, FieldBuilder builder)
         {
             Schema = schema;
-            FieldName = fieldName;
-            ValueType = valueType;
-            UnitType = unitType;
+            FieldName = builder.FieldName;
+            ValueType = builder.ValueType;
+            UnitType = builder.UnitType;
+            ContainerType = builder.ContainerType;
+            KeyType = builder.KeyType;
         }
 
         public Schema Schema { get; private set; }
@@ -29,15 +44,41 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Type ValueType { get; private set; }
 
         public UnitType UnitType { get; private set; }
+
+        internal ContainerType ContainerType { get; private set; }
+
+        /// <summary>The key type of a map field.</summary>
+        internal Type KeyType { get; private set; }
+
+        /// <summary>The type Entity.Get and Set take for the field: the value type, IList of it or IDictionary of key and value.</summary>
+        internal Type EntityType
+        {
+            get
+            {
+                if (ContainerType == ContainerType.Array) return typeof(IList<>).MakeGenericType(ValueType);
+                if (ContainerType == ContainerType.Map) return typeof(IDictionary<,>).MakeGenericType(KeyType, ValueType);
+                return ValueType;
+            }
+        }
     }
 
     public class FieldBuilder
     {
-        internal FieldBuilder(string fieldName, Type valueType)
+        internal FieldBuilder(string fieldName, Type valueType) : this(fieldName, valueType, ContainerType.Simple, null)
+        {
+        }
+
+        internal FieldBuilder(string fieldName, Type valueType, ContainerType containerType, Type keyType)
         {
             FieldName = fieldName;
             ValueType = valueType;
+            ContainerType = containerType;
+            KeyType = keyType;
         }
+
+        internal ContainerType ContainerType { get; private set; }
+
+        internal Type KeyType { get; private set; }
 
         internal string FieldName { get; private set; }
 
@@ -66,7 +107,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             WriteAccessLevel = builder.WriteAccessLevel;
             Documentation = builder.Documentation;
             foreach (FieldBuilder field in builder.Fields)
-                _fields.Add(new Field(this, field.FieldName, field.ValueType, field.UnitType));
+                _fields.Add(new Field(this, field));
         }
 
         public Guid GUID { get; private set; }
@@ -84,6 +125,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return _fields.Find(f => f.FieldName == fieldName);
         }
 
+        internal IList<Field> Fields { get { return _fields; } }
+
         public static Schema Lookup(Guid guid)
         {
             Schema schema;
@@ -96,14 +139,17 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
 
         /// <summary>
-        /// Removes the schema; the entities stored with it are gone with it (EntityStore hands out only entities of registered schemas).
+        /// Erases the entities of the schema from all open documents and the schema from the session (each document that
+        /// held it notes the erasure); a saved model no longer holds it.
         /// </summary>
         public static void EraseSchemaAndAllEntities(Schema schema, bool overrideWriteAccessWithUserPermission)
         {
             if (schema == null)
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException("schema");
-            if (Lookup(schema.GUID) == schema)
-                _schemas.Remove(schema.GUID);
+            if (Lookup(schema.GUID) != schema)
+                return;
+            EntityStore.Erase(schema);
+            _schemas.Remove(schema.GUID);
         }
 
         /// <summary>
@@ -211,7 +257,15 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         {
             Schema = other.Schema;
             foreach (KeyValuePair<string, object> value in other._values)
-                _values.Add(value.Key, value.Value);
+                _values.Add(value.Key, Copy(value.Value));
+        }
+
+        /// <summary>Lists and maps are held as copies, as Revit copies them into the entity.</summary>
+        private static object Copy(object value)
+        {
+            if (value is IList || value is IDictionary)
+                return Activator.CreateInstance(value.GetType(), value);
+            return value;
         }
 
         public Schema Schema { get; private set; }
@@ -247,9 +301,25 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public void Set<T>(string fieldName, T value)
         {
             Field field = CheckField(fieldName);
-            if (field.ValueType != typeof(T))
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The field \"" + fieldName + "\" holds " + field.ValueType.Name + ", not " + typeof(T).Name + ".");
-            _values[fieldName] = value;
+            if (field.EntityType != typeof(T))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The field \"" + fieldName + "\" holds " + field.EntityType.Name + ", not " + typeof(T).Name + ".");
+            SetValue(field, value);
+        }
+
+        internal void SetValue(Field field, object value)
+        {
+            if (field.ContainerType == ContainerType.Array && value != null)
+                value = Activator.CreateInstance(typeof(List<>).MakeGenericType(field.ValueType), value);
+            else if (field.ContainerType == ContainerType.Map && value != null)
+                value = Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(field.KeyType, field.ValueType), value);
+            _values[field.FieldName] = value;
+        }
+
+        /// <summary>The stored value of the field, or null when none was set.</summary>
+        internal object ValueOf(Field field)
+        {
+            object value;
+            return _values.TryGetValue(field.FieldName, out value) ? value : null;
         }
 
         public void Set<T>(Field field, T value)
@@ -279,11 +349,15 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     }
 
     /// <summary>
-    /// The entities each element holds, one per schema; Element.GetEntity/SetEntity/DeleteEntity call it.
+    /// The entities each element holds, one per schema; Element.GetEntity/SetEntity/DeleteEntity call it. Setting and
+    /// deleting note each changed field as a change of the element (undone with the transaction).
     /// </summary>
     internal static class EntityStore
     {
         private static readonly ConditionalWeakTable<Element, Dictionary<Guid, Entity>> _entities = new ConditionalWeakTable<Element, Dictionary<Guid, Entity>>();
+
+        // The documents that hold schemas or entities: EraseSchemaAndAllEntities reaches all open documents.
+        private static readonly List<WeakReference> _documents = new List<WeakReference>();
 
         public static Entity Get(Element element, Schema schema)
         {
@@ -297,12 +371,247 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         {
             if (!entity.IsValid())
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The entity is not valid.");
-            _entities.GetOrCreateValue(element)[entity.Schema.GUID] = new Entity(entity);
+            Dictionary<Guid, Entity> entities = _entities.GetOrCreateValue(element);
+            Guid guid = entity.Schema.GUID;
+            Entity old;
+            entities.TryGetValue(guid, out old);
+            Entity copy = new Entity(entity);
+            entities[guid] = copy;
+            Hold(element.Document, guid);
+            NoteChange(element, old, copy, () => Restore(entities, guid, old));
         }
 
         public static bool Delete(Element element, Schema schema)
         {
-            return schema != null && _entities.GetOrCreateValue(element).Remove(schema.GUID);
+            Dictionary<Guid, Entity> entities = _entities.GetOrCreateValue(element);
+            Entity old;
+            if (schema == null || !entities.TryGetValue(schema.GUID, out old))
+                return false;
+            entities.Remove(schema.GUID);
+            NoteChange(element, old, null, () => Restore(entities, schema.GUID, old));
+            return true;
+        }
+
+        /// <summary>The entities of the element whose schemas are in the session.</summary>
+        internal static IEnumerable<Entity> Of(Element element)
+        {
+            return _entities.GetOrCreateValue(element).Values.Where(e => Schema.Lookup(e.Schema.GUID) == e.Schema).ToList();
+        }
+
+        /// <summary>Puts an entity read from the model file on the element, noting no change.</summary>
+        internal static void Load(Element element, Entity entity)
+        {
+            _entities.GetOrCreateValue(element)[entity.Schema.GUID] = entity;
+            Hold(element.Document, entity.Schema.GUID);
+        }
+
+        internal static void Hold(Document document, Guid guid)
+        {
+            if (document == null)
+                return;
+            document.StoredSchemas.Add(guid);
+            if (!_documents.Any(w => w.Target == document))
+                _documents.Add(new WeakReference(document));
+        }
+
+        /// <summary>Removes the schema's entities from every document that holds the schema; each notes what it lost.</summary>
+        internal static void Erase(Schema schema)
+        {
+            _documents.RemoveAll(w => !w.IsAlive);
+            foreach (Document document in _documents.Select(w => w.Target).OfType<Document>().ToList())
+            {
+                if (!document.StoredSchemas.Remove(schema.GUID))
+                    continue;
+                List<string> holders = new List<string>();
+                foreach (Element element in document.AllElements)
+                    if (_entities.GetOrCreateValue(element).Remove(schema.GUID))
+                        holders.Add(element.Id.ToString());
+                document.ChangeLog.Add("erased schema \"" + schema.SchemaName + "\" " + schema.GUID + (holders.Count > 0 ? " with the entities of " + string.Join(", ", holders.ToArray()) : ""));
+            }
+        }
+
+        private static void Restore(Dictionary<Guid, Entity> entities, Guid guid, Entity old)
+        {
+            if (old == null)
+                entities.Remove(guid);
+            else
+                entities[guid] = old;
+        }
+
+        /// <summary>One change line a field whose value differs between the old and the new entity (either may be null).</summary>
+        private static void NoteChange(Element element, Entity old, Entity now, Action undo)
+        {
+            Document document = element.Document;
+            if (document == null)
+                return;
+            Schema schema = (now ?? old).Schema;
+            foreach (Field field in schema.Fields)
+            {
+                string oldText = old == null ? "" : Shown(StorageXml.Text(field, old.ValueOf(field)));
+                string newText = now == null ? "" : Shown(StorageXml.Text(field, now.ValueOf(field)));
+                if (oldText == newText)
+                    continue;
+                document.NoteModified(element, "entity " + schema.SchemaName + "." + field.FieldName, oldText, newText, undo);
+                undo = null;
+            }
+        }
+
+        /// <summary>A value as the change line shows it: its first line, cut short.</summary>
+        private static string Shown(string text)
+        {
+            string line = text.Split('\n')[0].TrimEnd('\r');
+            return line.Length > 60 || line.Length < text.Length ? line.Substring(0, Math.Min(line.Length, 60)) + "..." : line;
+        }
+    }
+
+    /// <summary>
+    /// Schemas and entities in the model file:
+    /// &lt;Schema guid="..." name="..." vendor="..." writeAccess="Public" documentation="..."&gt;
+    ///   &lt;Field name="Text" type="String"/&gt; &lt;Field name="Ids" type="ElementId" container="Array"/&gt;
+    ///   &lt;Field name="Switches" type="Boolean" container="Map" key="String"/&gt; &lt;/Schema&gt;
+    /// and on an element &lt;Entity schema="guid"&gt;&lt;Field name="Text"&gt;value&lt;/Field&gt;
+    ///   &lt;Field name="Ids"&gt;&lt;Item&gt;5&lt;/Item&gt;&lt;/Field&gt; &lt;Field name="Switches"&gt;&lt;Item key="A"&gt;True&lt;/Item&gt;&lt;/Field&gt;&lt;/Entity&gt;.
+    /// Field types are named as in System or Autodesk.Revit.DB (String, Boolean, Int32, Double, Guid, ElementId, XYZ).
+    /// </summary>
+    internal static class StorageXml
+    {
+        /// <summary>The session's schema of the GUID, or a new one as the model file declares it.</summary>
+        internal static Schema ReadSchema(XElement x)
+        {
+            Guid guid = new Guid((string)x.Attribute("guid"));
+            Schema schema = Schema.Lookup(guid);
+            if (schema != null)
+                return schema;
+            SchemaBuilder builder = new SchemaBuilder(guid);
+            builder.SetSchemaName((string)x.Attribute("name") ?? "");
+            builder.SetVendorId((string)x.Attribute("vendor"));
+            builder.SetDocumentation((string)x.Attribute("documentation"));
+            AccessLevel access;
+            if (Enum.TryParse((string)x.Attribute("writeAccess") ?? "", out access))
+                builder.SetWriteAccessLevel(access);
+            foreach (XElement f in x.Elements("Field"))
+            {
+                ContainerType container;
+                Enum.TryParse((string)f.Attribute("container") ?? "", out container);
+                string key = (string)f.Attribute("key");
+                builder.Fields.Add(new FieldBuilder((string)f.Attribute("name"), TypeNamed((string)f.Attribute("type")), container, key == null ? null : TypeNamed(key)));
+            }
+            return builder.Finish();
+        }
+
+        internal static XElement WriteSchema(Schema schema)
+        {
+            XElement x = new XElement("Schema", new XAttribute("guid", schema.GUID), new XAttribute("name", schema.SchemaName ?? ""));
+            if (schema.VendorId != null) x.Add(new XAttribute("vendor", schema.VendorId));
+            x.Add(new XAttribute("writeAccess", schema.WriteAccessLevel));
+            if (schema.Documentation != null) x.Add(new XAttribute("documentation", schema.Documentation));
+            foreach (Field field in schema.Fields)
+            {
+                XElement f = new XElement("Field", new XAttribute("name", field.FieldName), new XAttribute("type", field.ValueType.Name));
+                if (field.ContainerType != ContainerType.Simple) f.Add(new XAttribute("container", field.ContainerType));
+                if (field.KeyType != null) f.Add(new XAttribute("key", field.KeyType.Name));
+                x.Add(f);
+            }
+            return x;
+        }
+
+        internal static Entity ReadEntity(XElement x)
+        {
+            Schema schema = Schema.Lookup(new Guid((string)x.Attribute("schema")));
+            if (schema == null)
+                throw new System.IO.InvalidDataException("An entity of the schema " + (string)x.Attribute("schema") + ", which the model file does not declare.");
+            Entity entity = new Entity(schema);
+            foreach (XElement f in x.Elements("Field"))
+            {
+                Field field = schema.GetField((string)f.Attribute("name"));
+                if (field == null)
+                    throw new System.IO.InvalidDataException("The schema \"" + schema.SchemaName + "\" has no field \"" + (string)f.Attribute("name") + "\".");
+                object value;
+                if (field.ContainerType == ContainerType.Array)
+                {
+                    IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(field.ValueType));
+                    foreach (XElement item in f.Elements("Item")) list.Add(Parse(field.ValueType, item.Value));
+                    value = list;
+                }
+                else if (field.ContainerType == ContainerType.Map)
+                {
+                    IDictionary map = (IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(field.KeyType, field.ValueType));
+                    foreach (XElement item in f.Elements("Item")) map[Parse(field.KeyType, (string)item.Attribute("key"))] = Parse(field.ValueType, item.Value);
+                    value = map;
+                }
+                else
+                    value = Parse(field.ValueType, f.Value);
+                entity.SetValue(field, value);
+            }
+            return entity;
+        }
+
+        internal static XElement WriteEntity(Entity entity)
+        {
+            XElement x = new XElement("Entity", new XAttribute("schema", entity.Schema.GUID));
+            foreach (Field field in entity.Schema.Fields)
+            {
+                object value = entity.ValueOf(field);
+                if (value == null)
+                    continue;
+                XElement f = new XElement("Field", new XAttribute("name", field.FieldName));
+                if (field.ContainerType == ContainerType.Array)
+                    foreach (object item in (IList)value) f.Add(new XElement("Item", Format(item)));
+                else if (field.ContainerType == ContainerType.Map)
+                    foreach (DictionaryEntry item in (IDictionary)value) f.Add(new XElement("Item", new XAttribute("key", Format(item.Key)), Format(item.Value)));
+                else
+                    f.Value = Format(value);
+                x.Add(f);
+            }
+            return x;
+        }
+
+        /// <summary>A field's value as text: lists as [a, b], maps as {key=value, ...}.</summary>
+        internal static string Text(Field field, object value)
+        {
+            if (value == null)
+                return "";
+            if (field.ContainerType == ContainerType.Array)
+                return "[" + string.Join(", ", ((IList)value).Cast<object>().Select(Format).ToArray()) + "]";
+            if (field.ContainerType == ContainerType.Map)
+            {
+                List<string> items = new List<string>();
+                foreach (DictionaryEntry item in (IDictionary)value) items.Add(Format(item.Key) + "=" + Format(item.Value));
+                return "{" + string.Join(", ", items.ToArray()) + "}";
+            }
+            return Format(value);
+        }
+
+        private static Type TypeNamed(string name)
+        {
+            Type type = Type.GetType("System." + name) ?? typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + name);
+            if (type == null)
+                throw new System.IO.InvalidDataException("Unknown field type \"" + name + "\" in the model file.");
+            return type;
+        }
+
+        private static string Format(object value)
+        {
+            XYZ point = value as XYZ;
+            if (point != null)
+                return Location.Text(point);
+            if (value is double)
+                return ((double)value).ToString("R", CultureInfo.InvariantCulture);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        private static object Parse(Type type, string text)
+        {
+            if (type == typeof(ElementId))
+                return new ElementId(int.Parse(text, CultureInfo.InvariantCulture));
+            if (type == typeof(Guid))
+                return new Guid(text);
+            if (type == typeof(XYZ))
+            {
+                double[] c = text.Split(',').Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                return new XYZ(c[0], c[1], c[2]);
+            }
+            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
     }
 }
