@@ -125,7 +125,8 @@ namespace Autodesk.Revit.DB
                 string name = (string)p.Attribute("name");
                 BuiltInParameter bip = ParseEnum((string)p.Attribute("builtin"), BuiltInParameter.INVALID);
                 StorageType st = ParseEnum((string)p.Attribute("storage"), StorageType.String);
-                object value = Parameter.Parse(st, p.Value);
+                // A parameter with no value is written empty.
+                object value = st != StorageType.String && p.Value.Length == 0 ? null : Parameter.Parse(st, p.Value);
                 Parameter bound = bip == BuiltInParameter.INVALID ? e.get_Parameter(name) : null;
                 Parameter parameter;
                 if (bound != null)
