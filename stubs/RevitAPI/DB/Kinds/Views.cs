@@ -127,15 +127,20 @@ namespace Autodesk.Revit.DB
             return !HiddenCategoryIds.Contains(category.Id);
         }
 
+        /// <summary>Shows or hides the category in the view; a change is noted (and undone with its transaction).</summary>
         public void setVisibility(Category category, bool visible)
         {
-            if (visible)
+            ElementId id = category.Id;
+            if (visible != HiddenCategoryIds.Contains(id))
             {
-                HiddenCategoryIds.Remove(category.Id);
+                return;
             }
-            else
+            Action apply = () => { if (visible) HiddenCategoryIds.Remove(id); else HiddenCategoryIds.Add(id); };
+            apply();
+            if (Document != null)
             {
-                HiddenCategoryIds.Add(category.Id);
+                Document.NoteModified(this, "visibility of " + category.Name, visible ? "hidden" : "visible", visible ? "visible" : "hidden",
+                    () => { if (visible) HiddenCategoryIds.Add(id); else HiddenCategoryIds.Remove(id); });
             }
         }
 
@@ -160,6 +165,10 @@ namespace Autodesk.Revit.DB
             foreach (XElement h in e.Elements("Hidden"))
             {
                 HiddenIds.Add(new ElementId((int)h.Attribute("id")));
+            }
+            foreach (XElement h in e.Elements("HiddenCategory"))
+            {
+                HiddenCategoryIds.Add(new ElementId((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), (string)h.Attribute("category"))));
             }
             if (get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL) == null)
             {
@@ -187,6 +196,10 @@ namespace Autodesk.Revit.DB
             foreach (ElementId id in HiddenIds)
             {
                 e.Add(new XElement("Hidden", new XAttribute("id", id.IntegerValue)));
+            }
+            foreach (ElementId id in HiddenCategoryIds)
+            {
+                e.Add(new XElement("HiddenCategory", new XAttribute("category", (BuiltInCategory)id.IntegerValue)));
             }
         }
 
@@ -245,9 +258,41 @@ namespace Autodesk.Revit.DB
             get { return new BoundingBoxUV(0.0, 0.0, 841.0 / 304.8, 594.0 / 304.8); }
         }
 
+        /// <summary>Places the view on the sheet; the sheet notes it as a change of its views.</summary>
         public void AddView(View view, UV location)
         {
-            Placed.Add(new KeyValuePair<ElementId, UV>(view.Id, location));
+            string before = PlacedText;
+            KeyValuePair<ElementId, UV> placed = new KeyValuePair<ElementId, UV>(view.Id, location);
+            Placed.Add(placed);
+            if (Document != null)
+            {
+                Document.NoteModified(this, "Views", before, PlacedText, () => Placed.Remove(placed));
+            }
+        }
+
+        private string PlacedText
+        {
+            get { return string.Join(", ", Placed.Select(p => p.Key.IntegerValue.ToString()).ToArray()); }
+        }
+
+        // <Placed view="21" at="0.5,0.3"/>: a view placed on the sheet at a point of its drawing area (feet).
+        protected internal override void ReadXml(XElement e)
+        {
+            base.ReadXml(e);
+            foreach (XElement p in e.Elements("Placed"))
+            {
+                double[] at = ((string)p.Attribute("at") ?? "0,0").Split(',').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                Placed.Add(new KeyValuePair<ElementId, UV>(new ElementId((int)p.Attribute("view")), new UV(at[0], at[1])));
+            }
+        }
+
+        protected internal override void WriteXml(XElement e)
+        {
+            base.WriteXml(e);
+            foreach (KeyValuePair<ElementId, UV> p in Placed)
+            {
+                e.Add(new XElement("Placed", new XAttribute("view", p.Key.IntegerValue), new XAttribute("at", KindXml.Format(p.Value.U) + "," + KindXml.Format(p.Value.V))));
+            }
         }
 
         public ElementSet Views
