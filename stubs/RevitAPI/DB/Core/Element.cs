@@ -149,11 +149,13 @@ namespace Autodesk.Revit.DB
 
         // ---- the parameters the host gives though the model file names none ----
 
+        /// <summary>The given parameters an element lists (a door's or window's unnamed size answers its id only).</summary>
         private static readonly BuiltInParameter[] GivenIds =
         {
-            BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.CURVE_ELEM_LENGTH, BuiltInParameter.WALL_ATTR_WIDTH_PARAM,
-            BuiltInParameter.WINDOW_WIDTH, BuiltInParameter.WINDOW_HEIGHT, BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM,
-            BuiltInParameter.ROOM_PHASE, BuiltInParameter.ROOM_PHASE_ID, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR
+            BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.CURVE_ELEM_LENGTH, BuiltInParameter.WALL_USER_HEIGHT_PARAM,
+            BuiltInParameter.WALL_BASE_OFFSET, BuiltInParameter.WALL_ATTR_WIDTH_PARAM,
+            BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM, BuiltInParameter.ROOM_PHASE, BuiltInParameter.ROOM_PHASE_ID,
+            BuiltInParameter.FAMILY_HOSTING_BEHAVIOR
         };
 
         private IEnumerable<Parameter> Given()

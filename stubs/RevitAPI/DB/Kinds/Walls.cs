@@ -107,13 +107,18 @@ namespace Autodesk.Revit.DB
             set { ChangeTypeId(value.Id); }
         }
 
-        /// <summary>The wall's length, which the host gives from its location curve.</summary>
+        /// <summary>The wall's length, which the host gives from its location curve, and its height and base offset (10 ft and 0 unless set).</summary>
         internal override Parameter GivenParameter(BuiltInParameter bip)
         {
             LocationCurve lc = Location as LocationCurve;
             if (bip == BuiltInParameter.CURVE_ELEM_LENGTH && lc != null && lc.Curve != null)
             {
                 return Given("Length", bip, StorageType.Double, lc.Curve.Length, true);
+            }
+            if (bip == BuiltInParameter.WALL_USER_HEIGHT_PARAM || bip == BuiltInParameter.WALL_BASE_OFFSET)
+            {
+                bool height = bip == BuiltInParameter.WALL_USER_HEIGHT_PARAM;
+                return Given(height ? "Unconnected Height" : "Base Offset", bip, StorageType.Double, height ? 10.0 : 0.0, false);
             }
             return base.GivenParameter(bip);
         }
