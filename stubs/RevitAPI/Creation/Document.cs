@@ -143,6 +143,7 @@ namespace Autodesk.Revit.Creation
 
         // ---- MEP curves and fittings ----
 
+        /// <summary>A pipe between the points on the level at or below its start, of the default size (1 in).</summary>
         public Pipe NewPipe(XYZ startPoint, XYZ endPoint, PipeType pipeType)
         {
             Pipe pipe = Add(new Pipe(), pipeType == null ? "Pipe" : pipeType.Name, BuiltInCategory.OST_PipeCurves);
@@ -151,9 +152,15 @@ namespace Autodesk.Revit.Creation
                 pipe.ChangeTypeId(pipeType.Id);
             }
             pipe.Location = new LocationCurve(Line.CreateBound(startPoint, endPoint));
+            SetLevel(pipe, startPoint);
+            pipe.AddParameter("Diameter", BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, StorageType.Double, 1.0 / 12.0);
             return pipe;
         }
 
+        /// <summary>
+        /// A duct between the points on the level at or below its start, of the default size (12 in): a diameter when
+        /// its type's family is a round duct, else width and height.
+        /// </summary>
         public Duct NewDuct(XYZ startPoint, XYZ endPoint, DuctType ductType)
         {
             Duct duct = Add(new Duct(), ductType == null ? "Duct" : ductType.Name, BuiltInCategory.OST_DuctCurves);
@@ -162,7 +169,29 @@ namespace Autodesk.Revit.Creation
                 duct.ChangeTypeId(ductType.Id);
             }
             duct.Location = new LocationCurve(Line.CreateBound(startPoint, endPoint));
+            SetLevel(duct, startPoint);
+            if (ductType != null && ductType.FamilyName.Contains("Round"))
+            {
+                duct.AddParameter("Diameter", BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, StorageType.Double, 1.0);
+            }
+            else
+            {
+                duct.AddParameter("Width", BuiltInParameter.RBS_CURVE_WIDTH_PARAM, StorageType.Double, 1.0);
+                duct.AddParameter("Height", BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, StorageType.Double, 1.0);
+            }
             return duct;
+        }
+
+        /// <summary>The reference level of a new curve: the highest level at or below the point, else the lowest.</summary>
+        private void SetLevel(MEPCurve curve, XYZ point)
+        {
+            List<Level> levels = _doc.AllElements.OfType<Level>().OrderBy(l => l.Elevation).ToList();
+            Level level = levels.LastOrDefault(l => l.Elevation <= point.Z + 1e-9) ?? levels.FirstOrDefault();
+            if (level != null)
+            {
+                curve.LevelId = level.Id;
+                curve.ReferenceLevel = level;
+            }
         }
 
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
