@@ -1,8 +1,7 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
@@ -69,33 +68,44 @@ namespace Tests.BID
         [Fact]
         public void CheckForUpdatesTellsOfANewerBuild()
         {
-            // The service address is set in tests/App.config to this machine, where the newest build is 15.99.
-            string request = null;
-            using (HttpListener service = new HttpListener())
+            // The service address is set in tests/App.config to this machine, where the stand-in web service
+            // (stubs/WebServices) answers from a data file naming a build newer than this one (15.3.50428).
+            string data = Path.Combine(Path.GetTempPath(), "bid-service-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "LatestBuildVersion.txt"), "BID Extensions=1504_20150601\n");
+            string program = typeof(WebServices.Program).Assembly.Location;
+            bool mono = System.Type.GetType("Mono.Runtime") != null;
+            ProcessStartInfo start = new ProcessStartInfo(mono ? "mono" : program, (mono ? "\"" + program + "\" " : "") + "http://127.0.0.1:18391/ \"" + data + "\"")
             {
-                service.Prefixes.Add("http://127.0.0.1:18391/");
-                service.Start();
-                service.BeginGetContext(result =>
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (Process service = Process.Start(start))
+            {
+                try
                 {
-                    HttpListenerContext context = service.EndGetContext(result);
-                    request = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    byte[] answer = Encoding.UTF8.GetBytes(@"<?xml version=""1.0"" encoding=""utf-8""?><soap:Envelope xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/""><soap:Body>"
-                        + @"<GetLatestBuildVersionResponse xmlns=""http://tempuri.org/""><GetLatestBuildVersionResult>1599_20991231</GetLatestBuildVersionResult></GetLatestBuildVersionResponse></soap:Body></soap:Envelope>");
-                    context.Response.ContentType = "text/xml; charset=utf-8";
-                    context.Response.OutputStream.Write(answer, 0, answer.Length);
-                    context.Response.Close();
-                }, null);
-                string shown = null;
-                Dialogs.WhenShown<Form>(box =>
+                    // The service tells it is serving once it listens.
+                    Assert.StartsWith("Serving", service.StandardOutput.ReadLine());
+                    string shown = null;
+                    Dialogs.WhenShown<Form>(box =>
+                    {
+                        shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                        box.DialogResult = DialogResult.OK;
+                    });
+
+                    BidHost.Run("<Model/>", "CommandCheckForUpdates", 0);
+
+                    Assert.Equal(Ac.Mui.Localization.GetString("messageUpdateAvailable"), shown);
+                }
+                finally
                 {
-                    shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                    box.DialogResult = DialogResult.OK;
-                });
-
-                BidHost.Run("<Model/>", "CommandCheckForUpdates", 0);
-
-                Assert.Contains("<packageName>BID Extensions</packageName>", request);
-                Assert.Equal(Ac.Mui.Localization.GetString("messageUpdateAvailable"), shown);
+                    // Closing its input stops the service.
+                    service.StandardInput.Close();
+                    if (!service.WaitForExit(10000))
+                        service.Kill();
+                    Directory.Delete(data, true);
+                }
             }
         }
     

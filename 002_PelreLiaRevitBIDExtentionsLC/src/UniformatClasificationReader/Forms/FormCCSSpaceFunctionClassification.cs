@@ -116,7 +116,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms
 
             try
             {
-                string requestUri = @"http://cunecoclassification.dk/getData.asp?TableName=Rumklasser&SystemName=Revit&UserName=YOUR_USERNAME&Pwd=YOUR_PASSWORD&ClassSearch=";
+                // The address is a setting (appSettings key "CunecoClassificationServiceAddress" of
+                // the host's configuration file), by default the Cuneco web service.
+                string requestUri = System.Configuration.ConfigurationManager.AppSettings["CunecoClassificationServiceAddress"]
+                    ?? @"http://cunecoclassification.dk/getData.asp?TableName=Rumklasser&SystemName=Revit&UserName=YOUR_USERNAME&Pwd=YOUR_PASSWORD&ClassSearch=";
 
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(requestUri);
                 webRequest.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip,deflate");
