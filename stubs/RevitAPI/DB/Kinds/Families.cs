@@ -118,6 +118,24 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The host gives an instance its host's id as INSTANCE_SKETCH_BASED_ID_PARAM, and a door or window its size.</summary>
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            if (bip == BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM)
+            {
+                Element host = Host;
+                return Given("Host Id", bip, StorageType.ElementId, host == null ? ElementId.InvalidElementId : host.Id, true);
+            }
+            return FamilySymbol.SizeParameter(this, bip) ?? base.GivenParameter(bip);
+        }
+
+        /// <summary>Deleting its host (or its type or view) deletes the instance, as the host deletes the doors and windows it hosts.</summary>
+        internal override bool DependsOn(ElementId id)
+        {
+            Parameter p = get_Parameter(BuiltInParameter.HOST_ID_PARAM);
+            return base.DependsOn(id) || (p != null && p.AsElementId() == id);
+        }
+
         public Reference HostFace
         {
             get { return null; }
@@ -182,7 +200,7 @@ namespace Autodesk.Revit.DB
             get { return Document == null || SuperComponentId == ElementId.InvalidElementId ? null : Document.GetElement(SuperComponentId); }
         }
 
-        /// <summary>Nested instances belonging to this one.</summary>
+        /// <summary>Nested instances belonging to this one; null when it has none.</summary>
         public ElementSet SubComponents
         {
             get
@@ -199,7 +217,7 @@ namespace Autodesk.Revit.DB
                         }
                     }
                 }
-                return set;
+                return set.IsEmpty ? null : set;
             }
         }
 
@@ -359,6 +377,32 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            return SizeParameter(this, bip) ?? base.GivenParameter(bip);
+        }
+
+        /// <summary>
+        /// A door's or window's width or height: the host answers WINDOW_WIDTH and FAMILY_WIDTH_PARAM (and the heights) with
+        /// its one "Width" ("Height") parameter, whichever the model file names; 0 when it names none.
+        /// </summary>
+        internal static Parameter SizeParameter(Element e, BuiltInParameter bip)
+        {
+            if (e.BuiltInCategory != BuiltInCategory.OST_Doors && e.BuiltInCategory != BuiltInCategory.OST_Windows)
+            {
+                return null;
+            }
+            bool width = bip == BuiltInParameter.WINDOW_WIDTH || bip == BuiltInParameter.FAMILY_WIDTH_PARAM;
+            if (!width && bip != BuiltInParameter.WINDOW_HEIGHT && bip != BuiltInParameter.FAMILY_HEIGHT_PARAM)
+            {
+                return null;
+            }
+            BuiltInParameter other = width
+                ? (bip == BuiltInParameter.WINDOW_WIDTH ? BuiltInParameter.FAMILY_WIDTH_PARAM : BuiltInParameter.WINDOW_WIDTH)
+                : (bip == BuiltInParameter.WINDOW_HEIGHT ? BuiltInParameter.FAMILY_HEIGHT_PARAM : BuiltInParameter.WINDOW_HEIGHT);
+            return e.ParameterList.FirstOrDefault(p => p.BuiltIn == other) ?? e.Given(width ? "Width" : "Height", bip, StorageType.Double, 0.0, false);
+        }
+
         public override ElementType Duplicate(string name)
         {
             FamilySymbol copy = (FamilySymbol)base.Duplicate(name);
@@ -382,9 +426,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>A loaded family: the set of its symbols.</summary>
+    /// <summary>A loaded family: the set of its symbols. The family element itself has no category: its category is FamilyCategory.</summary>
     public class Family : Element
     {
+        private BuiltInCategory _familyCategory = BuiltInCategory.INVALID;
+
         protected internal Family() { }
 
         public FamilySymbolSet Symbols
@@ -406,20 +452,48 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>The category of the family's symbols (a family element itself has none).</summary>
+        /// <summary>The family's category as the model file names it, else the category of its symbols.</summary>
         public Category FamilyCategory
         {
             get
             {
-                if (Category != null)
+                if (Document != null && _familyCategory != BuiltInCategory.INVALID)
                 {
-                    return Category;
+                    return Document.Settings.Categories.get_Item(_familyCategory);
                 }
                 foreach (FamilySymbol fs in Symbols)
                 {
                     return fs.Category;
                 }
                 return null;
+            }
+        }
+
+        /// <summary>The host gives every family its hosting: doors and windows are wall-hosted, other families here hosted by nothing.</summary>
+        internal override Parameter GivenParameter(BuiltInParameter bip)
+        {
+            if (bip == BuiltInParameter.FAMILY_HOSTING_BEHAVIOR)
+            {
+                Category c = FamilyCategory;
+                bool inWall = c != null && (c.BuiltInCategory == BuiltInCategory.OST_Doors || c.BuiltInCategory == BuiltInCategory.OST_Windows);
+                return Given("Host", bip, StorageType.Integer, (int)(inWall ? FamilyHostingBehavior.Wall : FamilyHostingBehavior.None), true);
+            }
+            return base.GivenParameter(bip);
+        }
+
+        protected internal override void ReadXml(XElement e)
+        {
+            base.ReadXml(e);
+            _familyCategory = BuiltInCategory;
+            SetCategory(BuiltInCategory.INVALID);
+        }
+
+        protected internal override void WriteXml(XElement e)
+        {
+            base.WriteXml(e);
+            if (_familyCategory != BuiltInCategory.INVALID)
+            {
+                e.SetAttributeValue("category", _familyCategory);
             }
         }
 
