@@ -27,8 +27,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Export
 			foreach (System.Windows.Forms.DataGridViewRow r  in dg.SelectedRows)
 			{ 
 				// Quantities stay 0 when a cell is missing or holds another type, so a failed cast
-				// prices that quantity as zero instead of skipping the row.
-				double Area = 0, Volume = 0, Count = 0, Length = 0, Weight = 0;
+				// prices that quantity as zero instead of skipping the row. A row is one element, so
+				// its count is 1 (as CostReport counts each element) unless a Count column says more.
+				double Area = 0, Volume = 0, Count = 1, Length = 0, Weight = 0;
 				string Mark = ""; 
 				string key;; 
 				
@@ -44,7 +45,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Export
 				try
 				{
 					// The unboxing cast only succeeds when the cell holds a boxed int; any other
-					// type throws and leaves Count at 0.
+					// type throws and leaves Count at 1.
 					Count = (int)r.Cells["Count"].Value;
 				}
 				catch (Exception)

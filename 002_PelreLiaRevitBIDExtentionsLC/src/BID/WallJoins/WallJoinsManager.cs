@@ -218,11 +218,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
             }
             else//both ends are the saame
             {
-                // This counts how often the wall appears in the current selection, not how many
-                // joins it has. It relies on _selectedWalls having been set by
-                // DisallowWallJoinsToSelected before this runs.
+                // A selected wall is shortened; as in the branches above, the other wall of the
+                // pair is then lengthened to meet it, so the corner stays closed. It relies on
+                // _selectedWalls having been set by DisallowWallJoinsToSelected before this runs.
                 bool IsWall0ConnectedOnlyOnce = _selectedWalls.FindAll(x => x.Id == wtc.Wall0.Id).Count == 1;
-                bool IsWall1ConnectedOnlyOnce = _selectedWalls.FindAll(x => x.Id == wtc.Wall1.Id).Count == 1;
+                bool IsWall1ConnectedOnlyOnce = !IsWall0ConnectedOnlyOnce && _selectedWalls.FindAll(x => x.Id == wtc.Wall1.Id).Count == 1;
                 if (IsWall0ConnectedOnlyOnce)
                 {
                     if (useTypeConfig)

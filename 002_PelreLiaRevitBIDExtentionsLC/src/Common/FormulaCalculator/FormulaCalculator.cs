@@ -91,13 +91,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
             // The Name set here is the key that SetContextOpening uses to find the item again, so
             // it must match the constants exactly.
             item.Name = miFormulaCalculatorCalculate_Name;
-            item.Text = miFormulaCalculatorCalculate_Name;
+            item.Text = Ac.Mui.Localization.GetString(miFormulaCalculatorCalculate_Name);
             item.Click += miFormulaCalculatorCalculate_Click;
             contextMenuStrip.Items.Insert(0, item);
 
             ToolStripMenuItem itemNormative = new ToolStripMenuItem();
             itemNormative.Name = miFormulaCalculatorSetNormatives_Name;
-            itemNormative.Text = miFormulaCalculatorSetNormatives_Name;
+            itemNormative.Text = Ac.Mui.Localization.GetString(miFormulaCalculatorSetNormatives_Name);
             itemNormative.Click += miFormulaCalculatorSetNormatives_Click;
             contextMenuStrip.Items.Insert(0, itemNormative);
         }
@@ -449,7 +449,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
                 dataTable.Rows.Add(dataRow);
             }
 
-            string miFormulaCalculatorSetNormatives_Name = "miFormulaCalculatorSetNormatives";
+            string miFormulaCalculatorSetNormatives_Name = Ac.Mui.Localization.GetString("miFormulaCalculatorSetNormatives");
 
             FormShowData form = new FormShowData
                 (
@@ -586,8 +586,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
         }
 
         /// <summary>
-        /// Returns null when the grid has no ElementObject column or the cell holds no Element;
-        /// callers such as Calculate pass this result on without checking it.
+        /// Returns null when the grid has no ElementObject column (nor the element browser's
+        /// ZALTEZAElementHid) or the cell holds no Element; callers such as Calculate pass this
+        /// result on without checking it.
         /// </summary>
         private Element GetElement(DataGridViewRow row)
         {
@@ -595,6 +596,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
             if (row.DataGridView.Columns.Contains("ElementObject"))
             {
                 element = row.Cells["ElementObject"].Value as Element;
+            }
+            else if (row.DataGridView.Columns.Contains("ZALTEZAElementHid"))
+            {
+                element = (row.Cells["ZALTEZAElementHid"].Value as ElementInfoCS)?.Element;
             }
             return element;
         }

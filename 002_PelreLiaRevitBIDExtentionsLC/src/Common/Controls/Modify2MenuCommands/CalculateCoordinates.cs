@@ -534,9 +534,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
             double initXYZ = Math.Sqrt(Math.Pow(point.X, 2) + Math.Pow(point.Y, 2));
             //угол между базовой точкой и точкой вставки
             double hostPointAngle = 0;
-            // X within 0.01 of zero is treated as lying on the Y axis, which also avoids dividing
-            // by zero in the sign terms below.
-            if (Math.Abs(point.X) < 0.01) hostPointAngle = Math.PI / 2;
+            // X within 0.01 of zero is treated as lying on the Y axis (angle 0 from it).
+            if (Math.Abs(point.X) < 0.01) hostPointAngle = 0;
             else
             {
                 // Angle of the point measured from the +Y axis, shifted by the project rotation;
@@ -544,8 +543,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 // 4) with angle 0 gives atan(3/4) ≈ 0.6435 rad and radius 5.
                 hostPointAngle =
                     Math.Atan(Math.Abs(point.X) / Math.Abs(point.Y)) -
-                    (point.X / Math.Abs(point.X) *
-                    (point.Y / Math.Abs(point.Y)) * angle);
+                    (Math.Sign(point.X) * Math.Sign(point.Y) * angle);
             }
             double resultX = 0;
             double resultY = 0;
@@ -553,13 +551,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
 
             // Rebuilds X and Y from radius and angle, restores the signs, then adds the survey
             // offset. Example: (3, 4), angle 0, east-west 100, north-south 200 gives (103, 204).
-            resultX = initXYZ * Math.Sin(hostPointAngle) * point.X / Math.Abs(point.X) +
+            // A point on an axis has the sign 0 there, so that axis takes the offset alone.
+            resultX = initXYZ * Math.Sin(hostPointAngle) * Math.Sign(point.X) +
                 actProjPoint.X;
-            resultY = initXYZ * Math.Cos(hostPointAngle) * point.Y / Math.Abs(point.Y) +
+            resultY = initXYZ * Math.Cos(hostPointAngle) * Math.Sign(point.Y) +
                 actProjPoint.Y;
 
-            // Y equal to zero makes the sign terms 0/0, so NaN results fall back to the project
-            // value of that axis.
             if (double.IsNaN(resultX)) resultX = point.X;
             if (double.IsNaN(resultY)) resultY = point.Y;
             if (double.IsNaN(resultZ)) resultZ = point.Z;

@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins;
+using PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins.Configuration;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces;
 using PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader;
 using PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms;
@@ -159,6 +160,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             menuItemDisallowWallJoinsAtEndOnlyIntersections = NewSubMenuItem("menuItemDisallowWallJoinsAtEndOnlyIntersections", menuItemDisallowWallJoinsAtEndOnlyIntersections_Click);
             menuItemWallJoins.DropDownItems.Add(menuItemAllowWallJoinsAtEndOnlyIntersections);
             menuItemWallJoins.DropDownItems.Add(menuItemDisallowWallJoinsAtEndOnlyIntersections);
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsDisallowFromTypes", (s, e) => new WallJoinsManager(_commandData).DisallowWallJoinsToSelectedFormTypesConfig(GetSelectwedWalls(), _commandData)));
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsRestore", (s, e) => new WallJoinsManager(_commandData).AllowWallJoinsToSelectedFormConfig(GetSelectwedWalls(), _commandData)));
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsLengthen", (s, e) => new WallJoinsManager(_commandData).ClickJoinsLenthen(GetSelectwedWalls(), _commandData)));
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsShorten", (s, e) => new WallJoinsManager(_commandData).ClickJoinsShorten(GetSelectwedWalls(), _commandData)));
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsReverse", (s, e) => new WallJoinsManager(_commandData).ClickJoinsReverse(GetSelectwedWalls(), _commandData)));
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsGapFromSettings", (s, e) => new WallJoinsManager(_commandData).ChangeGapDistanceFromConfig(GetSelectwedWalls())));
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsGapFromTypeSettings", (s, e) => new WallJoinsManager(_commandData).ChangeGapDistanceFromTYPEConfig(GetSelectwedWalls())));
+            menuItemWallJoins.DropDownItems.Add(NewSubMenuItem("menuItemWallJoinsConfiguration", (s, e) => WallJoinsConfiguration.ShowConfigurationForm(_commandData)));
 
             if (createClassificationMenu)
             {
