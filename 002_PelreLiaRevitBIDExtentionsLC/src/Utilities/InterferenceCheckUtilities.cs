@@ -743,6 +743,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 }
 
                 modifyForm = new MODIFY2_TEST(true);
+                // The browser's tools (classification, ...) read their files from the library.
+                modifyForm.elementBrowser.BidLibraryLocation = App.LibraryLocation;
                 bool generateBasedOnElementData = false;
 
                 modifyForm.Text = Localization.GetString("commandInterferenceCheck");

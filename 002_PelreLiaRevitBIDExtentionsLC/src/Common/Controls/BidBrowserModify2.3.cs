@@ -721,6 +721,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         private void cmGrid_Opening(object sender, CancelEventArgs e)
         {
+            // A cell left in edit mode would commit its editor's text over what a menu tool
+            // writes into it (when focus moves or the form closes): the edit ends here.
+            dataGridView.EndEdit();
             List<DataGridViewColumn> columns = GetSelectedColumns();
             menuItemChangeValue.Enabled = false;
             menuItemSelectColumn.Enabled = false;
