@@ -14,8 +14,26 @@ namespace Tests.BID
     /// jobs J04–J12: the browser is opened through its command, the rows are selected in the grid, the
     /// menu item is clicked, the job's own dialog is answered and the browser is closed with OK.
     /// </summary>
-    public class BrowserJobsTests
+    public class BrowserJobsTests : IDisposable
     {
+        private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string configHome = Path.Combine(Path.GetTempPath(), "BrowserJobsTests-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Each test starts with no saved settings (under Mono the application data folder follows XDG_CONFIG_HOME).
+        /// </summary>
+        public BrowserJobsTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+            if (Directory.Exists(configHome))
+                Directory.Delete(configHome, true);
+        }
+
         private const string Walls = @"<Model title=""Browser"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
@@ -36,18 +54,29 @@ namespace Tests.BID
         /// </summary>
         private static string RunBrowser(string model, string command, string select, Action<MODIFY2_TEST> act, params string[] hostArguments)
         {
+            Exception error = null;
             Dialogs.WhenShown<MODIFY2_TEST>(form =>
             {
-                act(form);
+                try
+                {
+                    act(form);
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
                 (form.buttonOK.Visible ? form.buttonOK : form.buttonCancel).PerformClick();
             });
-            return BidHost.Run(model, command, 0, new[] { "--select", select }.Concat(hostArguments).ToArray());
+            string output = BidHost.Run(model, command, 0, new[] { "--select", select }.Concat(hostArguments).ToArray());
+            if (error != null) throw new Exception(output, error);
+            return output;
         }
 
         /// <summary>
         /// Puts the current cell into column (all rows selected), opens the grid menu and clicks
-        /// the item (with columnOnly, only that column's cells stay selected); answer (if any) is
-        /// set to answer the job's own dialog.
+        /// the item, which must be shown (with columnOnly, only that column's cells stay selected);
+        /// answer (if any) is set to answer the job's own dialog. Items joined by '+' are clicked
+        /// one after the other, each from the menu opened again.
         /// </summary>
         private static string RunMenuItem(string model, string select, string column, string item, Action answer = null, bool columnOnly = false, params string[] hostArguments)
         {
@@ -60,12 +89,28 @@ namespace Tests.BID
                     foreach (DataGridViewCell cell in grid.SelectedCells.Cast<DataGridViewCell>().Where(c => c.OwningColumn.Name != column).ToList())
                         cell.Selected = false;
                 ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
-                menu.Show(grid, 1, 1);
-                ToolStripMenuItem menuItem = (ToolStripMenuItem)menu.Items.Find(item, true).Single();
-                menu.Close();
-                if (answer != null) answer();
-                menuItem.PerformClick();
+                foreach (string name in item.Split('+'))
+                {
+                    menu.Show(grid, 1, 1);
+                    ToolStripMenuItem menuItem = Find(menu.Items, name);
+                    Assert.True(menuItem.Available, name);
+                    menu.Close();
+                    if (answer != null) answer();
+                    answer = null;
+                    menuItem.PerformClick();
+                }
             }, hostArguments);
+        }
+
+        /// <summary>The menu item of that name, in the menu or its submenus.</summary>
+        private static ToolStripMenuItem Find(ToolStripItemCollection items, string name)
+        {
+            foreach (ToolStripMenuItem menuItem in items.OfType<ToolStripMenuItem>())
+            {
+                ToolStripMenuItem found = menuItem.Name == name ? menuItem : Find(menuItem.DropDownItems, name);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         /// <summary>
@@ -109,33 +154,45 @@ namespace Tests.BID
             Assert.True(output.Contains("changed 4 Mark: \"W2\" -> \"X8\""), output);
         }
     
-        /// <summary>
-        /// Runs the menu item with --save and returns the saved model.
-        /// </summary>
-        private static string RunMenuItemAndSave(string model, string select, string column, string item, Action answer = null)
+        /// <summary>Answers the wall joins settings with a gap of gapMillimetres, both ends shortened.</summary>
+        private static void AnswerWallJoinsSettings(string gapMillimetres)
         {
-            string saved = Path.Combine(Path.GetTempPath(), "bid-saved-" + Guid.NewGuid().ToString("N") + ".xml");
-            try
+            Dialogs.WhenShown<FormGetValueComboBoxEPP>(form =>
             {
-                string output = RunMenuItem(model, select, column, item, answer, false, "--save", saved);
-                Assert.True(File.Exists(saved), output);
-                return File.ReadAllText(saved);
-            }
-            finally
-            {
-                File.Delete(saved);
-            }
+                form.tbValue.Text = gapMillimetres;
+                form.comboBoxValues.SelectedIndex = 2;
+                ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+            });
         }
 
+        /// <summary>
+        /// The wall-join items on walls 3 and 4, which meet at their starts (walls 1 ft thick);
+        /// picks answer the clicks on a wall end. Checks the joins at wall 3's ends and, where
+        /// given, both walls' locations: one wall is cut back to the other's face (less the gap)
+        /// and the other runs across it, so the corner stays closed.
+        /// </summary>
         [Theory]
-        [InlineData("menuItemDisallowWallJoinsAtEnd", "", "false")]
-        [InlineData("menuItemAllowWallJoinsAtEnd", "join0=\"false\" join1=\"false\"", null)]
-        public void WallJoinsAtBothEndsAreAllowedOrDisallowed(string item, string before, string after)
+        [InlineData("menuItemDisallowWallJoinsAtEnd", "", null, null, "false", "false", null, null)]
+        [InlineData("menuItemAllowWallJoinsAtEnd", "join0=\"false\" join1=\"false\"", null, null, null, null, null, null)]
+        [InlineData("menuItemDisallowWallJoinsAtEndOnlyIntersections", "", null, null, "false", null, "0.5,0,0;10,0,0", "0,-0.5,0;0,10,0")]
+        [InlineData("menuItemWallJoinsShorten", "", "3@0.1,0,0", null, "false", null, "0.5,0,0;10,0,0", "0,-0.5,0;0,10,0")]
+        [InlineData("menuItemWallJoinsLengthen", "", "3@0.1,0,0", null, "false", null, "-0.5,0,0;10,0,0", "0,0.5,0;0,10,0")]
+        [InlineData("menuItemDisallowWallJoinsAtEndOnlyIntersections+menuItemWallJoinsReverse", "", "3@0.1,0,0", null, "false", null, "-0.5,0,0;10.0001,0,0", "0,0.5,0;0,10,0")]
+        // Restoring puts the ends back, then moves each wall on by 0.0001 ft for the host to join it again.
+        [InlineData("menuItemDisallowWallJoinsAtEndOnlyIntersections+menuItemWallJoinsRestore", "", null, null, null, null, "0,0,0;10.0001,0,0", "0,0.0001,0;0,10.0001,0")]
+        [InlineData("menuItemDisallowWallJoinsAtEndOnlyIntersections+menuItemWallJoinsConfiguration+menuItemWallJoinsGapFromSettings", "", null, "100", "false", null, "0.82808398950131235,0,0;10,0,0", "0,-0.5,0;0,10,0")]
+        public void WallJoinsAtBothEndsAreAllowedOrDisallowed(string item, string before, string pick, string gap, string join0, string join1, string location3, string location4)
         {
-            string model = Walls.Replace("level=\"1\">", "level=\"1\" " + before + ">");
-            XElement wall = XDocument.Parse(RunMenuItemAndSave(model, "3", "Mark", item)).Root.Elements("Element").Single(e => (string)e.Attribute("id") == "3");
-            Assert.Equal(after, (string)wall.Attribute("join0"));
-            Assert.Equal(after, (string)wall.Attribute("join1"));
+            string model = Walls.Replace("level=\"1\">", "level=\"1\" " + before + ">")
+                .Replace("category=\"OST_Walls\"/>", "category=\"OST_Walls\"><Layer function=\"Structure\" width=\"1\"/></Element>");
+            string saved = Path.Combine(configHome, "saved.xml");
+            Directory.CreateDirectory(configHome);
+            string output = RunMenuItem(model, "3,4", "Mark", item, gap == null ? (Action)null : () => AnswerWallJoinsSettings(gap), false,
+                pick == null ? new[] { "--save", saved } : new[] { "--save", saved, "--pick", pick });
+            XElement[] walls = XDocument.Load(saved).Root.Elements("Element").Where(e => (string)e.Attribute("class") == "Wall").ToArray();
+            Assert.True(join0 == (string)walls[0].Attribute("join0") && join1 == (string)walls[0].Attribute("join1"), output);
+            if (location3 != null)
+                Assert.True(location3 == (string)walls[0].Element("Location").Attribute("curve") && location4 == (string)walls[1].Element("Location").Attribute("curve"), output);
         }
     
         private const string Doors = @"<Model title=""Browser"">

@@ -63,9 +63,12 @@ namespace Tests.BID
                     DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
                     grid.CurrentCell = column != null ? grid.Rows[0].Cells[column] : grid.Rows[0].Cells.Cast<DataGridViewCell>().First(c => c.Visible);
                     if (allRows) grid.SelectAll();
+                    // Under Mono the right-clicked current cell goes into edit, as here.
+                    grid.BeginEdit(true);
                     ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
                     menu.Show(grid, 1, 1);
                     ToolStripMenuItem menuItem = Find(menu.Items, item);
+                    Assert.True(menuItem.Available, item);
                     menu.Close();
                     if (answer != null) answer();
                     menuItem.PerformClick();
@@ -129,11 +132,17 @@ namespace Tests.BID
             Assert.True(output.Contains("changed 3 Mark: \"\" -> \"N\"") && output.Contains("changed 4 Mark: \"\" -> \"W\""), output);
         }
 
-        [Fact]
-        public void CalculateCoordinatesWritesTheSharedStartPoint()
+        /// <summary>
+        /// Offsets east-west 100 ft, north-south 200 ft; a start on an axis keeps them too.
+        /// </summary>
+        [Theory]
+        [InlineData("3,4,0", "31394 mm;62179 mm")]
+        [InlineData("10,0,0", "33528 mm;60960 mm")]
+        [InlineData("0,10,0", "30480 mm;64008 mm")]
+        public void CalculateCoordinatesWritesTheSharedStartPoint(string start, string coordinates)
         {
-            string output = RunMenuItem(Walls.Replace("<Element id=\"1\"", "<ProjectPosition eastWest=\"100\" northSouth=\"200\" elevation=\"0\" angle=\"0\"/>\n  <Element id=\"1\"").Replace("0,0,0;10,0,0", "3,4,0;10,4,0"), "3", "Mark", "menuItemSharedByStartPoint");
-            Assert.True(output.Contains("changed 3 Mark: \"\" -> \"31394 mm;62179 mm\""), output);
+            string output = RunMenuItem(Walls.Replace("<Element id=\"1\"", "<ProjectPosition eastWest=\"100\" northSouth=\"200\" elevation=\"0\" angle=\"0\"/>\n  <Element id=\"1\"").Replace("0,0,0;10,0,0", start + ";10,4,0"), "3", "Mark", "menuItemSharedByStartPoint");
+            Assert.True(output.Contains("changed 3 Mark: \"\" -> \"" + coordinates + "\""), output);
         }
 
         [Fact]
