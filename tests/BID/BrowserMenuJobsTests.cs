@@ -136,9 +136,9 @@ namespace Tests.BID
         /// Offsets east-west 100 ft, north-south 200 ft; a start on an axis keeps them too.
         /// </summary>
         [Theory]
-        [InlineData("3,4,0", "31394 mm;62179 mm")]
-        [InlineData("10,0,0", "33528 mm;60960 mm")]
-        [InlineData("0,10,0", "30480 mm;64008 mm")]
+        [InlineData("3,4,0", "31394;62179")]
+        [InlineData("10,0,0", "33528;60960")]
+        [InlineData("0,10,0", "30480;64008")]
         public void CalculateCoordinatesWritesTheSharedStartPoint(string start, string coordinates)
         {
             string output = RunMenuItem(Walls.Replace("<Element id=\"1\"", "<ProjectPosition eastWest=\"100\" northSouth=\"200\" elevation=\"0\" angle=\"0\"/>\n  <Element id=\"1\"").Replace("0,0,0;10,0,0", start + ";10,4,0"), "3", "Mark", "menuItemSharedByStartPoint");
