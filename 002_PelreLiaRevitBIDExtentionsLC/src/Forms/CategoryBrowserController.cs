@@ -1208,10 +1208,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 							if (elementInsertInfo.Host.Location is LocationCurve)
 							{
 								insertPoint = (((LocationCurve)elementInsertInfo.Host.Location).Curve.Project(originalTempLinePoint1)).XYZPoint;
-								// The insertion point is lowered by 0.0032808398950131233 feet,
-								// which is exactly 1 mm. The keep-sizes path instead keeps the
-								// original Z of the midpoint.
-								insertPoint = new XYZ(insertPoint.X, insertPoint.Y, insertPoint.Z - 0.0032808398950131233);
+								// The insertion point keeps the curtain wall's height, lowered by
+								// 0.0032808398950131233 feet, which is exactly 1 mm.
+								insertPoint = new XYZ(insertPoint.X, insertPoint.Y, originalTempLinePoint1.Z - 0.0032808398950131233);
 							}
 						}
 					}

@@ -217,7 +217,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
                     MessageBoxUtilities.ShowMessage("messageSelectFamilyType", MessageBoxIcon.Information);
                     return;
                 }
-                _okCallBack(this, e);
+                try
+                {
+                    _okCallBack(this, e);
+                }
+                catch (Exception ex)
+                {
+                    // A failed replacement ends the dialog as Close does.
+                    MessageBoxUtilities.ShowMessage1(ex.Message);
+                    this.DialogResult = DialogResult.Cancel;
+                    this.Close();
+                    return;
+                }
             }
             exitCode = "OK";
             this.DialogResult = DialogResult.OK;

@@ -132,8 +132,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 			{
 				List<ar.DB.Category> categories = mCategories.selectedCategories;
 				_selectedCategories = new List<ar.DB.Category>();
-				// A successful selection empties the element list, so the caller starts from the
-				// chosen categories. It returns true even when no category was picked.
+				// A successful selection replaces the element list with the elements of the chosen
+				// categories. It returns true even when no category was picked.
 				elements = new List<arCM.ElementInfoCS>();
 				if (categories != null && categories.Count > 0)
 				{
@@ -141,6 +141,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 					{
 						try { _selectedCategories.Add(item); }
 						catch {}
+						arCM.DocumentManager.GetCategoryElementInfoCS(allDocuments, item, ref elements);
 					}
 					return true;
 				}
@@ -186,6 +187,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 			GC.Collect();
 			_allElementsTable = elementsToDataTable.BuildTable(elements, hiddenColumns, ref allParameters, ref commonParameters, _allDocuments, false, true, ref groupingParameters);
 			_allElementsTable.TableName = "Main";
+			// The grouping fields are offered as columns too, so that they can stay among the chosen ones.
+			foreach (string groupingField in new string[] { "Category", "Family", "Type" })
+				if (groupingParameters.ContainsKey(groupingField) && !allParameters.ContainsKey(groupingField))
+					allParameters.Add(groupingField, groupingParameters[groupingField]);
 			GC.Collect();
 
 			// These helper columns are added after the table is built. They are filled per row,

@@ -60,7 +60,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
                 elementBrowser.controler = controller;
             elementBrowser.bidBrowser.GenericButton1.Visible = ShowSelectCategories;
 
-            if (!elementBrowser.Init(_commandData, allDocuments, allElements, selectedElements))
+            bool filled = elementBrowser.Init(_commandData, allDocuments, allElements, selectedElements);
+            // The progress window the browser shows while it fills is hidden either way.
+            if (Ac.Gui.Forms.Progress.IsShown)
+                Ac.Gui.Forms.Progress.Hide();
+            if (!filled)
                 return DialogResult.Cancel;
 
             if (FormMultiConfigurationController != null)
