@@ -175,12 +175,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
                 MessageBoxUtilities.ShowMessage("messageSelectTypeOfActiveDocument", MessageBoxIcon.Information);
                 return;
             }
-            FamilySymbol fs = ElementInfoCS.GetElement(_document, (ElementId)item.Tag) as FamilySymbol;
-            if (fs == null)
+            ElementType type = ElementInfoCS.GetElement(_document, (ElementId)item.Tag) as ElementType;
+            if (type == null)
                 return;
             try
             {
-                uidoc.PromptForFamilyInstancePlacement(fs);
+                // A system type (wall, pipe, duct ...) is placed through the host's type placement.
+                if (type is FamilySymbol)
+                    uidoc.PromptForFamilyInstancePlacement((FamilySymbol)type);
+                else
+                    uidoc.PostRequestForElementTypePlacement(type);
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {

@@ -1799,8 +1799,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         }
 
         /// <summary>
-        /// Adds one item per child node, keyed by the child's TypeId. Each child's TypeId must name
-        /// an ElementType, because the element is cast to ElementType.
+        /// Adds one item per type under the category node, keyed by its TypeId: the child nodes, or
+        /// the types of a child family node.
         /// </summary>
         private void addCategoryImagesToListView(ElementId catId, TreeNode rootNode)
         {
@@ -1810,7 +1810,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             if (_document != null)
             {
                 List<ListViewItem> items = new List<ListViewItem>();
-                foreach (TreeNode childNode in rootNode.Nodes)
+                // A family's node lists its types.
+                foreach (TreeNode childNode in rootNode.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Count > 0 ? n.Nodes.Cast<TreeNode>() : new[] { n }))
                 {
                     TreeNodeTagInfo ni = (TreeNodeTagInfo)childNode.Tag;
 
