@@ -364,7 +364,7 @@ namespace Tests.BID
             Assert.Contains("\"Front - 3\"", output);
             Assert.Contains("\"Side - 3\"", output);
             Assert.Contains("\"Top - 3\"", output);
-            Assert.Contains("ViewSheet", output);
+            Assert.Contains("ViewSheet \"Blueprints\"", output);
         }
 
         // 5 ft³ of the structural layer weigh 50, 5 ft³ of insulation 5 (force units); the mass is written in tonnes,

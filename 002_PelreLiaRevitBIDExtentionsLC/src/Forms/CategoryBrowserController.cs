@@ -3630,9 +3630,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 						}
 						else
 						{
-							// When the assembly's size is locked, the window is resized to the
-							// assembly instead, through a full replacement.
-							this.replaceWindowByAssemblyDimension(assemblyFs.Id);
+							// When the assembly's size is locked, the window is resized to its
+							// assembly instead.
+							replaceWindowByAssemblyDimensionOne(assemblyFs.Id, windid, doc);
 						}
 					}
 				}

@@ -551,6 +551,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     // One sheet is made per element, using the chosen title block.
                     ViewSheet sheet = _document.Create.NewViewSheet(_titleBlock);
+                    sheet.Name = _sheetName;
                     XYZ titBlockOrigin = sheet.Origin;
 
                     // Sheet sizes are in feet. A 0.1 margin is taken from the top.
