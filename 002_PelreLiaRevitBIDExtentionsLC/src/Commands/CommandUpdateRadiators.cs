@@ -34,6 +34,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Commands
             radiatorParameters.InsertedRadiatorDataPersistenceData = InsertedRadiatorDataPersistence.Init(document, linkedDocumentInformation, true);
             ElementSet changedElements = new ElementSet();
             radiatorParameters.UpdateRadiators(ref changedElements, rooms.Count > 0 ? rooms : null);
+            // The update leaves its progress window up when it ends.
+            Ac.Gui.Forms.Progress.Hide();
             TransactionUtilities.Commit(transaction);
             return Result.Succeeded;
         }

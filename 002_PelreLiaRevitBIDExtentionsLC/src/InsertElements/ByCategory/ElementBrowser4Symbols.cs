@@ -96,7 +96,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
 
                 SymbolElements.Add(elementInfo);
                 if (_dataTable == null)
+                {
                     _dataTable = row.Table.Clone();
+                    // The grid shows each type's rule and hosting, grouped as the types' controller sets by default.
+                    _familySymbolController.Init("grouping_ie_SelectedParameters.xml", "ie_SelectedParameters.xml");
+                    bidBrowser.Init(commandData, _dataTable, new List<string> { FamilySymbolController.InsertRule_ParameterName, FamilySymbolController.HostType_ParameterName }, _familySymbolController);
+                }
                 DataRow newRow = _dataTable.NewRow();
                 foreach (DataColumn column in _dataTable.Columns)
                 {

@@ -768,7 +768,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 			// branch.
 			if (mepCurves == null || mepCurves.Count <= 0)
 			{
-				if (hangers == null || hangers.Count == 0) return Result.Cancelled;
+				if (hangers == null || hangers.Count == 0)
+				{
+					Ac.Gui.Forms.Progress.Hide();
+					return Result.Cancelled;
+				}
 				RotateRound(wall, null, hangers, pickedPoint);
 			}
 			foreach (MEPCurve mepCurve in mepCurves)
