@@ -55,8 +55,8 @@ namespace Tests.BID
         }
 
         // A two-circuit heating network: the boiler's supply (20) feeds through a tee (23) two radiators with
-        // balancing valves, 26 (drop 2 on each side) and 27 (drop 6 on each side), which return through a tee (31)
-        // to the boiler's return (30).
+        // balancing valves, 26 (drop 1 on the supply side, 3 on the return: 4 in all) and 27 (4 and 5: 9 in all),
+        // which return through a tee (31) to the boiler's return (30).
         private const string TwoCircuits = @"<Model title=""Balancing"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""Family"" name=""Heating"" category=""OST_MechanicalEquipment""/>
@@ -82,16 +82,16 @@ namespace Tests.BID
     <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
     <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
     <Parameter name=""Pressure Drop B"" storage=""Double"">0</Parameter>
-    <Connector origin=""3,0,0"" flow=""In"" pressureDrop=""2"" connectedTo=""23:1""/>
-    <Connector origin=""3,0,0"" flow=""Out"" pressureDrop=""2"" connectedTo=""31:1""/>
+    <Connector origin=""3,0,0"" flow=""In"" pressureDrop=""1"" connectedTo=""23:1""/>
+    <Connector origin=""3,0,0"" flow=""Out"" pressureDrop=""3"" connectedTo=""31:1""/>
   </Element>
   <Element id=""27"" class=""FamilyInstance"" name=""Radiator"" category=""OST_MechanicalEquipment"" type=""4"" level=""1"">
     <Location point=""3,2,0""/>
     <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
     <Parameter name=""Balanced"" storage=""Integer"">0</Parameter>
     <Parameter name=""Pressure Drop B"" storage=""Double"">0</Parameter>
-    <Connector origin=""3,2,0"" flow=""In"" pressureDrop=""6"" connectedTo=""23:2""/>
-    <Connector origin=""3,2,0"" flow=""Out"" pressureDrop=""6"" connectedTo=""31:2""/>
+    <Connector origin=""3,2,0"" flow=""In"" pressureDrop=""4"" connectedTo=""23:2""/>
+    <Connector origin=""3,2,0"" flow=""Out"" pressureDrop=""5"" connectedTo=""31:2""/>
   </Element>
   <Element id=""31"" class=""FamilyInstance"" name=""Tee"" category=""OST_PipeFitting"" type=""5"" level=""1"">
     <Location point=""4,0,0""/>
@@ -113,7 +113,9 @@ namespace Tests.BID
         public void BalancingGivesTheLighterCircuitTheDifference()
         {
             string output = BidHost.Run(TwoCircuits, "CommandBalanceSystem", 0, "--pick", "20", "--pick", "30");
-            Assert.Contains("changed 26 Pressure Drop B: \"0\" -> \"4\"", output);
+            // The valve makes up the whole circuit's difference, 9 - 4, and the return pass keeps it.
+            Assert.Contains("changed 26 Pressure Drop B: \"0\" -> \"5\"", output);
+            Assert.DoesNotContain("changed 26 Pressure Drop B: \"5\"", output);
             Assert.DoesNotContain("changed 27 Pressure Drop B", output);
         }
 
@@ -151,39 +153,39 @@ namespace Tests.BID
             Assert.Contains("<RuleName>Sprinkler clearance</RuleName>", System.IO.File.ReadAllText(saved));
         }
 
-        // A sprinkler branch: a valve (20) feeds a tee (21) with two heads (22, 23).
-        private const string SprinklerBranch = @"<Model title=""Sprinklers"" units=""METRIC"">
+        // A sprinkler network: a valve (20) feeds a tee (21) whose branches are a tee (22) with 18 heads (100-117)
+        // and a tee (23) with two (120, 121).
+        private static readonly string SprinklerBranch = @"<Model title=""Sprinklers"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""Family"" name=""Fire"" category=""OST_PipeFitting""/>
   <Element id=""3"" class=""FamilySymbol"" name=""Valve"" category=""OST_PipeAccessory"" family=""2""/>
   <Element id=""4"" class=""FamilySymbol"" name=""Tee"" category=""OST_PipeFitting"" family=""2""/>
-  <Element id=""5"" class=""FamilySymbol"" name=""Head"" category=""OST_Sprinklers"" family=""2""/>
-  <Element id=""20"" class=""FamilyInstance"" name=""Valve"" category=""OST_PipeAccessory"" type=""3"" level=""1"">
-    <Location point=""0,0,10""/>
-    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
-    <Connector origin=""0,0,10"" flow=""Out"" connectedTo=""21:0""/>
-  </Element>
-  <Element id=""21"" class=""FamilyInstance"" name=""Tee"" category=""OST_PipeFitting"" type=""4"" level=""1"">
-    <Location point=""5,0,10""/>
-    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
-    <Connector origin=""5,0,10"" flow=""In"" connectedTo=""20:0""/>
-    <Connector origin=""5,0,10"" flow=""Out"" connectedTo=""22:0""/>
-    <Connector origin=""5,0,10"" flow=""Out"" connectedTo=""23:0""/>
-  </Element>
-  <Element id=""22"" class=""FamilyInstance"" name=""Head"" category=""OST_Sprinklers"" type=""5"" level=""1"">
-    <Location point=""10,0,10""/>
-    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
-    <Connector origin=""10,0,10"" flow=""In"" connectedTo=""21:1""/>
-  </Element>
-  <Element id=""23"" class=""FamilyInstance"" name=""Head"" category=""OST_Sprinklers"" type=""5"" level=""1"">
-    <Location point=""5,5,10""/>
-    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Supply</Parameter>
-    <Connector origin=""5,5,10"" flow=""In"" connectedTo=""21:2""/>
-  </Element>
-</Model>";
+  <Element id=""5"" class=""FamilySymbol"" name=""Head"" category=""OST_Sprinklers"" family=""2""/>"
+            + Supply(20, "Valve", "OST_PipeAccessory", 3, "0,0,10", "<Connector origin=\"0,0,10\" flow=\"Out\" connectedTo=\"21:0\"/>")
+            + Supply(21, "Tee", "OST_PipeFitting", 4, "5,0,10", Connectors("5,0,10", "20:0", "22:0", "23:0"))
+            + Supply(22, "Tee", "OST_PipeFitting", 4, "10,0,10", Connectors("10,0,10", "21:1", Enumerable.Range(100, 18).Select(h => h + ":0").ToArray()))
+            + Supply(23, "Tee", "OST_PipeFitting", 4, "5,5,10", Connectors("5,5,10", "21:2", "120:0", "121:0"))
+            + string.Concat(Enumerable.Range(0, 18).Select(k => Supply(100 + k, "Head", "OST_Sprinklers", 5, (10 + k) + ",1,10", Connectors((10 + k) + ",1,10", "22:" + (k + 1)))))
+            + string.Concat(Enumerable.Range(0, 2).Select(k => Supply(120 + k, "Head", "OST_Sprinklers", 5, "5," + (6 + k) + ",10", Connectors("5," + (6 + k) + ",10", "23:" + (k + 1)))))
+            + "</Model>";
+
+        // An element of the supply system with its connectors.
+        private static string Supply(int id, string name, string category, int type, string point, string connectors)
+        {
+            return "<Element id=\"" + id + "\" class=\"FamilyInstance\" name=\"" + name + "\" category=\"" + category + "\" type=\"" + type + "\" level=\"1\">"
+                + "<Location point=\"" + point + "\"/><Parameter name=\"System Classification\" builtin=\"RBS_SYSTEM_CLASSIFICATION_PARAM\" storage=\"String\">Supply</Parameter>"
+                + connectors + "</Element>";
+        }
+
+        // A connector flowing in from the first element, then one flowing out to each of the others.
+        private static string Connectors(string point, string from, params string[] to)
+        {
+            return "<Connector origin=\"" + point + "\" flow=\"In\" connectedTo=\"" + from + "\"/>"
+                + string.Concat(to.Select(t => "<Connector origin=\"" + point + "\" flow=\"Out\" connectedTo=\"" + t + "\"/>"));
+        }
 
         [Fact]
-        public void SprinklerDesignPointsBindTheirParametersToPipeFittings()
+        public void SprinklerDesignPointsBindTheirParametersAndMarkTheFittingAtTheLimit()
         {
             Dialogs.WhenShown<Form>(form => form.Close());
             string saved = System.IO.Path.GetTempFileName();
@@ -193,6 +195,9 @@ namespace Tests.BID
             Assert.Contains("Result: Succeeded", output);
             foreach (string name in new[] { "NPF", "Range Connection Type", "Range Number", "Range Sprinklers Count", "Design Point" })
                 Assert.Contains("<Binding name=\"" + name + "\"", model);
+            // The design point goes on the fitting whose branch reaches the 18 heads of the limit.
+            Assert.Contains("changed 22 Design Point: \"0\" -> \"1\"", output);
+            Assert.DoesNotContain("changed 21 Design Point", output);
         }
 
         // A round duct along x at 8 ft with a hanger (30) on it facing +y, and a wall 1 ft thick along y = 6.

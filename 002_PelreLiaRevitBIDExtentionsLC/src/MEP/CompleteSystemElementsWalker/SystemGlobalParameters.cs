@@ -41,17 +41,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
         public static string ParameterName_RangeNumber = "Range Number";
 
         /// <summary>
-        /// Returns true only when the element has a writable integer parameter under the localized
-        /// design point name and the value was set; otherwise false.
+        /// Returns true only when the element has a writable integer (or Yes/No) parameter under the
+        /// localized design point name and the value was set; otherwise false.
         /// </summary>
         public static bool SetDesignParameterForElement(Element e, int value)
         {
             try
             {
                 Parameter param_DesignPoint = e.get_Parameter(SystemGlobalParameters.DesignPoint_ParameterName);
-                // The integer type check keeps Set(int) from being called on a parameter of
-                // another storage kind.
-                if (param_DesignPoint != null && param_DesignPoint.Definition.ParameterType == ParameterType.Integer && !param_DesignPoint.IsReadOnly)
+                // The storage check keeps Set(int) from being called on a parameter of another
+                // storage kind.
+                if (param_DesignPoint != null && param_DesignPoint.StorageType == StorageType.Integer && !param_DesignPoint.IsReadOnly)
                 {
                     param_DesignPoint.Set(value);
                     return true;

@@ -200,12 +200,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             // A leaf is only reached by passing through balanced nodes. From there the walk
             // crosses into the other tree's leaf with the same element Id and climbs its Parent
             // chain. That Id must be a key of the opposite leaf dictionary, or the indexer throws.
+            // The crossed leaf is the same element on the other side: it adds its drop there, but
+            // not its valve, which is set here or was counted on the way down.
             if( direction.WalkDirection == TreeWalkDirection.Direction.Supply)
                 leaf = leavesReturn[leaf.Id];
             else
                 leaf = leavesSupply[leaf.Id];
 
-            totalDrop = totalDrop + leaf.TotalLineDrop;
+            totalDrop = totalDrop + leaf.TotalLineDrop + leaf.PressureDrop;
 
             leaf = leaf.Parent;
 
