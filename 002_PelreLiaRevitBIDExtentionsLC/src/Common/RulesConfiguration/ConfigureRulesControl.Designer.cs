@@ -44,7 +44,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
             this.dgData.TabIndex = 0;
             this.dgData.SelectionChanged += new System.EventHandler(this.dgData_SelectionChanged);
             this.dgData.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgData_CellValueChanged);
-            this.dgData.RowsAdded += new System.Windows.Forms.DataGridViewRowsAddedEventHandler(this.dgData_RowsAdded);
+            this.dgData.UserAddedRow += new System.Windows.Forms.DataGridViewRowEventHandler(this.dgData_UserAddedRow);
+            this.dgData.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(this.dgData_CellFormatting);
             this.dgData.CurrentCellDirtyStateChanged += new System.EventHandler(this.dgData_CurrentCellDirtyStateChanged);
             // 
             // ruleParameterSetControlMain

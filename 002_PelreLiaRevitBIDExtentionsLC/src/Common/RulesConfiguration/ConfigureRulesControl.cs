@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Windows.Forms;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
@@ -27,6 +28,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
 
         private void dgData_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
+            // Mono's combo box cell keeps the chosen item's text (at first the text of an item
+            // before its names are set): the cell keeps the item's id instead, as .NET's does.
+            DataGridViewComboBoxCell cell = e.RowIndex >= 0 ? dgData[e.ColumnIndex, e.RowIndex] as DataGridViewComboBoxCell : null;
+            if (cell != null && cell.Value is string)
+            {
+                ComboBox editor = dgData.EditingControl as ComboBox;
+                DataRowView item = FindItem(cell, cell.DisplayMember, cell.Value) ?? (editor != null ? editor.SelectedItem as DataRowView : null);
+                cell.Value = item != null ? item[cell.ValueMember] : null;
+                return;
+            }
+
             if (Controller != null && e.RowIndex >= 0)
             {
                 Controller.CellValueChanged(sender, e);
@@ -34,13 +46,42 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
         }
 
         /// <summary>
-        /// A row the user starts in the grid gets the controller's defaults (key, parameter set).
+        /// A combo box cell shows the name of the id it holds (Mono's shows the id itself).
         /// </summary>
-        private void dgData_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
+        private void dgData_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
-            if (Controller != null && dgData.CurrentCell != null)
+            DataGridViewComboBoxCell cell = e.RowIndex >= 0 ? dgData[e.ColumnIndex, e.RowIndex] as DataGridViewComboBoxCell : null;
+            DataRowView item = cell != null ? FindItem(cell, cell.ValueMember, e.Value) : null;
+            if (item != null)
             {
-                Controller.RowsAdded(sender, e);
+                e.Value = item[cell.DisplayMember];
+                e.FormattingApplied = true;
+            }
+        }
+
+        private static DataRowView FindItem(DataGridViewComboBoxCell cell, string member, object value)
+        {
+            DataView items = cell.DataSource as DataView;
+            if (items != null && value != null && !string.IsNullOrEmpty(member))
+            {
+                foreach (DataRowView item in items)
+                {
+                    if (item[member].Equals(value))
+                        return item;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A row the user starts in the grid gets the controller's defaults (key, parameter set).
+        /// The event's row is the new row below it.
+        /// </summary>
+        private void dgData_UserAddedRow(object sender, DataGridViewRowEventArgs e)
+        {
+            if (Controller != null && e.Row.Index > 0)
+            {
+                Controller.RowsAdded(sender, new DataGridViewRowsAddedEventArgs(e.Row.Index, 1));
             }
         }
 

@@ -452,10 +452,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
 
                 if (dgv != null)
                 {
-                    // A new row is set up through the current cell's row. It gets a fresh key,
-                    // starts inactive, and gets an empty parameter set, so later handlers can cast
-                    // the parameter cell without a null check on its list.
-                    DataGridViewRow row = dgv.CurrentCell.OwningRow;
+                    // The row the user started, above the new row this event adds, gets a fresh
+                    // key, starts inactive, and gets an empty parameter set, so later handlers can
+                    // cast the parameter cell without a null check on its list.
+                    DataGridViewRow row = dgv.Rows[e.RowIndex - 1];
                     DataGridViewCell cell = row.Cells[InterferenceCheckConstants.Guid_FieldName];
 
                     Guid guid = Guid.NewGuid();
