@@ -152,10 +152,10 @@ namespace Autodesk.Revit.DB
         /// <summary>The given parameters an element lists (a door's or window's unnamed size answers its id only).</summary>
         private static readonly BuiltInParameter[] GivenIds =
         {
-            BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.CURVE_ELEM_LENGTH, BuiltInParameter.WALL_USER_HEIGHT_PARAM,
-            BuiltInParameter.WALL_BASE_OFFSET, BuiltInParameter.WALL_ATTR_WIDTH_PARAM,
-            BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM, BuiltInParameter.ROOM_PHASE, BuiltInParameter.ROOM_PHASE_ID,
-            BuiltInParameter.FAMILY_HOSTING_BEHAVIOR
+            BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.SYMBOL_NAME_PARAM, BuiltInParameter.CURVE_ELEM_LENGTH,
+            BuiltInParameter.WALL_HEIGHT_TYPE, BuiltInParameter.WALL_USER_HEIGHT_PARAM, BuiltInParameter.WALL_BASE_OFFSET,
+            BuiltInParameter.WALL_ATTR_WIDTH_PARAM, BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM, BuiltInParameter.ROOM_PHASE,
+            BuiltInParameter.ROOM_PHASE_ID, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR
         };
 
         private IEnumerable<Parameter> Given()
@@ -165,10 +165,12 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// The parameter of that id the host gives an element of this kind that stores none, else null: an empty Mark on
-        /// instances and host objects here, kinds add theirs. Computed ones are read-only; a set value is kept.
+        /// instances and host objects and a type's name here, kinds add theirs. Computed ones are read-only; a set value is kept.
         /// </summary>
         internal virtual Parameter GivenParameter(BuiltInParameter bip)
         {
+            if (bip == BuiltInParameter.SYMBOL_NAME_PARAM && this is ElementType)
+                return Given("Type Name", bip, StorageType.String, Name, true);
             return bip == BuiltInParameter.ALL_MODEL_MARK && (this is FamilyInstance || this is HostObject) ? Given("Mark", bip, StorageType.String, "", false) : null;
         }
 

@@ -26,7 +26,14 @@ namespace Autodesk.Revit.DB
 
         public StorageType StorageType { get; private set; }
 
-        public bool IsReadOnly { get; internal set; }
+        private bool _readOnly;
+
+        /// <summary>Read-only as the model file or the host says; an instance's host id is always read-only.</summary>
+        public bool IsReadOnly
+        {
+            get { return _readOnly || BuiltIn == BuiltInParameter.HOST_ID_PARAM; }
+            internal set { _readOnly = value; }
+        }
 
         public bool HasValue { get; private set; }
 

@@ -107,20 +107,26 @@ namespace Autodesk.Revit.DB
             set { ChangeTypeId(value.Id); }
         }
 
-        /// <summary>The wall's length, which the host gives from its location curve, and its height and base offset (10 ft and 0 unless set).</summary>
+        /// <summary>
+        /// The wall's length, which the host gives from its location curve, and its top constraint, height and base offset
+        /// (unconnected, 10 ft and 0 unless set).
+        /// </summary>
         internal override Parameter GivenParameter(BuiltInParameter bip)
         {
             LocationCurve lc = Location as LocationCurve;
-            if (bip == BuiltInParameter.CURVE_ELEM_LENGTH && lc != null && lc.Curve != null)
+            switch (bip)
             {
-                return Given("Length", bip, StorageType.Double, lc.Curve.Length, true);
+                case BuiltInParameter.CURVE_ELEM_LENGTH:
+                    return lc == null || lc.Curve == null ? null : Given("Length", bip, StorageType.Double, lc.Curve.Length, true);
+                case BuiltInParameter.WALL_HEIGHT_TYPE:
+                    return Given("Top Constraint", bip, StorageType.ElementId, ElementId.InvalidElementId, false);
+                case BuiltInParameter.WALL_USER_HEIGHT_PARAM:
+                    return Given("Unconnected Height", bip, StorageType.Double, 10.0, false);
+                case BuiltInParameter.WALL_BASE_OFFSET:
+                    return Given("Base Offset", bip, StorageType.Double, 0.0, false);
+                default:
+                    return base.GivenParameter(bip);
             }
-            if (bip == BuiltInParameter.WALL_USER_HEIGHT_PARAM || bip == BuiltInParameter.WALL_BASE_OFFSET)
-            {
-                bool height = bip == BuiltInParameter.WALL_USER_HEIGHT_PARAM;
-                return Given(height ? "Unconnected Height" : "Base Offset", bip, StorageType.Double, height ? 10.0 : 0.0, false);
-            }
-            return base.GivenParameter(bip);
         }
 
         /// <summary>Width of the wall: that of its type.</summary>
