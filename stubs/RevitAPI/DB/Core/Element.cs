@@ -154,7 +154,7 @@ namespace Autodesk.Revit.DB
         {
             BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.SYMBOL_NAME_PARAM, BuiltInParameter.CURVE_ELEM_LENGTH,
             BuiltInParameter.WALL_HEIGHT_TYPE, BuiltInParameter.WALL_USER_HEIGHT_PARAM, BuiltInParameter.WALL_BASE_OFFSET,
-            BuiltInParameter.WALL_ATTR_WIDTH_PARAM, BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM, BuiltInParameter.ROOM_PHASE,
+            BuiltInParameter.WALL_ATTR_WIDTH_PARAM, BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM, BuiltInParameter.ROOM_NUMBER, BuiltInParameter.ROOM_PHASE,
             BuiltInParameter.ROOM_PHASE_ID, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR
         };
 

@@ -213,6 +213,7 @@ namespace Autodesk.Revit.DB
             {
                 if (FilterGeometry.SamplePoints(s).Any(p => _solid.Contains(p))) return true;
                 if (FilterGeometry.SamplePoints(_solid).Any(p => s.Contains(p))) return true;
+                if (FilterGeometry.EdgesCross(s, _solid) || FilterGeometry.EdgesCross(_solid, s)) return true;
             }
             return false;
         }
@@ -247,6 +248,24 @@ namespace Autodesk.Revit.DB
                 if (nested != null)
                     foreach (Solid s in SolidsOf(nested)) yield return s;
             }
+        }
+
+        /// <summary>True when an edge of a passes through a face of b (as a pipe through a clearance whose corners all lie outside it); an edge ending on a face doesn't count.</summary>
+        internal static bool EdgesCross(Solid a, Solid b)
+        {
+            foreach (Edge edge in a.Edges)
+            {
+                Curve curve = edge.AsCurve();
+                XYZ start = curve.GetEndPoint(0), end = curve.GetEndPoint(1);
+                foreach (Face face in b.Faces)
+                {
+                    IntersectionResultArray results;
+                    if (face.Intersect(curve, out results) == SetComparisonResult.Overlap
+                        && results.Cast<IntersectionResult>().Any(r => !r.XYZPoint.IsAlmostEqualTo(start, 1e-6) && !r.XYZPoint.IsAlmostEqualTo(end, 1e-6)))
+                        return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>The solid's vertices, edge midpoints and centroid, nudged a hair inwards so that touching faces don't count.</summary>

@@ -89,9 +89,16 @@ namespace Autodesk.Revit.DB
             set { AddParameter("Number", BuiltInParameter.ROOM_NUMBER, StorageType.String, value); }
         }
 
-        /// <summary>The host gives a room or space its phase (Phase and Phase Id): the one the model file names, else the last phase.</summary>
+        /// <summary>
+        /// The host gives a room or space its number (empty unless set) and its phase (Phase and Phase Id): the one the
+        /// model file names, else the last phase.
+        /// </summary>
         internal override Parameter GivenParameter(BuiltInParameter bip)
         {
+            if (bip == BuiltInParameter.ROOM_NUMBER)
+            {
+                return Given("Number", bip, StorageType.String, "", false);
+            }
             if (bip != BuiltInParameter.ROOM_PHASE && bip != BuiltInParameter.ROOM_PHASE_ID || Document == null)
             {
                 return base.GivenParameter(bip);
