@@ -145,6 +145,9 @@ namespace RevitHost
 
             // The model, its selection and the picks to come.
             Document document = options.Model != null ? application.OpenDocumentFile(options.Model) : application.NewProjectDocument(null);
+            // Revit opens the model's links with it, as documents of the session.
+            foreach (Document link in document.LinkedDocuments)
+                application.AddDocument(link);
             UIApplication uiApplication = new UIApplication(application);
             uiApplication.SetActiveDocument(document);
             if (options.Select != null)
@@ -170,6 +173,8 @@ namespace RevitHost
                 output.WriteLine("Saved: " + options.Save);
             }
             application.CloseDocument(document);
+            foreach (Document link in document.LinkedDocuments)
+                application.CloseDocument(link);
 
             foreach (KeyValuePair<AddIn, IExternalApplication> pair in started)
             {

@@ -12,6 +12,8 @@
 //   <Element id="7" class="FamilyInstance" ...><Location point="1,2,0" rotation="0"/></Element>
 //   <Schema guid="..." name="Notes"><Field name="Text" type="String"/></Schema>   (extensible storage, see StorageXml)
 //   <Element id="1" class="ProjectInfo" ...><Entity schema="guid"><Field name="Text">note</Field></Entity></Element>
+//   <Element id="8" class="RevitLinkType" name="Arch" category="OST_RvtLinks" path="arch.xml"/>   (a linked model, see Links.cs)
+//   <Element id="9" class="RevitLinkInstance" name="Arch" category="OST_RvtLinks" type="8"><Location point="0,0,0" rotation="0"/></Element>
 // </Model>
 //
 // Lengths are in feet and angles in radians (the host's internal units). `class` is the kind's name inside
@@ -32,6 +34,9 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>The extensible-storage schemas the model holds (declared in its file or of entities set on its elements).</summary>
         internal readonly System.Collections.Generic.HashSet<Guid> StoredSchemas = new System.Collections.Generic.HashSet<Guid>();
+
+        /// <summary>The documents of the model's links (read-only: they are never saved from here).</summary>
+        internal readonly System.Collections.Generic.List<Document> LinkedDocuments = new System.Collections.Generic.List<Document>();
 
         /// <summary>Reads a model file.</summary>
         public static Document Open(string path)
@@ -68,6 +73,8 @@ namespace Autodesk.Revit.DB
             doc._nextId = 1;
             foreach (XElement x in root.Elements("Element")) doc.ReadElement(x);
             doc.EnsureProjectInfo();
+            foreach (RevitLinkType link in doc.AllElements.OfType<RevitLinkType>().Where(t => t.Path != null))
+                doc.LinkedDocuments.Add(Open(Path.Combine(Path.GetDirectoryName(doc.PathName), link.Path)));
             return doc;
         }
 
