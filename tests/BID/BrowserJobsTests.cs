@@ -148,6 +148,27 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void ModelessBrowserShowsTheElementsSelectedInTheModel()
+        {
+            string marks = null;
+            RunBrowser(Walls, "CommandElementBrowserModeless", "3,4", form =>
+            {
+                DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                grid.CurrentCell = grid.Rows[0].Cells["Mark"];
+                ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                menu.Show(grid, 1, 1);
+                ToolStripItem item = menu.Items["menuItemFilterSelectedElemnts"];
+                Assert.True(item.Available);
+                menu.Close();
+                // The user selects wall 4 in the model, then asks the browser for the selection.
+                form.elementBrowser.commandData.Application.ActiveUIDocument.Selection.SetElementIds(new[] { new Autodesk.Revit.DB.ElementId(4) });
+                item.PerformClick();
+                marks = string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Mark"].Value));
+            });
+            Assert.Equal("W2", marks);
+        }
+
+        [Fact]
         public void ModelessBrowserWritesAnEditedValueToTheModel()
         {
             string output = RunBrowser(Walls, "CommandElementBrowserModeless", "3,4", form => SetCell(form, 1, "Mark", "X8"));
