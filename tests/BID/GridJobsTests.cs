@@ -57,11 +57,70 @@ namespace Tests.BID
                 string output = BidHost.Run(Walls, "CommandElementBrowser", 0, "--select", "3");
                 if (error != null) throw new Exception(output, error);
                 string html = File.ReadAllText(report);
-                Assert.True(html.Contains("K1") && html.Contains("W1"), html);
+                // The row is one element priced by count: 1 at 10 a unit.
+                Assert.True(html.Contains("K1") && html.Contains("W1") && html.Contains("<th align=\"right\">10</th>"), html);
             }
             finally
             {
                 Directory.Delete(jobs, true);
+            }
+        }
+
+        [Fact]
+        public void FormulaCalculatorStoresTheInputsAndWritesTheResult()
+        {
+            // The library's formula list: Result = A * 2, A typed in by the user and kept in the element's Result Formula.
+            string library = Path.Combine(Path.GetDirectoryName(typeof(BidBrowserModify2).Assembly.Location), "Libraries");
+            string file = Path.Combine(library, "FormulaCalculator.xml");
+            string shipped = File.Exists(file) ? File.ReadAllText(file) : null;
+            Directory.CreateDirectory(library);
+            File.WriteAllText(file, @"<FormulaCalculator><FormulaDataList><FormulaData>
+  <ParameterName>Result</ParameterName><FormulaDataParameterName>Result Formula</FormulaDataParameterName><Formula>A*2</Formula>
+  <NormativeData><NormativeDataItems><NormativeDataItem><Name>A</Name><Source>Constant</Source><CalculationUnit>-</CalculationUnit></NormativeDataItem></NormativeDataItems></NormativeData>
+</FormulaData></FormulaDataList></FormulaCalculator>");
+            string model = Walls.Replace("<Parameter name=\"Mark\"", "<Parameter name=\"Result\" storage=\"Double\">0</Parameter>\n    <Parameter name=\"Result Formula\" storage=\"String\"/>\n    <Parameter name=\"Mark\"");
+            Exception error = null;
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                try
+                {
+                    DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                    // The result column is not among the default columns: it is added to the grid.
+                    grid.Columns.Add("Result", "Result");
+                    grid.CurrentCell = grid.Rows[0].Cells["Result"];
+                    ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                    foreach (string name in new[] { "miFormulaCalculatorSetNormatives", "miFormulaCalculatorCalculate" })
+                    {
+                        // A right-click on the grid names it the menu's source (Mono does it so), which
+                        // the formula items read; Show alone does not.
+                        typeof(ContextMenuStrip).GetMethod("SetSourceControl", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.Invoke(menu, new object[] { grid });
+                        menu.Show(grid, 1, 1);
+                        ToolStripItem item = menu.Items[name];
+                        Assert.True(item.Available && item.Text != name, name);
+                        Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Common.Forms.FormShowData>(inputs =>
+                        {
+                            inputs.dataGrid.Rows[0].Cells["Value"].Value = 21.0;
+                            inputs.buttonOK.PerformClick();
+                        });
+                        item.PerformClick();
+                        menu.Close();
+                    }
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                form.buttonOK.PerformClick();
+            });
+            try
+            {
+                string output = BidHost.Run(model, "CommandElementBrowser", 0, "--select", "3");
+                if (error != null) throw new Exception(output, error);
+                Assert.True(output.Contains("changed 3 Result: \"0\" -> \"42\""), output);
+            }
+            finally
+            {
+                if (shipped != null) File.WriteAllText(file, shipped); else File.Delete(file);
             }
         }
 
