@@ -59,7 +59,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             Text = caption;
             ruleParameterSetControl._showText = showText;
             dgData = ruleParameterSetControl.dataGrid;
-            dgData.CellClick += dgData_CellClick;
+            ruleParameterSetControl.ExternalCellClick += dgData_CellClick;
             ruleParameterSetControl.ExternalCellValidating += dgData_CellValidating;
             buttonAdjustView.Visible = vgManager != null;
             buttonPickElement.Visible = vgManager != null;

@@ -22,6 +22,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
         }
 
         public DataGridViewCellValidatingEventHandler ExternalCellValidating;
+        public DataGridViewCellEventHandler ExternalCellClick;
         public EventHandler ExternalGroupImageDoubleClick;
         public EventHandler ExternalVisualizationDoubleClick;
 
@@ -224,7 +225,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             try
             {
                 FormsUtilities.DataGridViewComboBox_CellClick(sender, e);
-                
+                // A host that handles the click itself opens its own dialog instead.
+                if (ExternalCellClick != null)
+                {
+                    ExternalCellClick(sender, e);
+                    return;
+                }
+
                 // Each row carries its RuleParameter object in the hidden "RuleParameter" column.
                 RuleParameter parameter = dataGrid.CurrentCell.OwningRow.Cells["RuleParameter"].Value as RuleParameter;
                 if (parameter != null && parameter.DataSource != null &&
