@@ -33,6 +33,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
             List<ElementFilterInfo> availableDocumentsDataList = new List<ElementFilterInfo>() { currentDocFilter };
 
             FormElementFiltering formElems = new FormElementFiltering(commandData.Application, null, availableDocumentsDataList, documentsGroupList, true, FormElementFiltering.ElementInfoTypeEnum.FromExtentions);
+            formElems.CommandData = commandData;
             dataFilePath = ApplicationData.GetFileName(GlobalConstants.File_FilterFile, false);
             // Any failure while loading saved settings is swallowed and handled as if no filter
             // was stored.

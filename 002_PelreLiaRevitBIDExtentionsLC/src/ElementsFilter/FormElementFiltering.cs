@@ -12,8 +12,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
 {
     /// <summary>
     /// Element filter dialog: lists the elements of the active document by the chosen fields and
-    /// shows those matching any of the filters. A filter is made from a selected row (the row's
-    /// values of all fields). On OK the selected rows, or all shown rows when none is selected,
+    /// shows those matching any of the filters; an element spanning several levels has a row per
+    /// level section. A filter is made from a selected row (the row's values of all fields and its
+    /// level section). On OK the selected rows, or all shown rows when none is selected,
     /// are the result, and the settings are saved to the file they were loaded from.
     /// </summary>
     public partial class FormElementFiltering : System.Windows.Forms.Form
@@ -33,6 +34,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
         }
 
         private const string ElementInfoColumn = "ElementInfo";
+        private const string ElementObjectColumn = "ElementObject";
+        private const string LevelSectionColumn = "LevelSection";
 
         private readonly UIApplication _application;
         private readonly IList<Element> _elements;
@@ -45,6 +48,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
         private DataTable _table;
 
         public List<ElementInfoCS> SelectedElementsInfo = new List<ElementInfoCS>();
+
+        /// <summary>
+        /// The command's data, for the level sections of the rows.
+        /// </summary>
+        public ExternalCommandData CommandData;
 
         /// <summary>
         /// elements: the elements to list, or null for all elements of the active document.
@@ -114,25 +122,40 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
         {
             _table = new DataTable();
             _table.Columns.Add(ElementInfoColumn, typeof(object));
+            _table.Columns.Add(ElementObjectColumn, typeof(object));
             List<string> fields = FieldNames();
             foreach (string field in fields)
                 _table.Columns.Add(field, typeof(string));
-            foreach (Element element in GetElements())
-            {
-                var info = new ElementInfoCS(element, true);
-                DataRow row = _table.NewRow();
-                row[ElementInfoColumn] = info;
-                foreach (string field in fields)
-                {
-                    string value = ElementFilter.GetValue(info, field);
-                    row[field] = string.IsNullOrEmpty(value) ? (object)DBNull.Value : value;
-                }
-                _table.Rows.Add(row);
-            }
+            if (!_table.Columns.Contains(LevelSectionColumn))
+                _table.Columns.Add(LevelSectionColumn, typeof(string));
+            // The elements on a level come first: each gets one row per level section it spans.
+            List<Element> elements = GetElements().ToList();
+            List<Element> onLevels = elements.Where(e => e.Level != null && e.get_BoundingBox(null) != null).ToList();
+            foreach (Element element in onLevels)
+                AddRow(element, fields);
+            if (CommandData != null)
+                LevelSectionRowAddition.LevelSectionRowAddition.AddLevelSelectionRows(ref _table, CommandData);
+            foreach (Element element in elements.Except(onLevels))
+                AddRow(element, fields);
             dataGridViewElements.DataSource = _table.DefaultView;
-            if (dataGridViewElements.Columns.Contains(ElementInfoColumn))
-                dataGridViewElements.Columns[ElementInfoColumn].Visible = false;
+            foreach (string column in new[] { ElementInfoColumn, ElementObjectColumn })
+                if (dataGridViewElements.Columns.Contains(column))
+                    dataGridViewElements.Columns[column].Visible = false;
             ApplyFilters();
+        }
+
+        private void AddRow(Element element, List<string> fields)
+        {
+            var info = new ElementInfoCS(element, true);
+            DataRow row = _table.NewRow();
+            row[ElementInfoColumn] = info;
+            row[ElementObjectColumn] = element;
+            foreach (string field in fields)
+            {
+                string value = ElementFilter.GetValue(info, field);
+                row[field] = string.IsNullOrEmpty(value) ? (object)DBNull.Value : value;
+            }
+            _table.Rows.Add(row);
         }
 
         private void ApplyFilters()
@@ -172,12 +195,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
         private void buttonAddFilter_Click(object sender, EventArgs e)
         {
             List<string> fields = FieldNames();
-            var selected = RowsInfo(dataGridViewElements.SelectedRows.Cast<DataGridViewRow>()).ToList();
+            var selected = dataGridViewElements.SelectedRows.Cast<DataGridViewRow>().ToList();
             if (selected.Count == 0 && dataGridViewElements.CurrentRow != null)
-                selected = RowsInfo(new[] { dataGridViewElements.CurrentRow }).ToList();
-            foreach (ElementInfoCS info in selected)
+                selected = new List<DataGridViewRow> { dataGridViewElements.CurrentRow };
+            foreach (DataGridViewRow selectedRow in selected)
             {
-                ElementFilterInfo filter = ElementFilter.GetElementFilterFromElementInfo(info, fields);
+                var view = selectedRow.DataBoundItem as DataRowView;
+                if (view == null || !(view[ElementInfoColumn] is ElementInfoCS))
+                    continue;
+                ElementFilterInfo filter = ElementFilter.GetElementFilterFromElementInfo((ElementInfoCS)view[ElementInfoColumn], fields);
+                // The level section is the row's own.
+                filter.LevelSection = view[LevelSectionColumn] as string;
                 if (!_settings.FilterSettings.dataFilters.Contains(filter))
                     _settings.FilterSettings.dataFilters.Add(filter);
             }
