@@ -201,17 +201,33 @@ namespace Tests.BID
 </Model>";
 
         [Fact]
-        public void AnalyseQuantitiesGroupsTheCategoryByType()
+        public void AnalyseQuantitiesGroupsTheChosenCategoryByTypeWithTotals()
         {
             string rows = null;
+            // Without a selection the walls are chosen in the category dialog.
+            Dialogs.WhenShown<FormShowData>(form =>
+            {
+                foreach (DataGridViewRow row in form.dataGrid.Rows)
+                    row.Cells["Selection"].Value = (string)row.Cells["Category"].Value == "Walls";
+                form.buttonOK.PerformClick();
+            });
+            // The columns: the type and the quantity, totalled per group.
+            Dialogs.WhenShown<SelectElementsForm4Agregation>(form =>
+            {
+                foreach (DataGridViewRow row in form.dgAvailable.Rows)
+                    row.Selected = (string)row.Cells["Name"].Value == "Type" || (string)row.Cells["Name"].Value == "res_Quantity";
+                ((Button)form.Controls.Find("buttonAdd", true)[0]).PerformClick();
+                ((Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+            });
             Dialogs.WhenShown<FormAnalyseQuantities1>(form =>
             {
+                form.elementBrowser.bidBrowser.GenericButton.PerformClick();
                 DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
-                rows = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Category"].Value + " " + r.Cells["Type"].Value).OrderBy(r => r));
-                form.AcceptButton.PerformClick();
+                rows = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Type"].Value + " " + r.Cells["res_Quantity"].Value).OrderBy(r => r));
+                form.CancelButton.PerformClick();
             });
-            BidHost.Run(ThreeWalls, "CommandAnalyseQuantities", 0, "--select", "4");
-            Assert.Equal("Walls Thick;Walls Thin", rows);
+            BidHost.Run(ThreeWalls, "CommandAnalyseQuantities", 0);
+            Assert.Equal("Thick 1;Thin 2", rows);
         }
 
         [Fact]
@@ -364,7 +380,8 @@ namespace Tests.BID
             Assert.Contains("\"Front - 3\"", output);
             Assert.Contains("\"Side - 3\"", output);
             Assert.Contains("\"Top - 3\"", output);
-            Assert.Contains("ViewSheet \"Blueprints\"", output);
+            Assert.Contains("ViewSheet", output);
+            Assert.Contains("Name: \"Sheet 1\" -> \"Blueprints\"", output);
         }
 
         // 5 ft³ of the structural layer weigh 50, 5 ft³ of insulation 5 (force units); the mass is written in tonnes,
