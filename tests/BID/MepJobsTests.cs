@@ -122,35 +122,77 @@ namespace Tests.BID
         private const string Empty = @"<Model title=""Rules"" units=""METRIC""/>";
 
         [Fact]
-        public void InterferenceRulesAreSavedOnOK()
+        public void InterferenceRulesTypedInTheGridAreSavedWithTheirParameters()
         {
             string saved = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "BID Extensions", "Revit 2016\\_InterferenceCheck_RuleParameterConfiguration.xml");
             System.IO.File.Delete(saved);
+            string shown = null;
             Dialogs.WhenShown<Form>(form =>
             {
                 DataGridView grid = form.Controls.Find("dgData", true).OfType<DataGridView>().First();
                 // As a user types a rule into the new row: a name, the category and the related one,
-                // a point-based insert with a prism around it, active.
-                grid.CurrentCell = grid.Rows[0].Cells["RuleName"];
+                // a point-based insert with a cylinder around it, active.
+                Type(grid, grid.Rows[0].Cells["RuleName"], "Sprinkler clearance");
+                Choose(grid, "RelatedCategory", "Sprinklers");
+                Choose(grid, "InsertFamilyType", "Point Based");
+                Choose(grid, "RelatedCategory1", "-- All Categories");
+                Choose(grid, "Shape", "Cilinder");
+                Click(grid, grid.Rows[0].Cells["Active"]);
                 grid.BeginEdit(true);
-                grid.EditingControl.Text = "Sprinkler clearance";
+                ((IDataGridViewEditingCell)grid.CurrentCell).EditingCellFormattedValue = true;
                 grid.NotifyCurrentCellDirty(true);
-                grid.EndEdit();
-                DataGridViewRow row = grid.Rows[0];
-                // Mono's grid moves the current cell to the next new row before RowsAdded, so the row's
-                // key and parameter set are given here as the controller gives them on .NET.
-                row.Cells["Guid"].Value = System.Guid.NewGuid().ToString();
-                row.Cells["RuleParameterSet"].Value = new RuleParameterSet { RuleParameters = new System.Collections.Generic.List<RuleParameter>() };
-                row.Cells["RelatedCategory"].Value = (int)Autodesk.Revit.DB.BuiltInCategory.OST_Sprinklers;
-                row.Cells["InsertFamilyType"].Value = 0;
-                row.Cells["RelatedCategory1"].Value = 0;
-                row.Cells["Shape"].Value = 1;
-                row.Cells["Active"].Value = true;
+                // The cylinder's radius and height, in the panel of the selected rule.
+                Click(grid, grid.Rows[0].Cells["RuleName"]);
+                DataGridView parameters = form.Controls.Find("dataGrid", true).OfType<DataGridView>().First();
+                foreach (int row in new[] { 0, 1, 0 })
+                    Type(parameters, parameters.Rows[row].Cells["Value"], "1000");
+                shown = string.Join("|", grid.Rows[0].Cells.Cast<DataGridViewCell>().Where(c => c.Visible).Select(c => c.FormattedValue));
                 form.AcceptButton.PerformClick();
             });
             string output = BidHost.Run(Empty, "CommandInterferenceRules", 0);
             Assert.Contains("Result: Succeeded", output);
-            Assert.Contains("<RuleName>Sprinkler clearance</RuleName>", System.IO.File.ReadAllText(saved));
+            Assert.Equal("Sprinkler clearance|Sprinklers|Point Based|-- All Categories|Cilinder|True", shown);
+            string rules = System.IO.File.ReadAllText(saved);
+            Assert.Contains("<RuleName>Sprinkler clearance</RuleName>", rules);
+            Assert.Contains("<Shape>2</Shape>", rules);
+            Assert.Contains("Radius&lt;/Name&gt;", rules);
+            Assert.Equal(2, Regex.Matches(rules, "ValueDouble&gt;3.28").Count);
+        }
+
+        // Makes the cell current as a user's click does; Mono's grid may keep the cell it has at the
+        // first click after an edit.
+        private static void Click(DataGridView grid, DataGridViewCell cell)
+        {
+            for (int i = 0; i < 2 && grid.CurrentCell != cell; i++)
+                grid.CurrentCell = cell;
+        }
+
+        // Types text into a cell as a user does.
+        private static void Type(DataGridView grid, DataGridViewCell cell, string text)
+        {
+            Click(grid, cell);
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = text;
+            grid.NotifyCurrentCellDirty(true);
+            grid.EndEdit();
+        }
+
+        // Picks an item of a combo box cell of the first row as a user does, again where Mono's grid
+        // ends the first edit of an empty cell on its own.
+        private static void Choose(DataGridView grid, string column, string item)
+        {
+            DataGridViewCell cell = grid.Rows[0].Cells[column];
+            for (int i = 0; i < 2 && !item.Equals(cell.FormattedValue); i++)
+            {
+                Click(grid, cell);
+                grid.BeginEdit(true);
+                ComboBox combo = grid.EditingControl as ComboBox;
+                if (combo != null)
+                {
+                    combo.SelectedIndex = combo.FindStringExact(item);
+                    grid.EndEdit();
+                }
+            }
         }
 
         // A sprinkler network: a valve (20) feeds a tee (21) whose branches are a tee (22) with 18 heads (100-117)
