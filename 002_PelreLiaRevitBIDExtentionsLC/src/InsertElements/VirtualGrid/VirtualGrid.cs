@@ -189,7 +189,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
         /// counts share the rectangle evenly. Points are kept Min_Distance_From_Wall away from
         /// the rectangle's sides, shifted by Default_X/Y, and counted from the far side when
         /// reversed. With onlyInSpatialElement, points outside the room or space are null. The
-        /// real counts, distances and end distances are written back to the grid info.
+        /// real counts, distances and end distances are written back to the grid and its info.
         /// </summary>
         public XYZ[,] CalculateCoordinates(bool onlyInSpatialElement)
         {
@@ -205,11 +205,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
             double dx, dy, startX, startY;
             X_Number_True = GetCount(Length, Default_X, Distance_X, Number_X, out dx, out startX);
             Y_Number_True = GetCount(Width, Default_Y, Distance_Y, Number_Y, out dy, out startY);
-            if (Use_Predefined_Number)
-            {
-                Distance_X = dx;
-                Distance_Y = dy;
-            }
+            // The grid as laid: its counts and distances, whichever of them were given.
+            Number_X = X_Number_True;
+            Number_Y = Y_Number_True;
+            Distance_X = dx;
+            Distance_Y = dy;
 
             XYZ[,] coords = new XYZ[X_Number_True, Y_Number_True];
             XYZ start = origin ?? XYZ.Zero;
@@ -229,6 +229,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
 
             if (GridInfo != null)
             {
+                GridInfo.Number_X = X_Number_True;
+                GridInfo.Number_Y = Y_Number_True;
+                GridInfo.Distance_X = dx;
+                GridInfo.Distance_Y = dy;
                 GridInfo.X_Number_True = X_Number_True;
                 GridInfo.Y_Number_True = Y_Number_True;
                 GridInfo.Dx_True = dx;
