@@ -447,20 +447,32 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Schema schema = (now ?? old).Schema;
             foreach (Field field in schema.Fields)
             {
-                string oldText = old == null ? "" : Shown(StorageXml.Text(field, old.ValueOf(field)));
-                string newText = now == null ? "" : Shown(StorageXml.Text(field, now.ValueOf(field)));
+                string oldText = old == null ? "" : StorageXml.Text(field, old.ValueOf(field));
+                string newText = now == null ? "" : StorageXml.Text(field, now.ValueOf(field));
                 if (oldText == newText)
                     continue;
-                document.NoteModified(element, "entity " + schema.SchemaName + "." + field.FieldName, oldText, newText, undo);
+                int from = FirstDifference(oldText, newText);
+                document.NoteModified(element, "entity " + schema.SchemaName + "." + field.FieldName, Shown(oldText, from), Shown(newText, from), undo);
                 undo = null;
             }
         }
 
-        /// <summary>A value as the change line shows it: its first line, cut short.</summary>
-        private static string Shown(string text)
+        private static int FirstDifference(string a, string b)
         {
-            string line = text.Split('\n')[0].TrimEnd('\r');
-            return line.Length > 60 || line.Length < text.Length ? line.Substring(0, Math.Min(line.Length, 60)) + "..." : line;
+            int i = 0;
+            while (i < a.Length && i < b.Length && a[i] == b[i])
+                i++;
+            return i;
+        }
+
+        /// <summary>A value as the change line shows it: on one line, and a long one cut to 60 characters around where the values differ.</summary>
+        private static string Shown(string text, int difference)
+        {
+            text = text.Replace("\r", "").Replace('\n', ' ');
+            if (text.Length <= 60)
+                return text;
+            int start = Math.Min(Math.Max(0, difference - 20), text.Length - 1);
+            return (start > 0 ? "..." : "") + text.Substring(start, Math.Min(60, text.Length - start)) + (start + 60 < text.Length ? "..." : "");
         }
     }
 

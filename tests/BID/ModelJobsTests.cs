@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Forms;
+using Xunit;
+
+namespace Tests.BID
+{
+    /// <summary>
+    /// The part 002 jobs that rest on what the model keeps between runs (extensible storage, view settings,
+    /// linked models) and on several commands in one session (J39, J46, J59, J62, J63, J64).
+    /// </summary>
+    public class ModelJobsTests
+    {
+        [Fact]
+        public void TurnOffRexDynamicUpdateSwitchesOffTheStoredReinforcementSettings()
+        {
+            const string model = @"<Model title=""Rex"" units=""METRIC"">
+  <Schema guid=""a374c6a6-0384-41a3-b052-7947262d222f"" name=""RexDynamicUpdate"" vendor=""ADSK"" writeAccess=""Vendor"">
+    <Field name=""EnableDynamicUpdate"" type=""Boolean""/>
+    <Field name=""DynamicUpdateExtensions"" type=""Boolean"" container=""Map"" key=""String""/>
+  </Schema>
+  <Element id=""1"" class=""ProjectInfo"" name=""Project Information"" category=""OST_ProjectInformation"">
+    <Entity schema=""a374c6a6-0384-41a3-b052-7947262d222f"">
+      <Field name=""EnableDynamicUpdate"">True</Field>
+      <Field name=""DynamicUpdateExtensions""><Item key=""DReinfBeam"">True</Item></Field>
+    </Entity>
+  </Element>
+</Model>";
+            string output = BidHost.Run(model, "CommandTurnOffREXDynamicUpdate", 0);
+
+            Assert.Contains("changed 1 entity RexDynamicUpdate.EnableDynamicUpdate: \"True\" -> \"False\"", output);
+            Assert.Contains("\"{DReinfBeam=True}\" -> \"{DReinfBeam=False, DReinfColumn=False, DReinfFootingSpread=F...\"", output);
+        }
+
+        [Fact]
+        public void ViewCategoriesVisibilityShowsViewsAndSheetsInTheActiveView()
+        {
+            const string model = @"<Model title=""Views"" units=""METRIC"" activeView=""20"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""20"" class=""ViewPlan"" name=""Level 1"" category=""OST_Views"" level=""1"" viewType=""FloorPlan"">
+    <HiddenCategory category=""OST_Views""/>
+    <HiddenCategory category=""OST_Walls""/>
+  </Element>
+</Model>";
+            string saved = Path.Combine(Path.GetTempPath(), "bid-views-" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                string output = BidHost.Run(model, "CommandViewCategoriesVisibility", 0, "--save", saved);
+
+                Assert.Contains("changed 20 visibility of Views: \"hidden\" -> \"visible\"", output);
+                string savedModel = File.ReadAllText(saved);
+                Assert.DoesNotContain("<HiddenCategory category=\"OST_Views\"", savedModel);
+                Assert.Contains("<HiddenCategory category=\"OST_Walls\"", savedModel);
+            }
+            finally
+            {
+                File.Delete(saved);
+            }
+        }
+
+        [Fact]
+        public void ManageSchemasErasesTheChosenSchemaWithItsEntities()
+        {
+            const string model = @"<Model title=""Schemas"" units=""METRIC"">
+  <Schema guid=""0b8f6a3e-1c55-4d0e-9b53-7a3d54f0c001"" name=""Notes""><Field name=""Text"" type=""String""/></Schema>
+  <Schema guid=""0b8f6a3e-1c55-4d0e-9b53-7a3d54f0c002"" name=""Keep""><Field name=""Count"" type=""Int32""/></Schema>
+  <Element id=""5"" class=""Level"" name=""L1"" category=""OST_Levels"">
+    <Entity schema=""0b8f6a3e-1c55-4d0e-9b53-7a3d54f0c001""><Field name=""Text"">checked</Field></Entity>
+  </Element>
+</Model>";
+            List<string> listed = new List<string>();
+            // The delete item joins the grid's menu once the form has been shown.
+            WhenShownAndReady<FormShowData>(form => form.GridContextMenuStrip.Items.ContainsKey("miDeleteSchemas"), form =>
+            {
+                foreach (DataGridViewRow row in form.dataGrid.Rows)
+                {
+                    listed.Add((string)row.Cells["SchemaName"].Value);
+                    row.Selected = (string)row.Cells["SchemaName"].Value == "Notes";
+                }
+                // As a right-click on the grid opens its menu: Mono gives the menu its source control only then.
+                typeof(ContextMenuStrip).GetMethod("SetSourceControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(form.GridContextMenuStrip, new object[] { form.dataGrid });
+                form.GridContextMenuStrip.Show(form.dataGrid, 1, 1);
+                form.GridContextMenuStrip.Items["miDeleteSchemas"].PerformClick();
+                form.GridContextMenuStrip.Close();
+                form.Close();
+            });
+
+            string output = BidHost.Run(model, "CommandManageSchemas", 0);
+
+            Assert.Contains("Notes", listed);
+            Assert.Contains("Keep", listed);
+            Assert.Contains("erased schema \"Notes\" 0b8f6a3e-1c55-4d0e-9b53-7a3d54f0c001 with the entities of 5", output);
+            Assert.DoesNotContain("erased schema \"Keep\"", output);
+        }
+
+        [Fact]
+        public void ShowParameterToolTipsListsTheToolTipsTheProjectKeeps()
+        {
+            System.Data.DataSet data = new System.Data.DataSet("Data");
+            // The table as the parameter creator stores it on the Project Information.
+            System.Data.DataTable table = data.Tables.Add("ToolTipsData");
+            table.CaseSensitive = true;
+            table.Columns.Add("Name");
+            table.Columns.Add("ToolTip");
+            table.Columns.Add("Category");
+            table.Rows.Add("Fire Rating", "EI 60 on escape routes", "OST_Walls");
+            StringWriter stored = new StringWriter();
+            new System.Xml.Serialization.XmlSerializer(typeof(System.Data.DataSet)).Serialize(stored, data);
+            string model = @"<Model title=""Tips"" units=""METRIC"">
+  <Schema guid=""2f3d6021-d957-40cb-8213-273fd01ded7e"" name=""ParameterDataManagerSchemaData"" documentation=""ParameterDataManager schema"">
+    <Field name=""ParameterDataManagerSchemaData"" type=""String""/>
+  </Schema>
+  <Element id=""1"" class=""ProjectInfo"" name=""Project Information"" category=""OST_ProjectInformation"">
+    <Entity schema=""2f3d6021-d957-40cb-8213-273fd01ded7e""><Field name=""ParameterDataManagerSchemaData"">" + System.Security.SecurityElement.Escape(stored.ToString()) + @"</Field></Entity>
+  </Element>
+</Model>";
+            List<string> shown = new List<string>();
+            WhenShownAndReady<FormShowData>(form => form.dataGrid.Rows.Count > 0, form =>
+            {
+                foreach (DataGridViewRow row in form.dataGrid.Rows)
+                    shown.Add(row.Cells["Name"].Value + ": " + row.Cells["ToolTip"].Value);
+                form.Close();
+            });
+
+            string output = BidHost.Run(model, "CommandShowParameterToolTips", 0);
+
+            Assert.True(shown.SequenceEqual(new[] { "Fire Rating: EI 60 on escape routes" }), string.Join("\n", shown) + "\n" + output);
+        }
+
+        [Fact]
+        public void IfcToPipesGivesThePipeItsLevelAndTheSizeLessTheInsulationSetInTheSession()
+        {
+            const string model = @"<Model title=""Ifc"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""><Parameter name=""Elevation"" builtin=""LEVEL_ELEV"" storage=""Double"">0</Parameter></Element>
+  <Element id=""2"" class=""Level"" name=""L2"" category=""OST_Levels""><Parameter name=""Elevation"" builtin=""LEVEL_ELEV"" storage=""Double"">9</Parameter></Element>
+  <Element id=""3"" class=""Plumbing.PipeType"" name=""Standard"" category=""OST_PipeCurves"">
+    <Parameter name=""Type Name"" builtin=""SYMBOL_NAME_PARAM"" storage=""String"">Standard</Parameter>
+  </Element>
+  <Element id=""4"" class=""Family"" name=""IfcPipe"" category=""OST_PipeCurves""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""IfcPipe"" category=""OST_PipeCurves"" family=""4""/>
+  <Element id=""6"" class=""FamilyInstance"" name=""IfcPipe"" category=""OST_PipeCurves"" type=""5"" level=""1"">
+    <Location point=""0,0,10""/>
+    <Cylinder start=""0,0,10"" end=""10,0,10"" radius=""0.25""/>
+  </Element>
+</Model>";
+            // The configuration takes 25 mm of pipe insulation for the session; the conversion deletes its source.
+            Dialogs.WhenShown<FormRuleParameters>(form =>
+            {
+                form.ruleParameterSetControl.dataGrid.Rows[0].Cells["Value"].Value = "25";
+                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+            });
+            AnswerMessageBox("Yes");
+            AnswerMessageBox("OK");
+            string saved = Path.Combine(Path.GetTempPath(), "bid-ifc-" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                string output = BidHost.Run(model, "CommandIfcConfiguration", 0, "--select", "6", "--command", BidHost.Commands + "CommandIfcToPipes", "--save", saved);
+
+                // 152.4 mm outside, less twice the insulation, is 102 mm on the pipe sizes.
+                Match pipe = Regex.Match(output, "added (\\d+) Pipe \"Standard\"");
+                Assert.True(pipe.Success, output);
+                Assert.Contains("changed " + pipe.Groups[1].Value + " Diameter: \"0.083333333333333329\" -> \"0.33464566929133854\"", output);
+                Assert.Contains("deleted 6", output);
+                Assert.Matches("<Element id=\"" + pipe.Groups[1].Value + "\" class=\"Plumbing.Pipe\"[^>]* level=\"2\"", File.ReadAllText(saved));
+            }
+            finally
+            {
+                File.Delete(saved);
+            }
+        }
+
+        [Fact]
+        public void StructuralOpeningsCutTheLinkedWindowIntoTheStructuralWall()
+        {
+            const string arch = @"<Model title=""Arch"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Brick"" category=""OST_Walls""><Layer function=""Finish1"" width=""0.4"" material=""-1""/></Element>
+  <Element id=""3"" class=""Family"" name=""Window"" category=""OST_Windows""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""1200x1500"" category=""OST_Windows"" family=""3"">
+    <Parameter name=""Width"" builtin=""GENERIC_WIDTH"" storage=""Double"">4</Parameter>
+    <Parameter name=""Height"" builtin=""GENERIC_HEIGHT"" storage=""Double"">5</Parameter>
+  </Element>
+  <Element id=""5"" class=""Wall"" name=""Brick"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;30,0,0""/></Element>
+  <Element id=""6"" class=""FamilyInstance"" name=""1200x1500"" category=""OST_Windows"" type=""4"" level=""1""><Location point=""10,0,3"" rotation=""0""/>
+    <Box min=""8,-0.2,3"" max=""12,0.2,8""/>
+    <Parameter name=""Host Id"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">5</Parameter>
+    <Parameter name=""Width"" builtin=""GENERIC_WIDTH"" storage=""Double"">4</Parameter>
+    <Parameter name=""Height"" builtin=""GENERIC_HEIGHT"" storage=""Double"">5</Parameter>
+    <Parameter name=""Window Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">4</Parameter>
+    <Parameter name=""Window Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">5</Parameter>
+  </Element>
+</Model>";
+            string archFile = Path.Combine(Path.GetTempPath(), "bid-arch-" + Guid.NewGuid().ToString("N") + ".xml");
+            string model = @"<Model title=""Struct"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Concrete"" category=""OST_Walls""><Layer function=""Structure"" width=""0.65"" material=""-1""/></Element>
+  <Element id=""3"" class=""Family"" name=""Opening"" category=""OST_Windows""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Rect Opening"" category=""OST_Windows"" family=""3"">
+    <Parameter name=""Width"" builtin=""GENERIC_WIDTH"" storage=""Double"">1</Parameter>
+    <Parameter name=""Height"" builtin=""GENERIC_HEIGHT"" storage=""Double"">1</Parameter>
+    <Parameter name=""Window Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">1</Parameter>
+    <Parameter name=""Window Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">1</Parameter>
+  </Element>
+  <Element id=""5"" class=""Wall"" name=""Concrete"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;30,0,0""/>
+    <Parameter name=""Structural"" builtin=""WALL_STRUCTURAL_SIGNIFICANT"" storage=""Integer"">1</Parameter>
+  </Element>
+  <Element id=""8"" class=""RevitLinkType"" name=""Arch"" category=""OST_RvtLinks"" path=""" + archFile + @"""/>
+  <Element id=""9"" class=""RevitLinkInstance"" name=""Arch"" category=""OST_RvtLinks"" type=""8""><Location point=""0,0,0""/></Element>
+</Model>";
+            File.WriteAllText(archFile, arch);
+            List<string> rows = new List<string>();
+            Exception error = null;
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                try
+                {
+                    DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                    foreach (DataGridViewRow row in grid.Rows)
+                        rows.Add(row.Cells["Type"].Value.ToString());
+                    grid.SelectAll();
+                    ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                    menu.Show(grid, 1, 1);
+                    ToolStripItem process = menu.Items.Find("menuItemProccessTree", false).Single();
+                    menu.Close();
+                    // The opening type is asked for: the project's opening family.
+                    Dialogs.WhenShown<CategoryBrowserForm>(types =>
+                    {
+                        TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
+                        families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
+                        types.Controls.Find("ListViewImages", true).OfType<ListView>().First().Items[0].Selected = true;
+                        types.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+                    });
+                    process.PerformClick();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                form.buttonOK.PerformClick();
+            });
+            try
+            {
+                string output = BidHost.Run(model, "CommandStructuralOpenings", 0, "--select", "9");
+                if (error != null) throw new Exception(output, error);
+
+                Assert.Equal(new[] { "1200x1500" }, rows);
+                Match opening = Regex.Match(output, "added (\\d+) FamilyInstance \"1219x1524\"");
+                Assert.True(opening.Success, output);
+                Assert.Contains("entity OpeningsProjectInfoDataSchema.OpeningInfoDataField: \"\" -> ", output);
+            }
+            finally
+            {
+                File.Delete(archFile);
+            }
+        }
+
+        /// <summary>Dialogs.WhenShown, with act run once ready says the form has finished showing (or after 50 tries).</summary>
+        private static void WhenShownAndReady<T>(Func<T, bool> ready, Action<T> act) where T : Form
+        {
+            int tries = 0;
+            Action<T> wait = null;
+            wait = form =>
+            {
+                if (!ready(form) && tries++ < 50)
+                    form.BeginInvoke((Action)(() => { Thread.Sleep(20); wait(form); }));
+                else
+                    act(form);
+            };
+            Dialogs.WhenShown(wait);
+        }
+
+        /// <summary>Clicks the button of that text on the first message box that shows one.</summary>
+        private static void AnswerMessageBox(string button)
+        {
+            Thread watcher = new Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.IsHandleCreated && f.Visible
+                        && f.Controls.OfType<Button>().Any(b => b.Text == button));
+                    if (box != null)
+                    {
+                        box.BeginInvoke((Action)(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
+                        return;
+                    }
+                    Thread.Sleep(100);
+                }
+            });
+            watcher.IsBackground = true;
+            watcher.Start();
+        }
+
+        private static IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                yield return node;
+                foreach (TreeNode child in Flatten(node.Nodes)) yield return child;
+            }
+        }
+    }
+}
