@@ -23,6 +23,23 @@ namespace Tests.BID
         /// the extra host arguments (--select, --pick, --save ...), checks the exit code and returns all
         /// that the run printed.
         /// </summary>
+        /// <summary>Run with --save, succeeding: savedModel is the model file the run saved.</summary>
+        public static string RunAndSave(string modelXml, string command, out string savedModel, params string[] hostArguments)
+        {
+            string saved = Path.Combine(Path.GetTempPath(), "bid-saved-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                List<string> args = new List<string>(hostArguments) { "--save", saved };
+                string output = Run(modelXml, command, 0, args.ToArray());
+                savedModel = File.ReadAllText(saved);
+                return output;
+            }
+            finally
+            {
+                File.Delete(saved);
+            }
+        }
+
         public static string Run(string modelXml, string command, int exitCode, params string[] hostArguments)
         {
             string model = Path.Combine(Path.GetTempPath(), "bid-model-" + System.Guid.NewGuid().ToString("N") + ".xml");

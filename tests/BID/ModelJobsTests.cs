@@ -49,20 +49,12 @@ namespace Tests.BID
     <HiddenCategory category=""OST_Walls""/>
   </Element>
 </Model>";
-            string saved = Path.Combine(Path.GetTempPath(), "bid-views-" + Guid.NewGuid().ToString("N") + ".xml");
-            try
-            {
-                string output = BidHost.Run(model, "CommandViewCategoriesVisibility", 0, "--save", saved);
+            string savedModel;
+            string output = BidHost.RunAndSave(model, "CommandViewCategoriesVisibility", out savedModel);
 
-                Assert.Contains("changed 20 visibility of Views: \"hidden\" -> \"visible\"", output);
-                string savedModel = File.ReadAllText(saved);
-                Assert.DoesNotContain("<HiddenCategory category=\"OST_Views\"", savedModel);
-                Assert.Contains("<HiddenCategory category=\"OST_Walls\"", savedModel);
-            }
-            finally
-            {
-                File.Delete(saved);
-            }
+            Assert.Contains("changed 20 visibility of Views: \"hidden\" -> \"visible\"", output);
+            Assert.DoesNotContain("<HiddenCategory category=\"OST_Views\"", savedModel);
+            Assert.Contains("<HiddenCategory category=\"OST_Walls\"", savedModel);
         }
 
         [Fact]
@@ -159,22 +151,15 @@ namespace Tests.BID
             });
             AnswerMessageBox("Yes");
             AnswerMessageBox("OK");
-            string saved = Path.Combine(Path.GetTempPath(), "bid-ifc-" + Guid.NewGuid().ToString("N") + ".xml");
-            try
-            {
-                string output = BidHost.Run(model, "CommandIfcConfiguration", 0, "--select", "6", "--command", BidHost.Commands + "CommandIfcToPipes", "--save", saved);
+            string savedModel;
+            string output = BidHost.RunAndSave(model, "CommandIfcConfiguration", out savedModel, "--select", "6", "--command", BidHost.Commands + "CommandIfcToPipes");
 
-                // 152.4 mm outside, less twice the insulation, is 102 mm on the pipe sizes.
-                Match pipe = Regex.Match(output, "added (\\d+) Pipe \"Standard\"");
-                Assert.True(pipe.Success, output);
-                Assert.Contains("changed " + pipe.Groups[1].Value + " Diameter: \"0.083333333333333329\" -> \"0.33464566929133854\"", output);
-                Assert.Contains("deleted 6", output);
-                Assert.Matches("<Element id=\"" + pipe.Groups[1].Value + "\" class=\"Plumbing.Pipe\"[^>]* level=\"2\"", File.ReadAllText(saved));
-            }
-            finally
-            {
-                File.Delete(saved);
-            }
+            // 152.4 mm outside, less twice the insulation, is 102 mm on the pipe sizes.
+            Match pipe = Regex.Match(output, "added (\\d+) Pipe \"Standard\"");
+            Assert.True(pipe.Success, output);
+            Assert.Contains("changed " + pipe.Groups[1].Value + " Diameter: \"0.083333333333333329\" -> \"0.33464566929133854\"", output);
+            Assert.Contains("deleted 6", output);
+            Assert.Matches("<Element id=\"" + pipe.Groups[1].Value + "\" class=\"Plumbing.Pipe\"[^>]* level=\"2\"", savedModel);
         }
 
         [Fact]
