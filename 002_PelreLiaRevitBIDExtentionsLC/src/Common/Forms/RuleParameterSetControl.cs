@@ -41,6 +41,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             groupBoxData.Text = parameterSet.Caption;
 
             _data = _parameterSet.ToDataTable();
+            // A Yes/No value is held as a bool, which its check box shows.
+            DataTable data = _data.Clone();
+            data.Columns["Value"].DataType = typeof(object);
+            foreach (DataRow row in _data.Rows)
+            {
+                DataRow copy = data.Rows.Add(row.ItemArray);
+                RuleParameter rp = copy["RuleParameter"] as RuleParameter;
+                bool value;
+                if (rp != null && typeof(bool).Equals(rp.DataType) && bool.TryParse(copy["Value"] as string, out value))
+                    copy["Value"] = value;
+            }
+            _data = data;
 
             // Clearing the source first makes the grid rebind and rebuild its columns, even when
             // Init is called again on the same control.
