@@ -37,21 +37,49 @@ namespace Tests.BID
         [Fact]
         public void InsertPlacesDiffusersOnAGridInTheSpace()
         {
-            Dialogs.WhenShown<CategoryBrowserForm>(form =>
-            {
-                TreeView families = form.Controls.Find("familyTree", true).OfType<TreeView>().First();
-                families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "600x600");
-                ListView types = form.Controls.Find("ListViewImages", true).OfType<ListView>().First();
-                types.Items[0].Selected = true;
-                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
-            });
-
+            ChooseType("600x600");
             Dialogs.WhenShown<FormExtendedRuleParameters>(form =>
                 form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick());
 
             string output = BidHost.Run(Room, "CommandVirtualGridInsert", 0, "--pick", "20@10,10,0", "--pick", "11@10,0,0");
 
             Assert.Equal(4, Regex.Matches(output, "added \\d+ FamilyInstance \"600x600\"").Count);
+        }
+
+        [Fact]
+        public void SprinklersFillAGridPlacedInAnEarlierRun()
+        {
+            // The grid's placeholder is a generic model marked for sprinklers.
+            string room = Room.Replace(@"<Element id=""3"" class=""Family"" name=""Diffuser"" category=""OST_DuctTerminal""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""600x600"" category=""OST_DuctTerminal"" family=""3""/>", @"<Element id=""3"" class=""Family"" name=""Placement"" category=""OST_GenericModel""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Sprinkler Grid"" category=""OST_GenericModel"" family=""3""><Parameter name=""T4R_Placement_Object_Category"" storage=""String"">Sprinkler</Parameter></Element>
+  <Element id=""5"" class=""Family"" name=""Pendent"" category=""OST_Sprinklers""/>
+  <Element id=""6"" class=""FamilySymbol"" name=""K80"" category=""OST_Sprinklers"" family=""5""/>");
+            string saved = System.IO.Path.GetTempFileName();
+            ChooseType("Sprinkler Grid");
+            Dialogs.WhenShown<FormExtendedRuleParameters>(form =>
+                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick());
+            string placed = BidHost.Run(room, "CommandVirtualGridInsert", 0, "--pick", "20@10,10,0", "--pick", "11@10,0,0", "--save", saved);
+            string grid = Regex.Match(placed, "added (\\d+) FamilyInstance \"Sprinkler Grid\"").Groups[1].Value;
+
+            ChooseType("K80");
+            string output = BidHost.Run(System.IO.File.ReadAllText(saved), "CommandVirtualGridSprinklers", 0, "--select", grid);
+            System.IO.File.Delete(saved);
+
+            Assert.Equal(4, Regex.Matches(output, "added \\d+ FamilyInstance \"K80\"").Count);
+        }
+
+        // Chooses the family type in the type browser when it shows.
+        private static void ChooseType(string type)
+        {
+            Dialogs.WhenShown<CategoryBrowserForm>(form =>
+            {
+                TreeView families = form.Controls.Find("familyTree", true).OfType<TreeView>().First();
+                families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == type);
+                ListView types = form.Controls.Find("ListViewImages", true).OfType<ListView>().First();
+                types.Items[0].Selected = true;
+                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+            });
         }
 
         private static IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
