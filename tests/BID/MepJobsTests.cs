@@ -313,6 +313,7 @@ namespace Tests.BID
         [Fact]
         public void InsertElementsPlacesARadiatorUnderTheWindow()
         {
+            string chosen = null;
             Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.InsertElements>(form =>
             {
                 Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Forms.CategoryBrowserForm>(browser =>
@@ -322,10 +323,22 @@ namespace Tests.BID
                     browser.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
                 });
                 form.Controls.Find("buttonAdd", true).OfType<Button>().First().PerformClick();
+                // The chosen type shows in the lower grid with its rule.
+                DataGridView types = form.Controls.Find("elementBrowserSymbols", true)[0].Controls.Find("dataGridView", true).OfType<DataGridView>().First();
+                chosen = string.Join("|", types.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Type"].Value + " " + r.Cells["res_InsertRule"].Value));
                 form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
             });
             string output = BidHost.Run(WindowAndRadiator, "CommandInsertElements", 0, "--select", "8");
+            Assert.Equal("Radiator UnderWindowsPower", chosen);
             Assert.Contains("added 15 FamilyInstance \"Radiator\"", output);
+        }
+
+        [Fact]
+        public void UpdateRadiatorsEndsWithItsProgressWindowHidden()
+        {
+            string output = BidHost.Run(WindowAndRadiator, "CommandUpdateRadiators", 0, "--select", "10");
+            Assert.Contains("Result: Succeeded", output);
+            Assert.False(Ac.Gui.Forms.Progress.IsShown);
         }
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
