@@ -192,15 +192,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                 if (refresh)
                     DocumentManager.RegenerateWithRefreshActiveView(_document);
 
-                // Rectangular sections take width from Dimention1 and height from Dimention0;
-                // round sections write Dimention0 to both the duct and the pipe diameter
-                // parameter, since the curve may be either kind. Oval and Undefined shapes keep
-                // the type's default size.
+                // Rectangular sections take width from Dimention0 and height from Dimention1, as
+                // the geometry reads them; round sections write Dimention0 to both the duct and
+                // the pipe diameter parameter, since the curve may be either kind. Oval and
+                // Undefined shapes keep the type's default size.
                 switch (insertElementData.Shape)
                 {
                     case Shape.Rectangular:
-                        ElementInfoCS.SetParameterValue(mepCurve, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, insertElementData.Dimention1);
-                        ElementInfoCS.SetParameterValue(mepCurve, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, insertElementData.Dimention0);
+                        ElementInfoCS.SetParameterValue(mepCurve, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, insertElementData.Dimention0);
+                        ElementInfoCS.SetParameterValue(mepCurve, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, insertElementData.Dimention1);
                         break;
                     case Shape.Round:
                         ElementInfoCS.SetParameterValue(mepCurve, BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, insertElementData.Dimention0);
