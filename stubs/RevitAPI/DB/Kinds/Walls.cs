@@ -55,6 +55,17 @@ namespace Autodesk.Revit.DB
             Structure = structure == null ? null : structure.Copy();
         }
 
+        /// <summary>Gives the faces of a host's solid the material of its type's structure layer (else of its first layer).</summary>
+        internal Solid Painted(Solid solid)
+        {
+            CompoundStructureLayer layer = Structure == null ? null : Structure.GetLayers().OrderBy(l => l.Function != MaterialFunctionAssignment.Structure).FirstOrDefault();
+            foreach (Face face in solid.Faces)
+            {
+                face.MaterialElementId = layer == null ? ElementId.InvalidElementId : layer.MaterialId;
+            }
+            return solid;
+        }
+
         public override ElementType Duplicate(string name)
         {
             HostObjAttributes copy = (HostObjAttributes)base.Duplicate(name);
@@ -220,7 +231,7 @@ namespace Autodesk.Revit.DB
                 loop.Append(Line.CreateBound(c[i], c[(i + 1) % 4]));
             }
             Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, Height);
-            return GeometryElement.Of(this, new GeometryObject[] { solid });
+            return GeometryElement.Of(this, new GeometryObject[] { WallType.Painted(solid) });
         }
 
         /// <summary>The box of the wall's solid.</summary>
@@ -452,7 +463,7 @@ namespace Autodesk.Revit.DB
                 profile.Add(curveLoop);
             }
             Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(profile, XYZ.BasisZ, thickness);
-            return GeometryElement.Of(this, new GeometryObject[] { solid });
+            return GeometryElement.Of(this, new GeometryObject[] { type.Painted(solid) });
         }
 
         protected internal override void ReadXml(XElement e)
