@@ -165,12 +165,18 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// The parameter of that id the host gives an element of this kind that stores none, else null: an empty Mark on
-        /// instances and host objects and a type's name here, kinds add theirs. Computed ones are read-only; a set value is kept.
+        /// instances and host objects and a type's name and "Family: Type" here, kinds add theirs. Computed ones are read-only; a set value is kept.
         /// </summary>
         internal virtual Parameter GivenParameter(BuiltInParameter bip)
         {
             if (bip == BuiltInParameter.SYMBOL_NAME_PARAM && this is ElementType)
                 return Given("Type Name", bip, StorageType.String, Name, true);
+            if (bip == BuiltInParameter.SYMBOL_FAMILY_AND_TYPE_NAMES_PARAM && this is ElementType)
+            {
+                FamilySymbol symbol = this as FamilySymbol;
+                string family = symbol != null && symbol.Family != null ? symbol.Family.Name : ((ElementType)this).FamilyName;
+                return Given("Family and Type", bip, StorageType.String, family + ": " + Name, true);
+            }
             return bip == BuiltInParameter.ALL_MODEL_MARK && (this is FamilyInstance || this is HostObject) ? Given("Mark", bip, StorageType.String, "", false) : null;
         }
 

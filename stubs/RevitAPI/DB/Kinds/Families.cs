@@ -383,8 +383,8 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// A door's or window's width or height: the host answers WINDOW_WIDTH and FAMILY_WIDTH_PARAM (and the heights) with
-        /// its one "Width" ("Height") parameter, whichever the model file names; 0 when it names none.
+        /// A door's or window's width or height (WINDOW_WIDTH, FAMILY_WIDTH_PARAM and GENERIC_WIDTH are one id, as are the
+        /// heights): 0 when the model file names none.
         /// </summary>
         internal static Parameter SizeParameter(Element e, BuiltInParameter bip)
         {
@@ -392,15 +392,11 @@ namespace Autodesk.Revit.DB
             {
                 return null;
             }
-            bool width = bip == BuiltInParameter.WINDOW_WIDTH || bip == BuiltInParameter.FAMILY_WIDTH_PARAM;
-            if (!width && bip != BuiltInParameter.WINDOW_HEIGHT && bip != BuiltInParameter.FAMILY_HEIGHT_PARAM)
+            if (bip != BuiltInParameter.FAMILY_WIDTH_PARAM && bip != BuiltInParameter.FAMILY_HEIGHT_PARAM)
             {
                 return null;
             }
-            BuiltInParameter other = width
-                ? (bip == BuiltInParameter.WINDOW_WIDTH ? BuiltInParameter.FAMILY_WIDTH_PARAM : BuiltInParameter.WINDOW_WIDTH)
-                : (bip == BuiltInParameter.WINDOW_HEIGHT ? BuiltInParameter.FAMILY_HEIGHT_PARAM : BuiltInParameter.WINDOW_HEIGHT);
-            return e.ParameterList.FirstOrDefault(p => p.BuiltIn == other) ?? e.Given(width ? "Width" : "Height", bip, StorageType.Double, 0.0, false);
+            return e.Given(bip == BuiltInParameter.FAMILY_WIDTH_PARAM ? "Width" : "Height", bip, StorageType.Double, 0.0, false);
         }
 
         public override ElementType Duplicate(string name)
