@@ -400,20 +400,23 @@ namespace Tests.BID
 
         /// <summary>
         /// Selects the first category of the browser's tree, drags the listed type of the given id out of it and
-        /// closes the browser.
+        /// closes the browser; gives the dragged item's caption once the browser has been shown.
         /// </summary>
-        private static void DragTypeFromBrowser(int typeId)
+        private static Func<string> DragTypeFromBrowser(int typeId)
         {
+            string caption = null;
             Dialogs.WhenShown<MCategoryBrowserForm>(form =>
             {
                 TreeView tree = (TreeView)form.Controls.Find("familyTree", true)[0];
                 tree.SelectedNode = tree.Nodes[0];
                 ListView list = (ListView)form.Controls.Find("ListViewImages", true)[0];
                 ListViewItem item = list.Items.Cast<ListViewItem>().First(i => ((Autodesk.Revit.DB.ElementId)i.Tag).IntegerValue == typeId);
+                caption = item.Text;
                 typeof(ListView).GetMethod("OnItemDrag", BindingFlags.Instance | BindingFlags.NonPublic)
                     .Invoke(list, new object[] { new ItemDragEventArgs(MouseButtons.Left, item) });
                 form.Close();
             });
+            return () => caption;
         }
 
         // Two window families in a wall.
@@ -430,8 +433,9 @@ namespace Tests.BID
         [Fact]
         public void ModelessFamilyBrowserPlacesTheDraggedTypeOfACategory()
         {
-            DragTypeFromBrowser(7);
+            Func<string> caption = DragTypeFromBrowser(7);
             string output = BidHost.Run(Windows, "CommandProjectFamilyBrowserModeless", 0, "--pick", "3,4,0");
+            Assert.Equal("Casement Window: C 600x900", caption());
             Assert.Contains("added 14 FamilyInstance \"C 600x900\"", output);
             Assert.Contains("changed 14 Type: \"-1\" -> \"7\"", output);
         }
