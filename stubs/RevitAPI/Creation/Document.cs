@@ -85,7 +85,7 @@ namespace Autodesk.Revit.Creation
             Level lvl = level ?? (host == null ? null : _doc.GetElement(host.LevelId) as Level);
             fi.LevelId = IdOf(lvl);
             fi.AddParameter("Level", BuiltInParameter.FAMILY_LEVEL_PARAM, StorageType.ElementId, IdOf(lvl));
-            fi.AddParameter("Elevation", BuiltInParameter.INSTANCE_ELEVATION_PARAM, StorageType.Double, location.Z - (lvl == null ? 0.0 : lvl.Elevation));
+            fi.AddParameter("Elevation from Level", BuiltInParameter.INSTANCE_ELEVATION_PARAM, StorageType.Double, location.Z - (lvl == null ? 0.0 : lvl.Elevation));
             if (host != null)
             {
                 fi.AddParameter("Host Id", BuiltInParameter.HOST_ID_PARAM, StorageType.ElementId, host.Id);

@@ -28,11 +28,11 @@ namespace Autodesk.Revit.DB
         public bool IsReadOnly { get { return false; } }
     }
 
-    /// <summary>A built-in parameter's or a project parameter's definition.</summary>
+    /// <summary>A built-in parameter's or a project parameter's definition (a built-in one is named by its label, as in Revit).</summary>
     public class InternalDefinition : Definition
     {
         internal InternalDefinition(string name, BuiltInParameter bip, ParameterType type, BuiltInParameterGroup group)
-            : base(name, type, group)
+            : base(LabelUtils.Label(bip) ?? name, type, group)
         {
             BuiltInParameter = bip;
             Visible = true;

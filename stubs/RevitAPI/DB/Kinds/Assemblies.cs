@@ -286,7 +286,7 @@ namespace Autodesk.Revit.DB
                     part.SetCategory(BuiltInCategory.OST_Parts);
                     part.Location = host.Location;
                     part.LevelId = host.LevelId;
-                    part.AddParameter("Host", BuiltInParameter.HOST_ID_PARAM, StorageType.ElementId, id);
+                    part.AddParameter("Host Id", BuiltInParameter.HOST_ID_PARAM, StorageType.ElementId, id);
                     part.AddParameter("Material", BuiltInParameter.MATERIAL_ID_PARAM, StorageType.ElementId, layer.MaterialId);
                     part.AddParameter("Thickness", BuiltInParameter.DPART_LAYER_WIDTH, StorageType.Double, layer.Width);
                 }

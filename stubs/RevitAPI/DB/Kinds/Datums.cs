@@ -226,12 +226,87 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>User-visible names of built-in enums: the enum name in words.</summary>
+    /// <summary>
+    /// The labels of built-in parameters and groups. A built-in parameter's label is its name in the English Properties
+    /// palette, as Revit's API reference lists it (one entry an id: names sharing an id share a label), and its
+    /// Definition.Name; ids the reference gives none for are spelt from the enum name.
+    /// </summary>
     public static class LabelUtils
     {
+        private static readonly Dictionary<BuiltInParameter, string> Labels = new Dictionary<BuiltInParameter, string>
+        {
+            { BuiltInParameter.ALL_MODEL_FAMILY_NAME, "Family Name" },
+            { BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS, "Comments" }, { BuiltInParameter.ALL_MODEL_MARK, "Mark" },
+            { BuiltInParameter.ALL_MODEL_TYPE_MARK, "Type Mark" }, { BuiltInParameter.ASSEMBLY_NAME, "Assembly Name" },
+            { BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM, "Height Offset From Level" },
+            { BuiltInParameter.CURVE_ELEM_LENGTH, "Length" }, { BuiltInParameter.DATUM_TEXT, "Name" },
+            { BuiltInParameter.DPART_LAYER_WIDTH, "Thickness" }, { BuiltInParameter.ELEM_CATEGORY_PARAM, "Category" },
+            { BuiltInParameter.ELEM_FAMILY_PARAM, "Family" }, { BuiltInParameter.ELEM_TYPE_PARAM, "Type" },
+            { BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, "Base Offset" },
+            { BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, "Base Level" },
+            { BuiltInParameter.FAMILY_CONTENT_PART_TYPE, "Part Type" }, { BuiltInParameter.FAMILY_HEIGHT_PARAM, "Height" },
+            { BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, "Host" }, { BuiltInParameter.FAMILY_LEVEL_PARAM, "Level" },
+            { BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, "Top Offset" },
+            { BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, "Top Level" }, { BuiltInParameter.FAMILY_WIDTH_PARAM, "Width" },
+            { BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, "Height Offset From Level" },
+            { BuiltInParameter.FUNCTION_PARAM, "Function" }, { BuiltInParameter.HOST_AREA_COMPUTED, "Area" },
+            { BuiltInParameter.HOST_ID_PARAM, "Host Id" }, { BuiltInParameter.HOST_VOLUME_COMPUTED, "Volume" },
+            { BuiltInParameter.ID_PARAM, "Id" }, { BuiltInParameter.IFC_EXPORT_PREDEFINEDTYPE, "IFC Predefined Type" },
+            { BuiltInParameter.INSTANCE_ELEVATION_PARAM, "Elevation from Level" },
+            { BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM, "Reference Level" },
+            { BuiltInParameter.INSTANCE_STRUCT_USAGE_PARAM, "Structural Usage" }, { BuiltInParameter.KEYNOTE_PARAM, "Keynote" },
+            { BuiltInParameter.LEGEND_COMPONENT, "Component Type" }, { BuiltInParameter.LEGEND_COMPONENT_VIEW, "View Direction" },
+            { BuiltInParameter.LEVEL_ELEV, "Elevation" }, { BuiltInParameter.LEVEL_PARAM, "Level" },
+            { BuiltInParameter.MATERIAL_ID_PARAM, "Material" }, { BuiltInParameter.PHASE_CREATED, "Phase Created" },
+            { BuiltInParameter.PHY_MATERIAL_PARAM_UNIT_WEIGHT, "Unit weight" },
+            { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, "Diameter" }, { BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, "Height" },
+            { BuiltInParameter.RBS_CURVE_WIDTH_PARAM, "Width" }, { BuiltInParameter.RBS_DUCT_FLOW_PARAM, "Flow" },
+            { BuiltInParameter.RBS_DUCT_PRESSURE_DROP, "Pressure Drop" },
+            { BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM, "System Type" },
+            { BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, "Diameter" }, { BuiltInParameter.RBS_PIPE_FLOW_PARAM, "Flow" },
+            { BuiltInParameter.RBS_PIPE_PRESSUREDROP_PARAM, "Pressure Drop" },
+            { BuiltInParameter.RBS_PIPE_VELOCITY_PARAM, "Velocity" },
+            { BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, "System Type" },
+            { BuiltInParameter.RBS_PRESSURE_DROP, "Pressure Drop" },
+            { BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS, "Insulation Thickness" },
+            { BuiltInParameter.RBS_REFERENCE_INSULATION_TYPE, "Insulation Type" },
+            { BuiltInParameter.RBS_START_LEVEL_PARAM, "Reference Level" },
+            { BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, "System Classification" },
+            { BuiltInParameter.RBS_SYSTEM_NAME_PARAM, "System Name" }, { BuiltInParameter.RBS_VELOCITY, "Velocity" },
+            { BuiltInParameter.ROOM_AREA, "Area" }, { BuiltInParameter.ROOM_DEPARTMENT, "Department" },
+            { BuiltInParameter.ROOM_DESIGN_HEATING_LOAD_PARAM, "Design Heating Load" },
+            { BuiltInParameter.ROOM_HEIGHT, "Unbounded Height" }, { BuiltInParameter.ROOM_LOWER_OFFSET, "Base Offset" },
+            { BuiltInParameter.ROOM_NAME, "Name" }, { BuiltInParameter.ROOM_NUMBER, "Number" },
+            { BuiltInParameter.ROOM_PHASE, "Phase" }, { BuiltInParameter.ROOM_PHASE_ID, "Phase Id" },
+            { BuiltInParameter.ROOM_UPPER_LEVEL, "Upper Limit" }, { BuiltInParameter.ROOM_UPPER_OFFSET, "Limit Offset" },
+            { BuiltInParameter.SCHEDULE_LEVEL_PARAM, "Level" }, { BuiltInParameter.SPACE_ASSOC_ROOM_NAME, "Room Name" },
+            { BuiltInParameter.SPACE_ASSOC_ROOM_NUMBER, "Room Number" }, { BuiltInParameter.SPACE_ZONE_NAME, "Zone" },
+            { BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION, "Start Level Offset" },
+            { BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE, "Cross-Section Rotation" },
+            { BuiltInParameter.STRUCTURAL_MATERIAL_TYPE, "Structural Material Type" },
+            { BuiltInParameter.SYMBOL_FAMILY_AND_TYPE_NAMES_PARAM, "Family and Type" },
+            { BuiltInParameter.SYMBOL_NAME_PARAM, "Type Name" }, { BuiltInParameter.TEXT_FONT, "Text Font" },
+            { BuiltInParameter.TEXT_SIZE, "Text Size" }, { BuiltInParameter.VIEWPORT_SHEET_NUMBER, "Sheet Number" },
+            { BuiltInParameter.VIEWPORT_VIEW_NAME, "View Name" }, { BuiltInParameter.VIEW_DETAIL_LEVEL, "Detail Level" },
+            { BuiltInParameter.VIEW_NAME, "View Name" }, { BuiltInParameter.WALL_ATTR_WIDTH_PARAM, "Width" },
+            { BuiltInParameter.WALL_BASE_CONSTRAINT, "Base Constraint" }, { BuiltInParameter.WALL_BASE_OFFSET, "Base Offset" },
+            { BuiltInParameter.WALL_HEIGHT_TYPE, "Top Constraint" },
+            { BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT, "Structural" }, { BuiltInParameter.WALL_TOP_OFFSET, "Top Offset" },
+            { BuiltInParameter.WALL_USER_HEIGHT_PARAM, "Unconnected Height" },
+            { BuiltInParameter.YZ_JUSTIFICATION, "yz Justification" }, { BuiltInParameter.ZONE_NAME, "Name" },
+            { BuiltInParameter.Z_OFFSET_VALUE, "z Offset Value" }
+        };
+
         public static string GetLabelFor(BuiltInParameter parameter)
         {
-            return Words(parameter.ToString(), "PARAM");
+            return Label(parameter) ?? Words(parameter.ToString(), "PARAM");
+        }
+
+        /// <summary>Revit's label of the parameter, or null where the table holds none.</summary>
+        internal static string Label(BuiltInParameter parameter)
+        {
+            string label;
+            return Labels.TryGetValue(parameter, out label) ? label : null;
         }
 
         public static string GetLabelFor(BuiltInParameterGroup group)

@@ -146,7 +146,7 @@ namespace Autodesk.Revit.DB
                     ParameterType pt = p.Attribute("type") != null
                         ? ParseEnum((string)p.Attribute("type"), ParameterType.Text)
                         : Parameter.DefaultTypeOf(bip, st);
-                    parameter = e.AddParameter(name ?? bip.ToString(), bip, st, value, pt);
+                    parameter = e.AddParameter(name ?? LabelUtils.GetLabelFor(bip), bip, st, value, pt);
                 }
                 parameter.IsReadOnly = (bool?)p.Attribute("readonly") ?? false;
             }
