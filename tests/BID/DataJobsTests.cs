@@ -123,6 +123,9 @@ namespace Tests.BID
 
                 // The space's internal temperature starts at 0 °C (273.15 K inside the host).
                 Assert.Contains("changed 5 θit: \"\" -> \"273.15\"", output);
+                // The library's space data sheet gives the space its winter temperature (20 °C) and heating.
+                Assert.Contains("changed 5 Teta_i_w: \"\" -> \"293.15\"", output);
+                Assert.Contains("changed 5 Šilta patalpa: \"\" -> \"1\"", output);
                 string savedModel = File.ReadAllText(saved);
                 Assert.Contains("<Binding name=\"Šildoma Patalpa\"", savedModel);
                 Assert.Contains("type=\"YesNo\" kind=\"Instance\" group=\"PG_DATA\" categories=\"OST_Rooms OST_MEPSpaces\"", savedModel);
