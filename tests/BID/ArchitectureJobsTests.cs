@@ -212,11 +212,11 @@ namespace Tests.BID
                     row.Cells["Selection"].Value = (string)row.Cells["Category"].Value == "Walls";
                 form.buttonOK.PerformClick();
             });
-            // The columns: the type and the quantity, totalled per group.
+            // The quantity is chosen as a column, totalled per group of category, family and type.
             Dialogs.WhenShown<SelectElementsForm4Agregation>(form =>
             {
                 foreach (DataGridViewRow row in form.dgAvailable.Rows)
-                    row.Selected = (string)row.Cells["Name"].Value == "Type" || (string)row.Cells["Name"].Value == "res_Quantity";
+                    row.Selected = (string)row.Cells["Name"].Value == "res_Quantity";
                 ((Button)form.Controls.Find("buttonAdd", true)[0]).PerformClick();
                 ((Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
             });
@@ -224,11 +224,11 @@ namespace Tests.BID
             {
                 form.elementBrowser.bidBrowser.GenericButton.PerformClick();
                 DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
-                rows = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Type"].Value + " " + r.Cells["res_Quantity"].Value).OrderBy(r => r));
+                rows = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Category"].Value + " " + r.Cells["Type"].Value + " " + r.Cells["res_Quantity"].Value).OrderBy(r => r));
                 form.CancelButton.PerformClick();
             });
             BidHost.Run(ThreeWalls, "CommandAnalyseQuantities", 0);
-            Assert.Equal("Thick 1;Thin 2", rows);
+            Assert.Equal("Walls Thick 1;Walls Thin 2", rows);
         }
 
         [Fact]

@@ -522,9 +522,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 				ElementInfoControlerAQ1 controler1 = controler as ElementInfoControlerAQ1;
 				if (controler1 != null)
 				{
-					// Grouping fields that are no longer among the selected parameters are removed
-					// from the saved grouping. This keeps the next sort from naming a missing
-					// column.
+					// Grouping fields that are no longer among the selected parameters, nor columns
+					// of the elements' table, are removed from the saved grouping. This keeps the
+					// next sort from naming a missing column.
 					var notInParamInfo = controler1.CheckFilterSelected4Delete(pInfo);
 					if (notInParamInfo.Count > 0)
 					{
@@ -533,7 +533,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 						List<string> paramsStay = new List<string>();
 						foreach (string fieldName in allParamsInStart)
 						{
-							if (!notInParamInfo.Contains(fieldName))
+							if (!notInParamInfo.Contains(fieldName) || _allElementsTable.Columns.Contains(fieldName))
 							{
 								paramsStay.Add(fieldName);
 							}
