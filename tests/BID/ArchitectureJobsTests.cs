@@ -473,13 +473,13 @@ namespace Tests.BID
                 grid.ClearSelection();
                 grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells["LevelSection"].Value as string == "Level 2").Selected = true;
                 ((Button)form.Controls.Find("buttonAddFilter", true)[0]).PerformClick();
-                shown = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Category"].Value + " " + r.Cells["LevelSection"].Value));
+                shown = string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Category"].Value + " " + r.Cells["Type"].Value + " " + r.Cells["LevelSection"].Value));
                 grid.ClearSelection();
                 ((Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
             });
             string output = BidHost.Run(Levels, "CommandFilterElements", 0);
             // The wall of 20 ft has a row for Level 1 and one for Level 2; the filter keeps the second.
-            Assert.Equal("Walls Level 2", shown);
+            Assert.Equal("Walls Generic 200 Level 2", shown);
             Assert.Contains("Selection: 5", output);
         }
     }

@@ -155,7 +155,7 @@ namespace Autodesk.Revit.DB
             BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.SYMBOL_NAME_PARAM, BuiltInParameter.CURVE_ELEM_LENGTH,
             BuiltInParameter.WALL_HEIGHT_TYPE, BuiltInParameter.WALL_USER_HEIGHT_PARAM, BuiltInParameter.WALL_BASE_OFFSET,
             BuiltInParameter.WALL_ATTR_WIDTH_PARAM, BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM, BuiltInParameter.ROOM_NUMBER, BuiltInParameter.ROOM_PHASE,
-            BuiltInParameter.ROOM_PHASE_ID, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR
+            BuiltInParameter.ROOM_PHASE_ID, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, BuiltInParameter.ELEM_TYPE_PARAM, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM
         };
 
         private IEnumerable<Parameter> Given()
@@ -165,7 +165,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// The parameter of that id the host gives an element of this kind that stores none, else null: an empty Mark on
-        /// instances and host objects and a type's name and "Family: Type" here, kinds add theirs. Computed ones are read-only; a set value is kept.
+        /// instances and host objects, an instance's type, a type's name, a system type's family and "Family: Type" here, kinds add theirs. Computed ones are read-only; a set value is kept.
         /// </summary>
         internal virtual Parameter GivenParameter(BuiltInParameter bip)
         {
@@ -177,6 +177,10 @@ namespace Autodesk.Revit.DB
                 string family = symbol != null && symbol.Family != null ? symbol.Family.Name : ((ElementType)this).FamilyName;
                 return Given("Family and Type", bip, StorageType.String, family + ": " + Name, true);
             }
+            if (bip == BuiltInParameter.ELEM_TYPE_PARAM && !(this is ElementType) && GetTypeId() != ElementId.InvalidElementId)
+                return Given("Type", bip, StorageType.ElementId, GetTypeId(), true);
+            if (bip == BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM && this is ElementType && !(this is FamilySymbol))
+                return Given("Family Name", bip, StorageType.String, this is WallType ? ((WallType)this).Kind + " Wall" : GetType().Name, true);
             return bip == BuiltInParameter.ALL_MODEL_MARK && (this is FamilyInstance || this is HostObject) ? Given("Mark", bip, StorageType.String, "", false) : null;
         }
 
