@@ -333,12 +333,50 @@ namespace Tests.BID
             Assert.Contains("added 15 FamilyInstance \"Radiator\"", output);
         }
 
+        private const string RadiatorRating = @"<Parameter name=""Temperature-Values"" storage=""String"">75;65;20</Parameter>"
+            + @"<Parameter name=""Factor"" storage=""Double"">1</Parameter><Parameter name=""n"" storage=""Double"">1.3</Parameter>";
+
+        // A room (40) and its space (10), whose heat load is 1500 W (internal units), hold a radiator (30) of the
+        // 800 W type; the family's next types give 1600 W and 2700 W at the space's 20 °C.
+        private const string RadiatorInSpace = @"<Model title=""Heating"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""13"" class=""Family"" name=""Panel Radiator"" category=""OST_MechanicalEquipment""/>
+  <Element id=""21"" class=""FamilySymbol"" name=""Radiator 600"" category=""OST_MechanicalEquipment"" family=""13""><Parameter name=""Power"" storage=""Double"" type=""HVACPower"">8611.1</Parameter>" + RadiatorRating + @"</Element>
+  <Element id=""22"" class=""FamilySymbol"" name=""Radiator 1200"" category=""OST_MechanicalEquipment"" family=""13""><Parameter name=""Power"" storage=""Double"" type=""HVACPower"">17222.3</Parameter>" + RadiatorRating + @"</Element>
+  <Element id=""23"" class=""FamilySymbol"" name=""Radiator 2000"" category=""OST_MechanicalEquipment"" family=""13""><Parameter name=""Power"" storage=""Double"" type=""HVACPower"">29062.6</Parameter>" + RadiatorRating + @"</Element>
+  <Element id=""10"" class=""Mechanical.Space"" name=""Office"" category=""OST_MEPSpaces"" level=""1"">
+    <Location point=""5,5,0""/>
+    <Parameter name=""Number"" builtin=""ROOM_NUMBER"" storage=""String"">1</Parameter>
+    <Parameter name=""Design Heating Load"" builtin=""ROOM_DESIGN_HEATING_LOAD_PARAM"" storage=""Double"" type=""HVACHeatingLoad"">16145.9</Parameter>
+    <Parameter name=""θit"" storage=""Double"" type=""Temperature"">293.15</Parameter>
+    <Boundary><Segment curve=""0,0,0;10,0,0""/><Segment curve=""10,0,0;10,10,0""/><Segment curve=""10,10,0;0,10,0""/><Segment curve=""0,10,0;0,0,0""/></Boundary>
+  </Element>
+  <Element id=""40"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
+    <Location point=""5,5,0""/>
+    <Parameter name=""Number"" builtin=""ROOM_NUMBER"" storage=""String"">1</Parameter>
+    <Boundary><Segment curve=""0,0,0;10,0,0""/><Segment curve=""10,0,0;10,10,0""/><Segment curve=""10,10,0;0,10,0""/><Segment curve=""0,10,0;0,0,0""/></Boundary>
+  </Element>
+  <Element id=""30"" class=""FamilyInstance"" name=""Radiator 600"" category=""OST_MechanicalEquipment"" type=""21"" level=""1"">
+    <Location point=""5,9,1""/>
+    <Parameter name=""Factor TC"" storage=""Double"">1</Parameter>
+    <Parameter name=""Size Lock"" storage=""Integer"" type=""YesNo"">0</Parameter>
+    <Parameter name=""Flow"" storage=""Double"" type=""PipingFlow"">0</Parameter>
+    <Parameter name=""Power Calculated"" storage=""Double"" type=""HVACPower"">0</Parameter>
+    <Parameter name=""Pressure Drop R"" storage=""Double"" type=""PipingPressure"">0</Parameter>
+    <Parameter name=""Pressure Drop V"" storage=""Double"" type=""PipingPressure"">0</Parameter>
+  </Element>
+</Model>";
+
         [Fact]
         public void UpdateRadiatorsEndsWithItsProgressWindowHidden()
         {
-            string output = BidHost.Run(WindowAndRadiator, "CommandUpdateRadiators", 0, "--select", "10");
+            string output = BidHost.Run(RadiatorInSpace, "CommandUpdateRadiators", 0, "--select", "40");
             Assert.Contains("Result: Succeeded", output);
             Assert.False(Ac.Gui.Forms.Progress.IsShown);
+            // 1500 W less the 60 W a room is reduced by needs the 1600 W type; its flow is 1600 W / (1.163 * 10 K) / 3600.
+            Assert.Contains("changed 30 Type: \"21\" -> \"22\"", output);
+            double flow = double.Parse(Regex.Match(output, "changed 30 Flow: \"0\" -> \"([^\"]+)\"").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal(1600 / (1.163 * 10) / 3600 / 0.028316846592, flow, 3);
         }
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)

@@ -548,7 +548,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                         try
                         {
                             ElementInfoCS _elementInfoCS = new ElementInfoCS(roomEl);
-                            var room_ = ElementInfoCS.GetSpatialElement(_elementInfoCS, false);
+                            var room_ = ElementInfoCS.GetSpatialElement(_elementInfoCS.Element, false);
                             var roomNumber = room_.Number;
 
 
@@ -559,7 +559,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                                 (from z in new FilteredElementCollector(_document).OfCategory(BuiltInCategory.OST_MechanicalEquipment)
                                      .WhereElementIsNotElementType()
                                  let elementInfoElValue = new ElementInfoCS(z)
-                                 let spatialElement = ElementInfoCS.GetSpatialElement(elementInfoElValue, false)
+                                 let spatialElement = ElementInfoCS.GetSpatialElement(elementInfoElValue.Element, false)
                                  let spatialNumber = spatialElement != null ? spatialElement.Number : null
                                  let instanceValue = z as FamilyInstance
                                  where instanceValue != null
