@@ -55,6 +55,15 @@ namespace Tests.BID
         /// </summary>
         private static string RunMenuItem(string model, string select, string column, string item, Action answer = null, bool allRows = true, params string[] hostArguments)
         {
+            return RunMenuItem("CommandElementBrowser", model, select, column, item, answer, allRows, hostArguments);
+        }
+
+        /// <summary>
+        /// The same through the browser command named command (the modeless browser ends with its
+        /// Cancel button, which it labels OK).
+        /// </summary>
+        private static string RunMenuItem(string command, string model, string select, string column, string item, Action answer, bool allRows, params string[] hostArguments)
+        {
             Exception error = null;
             Dialogs.WhenShown<MODIFY2_TEST>(form =>
             {
@@ -77,15 +86,15 @@ namespace Tests.BID
                 {
                     error = e;
                 }
-                form.buttonOK.PerformClick();
+                (form.buttonOK.Visible ? form.buttonOK : form.buttonCancel).PerformClick();
             });
-            string output = BidHost.Run(model, "CommandElementBrowser", 0, new[] { "--select", select }.Concat(hostArguments).ToArray());
+            string output = BidHost.Run(model, command, 0, new[] { "--select", select }.Concat(hostArguments).ToArray());
             if (error != null) throw new Exception(output, error);
             return output;
         }
 
-        /// <summary>Answers the next message box with OK.</summary>
-        private static void CloseMessageBox()
+        /// <summary>Answers the next message box with OK (closes it; with accept, clicks its OK button).</summary>
+        private static void CloseMessageBox(bool accept = false)
         {
             new System.Threading.Thread(() =>
             {
@@ -94,7 +103,7 @@ namespace Tests.BID
                     Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
                     if (box != null)
                     {
-                        box.BeginInvoke((Action)(() => box.Close()));
+                        box.BeginInvoke((Action)(() => { if (accept) box.AcceptButton.PerformClick(); else box.Close(); }));
                         return;
                     }
                     System.Threading.Thread.Sleep(100);
@@ -207,7 +216,7 @@ namespace Tests.BID
     <Location curve=""0,0,0;10,0,0""/>
   </Element>
 </Model>";
-            string output = RunMenuItem(model, "4", null, "menuItemDrawAreaBoundaries", CloseMessageBox);
+            string output = RunMenuItem(model, "4", null, "menuItemDrawAreaBoundaries", () => CloseMessageBox());
             Assert.True(output.Contains("added 7 ModelLine \"Area Boundary\"") && output.Contains("deleted 4"), output);
         }
 
@@ -373,6 +382,40 @@ namespace Tests.BID
 </Model>";
             string output = RunMenuItem(model, "20,21", "Mark", "menuItemCopyValue", () => PickParameter("Level"));
             Assert.True(output.Contains("changed 20 Mark: \"D1\" -> \"L1\"") && output.Contains("changed 21 Mark: \"D2\" -> \"L2\""), output);
+        }
+
+        [Fact]
+        public void CCSClassificationCreatesItsParametersAndWritesTheChosenSpaceFunction()
+        {
+            const string model = @"<Model title=""Rooms"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
+    <Location point=""5,5,0""/>
+  </Element>
+</Model>";
+            // The library's space functions (written here when the library has none).
+            string file = Path.Combine(Path.GetDirectoryName(typeof(MODIFY2_TEST).Assembly.Location), "CCSSpaceFunctionClassification.xml");
+            bool shipped = File.Exists(file);
+            if (!shipped)
+                File.WriteAllText(file, @"<CCSSpaceFunctionClassification ID=""CCS-SF""><Header TableName=""Space functions"" TableVersion=""1.0"" TableID=""SF""/>
+  <Class ID=""1"" Code=""A"" Description=""Living spaces""><Subclass ID=""12"" Code=""AB"" Description=""Bedroom""/></Class></CCSSpaceFunctionClassification>");
+            try
+            {
+                string output = RunMenuItem("CommandElementBrowserModeless", model, "10", null, "menuItemCCSSpaceFunctionClassification", () =>
+                    Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms.FormCCSSpaceFunctionClassification>(form =>
+                    {
+                        DataGridView functions = (DataGridView)form.Controls.Find("dataGridView", true).First();
+                        functions.ClearSelection();
+                        functions.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["CCSSpaceClassCode"].Value == "AB").Selected = true;
+                        CloseMessageBox(true);
+                        ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+                    }), true);
+                Assert.True(output.Contains("changed 10 CCSSpaceClassCode: \"\" -> \"AB\"") && output.Contains("changed 10 CCSSpaceClassDescription: \"\" -> \"Bedroom\""), output);
+            }
+            finally
+            {
+                if (!shipped) File.Delete(file);
+            }
         }
     }
 }
