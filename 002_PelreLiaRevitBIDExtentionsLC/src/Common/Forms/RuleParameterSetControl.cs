@@ -22,6 +22,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
         }
 
         public DataGridViewCellValidatingEventHandler ExternalCellValidating;
+        public DataGridViewCellEventHandler ExternalCellClick;
         public EventHandler ExternalGroupImageDoubleClick;
         public EventHandler ExternalVisualizationDoubleClick;
 
@@ -40,6 +41,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             groupBoxData.Text = parameterSet.Caption;
 
             _data = _parameterSet.ToDataTable();
+            // A Yes/No value is held as a bool, which its check box shows.
+            DataTable data = _data.Clone();
+            data.Columns["Value"].DataType = typeof(object);
+            foreach (DataRow row in _data.Rows)
+            {
+                DataRow copy = data.Rows.Add(row.ItemArray);
+                RuleParameter rp = copy["RuleParameter"] as RuleParameter;
+                bool value;
+                if (rp != null && typeof(bool).Equals(rp.DataType) && bool.TryParse(copy["Value"] as string, out value))
+                    copy["Value"] = value;
+            }
+            _data = data;
 
             // Clearing the source first makes the grid rebind and rebuild its columns, even when
             // Init is called again on the same control.
@@ -224,7 +237,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             try
             {
                 FormsUtilities.DataGridViewComboBox_CellClick(sender, e);
-                
+                // A host that handles the click itself opens its own dialog instead.
+                if (ExternalCellClick != null)
+                {
+                    ExternalCellClick(sender, e);
+                    return;
+                }
+
                 // Each row carries its RuleParameter object in the hidden "RuleParameter" column.
                 RuleParameter parameter = dataGrid.CurrentCell.OwningRow.Cells["RuleParameter"].Value as RuleParameter;
                 if (parameter != null && parameter.DataSource != null &&

@@ -55,6 +55,17 @@ namespace Autodesk.Revit.DB
             Structure = structure == null ? null : structure.Copy();
         }
 
+        /// <summary>Gives the faces of a host's solid the material of its type's structure layer (else of its first layer).</summary>
+        internal Solid Painted(Solid solid)
+        {
+            CompoundStructureLayer layer = Structure == null ? null : Structure.GetLayers().OrderBy(l => l.Function != MaterialFunctionAssignment.Structure).FirstOrDefault();
+            foreach (Face face in solid.Faces)
+            {
+                face.MaterialElementId = layer == null ? ElementId.InvalidElementId : layer.MaterialId;
+            }
+            return solid;
+        }
+
         public override ElementType Duplicate(string name)
         {
             HostObjAttributes copy = (HostObjAttributes)base.Duplicate(name);
@@ -107,15 +118,26 @@ namespace Autodesk.Revit.DB
             set { ChangeTypeId(value.Id); }
         }
 
-        /// <summary>The wall's length, which the host gives from its location curve.</summary>
+        /// <summary>
+        /// The wall's length, which the host gives from its location curve, and its top constraint, height and base offset
+        /// (unconnected, 10 ft and 0 unless set).
+        /// </summary>
         internal override Parameter GivenParameter(BuiltInParameter bip)
         {
             LocationCurve lc = Location as LocationCurve;
-            if (bip == BuiltInParameter.CURVE_ELEM_LENGTH && lc != null && lc.Curve != null)
+            switch (bip)
             {
-                return Given("Length", bip, StorageType.Double, lc.Curve.Length, true);
+                case BuiltInParameter.CURVE_ELEM_LENGTH:
+                    return lc == null || lc.Curve == null ? null : Given("Length", bip, StorageType.Double, lc.Curve.Length, true);
+                case BuiltInParameter.WALL_HEIGHT_TYPE:
+                    return Given("Top Constraint", bip, StorageType.ElementId, ElementId.InvalidElementId, false);
+                case BuiltInParameter.WALL_USER_HEIGHT_PARAM:
+                    return Given("Unconnected Height", bip, StorageType.Double, 10.0, false);
+                case BuiltInParameter.WALL_BASE_OFFSET:
+                    return Given("Base Offset", bip, StorageType.Double, 0.0, false);
+                default:
+                    return base.GivenParameter(bip);
             }
-            return base.GivenParameter(bip);
         }
 
         /// <summary>Width of the wall: that of its type.</summary>
@@ -209,7 +231,7 @@ namespace Autodesk.Revit.DB
                 loop.Append(Line.CreateBound(c[i], c[(i + 1) % 4]));
             }
             Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, Height);
-            return GeometryElement.Of(this, new GeometryObject[] { solid });
+            return GeometryElement.Of(this, new GeometryObject[] { WallType.Painted(solid) });
         }
 
         /// <summary>The box of the wall's solid.</summary>
@@ -441,7 +463,7 @@ namespace Autodesk.Revit.DB
                 profile.Add(curveLoop);
             }
             Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(profile, XYZ.BasisZ, thickness);
-            return GeometryElement.Of(this, new GeometryObject[] { solid });
+            return GeometryElement.Of(this, new GeometryObject[] { type.Painted(solid) });
         }
 
         protected internal override void ReadXml(XElement e)
