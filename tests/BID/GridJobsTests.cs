@@ -29,7 +29,9 @@ namespace Tests.BID
         {
             string jobs = Path.Combine(Path.GetDirectoryName(typeof(BidBrowserModify2).Assembly.Location), "Libraries", "Jobs");
             Directory.CreateDirectory(jobs);
-            File.WriteAllText(Path.Combine(jobs, "jobs.xml"), @"<Jobs><Job Keynote=""K1"" Description=""Wall job"" Unit=""Count"" HoursPerUnit=""1""><Resources><JobResource Group=""1"" UnitPrice=""10""/></Resources></Job></Jobs>");
+            // A jobs file of the test's own beside the shipped ones.
+            string testJobs = Path.Combine(jobs, "test-jobs.xml");
+            File.WriteAllText(testJobs, @"<Jobs><Job Keynote=""K1"" Description=""Wall job"" Unit=""Count"" HoursPerUnit=""1""><Resources><JobResource Group=""1"" UnitPrice=""10""/></Resources></Job></Jobs>");
             string report = Path.Combine(Path.GetTempPath(), "CostReport.html");
             File.Delete(report);
             Exception error = null;
@@ -62,7 +64,7 @@ namespace Tests.BID
             }
             finally
             {
-                Directory.Delete(jobs, true);
+                File.Delete(testJobs);
             }
         }
 
