@@ -385,6 +385,43 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void UniformatClassificationCreatesTheLevelParametersAndWritesTheChosenCode()
+        {
+            const string model = @"<Model title=""Rooms"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
+    <Location point=""5,5,0""/>
+  </Element>
+</Model>";
+            string output = RunMenuItem("CommandElementBrowserModeless", model, "10", null, "menuItemUniformatClassification", () =>
+            {
+                // Confirms the parameters the job creates.
+                CloseMessageBox(true);
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms.UniformatClassificationForm>(form =>
+                {
+                    // The tree and its rows are filled once the dialog has shown.
+                    int tries = 0;
+                    Action pick = null;
+                    pick = () =>
+                    {
+                        DataGridView codes = (DataGridView)form.Controls.Find("dataGridView", true).First();
+                        if (codes.Rows.Count == 0)
+                        {
+                            System.Threading.Thread.Sleep(50);
+                            if (++tries < 100) form.BeginInvoke(pick); else form.Close();
+                            return;
+                        }
+                        codes.ClearSelection();
+                        codes.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Uniformat Code"].Value == "A1010").Selected = true;
+                        ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+                    };
+                    pick();
+                });
+            }, true);
+            Assert.True(output.Contains("changed 10 Uniformat Level 1: \"\" -> \"A - Substructure\"") && output.Contains("changed 10 Uniformat Code: \"\" -> \"A1010\""), output);
+        }
+
+        [Fact]
         public void CCSClassificationCreatesItsParametersAndWritesTheChosenSpaceFunction()
         {
             const string model = @"<Model title=""Rooms"">
