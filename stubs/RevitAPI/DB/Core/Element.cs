@@ -153,7 +153,7 @@ namespace Autodesk.Revit.DB
         private static readonly BuiltInParameter[] GivenIds =
         {
             BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.SYMBOL_NAME_PARAM, BuiltInParameter.CURVE_ELEM_LENGTH,
-            BuiltInParameter.WALL_HEIGHT_TYPE, BuiltInParameter.WALL_USER_HEIGHT_PARAM, BuiltInParameter.WALL_BASE_OFFSET,
+            BuiltInParameter.WALL_HEIGHT_TYPE, BuiltInParameter.WALL_USER_HEIGHT_PARAM, BuiltInParameter.WALL_BASE_OFFSET, BuiltInParameter.WALL_TOP_OFFSET,
             BuiltInParameter.WALL_ATTR_WIDTH_PARAM, BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM, BuiltInParameter.ROOM_NUMBER, BuiltInParameter.ROOM_PHASE,
             BuiltInParameter.ROOM_PHASE_ID, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, BuiltInParameter.ELEM_TYPE_PARAM, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM
         };

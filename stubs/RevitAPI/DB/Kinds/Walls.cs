@@ -119,8 +119,8 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// The wall's length, which the host gives from its location curve, and its top constraint, height and base offset
-        /// (unconnected, 10 ft and 0 unless set).
+        /// The wall's length, which the host gives from its location curve, and its top constraint, height, base and top offset
+        /// (unconnected, 10 ft, 0 and 0 unless set).
         /// </summary>
         internal override Parameter GivenParameter(BuiltInParameter bip)
         {
@@ -135,6 +135,8 @@ namespace Autodesk.Revit.DB
                     return Given("Unconnected Height", bip, StorageType.Double, 10.0, false);
                 case BuiltInParameter.WALL_BASE_OFFSET:
                     return Given("Base Offset", bip, StorageType.Double, 0.0, false);
+                case BuiltInParameter.WALL_TOP_OFFSET:
+                    return Given("Top Offset", bip, StorageType.Double, 0.0, false);
                 default:
                     return base.GivenParameter(bip);
             }
@@ -185,11 +187,16 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Height above the base: the unconnected height parameter, else 10 feet.</summary>
+        /// <summary>Height above the base: up to the top constraint's level plus the top offset, else the unconnected height parameter, else 10 feet.</summary>
         internal double Height
         {
             get
             {
+                Level top = Document == null ? null : Document.GetElement(get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId()) as Level;
+                if (top != null)
+                {
+                    return top.Elevation + get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDouble() - BaseElevation;
+                }
                 Parameter p = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
                 return p == null || p.AsDouble() <= 0 ? 10.0 : p.AsDouble();
             }
