@@ -94,25 +94,13 @@ namespace Tests.BID
         }
 
         [Fact]
-        public void ShowParameterToolTipsListsTheToolTipsTheProjectKeeps()
+        public void ShowParameterToolTipsListsTheToolTipsTheParameterCreatorStored()
         {
-            System.Data.DataSet data = new System.Data.DataSet("Data");
-            // The table as the parameter creator stores it on the Project Information.
-            System.Data.DataTable table = data.Tables.Add("ToolTipsData");
-            table.CaseSensitive = true;
-            table.Columns.Add("Name");
-            table.Columns.Add("ToolTip");
-            table.Columns.Add("Category");
-            table.Rows.Add("Fire Rating", "EI 60 on escape routes", "OST_Walls");
-            StringWriter stored = new StringWriter();
-            new System.Xml.Serialization.XmlSerializer(typeof(System.Data.DataSet)).Serialize(stored, data);
-            string model = @"<Model title=""Tips"" units=""METRIC"">
-  <Schema guid=""2f3d6021-d957-40cb-8213-273fd01ded7e"" name=""ParameterDataManagerSchemaData"" documentation=""ParameterDataManager schema"">
-    <Field name=""ParameterDataManagerSchemaData"" type=""String""/>
-  </Schema>
-  <Element id=""1"" class=""ProjectInfo"" name=""Project Information"" category=""OST_ProjectInformation"">
-    <Entity schema=""2f3d6021-d957-40cb-8213-273fd01ded7e""><Field name=""ParameterDataManagerSchemaData"">" + System.Security.SecurityElement.Escape(stored.ToString()) + @"</Field></Entity>
-  </Element>
+            // The building-energy parameter creator stores the tool-tips of the library's space data sheet on the
+            // Project Information; the tool-tips command, run next in the session, lists them.
+            const string model = @"<Model title=""Tips"" units=""METRIC"">
+  <Element id=""2"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""5"" class=""Mechanical.Space"" name=""Office"" category=""OST_MEPSpaces"" level=""2""/>
 </Model>";
             List<string> shown = new List<string>();
             WhenShownAndReady<FormShowData>(form => form.dataGrid.Rows.Count > 0, form =>
@@ -122,9 +110,10 @@ namespace Tests.BID
                 form.Close();
             });
 
-            string output = BidHost.Run(model, "CommandShowParameterToolTips", 0);
+            string output = BidHost.Run(model, "CommandCreateBuildingEnergyParameters", 0, "--command", BidHost.Commands + "CommandShowParameterToolTips");
 
-            Assert.True(shown.SequenceEqual(new[] { "Fire Rating: EI 60 on escape routes" }), string.Join("\n", shown) + "\n" + output);
+            Assert.True(shown.SequenceEqual(new[] { "Teta_i_w: Patalpos oro temperatūra šildymo sezonu °C", "Šilta patalpa: Šildoma patalpa" }),
+                string.Join("\n", shown) + "\n" + output);
         }
 
         [Fact]

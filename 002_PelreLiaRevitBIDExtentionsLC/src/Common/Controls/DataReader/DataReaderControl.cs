@@ -64,6 +64,20 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader
         public DataReaderControl()
         {
             InitializeComponent();
+            bidBrowser.DataGridView.DataBindingComplete += DataGridView_DataBindingComplete;
+        }
+
+        /// <summary>
+        /// The file's tool-tip line gives the parameter columns their tool-tips.
+        /// </summary>
+        private void DataGridView_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+            Dictionary<string, string> toolTips = _data == null ? null : _data.GetParametersToolTipsDictionary();
+            if (toolTips == null)
+                return;
+            foreach (KeyValuePair<string, string> toolTip in toolTips)
+                if (bidBrowser.DataGridView.Columns.Contains(toolTip.Key))
+                    bidBrowser.DataGridView.Columns[toolTip.Key].ToolTipText = toolTip.Value;
         }
 
         /// <summary>
