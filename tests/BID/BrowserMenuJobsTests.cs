@@ -93,6 +93,68 @@ namespace Tests.BID
             return output;
         }
 
+        [Fact]
+        public void DefineConnectionsWritesTheSlabLoadsIntoTheBeamAndOpensTheBrowserAgain()
+        {
+            string output = RunMenuItem(Beams, "21", null, "menuItemDefineConnections", () =>
+            {
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections.DefineConnectionsForm>(f =>
+                {
+                    f.cbAccordingTo.SelectedIndex = 0;
+                    ((Button)f.AcceptButton).PerformClick();
+                });
+                // The browser closes with RefreshData and the command opens it again: OK ends it.
+                MODIFY2_TEST first = Application.OpenForms.OfType<MODIFY2_TEST>().Single();
+                new System.Threading.Thread(() =>
+                {
+                    for (int i = 0; i < 300; i++)
+                    {
+                        MODIFY2_TEST again = Application.OpenForms.OfType<MODIFY2_TEST>().FirstOrDefault(f => f != first && f.IsHandleCreated && f.Visible);
+                        if (again != null)
+                        {
+                            again.BeginInvoke((Action)(() => again.buttonOK.PerformClick()));
+                            return;
+                        }
+                        System.Threading.Thread.Sleep(100);
+                    }
+                }) { IsBackground = true }.Start();
+            }, false);
+            Assert.True(output.Contains("changed 21 g_max: \"\" -> \"4.5\""), output);
+        }
+
+        // A beam and a slab resting on it (its start on the beam), with the loads the slab carries.
+        private const string Beams = @"<Model title=""Beams"">
+  <Binding name=""g_max"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""g_min"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""q_max"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""q_min"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""q_er_max"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""q_er_min"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""g_fl_max"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""g_fl_min"" type=""Number"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""e_max"" type=""Length"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""e_min"" type=""Length"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""Beam_Slab_Good_Coop"" type=""YesNo"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Binding name=""Start Location Mark"" type=""Text"" kind=""Instance"" categories=""OST_StructuralFraming""/>
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""10"" class=""Family"" name=""Beam"" category=""OST_StructuralFraming""/>
+  <Element id=""11"" class=""FamilySymbol"" name=""B 400x600"" category=""OST_StructuralFraming"" family=""10""><Parameter name=""b"" storage=""Double"" type=""Length"">1.312</Parameter></Element>
+  <Element id=""12"" class=""Family"" name=""PKE slab"" category=""OST_StructuralFraming""/>
+  <Element id=""13"" class=""FamilySymbol"" name=""PKE 200"" category=""OST_StructuralFraming"" family=""12""/>
+  <Element id=""21"" class=""FamilyInstance"" name=""B 400x600"" category=""OST_StructuralFraming"" type=""11"" level=""1"">
+    <Location curve=""0,0,3;10,0,3""/>
+    <Parameter name=""Location Mark"" storage=""String"">B1</Parameter>
+  </Element>
+  <Element id=""22"" class=""FamilyInstance"" name=""PKE 200"" category=""OST_StructuralFraming"" type=""13"" level=""1"">
+    <Location curve=""5,0,3;5,6,3""/>
+    <Parameter name=""Start Location Mark"" storage=""String"">B1</Parameter>
+    <Parameter name=""g"" storage=""Double"" type=""Number"">4.5</Parameter>
+    <Parameter name=""q"" storage=""Double"" type=""Number"">2</Parameter>
+    <Parameter name=""q_er"" storage=""Double"" type=""Number"">1</Parameter>
+    <Parameter name=""g_fl"" storage=""Double"" type=""Number"">0.5</Parameter>
+  </Element>
+</Model>";
+
         /// <summary>Answers the next message box with OK (closes it; with accept, clicks its OK button).</summary>
         private static void CloseMessageBox(bool accept = false)
         {

@@ -110,6 +110,7 @@ namespace Autodesk.Revit.DB
                 case DisplayUnitType.DUT_CUBIC_METERS_PER_SECOND: return Foot * Foot * Foot;
                 case DisplayUnitType.DUT_BAR: return 1e-5 / Foot;
                 case DisplayUnitType.DUT_PASCALS: return 1.0 / Foot;
+                case DisplayUnitType.DUT_WATTS: return Foot * Foot;
                 default: return 1.0;
             }
         }
