@@ -455,32 +455,63 @@ namespace Tests.BID
     <Location point=""5,5,0""/>
   </Element>
 </Model>";
-            string output = RunMenuItem("CommandElementBrowserModeless", model, "10", null, "menuItemUniformatClassification", () =>
-            {
-                // Confirms the parameters the job creates.
-                CloseMessageBox(true);
-                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms.UniformatClassificationForm>(form =>
-                {
-                    // The tree and its rows are filled once the dialog has shown.
-                    int tries = 0;
-                    Action pick = null;
-                    pick = () =>
-                    {
-                        DataGridView codes = (DataGridView)form.Controls.Find("dataGridView", true).First();
-                        if (codes.Rows.Count == 0)
-                        {
-                            System.Threading.Thread.Sleep(50);
-                            if (++tries < 100) form.BeginInvoke(pick); else form.Close();
-                            return;
-                        }
-                        codes.ClearSelection();
-                        codes.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Uniformat Code"].Value == "A1010").Selected = true;
-                        ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
-                    };
-                    pick();
-                });
-            }, true);
+            string output = RunMenuItem("CommandElementBrowserModeless", model, "10", null, "menuItemUniformatClassification", () => ChooseUniformatCode("A1010"), true);
             Assert.True(output.Contains("changed 10 Uniformat Level 1: \"\" -> \"A - Substructure\"") && output.Contains("changed 10 Uniformat Code: \"\" -> \"A1010\""), output);
+        }
+
+        /// <summary>
+        /// Answers the Uniformat dialog with the row of code, once its tree and rows are filled
+        /// (closing it when they stay empty), and confirms the parameters the job creates.
+        /// </summary>
+        private static void ChooseUniformatCode(string code)
+        {
+            CloseMessageBox(true);
+            Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms.UniformatClassificationForm>(form =>
+            {
+                // The tree and its rows are filled once the dialog has shown.
+                int tries = 0;
+                Action pick = null;
+                pick = () =>
+                {
+                    DataGridView codes = (DataGridView)form.Controls.Find("dataGridView", true).First();
+                    if (codes.Rows.Count == 0)
+                    {
+                        System.Threading.Thread.Sleep(50);
+                        if (++tries < 100) form.BeginInvoke(pick); else form.Close();
+                        return;
+                    }
+                    codes.ClearSelection();
+                    codes.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Uniformat Code"].Value == code).Selected = true;
+                    ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+                };
+                pick();
+            });
+        }
+
+        [Fact]
+        public void InterferenceBrowserUniformatClassificationWritesTheChosenCode()
+        {
+            // A sprinkler in a space with a pipe running through it: the check lists both.
+            const string model = @"<Model title=""Clash"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Plumbing.PipeType"" name=""Standard"" category=""OST_PipeCurves""/>
+  <Element id=""5"" class=""Family"" name=""Pendent"" category=""OST_Sprinklers""/>
+  <Element id=""6"" class=""FamilySymbol"" name=""K80"" category=""OST_Sprinklers"" family=""5""/>
+  <Element id=""10"" class=""Mechanical.Space"" name=""Office"" category=""OST_MEPSpaces"" level=""1"">
+    <Location point=""10,10,0""/>
+    <Boundary><Segment curve=""0,0,0;20,0,0""/><Segment curve=""20,0,0;20,20,0""/><Segment curve=""20,20,0;0,20,0""/><Segment curve=""0,20,0;0,0,0""/></Boundary>
+  </Element>
+  <Element id=""20"" class=""FamilyInstance"" name=""K80"" category=""OST_Sprinklers"" type=""6"" level=""1"">
+    <Location point=""10,10,8""/>
+    <Box min=""9.8,9.8,7.8"" max=""10.2,10.2,8.2""/>
+  </Element>
+  <Element id=""30"" class=""Plumbing.Pipe"" name=""Standard"" category=""OST_PipeCurves"" type=""2"" level=""1"">
+    <Location curve=""0,10,8;20,10,8""/>
+    <Parameter name=""Diameter"" builtin=""RBS_PIPE_DIAMETER_PARAM"" storage=""Double"">0.2</Parameter>
+  </Element>
+</Model>";
+            string output = RunMenuItem("CommandInterferenceCheck", model, "20", null, "menuItemUniformatClassification", () => ChooseUniformatCode("A1010"), true);
+            Assert.True(output.Contains("changed 20 Uniformat Code: \"\" -> \"A1010\"") && output.Contains("changed 30 Uniformat Code: \"\" -> \"A1010\""), output);
         }
 
         [Fact]

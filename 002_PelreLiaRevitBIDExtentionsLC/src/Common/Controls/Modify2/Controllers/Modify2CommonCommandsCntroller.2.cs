@@ -194,10 +194,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                             // is told that no elements are selected.
                             if (categoriesSet != null && categoriesSet.Size > 0 && dlg.SelectedRowCodes != null && dlg.SelectedRowCodes.Count > 0)
                             {
-                                // The work is done only when the form named "MODIFY2_TEST" is
-                                // open. If it is not found, nothing is created and no message is
-                                // shown.
-                                Form classificationForm = FormsUtilities.GetFormOpen("MODIFY2_TEST");
+                                // The form that hosts this browser (the interference browser's
+                                // form has a name of its own).
+                                Form classificationForm = _elementBrowser.FindForm();
                                 if (classificationForm != null)
                                 {
                                     Transaction trans = null;
