@@ -8,6 +8,22 @@ namespace Tests
     public static class Dialogs
     {
         /// <summary>
+        /// The forms open now, as a watcher thread reads them: the UI thread may change the list meanwhile, and
+        /// then the watcher sees none this time and looks again.
+        /// </summary>
+        public static Form[] Open()
+        {
+            try
+            {
+                return Application.OpenForms.Cast<Form>().ToArray();
+            }
+            catch (InvalidOperationException)
+            {
+                return new Form[0];
+            }
+        }
+
+        /// <summary>
         /// Runs act on the first form of type T that shows, on the form's own thread (the host runs
         /// commands on a thread of its own): the way a test answers a modal dialog.
         /// </summary>
@@ -17,7 +33,7 @@ namespace Tests
             {
                 for (int i = 0; i < 300; i++)
                 {
-                    T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
+                    T form = Open().OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
                     if (form != null)
                     {
                         form.BeginInvoke((Action)(() => act(form)));

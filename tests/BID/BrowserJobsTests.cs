@@ -122,7 +122,7 @@ namespace Tests.BID
             {
                 for (int i = 0; i < 300; i++)
                 {
-                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formClass && f.IsHandleCreated && f.Visible);
+                    Form form = Dialogs.Open().FirstOrDefault(f => f.GetType().Name == formClass && f.IsHandleCreated && f.Visible);
                     if (form != null)
                     {
                         form.BeginInvoke((Action)(() => act(form)));

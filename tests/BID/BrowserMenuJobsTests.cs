@@ -109,7 +109,7 @@ namespace Tests.BID
                 {
                     for (int i = 0; i < 300; i++)
                     {
-                        MODIFY2_TEST again = Application.OpenForms.OfType<MODIFY2_TEST>().FirstOrDefault(f => f != first && f.IsHandleCreated && f.Visible);
+                        MODIFY2_TEST again = Dialogs.Open().OfType<MODIFY2_TEST>().FirstOrDefault(f => f != first && f.IsHandleCreated && f.Visible);
                         if (again != null)
                         {
                             again.BeginInvoke((Action)(() => again.buttonOK.PerformClick()));
@@ -162,7 +162,7 @@ namespace Tests.BID
             {
                 for (int i = 0; i < 300; i++)
                 {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    Form box = Dialogs.Open().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
                     if (box != null)
                     {
                         box.BeginInvoke((Action)(() => { if (accept) box.AcceptButton.PerformClick(); else box.Close(); }));

@@ -258,7 +258,7 @@ namespace Tests.BID
             {
                 for (int i = 0; i < 300; i++)
                 {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.IsHandleCreated && f.Visible
+                    Form box = Dialogs.Open().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.IsHandleCreated && f.Visible
                         && f.Controls.OfType<Button>().Any(b => b.Text == button));
                     if (box != null)
                     {
