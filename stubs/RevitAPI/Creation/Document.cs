@@ -86,6 +86,7 @@ namespace Autodesk.Revit.Creation
             fi.LevelId = IdOf(lvl);
             fi.AddParameter("Level", BuiltInParameter.FAMILY_LEVEL_PARAM, StorageType.ElementId, IdOf(lvl));
             fi.AddParameter("Elevation from Level", BuiltInParameter.INSTANCE_ELEVATION_PARAM, StorageType.Double, location.Z - (lvl == null ? 0.0 : lvl.Elevation));
+            Family.GiveInstanceParameters(fi);
             if (host != null)
             {
                 fi.AddParameter("Host Id", BuiltInParameter.HOST_ID_PARAM, StorageType.ElementId, host.Id);

@@ -40,6 +40,12 @@ namespace Autodesk.Revit.Exceptions
         public ArgumentOutOfRangeException(string message) : base(message) { }
     }
 
+    /// <summary>Thrown when the model is changed with no transaction open for it (always, in a linked document).</summary>
+    public class ModificationOutsideTransactionException : InvalidOperationException
+    {
+        public ModificationOutsideTransactionException(string message) : base(message) { }
+    }
+
     public class InvalidObjectException : InvalidOperationException
     {
         public InvalidObjectException() { }

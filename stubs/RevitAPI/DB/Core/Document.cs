@@ -56,6 +56,9 @@ namespace Autodesk.Revit.DB
 
         public bool IsModified { get; private set; }
 
+        /// <summary>True for a linked model's document: it can't be modified, as no transaction can be opened in it.</summary>
+        internal bool IsLinkedDocument { get; set; }
+
         public Autodesk.Revit.ApplicationServices.Application Application { get; internal set; }
 
         internal string UniqueIdPrefix
@@ -415,6 +418,13 @@ namespace Autodesk.Revit.DB
 
         private void Note(JournalEntry entry)
         {
+            if (IsLinkedDocument)
+            {
+                // The change is refused: what was done is put back first.
+                if (entry.Kind == ChangeKind.Added) Unlink(GetElement(entry.Id));
+                else if (entry.Undo != null) entry.Undo();
+                throw new Autodesk.Revit.Exceptions.ModificationOutsideTransactionException("Attempt to modify the model outside of transaction.");
+            }
             IsModified = true;
             if (OpenScopes > 0) _journal.Add(entry);
             else ChangeLog.Add(entry.Line);

@@ -329,6 +329,12 @@ namespace Autodesk.Revit.DB
         /// <summary>Writes what a kind keeps beyond id, name, location and parameters into its model-file element.</summary>
         protected internal virtual void WriteXml(XElement e) { }
 
+        /// <summary>What follows from a value set on one of the element's parameters (kinds keep their other values in step).</summary>
+        internal virtual void AfterSet(Parameter parameter) { }
+
+        /// <summary>What follows from a change of the element's location point (kinds keep their parameters in step).</summary>
+        internal virtual void AfterMove() { }
+
         /// <summary>True when deleting the element of that id deletes this one too (its type, its view, its host).</summary>
         internal virtual bool DependsOn(ElementId id)
         {

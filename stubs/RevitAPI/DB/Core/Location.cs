@@ -63,6 +63,7 @@ namespace Autodesk.Revit.DB
             _point = point;
             _rotation = rotation;
             NoteChange(Text(oldPoint), Text(point), () => { _point = oldPoint; _rotation = oldRotation; });
+            if (Owner != null) Owner.AfterMove();
         }
 
         internal override bool Transform(Transform transform)

@@ -153,6 +153,7 @@ namespace Autodesk.Revit.DB
             KeepGiven();
             if (Element != null && Element.Document != null && !Equals(old, value))
                 Element.Document.NoteModified(Element, Definition.Name, oldText, ValueText, () => { _value = old; HasValue = oldHasValue; });
+            if (Element != null) Element.AfterSet(this);
             return true;
         }
 

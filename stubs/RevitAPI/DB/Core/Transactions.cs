@@ -16,6 +16,8 @@ namespace Autodesk.Revit.DB
         internal TransactionBase(Document document, string name)
         {
             if (document == null) throw new Autodesk.Revit.Exceptions.ArgumentNullException("document");
+            if (document.IsLinkedDocument)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("Document is a linked file. Transactions can only be used in primary documents (projects or families.)");
             Document = document;
             Name = name ?? "";
             Status = TransactionStatus.Uninitialized;

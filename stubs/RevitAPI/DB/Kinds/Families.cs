@@ -129,6 +129,36 @@ namespace Autodesk.Revit.DB
             return FamilySymbol.SizeParameter(this, bip) ?? base.GivenParameter(bip);
         }
 
+        /// <summary>Setting the instance's elevation moves it to that height above its level, as in Revit.</summary>
+        internal override void AfterSet(Parameter parameter)
+        {
+            LocationPoint lp = Location as LocationPoint;
+            if (parameter.BuiltIn == BuiltInParameter.INSTANCE_ELEVATION_PARAM && lp != null)
+            {
+                double z = LevelElevation + parameter.AsDouble();
+                if (Math.Abs(lp.Point.Z - z) > 1e-9)
+                {
+                    lp.Point = new XYZ(lp.Point.X, lp.Point.Y, z);
+                }
+            }
+        }
+
+        /// <summary>Moving the instance changes its elevation above its level, as in Revit.</summary>
+        internal override void AfterMove()
+        {
+            LocationPoint lp = Location as LocationPoint;
+            Parameter elevation = ParameterList.FirstOrDefault(p => p.BuiltIn == BuiltInParameter.INSTANCE_ELEVATION_PARAM);
+            if (lp != null && elevation != null && Math.Abs(elevation.AsDouble() - (lp.Point.Z - LevelElevation)) > 1e-9)
+            {
+                elevation.Set(lp.Point.Z - LevelElevation);
+            }
+        }
+
+        private double LevelElevation
+        {
+            get { return Level == null ? 0.0 : Level.Elevation; }
+        }
+
         /// <summary>Deleting its host (or its type or view) deletes the instance, as the host deletes the doors and windows it hosts.</summary>
         internal override bool DependsOn(ElementId id)
         {
@@ -427,6 +457,9 @@ namespace Autodesk.Revit.DB
     {
         private BuiltInCategory _familyCategory = BuiltInCategory.INVALID;
 
+        /// <summary>The family's instance parameters with their default values, written as &lt;InstanceParameter&gt; like a &lt;Parameter&gt;.</summary>
+        private readonly List<XElement> _instanceParameters = new List<XElement>();
+
         protected internal Family() { }
 
         public FamilySymbolSet Symbols
@@ -477,11 +510,24 @@ namespace Autodesk.Revit.DB
             return base.GivenParameter(bip);
         }
 
+        /// <summary>Gives an instance its family's instance parameters that it does not hold yet, with their default values, as Revit gives every instance of a family.</summary>
+        internal static void GiveInstanceParameters(FamilyInstance instance)
+        {
+            Family family = instance.Symbol == null ? null : instance.Symbol.Family;
+            if (family == null) return;
+            foreach (XElement p in family._instanceParameters)
+            {
+                string name = (string)p.Attribute("name");
+                if (!instance.ParameterList.Any(x => x.Definition.Name == name)) Document.ReadParameter(instance, p);
+            }
+        }
+
         protected internal override void ReadXml(XElement e)
         {
             base.ReadXml(e);
             _familyCategory = BuiltInCategory;
             SetCategory(BuiltInCategory.INVALID);
+            _instanceParameters.AddRange(e.Elements("InstanceParameter").Select(x => new XElement(x)));
         }
 
         protected internal override void WriteXml(XElement e)
@@ -491,6 +537,7 @@ namespace Autodesk.Revit.DB
             {
                 e.SetAttributeValue("category", _familyCategory);
             }
+            e.Add(_instanceParameters.Select(x => new XElement(x)));
         }
 
     }

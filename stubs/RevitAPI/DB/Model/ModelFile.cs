@@ -10,6 +10,7 @@
 //     <Parameter name="Mark" builtin="ALL_MODEL_MARK" storage="String">A1</Parameter>
 //   </Element>
 //   <Element id="7" class="FamilyInstance" ...><Location point="1,2,0" rotation="0"/></Element>
+//   <Element id="6" class="Family" ...><InstanceParameter name="Flow" storage="Double">0</InstanceParameter></Element>   (every instance gets it)
 //   <Schema guid="..." name="Notes"><Field name="Text" type="String"/></Schema>   (extensible storage, see StorageXml)
 //   <Element id="1" class="ProjectInfo" ...><Entity schema="guid"><Field name="Text">note</Field></Entity></Element>
 //   <Element id="8" class="RevitLinkType" name="Arch" category="OST_RvtLinks" path="arch.xml"/>   (a linked model, see Links.cs)
@@ -35,7 +36,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The extensible-storage schemas the model holds (declared in its file or of entities set on its elements).</summary>
         internal readonly System.Collections.Generic.HashSet<Guid> StoredSchemas = new System.Collections.Generic.HashSet<Guid>();
 
-        /// <summary>The documents of the model's links (read-only: they are never saved from here).</summary>
+        /// <summary>The documents of the model's links (read-only: no transaction opens in them and they are never saved from here).</summary>
         internal readonly System.Collections.Generic.List<Document> LinkedDocuments = new System.Collections.Generic.List<Document>();
 
         /// <summary>Reads a model file.</summary>
@@ -73,8 +74,14 @@ namespace Autodesk.Revit.DB
             doc._nextId = 1;
             foreach (XElement x in root.Elements("Element")) doc.ReadElement(x);
             doc.EnsureProjectInfo();
+            foreach (FamilyInstance fi in doc.AllElements.OfType<FamilyInstance>().ToList())
+                Family.GiveInstanceParameters(fi);
             foreach (RevitLinkType link in doc.AllElements.OfType<RevitLinkType>().Where(t => t.Path != null))
-                doc.LinkedDocuments.Add(Open(Path.Combine(Path.GetDirectoryName(doc.PathName), link.Path)));
+            {
+                Document linked = Open(Path.Combine(Path.GetDirectoryName(doc.PathName), link.Path));
+                linked.IsLinkedDocument = true;
+                doc.LinkedDocuments.Add(linked);
+            }
             return doc;
         }
 
@@ -127,31 +134,34 @@ namespace Autodesk.Revit.DB
 
             AddElement(e, (int)x.Attribute("id"));
 
-            foreach (XElement p in x.Elements("Parameter"))
-            {
-                string name = (string)p.Attribute("name");
-                BuiltInParameter bip = ParseEnum((string)p.Attribute("builtin"), BuiltInParameter.INVALID);
-                StorageType st = ParseEnum((string)p.Attribute("storage"), StorageType.String);
-                // A parameter with no value is written empty.
-                object value = st != StorageType.String && p.Value.Length == 0 ? null : Parameter.Parse(st, p.Value);
-                Parameter bound = bip == BuiltInParameter.INVALID ? e.get_Parameter(name) : null;
-                Parameter parameter;
-                if (bound != null)
-                {
-                    bound.Load(value);
-                    parameter = bound;
-                }
-                else
-                {
-                    ParameterType pt = p.Attribute("type") != null
-                        ? ParseEnum((string)p.Attribute("type"), ParameterType.Text)
-                        : Parameter.DefaultTypeOf(bip, st);
-                    parameter = e.AddParameter(name ?? LabelUtils.GetLabelFor(bip), bip, st, value, pt);
-                }
-                parameter.IsReadOnly = (bool?)p.Attribute("readonly") ?? false;
-            }
+            foreach (XElement p in x.Elements("Parameter")) ReadParameter(e, p);
             foreach (XElement entity in x.Elements("Entity")) EntityStore.Load(e, StorageXml.ReadEntity(entity));
             e.ReadXml(x);
+        }
+
+        /// <summary>Reads a &lt;Parameter&gt; (or a family's &lt;InstanceParameter&gt;) onto the element: a bound project parameter of that name takes its value, else it is added.</summary>
+        internal static void ReadParameter(Element e, XElement p)
+        {
+            string name = (string)p.Attribute("name");
+            BuiltInParameter bip = ParseEnum((string)p.Attribute("builtin"), BuiltInParameter.INVALID);
+            StorageType st = ParseEnum((string)p.Attribute("storage"), StorageType.String);
+            // A parameter with no value is written empty.
+            object value = st != StorageType.String && p.Value.Length == 0 ? null : Parameter.Parse(st, p.Value);
+            Parameter bound = bip == BuiltInParameter.INVALID ? e.get_Parameter(name) : null;
+            Parameter parameter;
+            if (bound != null)
+            {
+                bound.Load(value);
+                parameter = bound;
+            }
+            else
+            {
+                ParameterType pt = p.Attribute("type") != null
+                    ? ParseEnum((string)p.Attribute("type"), ParameterType.Text)
+                    : Parameter.DefaultTypeOf(bip, st);
+                parameter = e.AddParameter(name ?? LabelUtils.GetLabelFor(bip), bip, st, value, pt);
+            }
+            parameter.IsReadOnly = (bool?)p.Attribute("readonly") ?? false;
         }
 
         private static Location ReadLocation(XElement location)
