@@ -269,10 +269,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                             subTransaction.Commit();
 
 
-                                        //if dialog is not modal should commit the transaction after to be sure that it is a loading then commit succesful
-                                        if (!classificationForm.Modal && trans != null && trans.GetStatus() == TransactionStatus.Started)
-                                            trans.Commit();
-
                                         // This list collects each row key once. It is used to
                                         // refresh exactly those grid columns after the writes.
                                         List<string> cNamesAlreadyCustomColumn = new List<string>();
@@ -305,6 +301,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                             }
                                         }
 
+                                        //if dialog is not modal should commit the transaction after to be sure that it is a loading then commit succesful
+                                        if (!classificationForm.Modal && trans != null && trans.GetStatus() == TransactionStatus.Started)
+                                            trans.Commit();
 
                                         //add new parameter to the bidbrowser
                                         foreach (KeyValuePair<string, string> rowItem in dlg.SelectedRowCodes)

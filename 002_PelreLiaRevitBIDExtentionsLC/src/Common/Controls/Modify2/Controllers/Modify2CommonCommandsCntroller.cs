@@ -165,17 +165,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                             else
                             {
 
-                                // The outer transaction is committed here, before the
-                                // value-writing loop, so in the modeless case the param.Set calls
-                                // below run after it has closed and depend on some other
-                                // transaction being open. In the modal case they fall inside the
-                                // caller's transaction.
                                 subtransaction1.Commit();
-
-                                if (!Modify2_Test.Modal && transaction1 != null && transaction1.GetStatus() == TransactionStatus.Started)
-                                {
-                                    transaction1.Commit();
-                                }
 
                                 // Distinct list of the written column names in first-seen order,
                                 // passed to the browser refresh so only those columns are
@@ -229,6 +219,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                     }
                                 }
 
+
+                                if (!Modify2_Test.Modal && transaction1 != null && transaction1.GetStatus() == TransactionStatus.Started)
+                                {
+                                    transaction1.Commit();
+                                }
 
                                 // Null rows and rows without an element are left out, so the
                                 // browser is given only real elements when it adds the new
@@ -441,11 +436,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
 
                                 subtransaction1.Commit();
 
-                                if (!Modify2_Test.Modal && transaction1 != null && transaction1.GetStatus() == TransactionStatus.Started)
-                                {
-                                    transaction1.Commit();
-                                }
-
                                 List<string> CategoryAndQTOArgumentsNamesFlat = new List<string>();
 
                                 foreach (Autodesk.Revit.DB.Element element in selectedElements)
@@ -487,6 +477,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                     }
                                 }
 
+
+                                if (!Modify2_Test.Modal && transaction1 != null && transaction1.GetStatus() == TransactionStatus.Started)
+                                {
+                                    transaction1.Commit();
+                                }
 
                                 foreach (System.Windows.Forms.DataGridViewCell cell in dataGridViewRow.Cells)
                                 {
