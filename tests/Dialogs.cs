@@ -24,16 +24,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// Runs act on the first form of type T that shows, on the form's own thread (the host runs
-        /// commands on a thread of its own): the way a test answers a modal dialog.
+        /// Runs act on the first form of type T that shows (and that which accepts, when given), on the
+        /// form's own thread (the host runs commands on a thread of its own): the way a test answers a
+        /// modal dialog.
         /// </summary>
-        public static void WhenShown<T>(Action<T> act) where T : Form
+        public static void WhenShown<T>(Action<T> act, Func<T, bool> which = null) where T : Form
         {
             Thread watcher = new Thread(() =>
             {
                 for (int i = 0; i < 300; i++)
                 {
-                    T form = Open().OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
+                    T form = Open().OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible && (which == null || which(f)));
                     if (form != null)
                     {
                         form.BeginInvoke((Action)(() => act(form)));

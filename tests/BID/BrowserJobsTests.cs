@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
@@ -118,21 +117,7 @@ namespace Tests.BID
         /// </summary>
         private static void WhenShown(string formClass, Action<Form> act)
         {
-            Thread watcher = new Thread(() =>
-            {
-                for (int i = 0; i < 300; i++)
-                {
-                    Form form = Dialogs.Open().FirstOrDefault(f => f.GetType().Name == formClass && f.IsHandleCreated && f.Visible);
-                    if (form != null)
-                    {
-                        form.BeginInvoke((Action)(() => act(form)));
-                        return;
-                    }
-                    Thread.Sleep(100);
-                }
-            });
-            watcher.IsBackground = true;
-            watcher.Start();
+            Dialogs.WhenShown(act, f => f.GetType().Name == formClass);
         }
 
         private static void SetCell(MODIFY2_TEST form, int row, string column, object value)

@@ -105,19 +105,7 @@ namespace Tests.BID
                 });
                 // The browser closes with RefreshData and the command opens it again: OK ends it.
                 MODIFY2_TEST first = Application.OpenForms.OfType<MODIFY2_TEST>().Single();
-                new System.Threading.Thread(() =>
-                {
-                    for (int i = 0; i < 300; i++)
-                    {
-                        MODIFY2_TEST again = Dialogs.Open().OfType<MODIFY2_TEST>().FirstOrDefault(f => f != first && f.IsHandleCreated && f.Visible);
-                        if (again != null)
-                        {
-                            again.BeginInvoke((Action)(() => again.buttonOK.PerformClick()));
-                            return;
-                        }
-                        System.Threading.Thread.Sleep(100);
-                    }
-                }) { IsBackground = true }.Start();
+                Dialogs.WhenShown<MODIFY2_TEST>(again => again.buttonOK.PerformClick(), f => f != first);
             }, false);
             Assert.True(output.Contains("changed 21 g_max: \"\" -> \"4.5\""), output);
         }
@@ -158,19 +146,7 @@ namespace Tests.BID
         /// <summary>Answers the next message box with OK (closes it; with accept, clicks its OK button).</summary>
         private static void CloseMessageBox(bool accept = false)
         {
-            new System.Threading.Thread(() =>
-            {
-                for (int i = 0; i < 300; i++)
-                {
-                    Form box = Dialogs.Open().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-                    if (box != null)
-                    {
-                        box.BeginInvoke((Action)(() => { if (accept) box.AcceptButton.PerformClick(); else box.Close(); }));
-                        return;
-                    }
-                    System.Threading.Thread.Sleep(100);
-                }
-            }) { IsBackground = true }.Start();
+            Dialogs.WhenShown<Form>(box => { if (accept) box.AcceptButton.PerformClick(); else box.Close(); }, f => f.GetType().Name == "MessageBoxForm");
         }
 
         private static ToolStripMenuItem Find(ToolStripItemCollection items, string name)

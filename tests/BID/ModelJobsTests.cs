@@ -254,22 +254,8 @@ namespace Tests.BID
         /// <summary>Clicks the button of that text on the first message box that shows one.</summary>
         private static void AnswerMessageBox(string button)
         {
-            Thread watcher = new Thread(() =>
-            {
-                for (int i = 0; i < 300; i++)
-                {
-                    Form box = Dialogs.Open().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.IsHandleCreated && f.Visible
-                        && f.Controls.OfType<Button>().Any(b => b.Text == button));
-                    if (box != null)
-                    {
-                        box.BeginInvoke((Action)(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
-                        return;
-                    }
-                    Thread.Sleep(100);
-                }
-            });
-            watcher.IsBackground = true;
-            watcher.Start();
+            Dialogs.WhenShown<Form>(box => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick(),
+                f => f.GetType().Name == "MessageBoxForm" && f.Controls.OfType<Button>().Any(b => b.Text == button));
         }
 
         private static IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
