@@ -17,38 +17,8 @@ namespace Tests.BID
     /// <summary>
     /// The standalone architecture, BIM and documentation commands of part 002 as the host program runs them.
     /// </summary>
-    public class ArchitectureJobsTests : IDisposable
+    public class ArchitectureJobsTests : OwnSettings
     {
-        private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private readonly string configHome = Path.Combine(Path.GetTempPath(), "ArchitectureJobsTests-" + Guid.NewGuid().ToString("N"));
-
-        /// <summary>
-        /// Each test starts with no saved settings (under Mono the application data folder follows XDG_CONFIG_HOME).
-        /// </summary>
-        public ArchitectureJobsTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
-            if (Directory.Exists(configHome))
-                Directory.Delete(configHome, true);
-        }
-
-        /// <summary>Answers the parameter picker (FormShowData) with the row of the named parameter.</summary>
-        private static void PickParameter(string name)
-        {
-            Dialogs.WhenShown<FormShowData>(form =>
-            {
-                DataGridViewRow row = form.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == name);
-                form.dataGrid.ClearSelection();
-                row.Selected = true;
-                form.buttonOK.PerformClick();
-            });
-        }
-
         // A wall of 10 ft³ with a structural layer (unit weight 10) and an insulation layer (unit weight 1) of equal width.
         private const string LayeredWall = @"<Model title=""Mass"" units=""METRIC"">
   <Element id=""1"" class=""MaterialGeneric"" name=""Concrete"" category=""OST_Materials"">
@@ -393,7 +363,7 @@ namespace Tests.BID
         [InlineData("CommandStructureVolume", "0.14158")]
         public void LayerMassAndVolumeAreWrittenIntoTheChosenParameter(string command, string value)
         {
-            PickParameter("Mass");
+            BidHost.PickParameter("Mass");
             string output = BidHost.Run(LayeredWall, command, 0, "--select", "5");
             Assert.Contains("changed 5 Mass: \"0\" -> \"" + value, output);
         }

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using RevitHost;
 using Xunit;
 
@@ -12,6 +15,18 @@ namespace Tests.BID
     public static class BidHost
     {
         public const string Commands = "PelreLia.Revit.BID.ExtentionsLC.Commands.";
+
+        /// <summary>Answers the parameter picker (FormShowData) with the row of the named parameter.</summary>
+        public static void PickParameter(string name)
+        {
+            Dialogs.WhenShown<FormShowData>(form =>
+            {
+                DataGridViewRow row = form.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == name);
+                form.dataGrid.ClearSelection();
+                row.Selected = true;
+                form.buttonOK.PerformClick();
+            });
+        }
 
         public static string Manifest
         {

@@ -13,26 +13,8 @@ namespace Tests.BID
     /// jobs J04–J12: the browser is opened through its command, the rows are selected in the grid, the
     /// menu item is clicked, the job's own dialog is answered and the browser is closed with OK.
     /// </summary>
-    public class BrowserJobsTests : IDisposable
+    public class BrowserJobsTests : OwnSettings
     {
-        private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private readonly string configHome = Path.Combine(Path.GetTempPath(), "BrowserJobsTests-" + Guid.NewGuid().ToString("N"));
-
-        /// <summary>
-        /// Each test starts with no saved settings (under Mono the application data folder follows XDG_CONFIG_HOME).
-        /// </summary>
-        public BrowserJobsTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
-            if (Directory.Exists(configHome))
-                Directory.Delete(configHome, true);
-        }
-
         private const string Walls = @"<Model title=""Browser"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>

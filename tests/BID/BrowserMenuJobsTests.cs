@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Forms;
 using Xunit;
 
@@ -16,38 +15,8 @@ namespace Tests.BID
     /// CommandElementBrowser, the rows are selected in the grid, the menu item is clicked and the
     /// browser is closed with OK.
     /// </summary>
-    public class BrowserMenuJobsTests : IDisposable
+    public class BrowserMenuJobsTests : OwnSettings
     {
-        private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private readonly string configHome = Path.Combine(Path.GetTempPath(), "BrowserMenuJobsTests-" + Guid.NewGuid().ToString("N"));
-
-        /// <summary>
-        /// Each test starts with no saved settings (under Mono the application data folder follows XDG_CONFIG_HOME).
-        /// </summary>
-        public BrowserMenuJobsTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
-            if (Directory.Exists(configHome))
-                Directory.Delete(configHome, true);
-        }
-
-        /// <summary>Answers the parameter picker (FormShowData) with the row of the named parameter.</summary>
-        private static void PickParameter(string name)
-        {
-            Dialogs.WhenShown<FormShowData>(form =>
-            {
-                DataGridViewRow row = form.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == name);
-                form.dataGrid.ClearSelection();
-                row.Selected = true;
-                form.buttonOK.PerformClick();
-            });
-        }
-
         /// <summary>
         /// Opens the browser on the selection, puts the current cell into column (all rows
         /// selected), opens the grid menu and clicks the item; then answers the job's own dialog
@@ -195,7 +164,7 @@ namespace Tests.BID
         [Fact]
         public void CalculateElevationsWritesTheProjectTop()
         {
-            string output = RunMenuItem(Walls.Replace("<Parameter name=\"Mark\"", "<Parameter name=\"Top\" storage=\"Double\" type=\"Length\">0</Parameter>\n    <Parameter name=\"Mark\""), "3", "Mark", "menuItemCalculateElevationsProjectTop", () => PickParameter("Top"));
+            string output = RunMenuItem(Walls.Replace("<Parameter name=\"Mark\"", "<Parameter name=\"Top\" storage=\"Double\" type=\"Length\">0</Parameter>\n    <Parameter name=\"Mark\""), "3", "Mark", "menuItemCalculateElevationsProjectTop", () => BidHost.PickParameter("Top"));
             Assert.True(output.Contains("changed 3 Top: \"0\" -> \"10\""), output);
         }
 
@@ -335,7 +304,7 @@ namespace Tests.BID
     <Parameter name=""Opening Area"" storage=""Double"" type=""Area"">0</Parameter>
   </Element>
 </Model>";
-            string output = RunMenuItem(model, "6", "Mark", "menuItemCalculateAreas", () => PickParameter("Opening Area"), false);
+            string output = RunMenuItem(model, "6", "Mark", "menuItemCalculateAreas", () => BidHost.PickParameter("Opening Area"), false);
             Assert.True(output.Contains("changed 6 Opening Area: \"0\" -> \"21\"") && output.Contains("changed 7 Opening Area: \"0\" -> \"10\""), output);
         }
 
@@ -418,7 +387,7 @@ namespace Tests.BID
     <Parameter name=""Level"" storage=""String"">L2</Parameter>
   </Element>
 </Model>";
-            string output = RunMenuItem(model, "20,21", "Mark", "menuItemCopyValue", () => PickParameter("Level"));
+            string output = RunMenuItem(model, "20,21", "Mark", "menuItemCopyValue", () => BidHost.PickParameter("Level"));
             Assert.True(output.Contains("changed 20 Mark: \"D1\" -> \"L1\"") && output.Contains("changed 21 Mark: \"D2\" -> \"L2\""), output);
         }
 

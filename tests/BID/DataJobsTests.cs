@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.KeyNotes;
 using Xunit;
 
@@ -15,18 +14,6 @@ namespace Tests.BID
     /// </summary>
     public class DataJobsTests
     {
-        /// <summary>Answers the parameter picker (FormShowData) with the row of the named parameter.</summary>
-        private static void PickParameter(string name)
-        {
-            Dialogs.WhenShown<FormShowData>(form =>
-            {
-                DataGridViewRow row = form.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == name);
-                form.dataGrid.ClearSelection();
-                row.Selected = true;
-                form.buttonOK.PerformClick();
-            });
-        }
-
         [Fact]
         public void ApplyKeynotesWritesTheKeyOfTheMatchingRule()
         {
@@ -41,7 +28,7 @@ namespace Tests.BID
     <Parameter name=""BID_Keynote"" storage=""String""></Parameter>
   </Element>
 </Model>";
-            PickParameter("BID_Keynote");
+            BidHost.PickParameter("BID_Keynote");
             Dialogs.WhenShown<frmMain>(form => ((Button)form.Controls.Find("buttonOK", true)[0]).PerformClick());
 
             string output = BidHost.Run(model, "CommandApplyKeynotes", 0, "--select", "5");
