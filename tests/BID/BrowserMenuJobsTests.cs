@@ -391,16 +391,18 @@ namespace Tests.BID
             Assert.True(output.Contains("changed 20 Mark: \"D1\" -> \"L1\"") && output.Contains("changed 21 Mark: \"D2\" -> \"L2\""), output);
         }
 
-        [Fact]
-        public void UniformatClassificationCreatesTheLevelParametersAndWritesTheChosenCode()
-        {
-            const string model = @"<Model title=""Rooms"">
+        // A room, for the classification tools of the browsers that offer them on rooms.
+        private const string Room = @"<Model title=""Rooms"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
     <Location point=""5,5,0""/>
   </Element>
 </Model>";
-            string output = RunMenuItem("CommandElementBrowserModeless", model, "10", null, "menuItemUniformatClassification", () => ChooseUniformatCode("A1010"), true);
+
+        [Fact]
+        public void UniformatClassificationCreatesTheLevelParametersAndWritesTheChosenCode()
+        {
+            string output = RunMenuItem("CommandElementBrowserModeless", Room, "10", null, "menuItemUniformatClassification", () => ChooseUniformatCode("A1010"), true);
             Assert.True(output.Contains("changed 10 Uniformat Level 1: \"\" -> \"A - Substructure\"") && output.Contains("changed 10 Uniformat Code: \"\" -> \"A1010\""), output);
         }
 
@@ -462,35 +464,17 @@ namespace Tests.BID
         [Fact]
         public void CCSClassificationCreatesItsParametersAndWritesTheChosenSpaceFunction()
         {
-            const string model = @"<Model title=""Rooms"">
-  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
-  <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
-    <Location point=""5,5,0""/>
-  </Element>
-</Model>";
-            // The library's space functions (written here when the library has none).
-            string file = Path.Combine(Path.GetDirectoryName(typeof(MODIFY2_TEST).Assembly.Location), "CCSSpaceFunctionClassification.xml");
-            bool shipped = File.Exists(file);
-            if (!shipped)
-                File.WriteAllText(file, @"<CCSSpaceFunctionClassification ID=""CCS-SF""><Header TableName=""Space functions"" TableVersion=""1.0"" TableID=""SF""/>
-  <Class ID=""1"" Code=""A"" Description=""Living spaces""><Subclass ID=""12"" Code=""AB"" Description=""Bedroom""/></Class></CCSSpaceFunctionClassification>");
-            try
-            {
-                string output = RunMenuItem("CommandElementBrowserModeless", model, "10", null, "menuItemCCSSpaceFunctionClassification", () =>
-                    Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms.FormCCSSpaceFunctionClassification>(form =>
-                    {
-                        DataGridView functions = (DataGridView)form.Controls.Find("dataGridView", true).First();
-                        functions.ClearSelection();
-                        functions.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["CCSSpaceClassCode"].Value == "AB").Selected = true;
-                        CloseMessageBox(true);
-                        ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
-                    }), true);
-                Assert.True(output.Contains("changed 10 CCSSpaceClassCode: \"\" -> \"AB\"") && output.Contains("changed 10 CCSSpaceClassDescription: \"\" -> \"Bedroom\""), output);
-            }
-            finally
-            {
-                if (!shipped) File.Delete(file);
-            }
+            // The library's space functions give "AB" (Bedroom).
+            string output = RunMenuItem("CommandElementBrowserModeless", Room, "10", null, "menuItemCCSSpaceFunctionClassification", () =>
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms.FormCCSSpaceFunctionClassification>(form =>
+                {
+                    DataGridView functions = (DataGridView)form.Controls.Find("dataGridView", true).First();
+                    functions.ClearSelection();
+                    functions.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["CCSSpaceClassCode"].Value == "AB").Selected = true;
+                    CloseMessageBox(true);
+                    ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+                }), true);
+            Assert.True(output.Contains("changed 10 CCSSpaceClassCode: \"\" -> \"AB\"") && output.Contains("changed 10 CCSSpaceClassDescription: \"\" -> \"Bedroom\""), output);
         }
     }
 }
