@@ -22,6 +22,24 @@ namespace Autodesk.Revit.DB
             return loop;
         }
 
+        /// <summary>The closed loop of lines through the corners in turn.</summary>
+        internal static CurveLoop Polygon(params XYZ[] corners)
+        {
+            var loop = new CurveLoop();
+            for (int i = 0; i < corners.Length; i++)
+                loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % corners.Length]));
+            return loop;
+        }
+
+        /// <summary>The circle of that radius around centre in the plane of x and y, as two half arcs.</summary>
+        internal static CurveLoop Circle(XYZ centre, double radius, XYZ x, XYZ y)
+        {
+            var loop = new CurveLoop();
+            loop.Append(Arc.Create(centre, radius, 0.0, Math.PI, x, y));
+            loop.Append(Arc.Create(centre, radius, Math.PI, 2.0 * Math.PI, x, y));
+            return loop;
+        }
+
         public void Append(Curve curve)
         {
             if (curve == null || !curve.IsBound)

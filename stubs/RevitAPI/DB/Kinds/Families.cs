@@ -70,18 +70,14 @@ namespace Autodesk.Revit.DB
             List<GeometryObject> solids = new List<GeometryObject>();
             foreach (XElement shape in Shapes)
             {
-                CurveLoop loop = new CurveLoop();
+                CurveLoop loop;
                 XYZ direction;
                 double length;
                 if (shape.Name == "Box")
                 {
                     XYZ min = KindXml.Point((string)shape.Attribute("min"));
                     XYZ max = KindXml.Point((string)shape.Attribute("max"));
-                    XYZ[] c = { min, new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z) };
-                    for (int i = 0; i < 4; i++)
-                    {
-                        loop.Append(Line.CreateBound(c[i], c[(i + 1) % 4]));
-                    }
+                    loop = CurveLoop.Polygon(min, new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z));
                     direction = XYZ.BasisZ;
                     length = max.Z - min.Z;
                 }
@@ -94,8 +90,7 @@ namespace Autodesk.Revit.DB
                     length = start.DistanceTo(end);
                     XYZ x = (Math.Abs(direction.Z) > 0.9 ? XYZ.BasisX : XYZ.BasisZ).CrossProduct(direction).Normalize();
                     XYZ y = direction.CrossProduct(x);
-                    loop.Append(Arc.Create(start, radius, 0.0, Math.PI, x, y));
-                    loop.Append(Arc.Create(start, radius, Math.PI, 2.0 * Math.PI, x, y));
+                    loop = CurveLoop.Circle(start, radius, x, y);
                 }
                 solids.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, direction, length));
             }

@@ -438,22 +438,9 @@ namespace Autodesk.Revit.DB
             XYZ direction = (lc.Curve.GetEndPoint(1) - start).Normalize();
             XYZ x = (Math.Abs(direction.Z) > 0.9 ? XYZ.BasisX : XYZ.BasisZ).CrossProduct(direction).Normalize();
             XYZ y = direction.CrossProduct(x);
-            CurveLoop loop = new CurveLoop();
-            if (d > 0)
-            {
-                loop.Append(Arc.Create(start, d / 2.0, 0.0, Math.PI, x, y));
-                loop.Append(Arc.Create(start, d / 2.0, Math.PI, 2.0 * Math.PI, x, y));
-            }
-            else
-            {
-                XYZ w = x * (Width / 2.0);
-                XYZ h = y * (Height / 2.0);
-                XYZ[] c = { start - w - h, start + w - h, start + w + h, start - w + h };
-                for (int i = 0; i < 4; i++)
-                {
-                    loop.Append(Line.CreateBound(c[i], c[(i + 1) % 4]));
-                }
-            }
+            XYZ w = x * (Width / 2.0);
+            XYZ h = y * (Height / 2.0);
+            CurveLoop loop = d > 0 ? CurveLoop.Circle(start, d / 2.0, x, y) : CurveLoop.Polygon(start - w - h, start + w - h, start + w + h, start - w + h);
             Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, direction, lc.Curve.Length);
             return GeometryElement.Of(this, new GeometryObject[] { solid });
         }

@@ -231,12 +231,7 @@ namespace Autodesk.Revit.DB
             a = new XYZ(a.X, a.Y, z);
             b = new XYZ(b.X, b.Y, z);
             XYZ half = Orientation * (w / 2.0);
-            XYZ[] c = { a - half, b - half, b + half, a + half };
-            CurveLoop loop = new CurveLoop();
-            for (int i = 0; i < 4; i++)
-            {
-                loop.Append(Line.CreateBound(c[i], c[(i + 1) % 4]));
-            }
+            CurveLoop loop = CurveLoop.Polygon(a - half, b - half, b + half, a + half);
             Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, Height);
             return GeometryElement.Of(this, new GeometryObject[] { WallType.Painted(solid) });
         }
