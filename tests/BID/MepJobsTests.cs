@@ -373,10 +373,10 @@ namespace Tests.BID
             string output = BidHost.Run(RadiatorInSpace, "CommandUpdateRadiators", 0, "--select", "40");
             Assert.Contains("Result: Succeeded", output);
             Assert.False(Ac.Gui.Forms.Progress.IsShown);
-            // 1500 W less the 60 W a room is reduced by needs the 1600 W type; its flow is 1600 W / (1.163 * 10 K) / 3600.
+            // 1500 W less the 60 W a room is reduced by needs the 1600 W type; its flow is 1600 W / (1.163 * 10 K) / 3600 l/s.
             Assert.Contains("changed 30 Type: \"21\" -> \"22\"", output);
             double flow = double.Parse(Regex.Match(output, "changed 30 Flow: \"0\" -> \"([^\"]+)\"").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-            Assert.Equal(1600 / (1.163 * 10) / 3600 / 0.028316846592, flow, 3);
+            Assert.Equal(1600 / (1.163 * 10) / 3600 / 28.316846592, flow, 6);
         }
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)

@@ -258,11 +258,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                 double powerFinalLocal = MyUnit.CovertFromAPI(DisplayUnitType.DUT_WATTS, powerFinal);
                 // Flow = P / (1.163·ΔT) / 3600 with P in watts. 1.163 Wh/(kg·K) is the specific
                 // heat of water, so P/(1.163·ΔT) is in kg/h, and dividing by 3600 gives per
-                // second. It is treated as m³/s here. For example, 1163 W at ΔT=10 gives 100/3600
-                // ≈ 0.0278. When Ts equals Tr the division gives infinity or NaN.
+                // second: kg/s of water, i.e. litres per second. For example, 1163 W at ΔT=10 gives
+                // 100/3600 ≈ 0.0278 l/s. When Ts equals Tr the division gives infinity or NaN.
                 double flowInmPerS = powerFinalLocal / (1.163 * (GetTs() - GetTr())) / 3600;
 
-                Flow = MyUnit.CovertToAPI(flowInmPerS, DisplayUnitType.DUT_CUBIC_METERS_PER_SECOND);
+                Flow = MyUnit.CovertToAPI(flowInmPerS, DisplayUnitType.DUT_LITERS_PER_SECOND);
 
                 return Flow;
             }
@@ -657,7 +657,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                         double powerR = GetPowerCalculated();
                         powerR = ConvertToUnits(powerCalculatedP, powerR, DisplayUnitType.DUT_WATTS);
                         flow = powerR / (1.163 * (GetTs() - GetTr())) / 3600;
-                        flow = ConvertFromUnits(flowP, flow, DisplayUnitType.DUT_CUBIC_METERS_PER_SECOND);
+                        flow = ConvertFromUnits(flowP, flow, DisplayUnitType.DUT_LITERS_PER_SECOND);
                     }
 
                     SetValue("Flow", flow);
@@ -712,7 +712,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
         {
             try
             {
-                var flow = MyUnit.CovertFromAPI(DisplayUnitType.DUT_CUBIC_METERS_PER_SECOND, Flow);
+                var flow = MyUnit.CovertFromAPI(DisplayUnitType.DUT_LITERS_PER_SECOND, Flow);
 
                 double Kv = (double)GetValue("kv");
                 // The threshold here is 0.001, while UpdatePressureDropV uses 0.00001. A kv
@@ -720,7 +720,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                 if (Math.Abs(Kv) > 0.001)
                 {
                     // Same Δp formula as UpdatePressureDropV, with the input and output converted
-                    // through the API units (m³/s in, bar out).
+                    // through the API units (l/s in, bar out).
                     double pressureDrop = Math.Pow((flow) * 3600 / Kv / 1000, 2) * 100000;
 
                     double pressureDropReturn = MyUnit.CovertToAPI(pressureDrop, DisplayUnitType.DUT_BAR);
