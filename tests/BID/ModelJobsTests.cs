@@ -228,6 +228,9 @@ namespace Tests.BID
                 Assert.Equal(new[] { "1200x1500" }, rows);
                 Match opening = Regex.Match(output, "added (\\d+) FamilyInstance \"1219x1524\"");
                 Assert.True(opening.Success, output);
+                // The 4 ft wide, 5 ft high window gives an opening as wide and as high (1219 x 1524 mm).
+                Assert.Contains("changed " + opening.Groups[1].Value + " Width: \"0\" -> \"3.9993", output);
+                Assert.Contains("changed " + opening.Groups[1].Value + " Height: \"0\" -> \"5\"", output);
                 Assert.Contains("entity OpeningsProjectInfoDataSchema.OpeningInfoDataField: \"\" -> ", output);
             }
             finally

@@ -200,11 +200,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 
                                                     var heiInternal = MyUnit.CovertToAPI(heightInFeet, currentDocument, UnitType.UT_Length);
 
-                                                    // Width is written into GENERIC_WIDTH's partner and
-                                                    // height into GENERIC_WIDTH, so the two values are
-                                                    // swapped between the parameters.
-                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_WIDTH, heiInternal);
-                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_HEIGHT, widthInternal);
+                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_WIDTH, widthInternal);
+                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_HEIGHT, heiInternal);
 
                                                     try
                                                     {
@@ -354,8 +351,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                                     var widthInternal = MyUnit.CovertToAPI(widthInFeet, currentDocument, UnitType.UT_Length);
                                                     var heiInternal = MyUnit.CovertToAPI(heightInFeet, currentDocument, UnitType.UT_Length);
 
-                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_WIDTH, heiInternal);
-                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_HEIGHT, widthInternal);
+                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_WIDTH, widthInternal);
+                                                    ElementInfoCS.SetParameterValue(openingFamilyInstance, BuiltInParameter.GENERIC_HEIGHT, heiInternal);
 
                                                     try
                                                     {
