@@ -309,6 +309,15 @@ namespace Tests.BID
             Assert.Contains("changed 6 Type: \"5\" -> \"23\"", output);
         }
 
+        // The instance holds no size of its own, so the new assembly type is named after the window type's size.
+        [Fact]
+        public void ResizeAssemblyByWindowNamesTheNewAssemblyTypeAfterTheWindowSize()
+        {
+            string output = BidHost.Run(WindowAndAssembly, "CommandResizeAssemblyByWindow", 0, "--select", "6");
+            Assert.Contains("added 23 FamilySymbol \"1000x1500\"", output);
+            Assert.Contains("changed 5 assembly: \"21\" -> \"23\"", output);
+        }
+
         // A wall and a title block.
         private const string WallAndTitleBlock = @"<Model title=""Blueprint"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>

@@ -2184,9 +2184,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 				string nameLength2 = elementFS.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsValueString();
 				string nameHeigth2 = elementFS.get_Parameter(BuiltInParameter.WINDOW_HEIGHT).AsValueString();
-				// A zero shown width ("0.0" or "0,0") on the element means the size is held by the
-				// type, so the type's displayed values are used.
-				if (nameLength == "0.0" || nameLength == "0,0")
+				// A zero width on the element means the size is held by the type, so the type's
+				// displayed values are used.
+				if (element.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble() == 0)
 				{
 					stringWidth = nameLength2;
 					stringHeight = nameHeigth2;
