@@ -37,13 +37,18 @@ namespace Tests.BID
         [Fact]
         public void InsertPlacesDiffusersOnAGridInTheSpace()
         {
+            // Three in X typed and applied, the box "distribute by calculated throw" left as shown.
             ChooseType("600x600");
             Dialogs.WhenShown<FormExtendedRuleParameters>(form =>
-                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick());
+            {
+                form.dgData.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Name"].Value == "Number_X").Cells["Value"].Value = "3";
+                form.buttonApply.PerformClick();
+                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+            });
 
             string output = BidHost.Run(Room, "CommandVirtualGridInsert", 0, "--pick", "20@10,10,0", "--pick", "11@10,0,0");
 
-            Assert.Equal(4, Regex.Matches(output, "added \\d+ FamilyInstance \"600x600\"").Count);
+            Assert.Equal(6, Regex.Matches(output, "added \\d+ FamilyInstance \"600x600\"").Count);
         }
 
         [Fact]

@@ -297,28 +297,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
                             form.RefreshParameterSet(); // Get actual values from the form.
                             
                             rps = form.ParameterSet;
-
-                            // Toggle switch
-                            try
-                            {
-                                // Inverts the checkbox text so that it survives the inversion that
-                                // UpdateFromRuleParameters applies when reading
-                                // Calculate_Array_Distance. A value that does not parse as a
-                                // boolean is left as it is.
-                                RuleParameter rp = rps.GetRuleParameter("Calculate_Array_Distance");
-                                if (rp != null)
-                                {
-                                    bool val = false;
-                                   
-                                    if (Boolean.TryParse(rp.ValueString, out val))
-                                    {
-                                        val = !val;
-                                        rp.ValueString = val.ToString();
-                                    }
-                                }
-      
-                            }
-                            catch { }
                             break;
 
                         case FormExitCodes.PickElement:
@@ -798,10 +776,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
             this.Number_X = rezultParameters.GetValueInteger("Number_X", this.Number_X);
             this.Number_Y = rezultParameters.GetValueInteger("Number_Y", this.Number_Y);
             this.Calculate_Array_Distance = rezultParameters.GetValueBoolean("Calculate_Array_Distance");
-            // After this line the field holds the opposite of the checkbox text.
-            // CreateRuleParameterSet writes the field back unchanged, and the AdjustView path
-            // inverts the text first to match.
-            this.Calculate_Array_Distance = !this.Calculate_Array_Distance; // Toggled on the Gui Calculation
             if (this.gridType == VirtualGridType.Supply)
                 this.Air_Speed_in_Space = rezultParameters.GetValueDouble(doc, UnitType.UT_HVAC_Velocity, "Air_Speed_in_Space", this.Air_Speed_in_Space);
             this.Distance_X = rezultParameters.GetValueDouble(doc, UnitType.UT_Length, "Distance_X", this.Distance_X);
