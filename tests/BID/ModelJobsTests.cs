@@ -152,6 +152,39 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void IfcToDuctsTakesTheWidthFromTheHorizontalSideAndTheHeightFromTheVertical()
+        {
+            // Two IFC boxes along X: 6 is 1 ft wide and 2 ft high, 7 is 2 ft wide and 1 ft high.
+            const string model = @"<Model title=""Ifc"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""><Parameter name=""Elevation"" builtin=""LEVEL_ELEV"" storage=""Double"">0</Parameter></Element>
+  <Element id=""3"" class=""Mechanical.DuctType"" name=""Rectangular Duct"" category=""OST_DuctCurves"">
+    <Parameter name=""Type Name"" builtin=""SYMBOL_NAME_PARAM"" storage=""String"">Rectangular Duct</Parameter>
+  </Element>
+  <Element id=""4"" class=""Family"" name=""IfcDuct"" category=""OST_DuctCurves""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""IfcDuct"" category=""OST_DuctCurves"" family=""4""/>
+  <Element id=""6"" class=""FamilyInstance"" name=""IfcDuct"" category=""OST_DuctCurves"" type=""5"" level=""1"">
+    <Location point=""0,0,10""/>
+    <Box min=""0,0,10"" max=""10,1,12""/>
+  </Element>
+  <Element id=""7"" class=""FamilyInstance"" name=""IfcDuct"" category=""OST_DuctCurves"" type=""5"" level=""1"">
+    <Location point=""0,5,10""/>
+    <Box min=""0,5,10"" max=""10,7,11""/>
+  </Element>
+</Model>";
+            AnswerMessageBox("No");
+            AnswerMessageBox("OK");
+            string output = BidHost.Run(model, "CommandIfcToDucts", 0, "--select", "6,7");
+
+            // 304.8 and 609.6 mm round to 300 and 610 mm: the tall duct stands, the flat one lies.
+            MatchCollection ducts = Regex.Matches(output, "added (\\d+) Duct \"Rectangular Duct\"");
+            Assert.True(ducts.Count == 2, output);
+            Assert.Contains("changed " + ducts[0].Groups[1].Value + " Width: \"1\" -> \"0.98425196850393692\"", output);
+            Assert.Contains("changed " + ducts[0].Groups[1].Value + " Height: \"1\" -> \"2.0013123359580054\"", output);
+            Assert.Contains("changed " + ducts[1].Groups[1].Value + " Width: \"1\" -> \"2.0013123359580054\"", output);
+            Assert.Contains("changed " + ducts[1].Groups[1].Value + " Height: \"1\" -> \"0.98425196850393692\"", output);
+        }
+
+        [Fact]
         public void StructuralOpeningsCutTheLinkedWindowIntoTheStructuralWall()
         {
             const string arch = @"<Model title=""Arch"" units=""METRIC"">

@@ -500,8 +500,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
 
 
 
-                    // Width comes from edges of the first remaining length. Only those edges feed
-                    // the cap planes, so the middle points come from section edges.
+                    // Width is first read from edges of the first remaining length. Only those edges
+                    // feed the cap planes, so the middle points come from section edges.
                     var listItems = pairList.Select(item => new { item, dist = item.GetDistance(3) })
                         .Where(a => a.dist == distances[0])
                         .Select(a => a.item).ToList();
@@ -530,14 +530,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
 
                     var list = pd.GetMidlePoints();
 
-                    // Two remaining lengths mean a rectangle, and height comes from the second.
-                    // One remaining length means a square, and height copies width.
+                    // Two remaining lengths mean a rectangle: a horizontal edge then gives the width
+                    // and a vertical one the height. A riser's edges are both horizontal, so there
+                    // the first length stays the width and the second the height. One remaining
+                    // length means a square, and height copies width.
                     if (distances.Count == 2)
                     {
                         var itemList1 = pairList.Select(item => new { item, dist = item.GetDistance(3) })
                             .Where(a => a.dist == distances[1])
                             .Select(a => a.item).ToList();
                         heigt = itemList1[0].GetDistance(-1);
+                        GetWidthHeigt(element.Document, ref width, ref heigt, itemList1[0]);
+                        GetWidthHeigt(element.Document, ref width, ref heigt, listItems[0]);
                     }
                     else
                     {

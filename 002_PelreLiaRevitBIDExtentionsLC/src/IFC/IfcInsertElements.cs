@@ -192,10 +192,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                 if (refresh)
                     DocumentManager.RegenerateWithRefreshActiveView(_document);
 
-                // Rectangular sections take width from Dimention0 and height from Dimention1, as
-                // the geometry reads them; round sections write Dimention0 to both the duct and
-                // the pipe diameter parameter, since the curve may be either kind. Oval and
-                // Undefined shapes keep the type's default size.
+                // Rectangular sections take width from Dimention0 (the horizontal side of the
+                // section) and height from Dimention1 (the vertical side); round sections write
+                // Dimention0 to both the duct and the pipe diameter parameter, since the curve may
+                // be either kind. Oval and Undefined shapes keep the type's default size.
                 switch (insertElementData.Shape)
                 {
                     case Shape.Rectangular:
