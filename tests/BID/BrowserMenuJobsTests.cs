@@ -338,6 +338,48 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void InterferenceBrowserCreateParametersWritesTheStandardsRowIntoTheSprinkler()
+        {
+            // A sprinkler in a space with a pipe running through it; the sprinkler's row (the first) is chosen.
+            const string model = @"<Model title=""Clash"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Plumbing.PipeType"" name=""Standard"" category=""OST_PipeCurves""/>
+  <Element id=""5"" class=""Family"" name=""Pendent"" category=""OST_Sprinklers""/>
+  <Element id=""6"" class=""FamilySymbol"" name=""K80"" category=""OST_Sprinklers"" family=""5""/>
+  <Element id=""10"" class=""Mechanical.Space"" name=""Office"" category=""OST_MEPSpaces"" level=""1"">
+    <Location point=""10,10,0""/>
+    <Boundary><Segment curve=""0,0,0;20,0,0""/><Segment curve=""20,0,0;20,20,0""/><Segment curve=""20,20,0;0,20,0""/><Segment curve=""0,20,0;0,0,0""/></Boundary>
+  </Element>
+  <Element id=""20"" class=""FamilyInstance"" name=""K80"" category=""OST_Sprinklers"" type=""6"" level=""1"">
+    <Location point=""10,10,8""/>
+    <Box min=""9.8,9.8,7.8"" max=""10.2,10.2,8.2""/>
+  </Element>
+  <Element id=""30"" class=""Plumbing.Pipe"" name=""Standard"" category=""OST_PipeCurves"" type=""2"" level=""1"">
+    <Location curve=""0,10,8;20,10,8""/>
+    <Parameter name=""Diameter"" builtin=""RBS_PIPE_DIAMETER_PARAM"" storage=""Double"">0.2</Parameter>
+  </Element>
+</Model>";
+            // The library's standard folder and, in its sprinkler data file, the OH1 row.
+            string output = RunMenuItem("CommandInterferenceCheck", model, "20", null, "menuItemShowGeneralParameterCreationForm", () =>
+            {
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Common.Forms.FormShowData>(folders =>
+                {
+                    folders.dataGrid.ClearSelection();
+                    folders.dataGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Directories"].Value == "EN 12845").Selected = true;
+                    folders.buttonOK.PerformClick();
+                });
+                Dialogs.WhenShown<GeneralParameterCreatorFormWithWizzard>(form =>
+                {
+                    DataGridView rows = form.dataReader.bidBrowser.dataGridView;
+                    rows.ClearSelection();
+                    rows.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Hazard Class"].Value == "OH1").Selected = true;
+                    ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+                });
+            }, false);
+            Assert.True(output.Contains("changed 20 Hazard Class: \"\" -> \"OH1\"") && output.Contains("changed 20 Design Density: \"\" -> \"5\""), output);
+        }
+
+        [Fact]
         public void ShowRoomDataListsTheWallSegmentsOfTheRoom()
         {
             const string model = @"<Model title=""Rooms"">

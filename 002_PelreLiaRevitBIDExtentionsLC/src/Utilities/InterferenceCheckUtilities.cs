@@ -745,6 +745,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 modifyForm = new MODIFY2_TEST(true);
                 // The browser's tools (classification, ...) read their files from the library.
                 modifyForm.elementBrowser.BidLibraryLocation = App.LibraryLocation;
+                modifyForm.LibraryLocation = App.LibraryLocation;
                 bool generateBasedOnElementData = false;
 
                 modifyForm.Text = Localization.GetString("commandInterferenceCheck");
@@ -778,7 +779,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                     {
                     }
                 }              
-                modifyForm._createAdditionalMenuForDataReader = false;
                 modifyForm.MinimizeFormOnAdjustView = true;
                 modifyForm.RefreshActiveViewAfterFormIsActivated = true;
 

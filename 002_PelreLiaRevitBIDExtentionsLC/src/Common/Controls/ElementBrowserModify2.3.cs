@@ -103,15 +103,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     SubTransaction trans = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
                     try
                     {
-                        var catDict = GetAllElementsCategories();
-                        // The category check here uses every element in the browser, not just the
-                        // selection. If that is not exactly one category, nothing is started and
-                        // the method returns below without opening either form.
-                        if (catDict != null && catDict.Count == 1)
+                        // The selected rows' one category picks the data files. Rows without a
+                        // category give none: nothing is started and the method returns below
+                        // without opening either form.
+                        if (catIds.Count == 1)
                         {
                             trans.Start();
                             NormativeData data = new NormativeData(commandData, form.LibraryLocation);
-                            data.CategoryId = catDict.ElementAt(0).Key;
+                            data.CategoryId = catIds.First();
                             data.Elements = elements;
                             var title = Ac.Mui.Localization.GetString("menuItemShowGeneralParameterCreationForm");
                             var result = data.ManageData("PV_M_", title);

@@ -119,7 +119,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Normatives
 
                 GC.Collect();
 
-                FormShowData form = new FormShowData(dataTable.DefaultView, "Project Data - Get Folder", DataGridViewSelectionMode.CellSelect, 
+                FormShowData form = new FormShowData(dataTable.DefaultView, "Project Data - Get Folder", DataGridViewSelectionMode.FullRowSelect, 
                                         new bool[] { true }, new int[] { 250 }, new string[] { "Directories" }, 1, new System.Drawing.Size(350, 300));
 
                 // Preselection runs after the form is shown, when the grid rows exist.
@@ -130,8 +130,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Normatives
                 if(form.DialogResult == System.Windows.Forms.DialogResult.OK)
                 {
                     DataGridViewSelectedRowCollection selectedRows = form.dataGrid.SelectedRows;
-                    // Exactly one selected row is required; with CellSelect mode the SelectedRows
-                    // collection may hold none, and then null is returned despite OK.
+                    // Exactly one selected row is required.
                     if((selectedRows != null) && (selectedRows.Count == 1))
                     {
                         string directory = selectedRows[0].Cells["Directories"].Value.ToString();
