@@ -11,7 +11,7 @@ namespace Tests.BID
     /// <summary>
     /// The virtual grid commands of part 002 (J43) as the host program runs them.
     /// </summary>
-    public class VirtualGridJobsTests
+    public class VirtualGridJobsTests : OwnSettings
     {
         // A 20 ft square space bounded by four walls, and one diffuser type to place in it.
         private const string Room = @"<Model title=""Grid"" units=""METRIC"">
