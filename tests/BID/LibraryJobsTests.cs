@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
 using Xunit;
 
 namespace Tests.BID
@@ -48,6 +49,56 @@ namespace Tests.BID
             {
                 File.Delete(saved);
             }
+        }
+
+        [Fact]
+        public void GravityPointPerElementListsTheLevelAndClosesOnClose()
+        {
+            // Two concrete walls and their level: the level has no solids, so it is listed, and each wall gets a marker.
+            const string model = @"<Model title=""Gravity"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Material"" name=""Concrete"" category=""OST_Materials"">
+    <Parameter name=""Unit weight"" builtin=""PHY_MATERIAL_PARAM_UNIT_WEIGHT"" storage=""Double"">0.0764</Parameter>
+  </Element>
+  <Element id=""3"" class=""WallType"" name=""Concrete 300"" category=""OST_Walls"">
+    <Layer function=""Structure"" width=""1"" material=""2""/>
+  </Element>
+  <Element id=""4"" class=""Wall"" name=""Concrete 300"" category=""OST_Walls"" type=""3"" level=""1"">
+    <Location curve=""0,0,0;10,0,0""/>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">4</Parameter>
+  </Element>
+  <Element id=""5"" class=""Wall"" name=""Concrete 300"" category=""OST_Walls"" type=""3"" level=""1"">
+    <Location curve=""0,10,0;10,10,0""/>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">4</Parameter>
+  </Element>
+</Model>";
+            // OK on the count of placed markers, Yes to see the problems, then the modeless list is closed with its Close button.
+            // A list that stays open is disposed, so that the host program ends and the test fails instead of waiting.
+            string[] listed = null;
+            bool stayedOpen = false;
+            Dialogs.WhenShown<Form>(count =>
+            {
+                Dialogs.WhenShown<Form>(problems =>
+                {
+                    Dialogs.WhenShown<FormShowData>(list =>
+                    {
+                        listed = list.dataGrid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Id"].Value.ToString()).ToArray();
+                        list.buttonCancel.PerformClick();
+                        stayedOpen = list.Visible;
+                        if (stayedOpen) list.Dispose();
+                    });
+                    problems.AcceptButton.PerformClick();
+                }, f => f != count && f.GetType().Name == "MessageBoxForm");
+                count.AcceptButton.PerformClick();
+            }, f => f.GetType().Name == "MessageBoxForm");
+
+            string output = BidHost.Run(model, "CommandGravityPointPerElement", 0, "--select", "1,4,5");
+
+            Assert.Equal(new[] { "1" }, listed);
+            Assert.False(stayedOpen);
+            Assert.Contains("added 9 FamilyInstance \"std\"", output);
+            Assert.Contains("added 10 FamilyInstance \"std\"", output);
+            Assert.Contains("Selection: 9,10", output);
         }
     }
 }

@@ -65,6 +65,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
         public FormShowData()
         {
             InitializeComponent();
+            this.buttonCancel.Click += (sender, e) => this.Close();
         }
 
         public FormShowData(DataView dataView, string caption, DataGridViewSelectionMode selectionMode)
