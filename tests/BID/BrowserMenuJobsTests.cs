@@ -457,8 +457,16 @@ namespace Tests.BID
     <Parameter name=""Diameter"" builtin=""RBS_PIPE_DIAMETER_PARAM"" storage=""Double"">0.2</Parameter>
   </Element>
 </Model>";
-            string output = RunMenuItem("CommandInterferenceCheck", model, "20", null, "menuItemUniformatClassification", () => ChooseUniformatCode("A1010"), true);
+            // The codes the browser's grid shows when it is closed: the written one on every row.
+            string[] shown = null;
+            string output = RunMenuItem("CommandInterferenceCheck", model, "20", null, "menuItemUniformatClassification", () =>
+            {
+                ChooseUniformatCode("A1010");
+                DataGridView grid = Application.OpenForms.OfType<MODIFY2_TEST>().Single().elementBrowser.bidBrowser.dataGridView;
+                grid.FindForm().FormClosing += (s, e) => shown = grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells["Uniformat Code"].Value)).ToArray();
+            }, true);
             Assert.True(output.Contains("changed 20 Uniformat Code: \"\" -> \"A1010\"") && output.Contains("changed 30 Uniformat Code: \"\" -> \"A1010\""), output);
+            Assert.Equal(new[] { "A1010", "A1010" }, shown);
         }
 
         [Fact]

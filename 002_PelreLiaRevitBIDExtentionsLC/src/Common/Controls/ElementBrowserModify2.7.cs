@@ -473,6 +473,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             selectedParameters,
                             (BidBrowserControler)controler,
                             _allElements, _allDocuments);
+                // The interference tree is built once and keeps its selected node, so Init shows
+                // no new rows there; the node is shown again, with the refilled columns.
+                if (bidBrowser.ElementsDictionary != null && bidBrowser.ElementsDictionary.Count > 0)
+                {
+                    bidBrowser.Refresh();
+                }
                 // Handlers are added again after each Init; this is only sound if Init drops those
                 // already attached.
                 bidBrowser.RowCountChanged += new EventHandler(SetRowsCountCallBack);
