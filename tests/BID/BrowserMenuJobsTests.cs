@@ -337,11 +337,8 @@ namespace Tests.BID
             Assert.True(error == null && output.Contains("changed 3 Fire Rating: \"\" -> \"EI 60\"") && !output.Contains("changed 4 Fire Rating"), output + error);
         }
 
-        [Fact]
-        public void InterferenceBrowserCreateParametersWritesTheStandardsRowIntoTheSprinkler()
-        {
-            // A sprinkler in a space with a pipe running through it; the sprinkler's row (the first) is chosen.
-            const string model = @"<Model title=""Clash"" units=""METRIC"">
+        // A sprinkler in a space with a pipe running through it: the interference check lists both.
+        private const string Clash = @"<Model title=""Clash"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""Plumbing.PipeType"" name=""Standard"" category=""OST_PipeCurves""/>
   <Element id=""5"" class=""Family"" name=""Pendent"" category=""OST_Sprinklers""/>
@@ -359,8 +356,12 @@ namespace Tests.BID
     <Parameter name=""Diameter"" builtin=""RBS_PIPE_DIAMETER_PARAM"" storage=""Double"">0.2</Parameter>
   </Element>
 </Model>";
+
+        [Fact]
+        public void InterferenceBrowserCreateParametersWritesTheStandardsRowIntoTheSprinkler()
+        {
             // The library's standard folder and, in its sprinkler data file, the OH1 row.
-            string output = RunMenuItem("CommandInterferenceCheck", model, "20", null, "menuItemShowGeneralParameterCreationForm", () =>
+            string output = RunMenuItem("CommandInterferenceCheck", Clash, "20", null, "menuItemShowGeneralParameterCreationForm", () =>
             {
                 Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Common.Forms.FormShowData>(folders =>
                 {
@@ -480,28 +481,9 @@ namespace Tests.BID
         [Fact]
         public void InterferenceBrowserUniformatClassificationWritesTheChosenCode()
         {
-            // A sprinkler in a space with a pipe running through it: the check lists both.
-            const string model = @"<Model title=""Clash"" units=""METRIC"">
-  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
-  <Element id=""2"" class=""Plumbing.PipeType"" name=""Standard"" category=""OST_PipeCurves""/>
-  <Element id=""5"" class=""Family"" name=""Pendent"" category=""OST_Sprinklers""/>
-  <Element id=""6"" class=""FamilySymbol"" name=""K80"" category=""OST_Sprinklers"" family=""5""/>
-  <Element id=""10"" class=""Mechanical.Space"" name=""Office"" category=""OST_MEPSpaces"" level=""1"">
-    <Location point=""10,10,0""/>
-    <Boundary><Segment curve=""0,0,0;20,0,0""/><Segment curve=""20,0,0;20,20,0""/><Segment curve=""20,20,0;0,20,0""/><Segment curve=""0,20,0;0,0,0""/></Boundary>
-  </Element>
-  <Element id=""20"" class=""FamilyInstance"" name=""K80"" category=""OST_Sprinklers"" type=""6"" level=""1"">
-    <Location point=""10,10,8""/>
-    <Box min=""9.8,9.8,7.8"" max=""10.2,10.2,8.2""/>
-  </Element>
-  <Element id=""30"" class=""Plumbing.Pipe"" name=""Standard"" category=""OST_PipeCurves"" type=""2"" level=""1"">
-    <Location curve=""0,10,8;20,10,8""/>
-    <Parameter name=""Diameter"" builtin=""RBS_PIPE_DIAMETER_PARAM"" storage=""Double"">0.2</Parameter>
-  </Element>
-</Model>";
             // The codes the browser's grid shows when it is closed: the written one on every row.
             string[] shown = null;
-            string output = RunMenuItem("CommandInterferenceCheck", model, "20", null, "menuItemUniformatClassification", () =>
+            string output = RunMenuItem("CommandInterferenceCheck", Clash, "20", null, "menuItemUniformatClassification", () =>
             {
                 ChooseUniformatCode("A1010");
                 DataGridView grid = Application.OpenForms.OfType<MODIFY2_TEST>().Single().elementBrowser.bidBrowser.dataGridView;
