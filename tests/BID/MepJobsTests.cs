@@ -157,6 +157,45 @@ namespace Tests.BID
             Assert.Contains("<Shape>2</Shape>", rules);
             Assert.Contains("Radius&lt;/Name&gt;", rules);
             Assert.Equal(2, Regex.Matches(rules, "ValueDouble&gt;3.28").Count);
+
+            // Reopened: the user enters the new row below the rule and types a second one there, a
+            // line-based cylinder of radius 100 around pipes, then changes the first rule's radius to
+            // 250 and clicks OK at once.
+            string key = Regex.Match(rules, "<Guid>([^<]*)</Guid>").Groups[1].Value;
+            System.Exception error = null;
+            Dialogs.WhenShown<Form>(form =>
+            {
+                try
+                {
+                    DataGridView grid = form.Controls.Find("dgData", true).OfType<DataGridView>().First();
+                    Type(grid, grid.Rows[1].Cells["RuleName"], "Pipe clearance");
+                    Choose(grid, "RelatedCategory", "PipeCurves", 1);
+                    Choose(grid, "InsertFamilyType", "Line Based", 1);
+                    Choose(grid, "RelatedCategory1", "-- All Categories", 1);
+                    Choose(grid, "Shape", "Cilinder", 1);
+                    Click(grid, grid.Rows[1].Cells["RuleName"]);
+                    DataGridView parameters = form.Controls.Find("dataGrid", true).OfType<DataGridView>().First();
+                    Type(parameters, parameters.Rows[0].Cells["Value"], "100");
+                    Click(grid, grid.Rows[0].Cells["RuleName"]);
+                    Type(parameters, parameters.Rows[0].Cells["Value"], "250");
+                }
+                catch (System.Exception e)
+                {
+                    error = e;
+                }
+                form.AcceptButton.PerformClick();
+            });
+            output = BidHost.Run(Empty, "CommandInterferenceRules", 0);
+            if (error != null) throw new System.Exception(output, error);
+            Assert.Contains("Result: Succeeded", output);
+            rules = System.IO.File.ReadAllText(saved);
+            // The first rule keeps its key, stays active and has the new radius; the second has its own.
+            Assert.Equal(2, Regex.Matches(rules, "<Guid>").Count);
+            Assert.Contains("<Guid>" + key + "</Guid>", rules);
+            Assert.Single(Regex.Matches(rules, "<Active>true</Active>").Cast<Match>());
+            Assert.Contains("ValueDouble&gt;0.820", rules);
+            Assert.Contains("ValueDouble&gt;3.28", rules);
+            Assert.Contains("ValueDouble&gt;0.328", rules);
         }
 
         // Makes the cell current as a user's click does; Mono's grid may keep the cell it has at the
@@ -177,11 +216,11 @@ namespace Tests.BID
             grid.EndEdit();
         }
 
-        // Picks an item of a combo box cell of the first row as a user does, again where Mono's grid
-        // ends the first edit of an empty cell on its own.
-        private static void Choose(DataGridView grid, string column, string item)
+        // Picks an item of a combo box cell of the first row (or of the row given) as a user does, again
+        // where Mono's grid ends the first edit of an empty cell on its own.
+        private static void Choose(DataGridView grid, string column, string item, int row = 0)
         {
-            DataGridViewCell cell = grid.Rows[0].Cells[column];
+            DataGridViewCell cell = grid.Rows[row].Cells[column];
             for (int i = 0; i < 2 && !item.Equals(cell.FormattedValue); i++)
             {
                 Click(grid, cell);

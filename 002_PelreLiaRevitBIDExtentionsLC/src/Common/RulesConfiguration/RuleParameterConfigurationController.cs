@@ -231,6 +231,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
         {
             try
             {
+                // The parameter panel's values reach the rule through its CellValidating, which comes
+                // before the edited value is taken into its cell, and nothing follows it when OK
+                // takes the focus: the panel's edit is ended and its values go into the parameter
+                // set it shows, the rule's own.
+                var panel = RulesControl.ruleParameterSetControlMain;
+                if (panel._parameterSet != null && panel.dataGrid.EndEdit())
+                {
+                    panel.GetRuleParameterSet(_document);
+                }
+
                 // A grid holding only the new-row placeholder writes nothing, so an existing file
                 // is left untouched rather than emptied.
                 if (dgData.Rows.Count == 1 && dgData.Rows[0].IsNewRow)

@@ -158,6 +158,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
 
                 if (dgv != null)
                 {
+                    // The rule the panel showed keeps the value last typed into it: the panel's
+                    // CellValidating comes before that value is taken into its cell.
+                    if (RulesControl.ruleParameterSetControlMain._parameterSet != null)
+                        RulesControl.ruleParameterSetControlMain.GetRuleParameterSet(_document);
+
                     // The parameter panel is hidden first, so it stays hidden for the new-row
                     // placeholder and for rows without a parameter set.
                     RulesControl.ruleParameterSetControlMain.Visible = false;
@@ -454,9 +459,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
                 {
                     // The row the user started, above the new row this event adds, gets a fresh
                     // key, starts inactive, and gets an empty parameter set, so later handlers can
-                    // cast the parameter cell without a null check on its list.
+                    // cast the parameter cell without a null check on its list. A row that already
+                    // holds a rule (it has its key) is left as it is: under Mono the event also comes
+                    // when the user only enters the new row below it.
                     DataGridViewRow row = dgv.Rows[e.RowIndex - 1];
                     DataGridViewCell cell = row.Cells[InterferenceCheckConstants.Guid_FieldName];
+                    if (cell.Value != null)
+                        return;
 
                     Guid guid = Guid.NewGuid();
                     cell.Value = guid.ToString();
