@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
@@ -408,6 +409,37 @@ namespace Tests.BID
             Assert.Equal("Casement Window: C 600x900", caption());
             Assert.Contains("added 14 FamilyInstance \"C 600x900\"", output);
             Assert.Contains("changed 14 Type: \"-1\" -> \"7\"", output);
+        }
+
+        // Two windows in the wall, and a skylight family (4 curtain cells) that ordinary windows are not replaced with.
+        [Fact]
+        public void ReplaceWindowsGivesBothTheChosenTypeOfAnotherWindowFamily()
+        {
+            string model = Windows.Replace("</Model>", @"  <Element id=""13"" class=""Family"" name=""Skylight"" category=""OST_Windows"">
+    <Parameter name=""Maximum Number of Curtain Cells"" builtin=""CURTAIN_WALL_PANELS_MAX_NUMBER_OF_CURTAIN_CELLS"" storage=""Integer"">4</Parameter>
+  </Element>
+  <Element id=""8"" class=""FamilySymbol"" name=""S 800x800"" category=""OST_Windows"" family=""13""/>
+  <Element id=""21"" class=""FamilyInstance"" name=""W 1000x1500"" category=""OST_Windows"" type=""5"" level=""1"">
+    <Location point=""5,0,3""/><Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+  </Element>
+  <Element id=""22"" class=""FamilyInstance"" name=""W 1000x1500"" category=""OST_Windows"" type=""5"" level=""1"">
+    <Location point=""12,0,3""/><Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+  </Element>
+</Model>");
+            string[] offered = null;
+            Dialogs.WhenShown<CategoryBrowserForm>(form =>
+            {
+                TreeView tree = (TreeView)form.Controls.Find("familyTree", true).Single();
+                tree.ExpandAll();
+                offered = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).First(n => n.Text == "C 600x900");
+                ((CheckBox)form.Controls.Find("checkBoxKeepOldDimensions", true).Single()).Checked = false;
+                ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+            });
+            string output = BidHost.Run(model, "CommandReplaceType", 0, "--select", "21,22");
+            Assert.Equal(new[] { "Casement Window", "Fixed Window" }, offered);
+            Assert.Contains("changed 21 Type: \"5\" -> \"7\"", output);
+            Assert.Contains("changed 22 Type: \"5\" -> \"7\"", output);
         }
 
         [Fact]

@@ -493,9 +493,16 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>The host gives every family its hosting: doors and windows are wall-hosted, other families here hosted by nothing.</summary>
+        /// <summary>
+        /// The host gives every family its hosting: doors and windows are wall-hosted, other families here hosted by nothing;
+        /// and every window family its maximum number of curtain cells, 0 unless the model or family file sets it (a skylight 4).
+        /// </summary>
         internal override Parameter GivenParameter(BuiltInParameter bip)
         {
+            if (bip == BuiltInParameter.CURTAIN_WALL_PANELS_MAX_NUMBER_OF_CURTAIN_CELLS && FamilyCategory != null && FamilyCategory.BuiltInCategory == BuiltInCategory.OST_Windows)
+            {
+                return Given("Maximum Number of Curtain Cells", bip, StorageType.Integer, 0, true);
+            }
             if (bip == BuiltInParameter.FAMILY_HOSTING_BEHAVIOR)
             {
                 Category c = FamilyCategory;
