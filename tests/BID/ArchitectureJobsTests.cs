@@ -451,6 +451,22 @@ namespace Tests.BID
             Assert.Contains("Type: \"-1\" -> \"3\"", output);
         }
 
+        [Fact]
+        public void SystemTypeBrowserSketchesAFloorOfTheDraggedFloorTypeThroughThePicks()
+        {
+            string model = ThreeWalls.Replace("</Model>", @"  <Element id=""7"" class=""FloorType"" name=""Slab 250"" category=""OST_Floors""><Layer width=""0.82""/></Element>
+</Model>");
+            DragTypeFromBrowser(7);
+            string saved;
+            string output = BidHost.RunAndSave(model, "CommandElementTypeBrowserModeless", out saved,
+                "--pick", "0,20,0", "--pick", "20,20,0", "--pick", "20,35,0", "--pick", "0,35,0");
+            Assert.Contains("Floor \"Slab 250\"", output);
+            Assert.Contains("Type: \"-1\" -> \"7\"", output);
+            XElement floor = XDocument.Parse(saved).Root.Elements("Element").Single(e => (string)e.Attribute("class") == "Floor");
+            Assert.Equal(new[] { "0,20,0;20,20,0", "20,20,0;20,35,0", "20,35,0;0,35,0", "0,35,0;0,20,0" },
+                floor.Descendants("Segment").Select(x => (string)x.Attribute("curve")));
+        }
+
         // A wall of 20 ft from Level 1 up to Level 3, and a wall of 10 ft on Level 1.
         private const string Levels = @"<Model title=""Levels"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""Level 1"" category=""OST_Levels""><Parameter name=""Elevation"" builtin=""LEVEL_ELEV"" storage=""Double"">0</Parameter></Element>

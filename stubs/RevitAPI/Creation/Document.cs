@@ -71,6 +71,20 @@ namespace Autodesk.Revit.Creation
             return wall;
         }
 
+        // ---- floors ----
+
+        /// <summary>A floor of the type on the level, its boundary the closed loop of curves (as the floor tool's sketch gives it).</summary>
+        internal Floor NewFloor(List<Curve> boundary, FloorType floorType, Level level)
+        {
+            Floor floor = Add(new Floor(), floorType.Name, BuiltInCategory.OST_Floors);
+            floor.ChangeTypeId(floorType.Id);
+            floor.LevelId = IdOf(level);
+            floor.AddParameter("Level", BuiltInParameter.LEVEL_PARAM, StorageType.ElementId, IdOf(level));
+            floor.AddParameter("Height Offset From Level", BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, StorageType.Double, 0.0);
+            floor.Loops.Add(boundary);
+            return floor;
+        }
+
         // ---- family instances ----
 
         private FamilyInstance NewInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType)

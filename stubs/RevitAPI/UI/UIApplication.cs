@@ -219,14 +219,15 @@ namespace Autodesk.Revit.UI
         /// <summary>
         /// Posts the placement of the type, run when control returns to the host. A family symbol is placed as
         /// PromptForFamilyInstancePlacement does; a wall, pipe or duct type draws its curves from one point pick to
-        /// the next, chained, on the active view's level (else the lowest level). Ends with no point pick left.
+        /// the next, chained, on the active view's level (else the lowest level); a floor type sketches a floor there whose
+        /// boundary runs through the picks and closes back to the first. Ends with no point pick left.
         /// </summary>
         public void PostRequestForElementTypePlacement(ElementType elementType)
         {
             if (elementType == null)
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException("elementType");
             FamilySymbol symbol = elementType as FamilySymbol;
-            if (symbol == null && !(elementType is WallType) && !(elementType is Autodesk.Revit.DB.Plumbing.PipeType) && !(elementType is Autodesk.Revit.DB.Mechanical.DuctType))
+            if (symbol == null && !(elementType is WallType) && !(elementType is FloorType) && !(elementType is Autodesk.Revit.DB.Plumbing.PipeType) && !(elementType is Autodesk.Revit.DB.Mechanical.DuctType))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The element type can't be placed.");
             Document document = Document;
             UIApplication.Post(() =>
@@ -249,8 +250,15 @@ namespace Autodesk.Revit.UI
                 if (!Autodesk.Revit.UI.Selection.Selection.TryTakePoint("Place " + elementType.Name + ": start point", out start))
                     return;
                 XYZ end;
+                List<Curve> boundary = new List<Curve>();
                 while (Autodesk.Revit.UI.Selection.Selection.TryTakePoint("Place " + elementType.Name + ": next point", out end))
                 {
+                    if (elementType is FloorType)
+                    {
+                        boundary.Add(Line.CreateBound(start, end));
+                        start = end;
+                        continue;
+                    }
                     Transaction transaction = new Transaction(document, "Place " + elementType.Name);
                     transaction.Start();
                     if (elementType is WallType)
@@ -262,6 +270,14 @@ namespace Autodesk.Revit.UI
                     transaction.Commit();
                     start = end;
                 }
+                // A sketch of fewer than three points closes no area: no floor, as Escape.
+                if (boundary.Count < 2)
+                    return;
+                boundary.Add(Line.CreateBound(start, boundary[0].GetEndPoint(0)));
+                Transaction floorTransaction = new Transaction(document, "Place " + elementType.Name);
+                floorTransaction.Start();
+                document.Create.NewFloor(boundary, (FloorType)elementType, level);
+                floorTransaction.Commit();
             });
         }
     }
