@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
@@ -419,6 +420,37 @@ namespace Tests.BID
             Assert.Contains("changed 14 Type: \"-1\" -> \"7\"", output);
         }
 
+        // Two windows in the wall, and a skylight family (4 curtain cells) that ordinary windows are not replaced with.
+        [Fact]
+        public void ReplaceWindowsGivesBothTheChosenTypeOfAnotherWindowFamily()
+        {
+            string model = Windows.Replace("</Model>", @"  <Element id=""13"" class=""Family"" name=""Skylight"" category=""OST_Windows"">
+    <Parameter name=""Maximum Number of Curtain Cells"" builtin=""CURTAIN_WALL_PANELS_MAX_NUMBER_OF_CURTAIN_CELLS"" storage=""Integer"">4</Parameter>
+  </Element>
+  <Element id=""8"" class=""FamilySymbol"" name=""S 800x800"" category=""OST_Windows"" family=""13""/>
+  <Element id=""21"" class=""FamilyInstance"" name=""W 1000x1500"" category=""OST_Windows"" type=""5"" level=""1"">
+    <Location point=""5,0,3""/><Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+  </Element>
+  <Element id=""22"" class=""FamilyInstance"" name=""W 1000x1500"" category=""OST_Windows"" type=""5"" level=""1"">
+    <Location point=""12,0,3""/><Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+  </Element>
+</Model>");
+            string[] offered = null;
+            Dialogs.WhenShown<CategoryBrowserForm>(form =>
+            {
+                TreeView tree = (TreeView)form.Controls.Find("familyTree", true).Single();
+                tree.ExpandAll();
+                offered = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).First(n => n.Text == "C 600x900");
+                ((CheckBox)form.Controls.Find("checkBoxKeepOldDimensions", true).Single()).Checked = false;
+                ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+            });
+            string output = BidHost.Run(model, "CommandReplaceType", 0, "--select", "21,22");
+            Assert.Equal(new[] { "Casement Window", "Fixed Window" }, offered);
+            Assert.Contains("changed 21 Type: \"5\" -> \"7\"", output);
+            Assert.Contains("changed 22 Type: \"5\" -> \"7\"", output);
+        }
+
         [Fact]
         public void SystemTypeBrowserPlacesTheDraggedWallTypeAtThePicks()
         {
@@ -426,6 +458,22 @@ namespace Tests.BID
             string output = BidHost.Run(ThreeWalls, "CommandElementTypeBrowserModeless", 0, "--pick", "0,20,0", "--pick", "10,20,0");
             Assert.Contains("Wall \"Thick\"", output);
             Assert.Contains("Type: \"-1\" -> \"3\"", output);
+        }
+
+        [Fact]
+        public void SystemTypeBrowserSketchesAFloorOfTheDraggedFloorTypeThroughThePicks()
+        {
+            string model = ThreeWalls.Replace("</Model>", @"  <Element id=""7"" class=""FloorType"" name=""Slab 250"" category=""OST_Floors""><Layer width=""0.82""/></Element>
+</Model>");
+            DragTypeFromBrowser(7);
+            string saved;
+            string output = BidHost.RunAndSave(model, "CommandElementTypeBrowserModeless", out saved,
+                "--pick", "0,20,0", "--pick", "20,20,0", "--pick", "20,35,0", "--pick", "0,35,0");
+            Assert.Contains("Floor \"Slab 250\"", output);
+            Assert.Contains("Type: \"-1\" -> \"7\"", output);
+            XElement floor = XDocument.Parse(saved).Root.Elements("Element").Single(e => (string)e.Attribute("class") == "Floor");
+            Assert.Equal(new[] { "0,20,0;20,20,0", "20,20,0;20,35,0", "20,35,0;0,35,0", "0,35,0;0,20,0" },
+                floor.Descendants("Segment").Select(x => (string)x.Attribute("curve")));
         }
 
         // A wall of 20 ft from Level 1 up to Level 3, and a wall of 10 ft on Level 1.
