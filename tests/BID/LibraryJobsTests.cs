@@ -13,49 +13,9 @@ namespace Tests.BID
     /// </summary>
     public class LibraryJobsTests
     {
-        [Fact]
-        public void GravityPointPlacesTheLibraryMarkerAtTheCentreOfMass()
-        {
-            // A concrete wall (25 kN/m³, 0.0764 kN/ft³ inside the host) 10 ft long and 4 ft high: its centre of mass is its middle.
-            const string model = @"<Model title=""Gravity"" units=""METRIC"">
-  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
-  <Element id=""2"" class=""Material"" name=""Concrete"" category=""OST_Materials"">
-    <Parameter name=""Unit weight"" builtin=""PHY_MATERIAL_PARAM_UNIT_WEIGHT"" storage=""Double"">0.0764</Parameter>
-  </Element>
-  <Element id=""3"" class=""WallType"" name=""Concrete 300"" category=""OST_Walls"">
-    <Layer function=""Structure"" width=""1"" material=""2""/>
-  </Element>
-  <Element id=""4"" class=""Wall"" name=""Concrete 300"" category=""OST_Walls"" type=""3"" level=""1"">
-    <Location curve=""0,0,0;10,0,0""/>
-    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">4</Parameter>
-  </Element>
-</Model>";
-            // The count of placed markers is confirmed with OK.
-            Dialogs.WhenShown<Form>(box => box.DialogResult = DialogResult.OK);
-
-            string saved = Path.Combine(Path.GetTempPath(), "bid-gravity-" + System.Guid.NewGuid().ToString("N") + ".xml");
-            try
-            {
-                string output = BidHost.Run(model, "CommandGravityPoint", 0, "--select", "4", "--save", saved);
-
-                // The marker family comes from the library's "Metric Library" folder; the placed marker is selected.
-                Assert.Contains("added 6 Family \"M_Gravity_Center\"", output);
-                Assert.Contains("added 8 FamilyInstance \"std\"", output);
-                Assert.Contains("Selection: 8", output);
-                XElement marker = XDocument.Load(saved).Root.Elements("Element").Single(e => (string)e.Attribute("id") == "8");
-                Assert.Equal(new[] { 5.0, 0.0, 2.0 }, ((string)marker.Element("Location").Attribute("point")).Split(',').Select(v => System.Math.Round(double.Parse(v, CultureInfo.InvariantCulture), 6)));
-            }
-            finally
-            {
-                File.Delete(saved);
-            }
-        }
-
-        [Fact]
-        public void GravityPointPerElementListsTheLevelAndClosesOnClose()
-        {
-            // Two concrete walls and their level: the level has no solids, so it is listed, and each wall gets a marker.
-            const string model = @"<Model title=""Gravity"" units=""METRIC"">
+        // Two concrete walls (25 kN/m³, 0.0764 kN/ft³ inside the host) 10 ft long and 4 ft high: the centre of mass of
+        // each is its middle. Their level has no solids.
+        private const string Walls = @"<Model title=""Gravity"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""Material"" name=""Concrete"" category=""OST_Materials"">
     <Parameter name=""Unit weight"" builtin=""PHY_MATERIAL_PARAM_UNIT_WEIGHT"" storage=""Double"">0.0764</Parameter>
@@ -72,6 +32,35 @@ namespace Tests.BID
     <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">4</Parameter>
   </Element>
 </Model>";
+
+        [Fact]
+        public void GravityPointPlacesTheLibraryMarkerAtTheCentreOfMass()
+        {
+            // The count of placed markers is confirmed with OK.
+            Dialogs.WhenShown<Form>(box => box.DialogResult = DialogResult.OK);
+
+            string saved = Path.Combine(Path.GetTempPath(), "bid-gravity-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                string output = BidHost.Run(Walls, "CommandGravityPoint", 0, "--select", "4", "--save", saved);
+
+                // The marker family comes from the library's "Metric Library" folder; the placed marker is selected.
+                Assert.Contains("added 7 Family \"M_Gravity_Center\"", output);
+                Assert.Contains("added 9 FamilyInstance \"std\"", output);
+                Assert.Contains("Selection: 9", output);
+                XElement marker = XDocument.Load(saved).Root.Elements("Element").Single(e => (string)e.Attribute("id") == "9");
+                Assert.Equal(new[] { 5.0, 0.0, 2.0 }, ((string)marker.Element("Location").Attribute("point")).Split(',').Select(v => System.Math.Round(double.Parse(v, CultureInfo.InvariantCulture), 6)));
+            }
+            finally
+            {
+                File.Delete(saved);
+            }
+        }
+
+        [Fact]
+        public void GravityPointPerElementListsTheLevelAndClosesOnClose()
+        {
+            // The level is listed, and each wall gets a marker.
             // OK on the count of placed markers, Yes to see the problems, then the modeless list is closed with its Close button.
             // A list that stays open is disposed, so that the host program ends and the test fails instead of waiting.
             string[] listed = null;
@@ -92,7 +81,7 @@ namespace Tests.BID
                 count.AcceptButton.PerformClick();
             }, f => f.GetType().Name == "MessageBoxForm");
 
-            string output = BidHost.Run(model, "CommandGravityPointPerElement", 0, "--select", "1,4,5");
+            string output = BidHost.Run(Walls, "CommandGravityPointPerElement", 0, "--select", "1,4,5");
 
             Assert.Equal(new[] { "1" }, listed);
             Assert.False(stayedOpen);
