@@ -10,7 +10,7 @@ namespace Tests.BID
     /// <summary>
     /// The MEP and insertion commands of part 002 (section D) as the host program runs them.
     /// </summary>
-    public class MepJobsTests
+    public class MepJobsTests : OwnSettings
     {
         // A heating line as the host's connectors carry it: a boiler (20) feeds a valve (21) that feeds a radiator (22).
         private const string HeatingLine = @"<Model title=""Heating"" units=""METRIC"">
