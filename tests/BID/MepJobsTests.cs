@@ -399,6 +399,7 @@ namespace Tests.BID
     <Location point=""5,9,1""/>
     <Parameter name=""Factor TC"" storage=""Double"">1</Parameter>
     <Parameter name=""Size Lock"" storage=""Integer"" type=""YesNo"">0</Parameter>
+    <Parameter name=""kv"" storage=""Double"">0.5</Parameter>
     <Parameter name=""Flow"" storage=""Double"" type=""PipingFlow"">0</Parameter>
     <Parameter name=""Power Calculated"" storage=""Double"" type=""HVACPower"">0</Parameter>
     <Parameter name=""Pressure Drop R"" storage=""Double"" type=""PipingPressure"">0</Parameter>
@@ -416,6 +417,9 @@ namespace Tests.BID
             Assert.Contains("changed 30 Type: \"21\" -> \"22\"", output);
             double flow = double.Parse(Regex.Match(output, "changed 30 Flow: \"0\" -> \"([^\"]+)\"").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
             Assert.Equal(1600 / (1.163 * 10) / 3600 / 28.316846592, flow, 6);
+            // Its valve (kv 0.5) drops (q/kv)² bar, q being the flow in m³/h (l/s · 3.6); stored in Pa · 0.3048.
+            double pressureDropV = double.Parse(Regex.Match(output, "changed 30 Pressure Drop V: \"0\" -> \"([^\"]+)\"").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal(System.Math.Pow(flow * 28.316846592 * 3.6 / 0.5, 2) * 100000, pressureDropV / 0.3048, 1);
         }
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)

@@ -720,10 +720,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                 if (Math.Abs(Kv) > 0.001)
                 {
                     // Same Δp formula as UpdatePressureDropV, with the input and output converted
-                    // through the API units (l/s in, bar out).
+                    // through the API units (l/s in, Pa out).
                     double pressureDrop = Math.Pow((flow) * 3600 / Kv / 1000, 2) * 100000;
 
-                    double pressureDropReturn = MyUnit.CovertToAPI(pressureDrop, DisplayUnitType.DUT_BAR);
+                    double pressureDropReturn = MyUnit.CovertToAPI(pressureDrop, DisplayUnitType.DUT_PASCALS);
 
                     return pressureDropReturn;
                 }
