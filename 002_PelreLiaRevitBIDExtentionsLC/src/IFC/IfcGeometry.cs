@@ -531,17 +531,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                     var list = pd.GetMidlePoints();
 
                     // Two remaining lengths mean a rectangle: a horizontal edge then gives the width
-                    // and a vertical one the height. A riser's edges are both horizontal, so there
-                    // the first length stays the width and the second the height. One remaining
-                    // length means a square, and height copies width.
+                    // and the other edge (vertical, or sloped in a sloped duct) the height. A riser's
+                    // edges are both horizontal, so there the first length stays the width and the
+                    // second the height. One remaining length means a square, and height copies width.
                     if (distances.Count == 2)
                     {
                         var itemList1 = pairList.Select(item => new { item, dist = item.GetDistance(3) })
                             .Where(a => a.dist == distances[1])
                             .Select(a => a.item).ToList();
                         heigt = itemList1[0].GetDistance(-1);
-                        GetWidthHeigt(element.Document, ref width, ref heigt, itemList1[0]);
-                        GetWidthHeigt(element.Document, ref width, ref heigt, listItems[0]);
+                        GetWidthHeigt(element.Document, ref width, ref heigt, itemList1[0], listItems[0]);
+                        GetWidthHeigt(element.Document, ref width, ref heigt, listItems[0], itemList1[0]);
                     }
                     else
                     {
@@ -703,10 +703,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
         }
 
         /// <summary>
-        /// A vertical segment sets the height and a horizontal one sets the width. A sloped segment
-        /// changes neither value.
+        /// A vertical segment sets the height; a horizontal one sets the width, and the other section
+        /// edge then sets the height. A sloped segment changes neither value.
         /// </summary>
-        private static void GetWidthHeigt(Document document, ref double width, ref double heigt, PointsPair lbp)
+        private static void GetWidthHeigt(Document document, ref double width, ref double heigt, PointsPair lbp, PointsPair other)
         {
             var line = lbp.ToLine(document);
 
@@ -717,6 +717,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
             else if (line.IsHorizontal())
             {
                 width = lbp.GetDistance(-1);
+                heigt = other.GetDistance(-1);
             }
         }
 
