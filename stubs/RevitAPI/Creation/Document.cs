@@ -85,6 +85,18 @@ namespace Autodesk.Revit.Creation
             return floor;
         }
 
+        // ---- roofs ----
+
+        /// <summary>A roof of the type on the level, its footprint the closed loop of curves (as the roof-by-footprint tool's sketch gives it).</summary>
+        internal RoofBase NewFootPrintRoof(List<Curve> footprint, RoofType roofType, Level level)
+        {
+            RoofBase roof = Add(new RoofBase(), roofType.Name, BuiltInCategory.OST_Roofs);
+            roof.ChangeTypeId(roofType.Id);
+            roof.LevelId = IdOf(level);
+            roof.Footprint.AddRange(footprint);
+            return roof;
+        }
+
         // ---- family instances ----
 
         private FamilyInstance NewInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType)

@@ -195,7 +195,7 @@ namespace Autodesk.Revit.UI
         }
 
         /// <summary>
-        /// Places one instance of the symbol at each preset point pick, each in its own transaction as Revit does;
+        /// Places one instance of the symbol at each preset point pick on the placement level, each in its own transaction as Revit does;
         /// with no point left the placement ends (cancelled if nothing was placed).
         /// </summary>
         public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol)
@@ -208,7 +208,7 @@ namespace Autodesk.Revit.UI
                     break;
                 Transaction transaction = new Transaction(Document, "Place " + familySymbol.Name);
                 transaction.Start();
-                Document.Create.NewFamilyInstance(point, familySymbol, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                Document.Create.NewFamilyInstance(point, familySymbol, PlacementLevel(), Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
                 transaction.Commit();
                 placed++;
             }
@@ -216,10 +216,18 @@ namespace Autodesk.Revit.UI
                 throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user cancelled the placement.");
         }
 
+        /// <summary>The level Revit's placement tools place on: the active view's level, else the lowest level.</summary>
+        private Level PlacementLevel()
+        {
+            View view = Document.ActiveView;
+            return view != null && view.GenLevel != null ? view.GenLevel
+                : new FilteredElementCollector(Document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).FirstOrDefault();
+        }
+
         /// <summary>
         /// Posts the placement of the type, run when control returns to the host. A family symbol is placed as
         /// PromptForFamilyInstancePlacement does; a wall, pipe or duct type draws its curves from one point pick to
-        /// the next, chained, on the active view's level (else the lowest level); a floor type sketches a floor there whose
+        /// the next, chained, on the placement level; a floor or roof type sketches a floor or a roof by footprint there whose
         /// boundary runs through the picks and closes back to the first. Ends with no point pick left.
         /// </summary>
         public void PostRequestForElementTypePlacement(ElementType elementType)
@@ -227,7 +235,7 @@ namespace Autodesk.Revit.UI
             if (elementType == null)
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException("elementType");
             FamilySymbol symbol = elementType as FamilySymbol;
-            if (symbol == null && !(elementType is WallType) && !(elementType is FloorType) && !(elementType is Autodesk.Revit.DB.Plumbing.PipeType) && !(elementType is Autodesk.Revit.DB.Mechanical.DuctType))
+            if (symbol == null && !(elementType is WallType) && !(elementType is FloorType) && !(elementType is RoofType) && !(elementType is Autodesk.Revit.DB.Plumbing.PipeType) && !(elementType is Autodesk.Revit.DB.Mechanical.DuctType))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The element type can't be placed.");
             Document document = Document;
             UIApplication.Post(() =>
@@ -243,9 +251,7 @@ namespace Autodesk.Revit.UI
                     }
                     return;
                 }
-                View view = document.ActiveView;
-                Level level = view != null && view.GenLevel != null ? view.GenLevel
-                    : new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).FirstOrDefault();
+                Level level = PlacementLevel();
                 XYZ start;
                 if (!Autodesk.Revit.UI.Selection.Selection.TryTakePoint("Place " + elementType.Name + ": start point", out start))
                     return;
@@ -253,7 +259,7 @@ namespace Autodesk.Revit.UI
                 List<Curve> boundary = new List<Curve>();
                 while (Autodesk.Revit.UI.Selection.Selection.TryTakePoint("Place " + elementType.Name + ": next point", out end))
                 {
-                    if (elementType is FloorType)
+                    if (elementType is FloorType || elementType is RoofType)
                     {
                         boundary.Add(Line.CreateBound(start, end));
                         start = end;
@@ -270,13 +276,16 @@ namespace Autodesk.Revit.UI
                     transaction.Commit();
                     start = end;
                 }
-                // A sketch of fewer than three points closes no area: no floor, as Escape.
+                // A sketch of fewer than three points closes no area: no floor or roof, as Escape.
                 if (boundary.Count < 2)
                     return;
                 boundary.Add(Line.CreateBound(start, boundary[0].GetEndPoint(0)));
                 Transaction floorTransaction = new Transaction(document, "Place " + elementType.Name);
                 floorTransaction.Start();
-                document.Create.NewFloor(boundary, (FloorType)elementType, level);
+                if (elementType is FloorType)
+                    document.Create.NewFloor(boundary, (FloorType)elementType, level);
+                else
+                    document.Create.NewFootPrintRoof(boundary, (RoofType)elementType, level);
                 floorTransaction.Commit();
             });
         }

@@ -524,14 +524,39 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>
+    /// A roof; one sketched by its footprint keeps it (model file: &lt;Footprint&gt;&lt;Segment curve="x,y,z;x,y,z"/&gt;...&lt;/Footprint&gt;).
+    /// </summary>
     public class RoofBase : HostObject
     {
+        internal readonly List<Curve> Footprint = new List<Curve>();
+
         protected internal RoofBase() { }
 
         public RoofType RoofType
         {
             get { return Document == null ? null : Document.GetElement(GetTypeId()) as RoofType; }
             set { ChangeTypeId(value.Id); }
+        }
+
+        protected internal override void ReadXml(XElement e)
+        {
+            base.ReadXml(e);
+            foreach (XElement f in e.Elements("Footprint"))
+            {
+                Footprint.AddRange(f.Elements("Segment").Select(s => ((string)s.Attribute("curve")).Split(';'))
+                    .Select(pts => (Curve)Line.CreateBound(KindXml.Point(pts[0]), KindXml.Point(pts[1]))));
+            }
+        }
+
+        protected internal override void WriteXml(XElement e)
+        {
+            base.WriteXml(e);
+            if (Footprint.Count > 0)
+            {
+                e.Add(new XElement("Footprint", Footprint.Select(c => new XElement("Segment",
+                    new XAttribute("curve", KindXml.Format(c.GetEndPoint(0)) + ";" + KindXml.Format(c.GetEndPoint(1)))))));
+            }
         }
     }
 
