@@ -224,27 +224,31 @@ namespace Tests.BID
 </Model>";
             File.WriteAllText(archFile, arch);
             List<string> rows = new List<string>();
+            List<string> groups = new List<string>();
             Exception error = null;
-            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            // Each run notes the rows and the change they are listed under, then processes them all.
+            Action<bool> browse = askType => Dialogs.WhenShown<MODIFY2_TEST>(form =>
             {
                 try
                 {
                     DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
                     foreach (DataGridViewRow row in grid.Rows)
                         rows.Add(row.Cells["Type"].Value.ToString());
+                    groups.Add(form.elementBrowser.bidBrowser.treeView.Nodes[0].Nodes[0].Text);
                     grid.SelectAll();
                     ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
                     menu.Show(grid, 1, 1);
                     ToolStripItem process = menu.Items.Find("menuItemProccessTree", false).Single();
                     menu.Close();
                     // The opening type is asked for: the project's opening family.
-                    Dialogs.WhenShown<CategoryBrowserForm>(types =>
-                    {
-                        TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
-                        families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
-                        types.Controls.Find("ListViewImages", true).OfType<ListView>().First().Items[0].Selected = true;
-                        types.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
-                    });
+                    if (askType)
+                        Dialogs.WhenShown<CategoryBrowserForm>(types =>
+                        {
+                            TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
+                            families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
+                            types.Controls.Find("ListViewImages", true).OfType<ListView>().First().Items[0].Selected = true;
+                            types.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+                        });
                     process.PerformClick();
                 }
                 catch (Exception e)
@@ -255,16 +259,31 @@ namespace Tests.BID
             });
             try
             {
-                string output = BidHost.Run(model, "CommandStructuralOpenings", 0, "--select", "9");
+                browse(true);
+                string savedModel;
+                string output = BidHost.RunAndSave(model, "CommandStructuralOpenings", out savedModel, "--select", "9");
                 if (error != null) throw new Exception(output, error);
 
-                Assert.Equal(new[] { "1200x1500" }, rows);
                 Match opening = Regex.Match(output, "added (\\d+) FamilyInstance \"1219x1524\"");
                 Assert.True(opening.Success, output);
                 // The 4 ft wide, 5 ft high window gives an opening as wide and as high (1219 x 1524 mm).
                 Assert.Contains("changed " + opening.Groups[1].Value + " Width: \"0\" -> \"3.9993", output);
                 Assert.Contains("changed " + opening.Groups[1].Value + " Height: \"0\" -> \"5\"", output);
                 Assert.Contains("entity OpeningsProjectInfoDataSchema.OpeningInfoDataField: \"\" -> ", output);
+
+                // The window made 6 ft high in the linked model: the opening takes a new type and its own height
+                // (1828 mm), and the next run lists it as unchanged.
+                File.WriteAllText(archFile, arch.Replace("\"Double\">5<", "\"Double\">6<").Replace("12,0.2,8", "12,0.2,9"));
+                browse(false);
+                output = BidHost.RunAndSave(savedModel, "CommandStructuralOpenings", out savedModel, "--select", "9");
+                if (error != null) throw new Exception(output, error);
+                Assert.Contains("changed " + opening.Groups[1].Value + " Height: \"5\" -> \"5.997", output);
+                browse(false);
+                output = BidHost.Run(savedModel, "CommandStructuralOpenings", 0, "--select", "9");
+                if (error != null) throw new Exception(output, error);
+
+                Assert.Equal(new[] { "1200x1500", "1219x1524", "1219x1828" }, rows);
+                Assert.Equal(new[] { "Created", "Change dimension", "None" }, groups);
             }
             finally
             {

@@ -1436,6 +1436,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                     return;
                 }
 
+                // Where the opening holds its own size (read before its type's), it takes the
+                // window's size too.
+                if ((opening.GetParameterValue(BuiltInParameter.GENERIC_WIDTH) as double? ?? 0.0) != 0.0 || (opening.GetParameterValue(BuiltInParameter.GENERIC_HEIGHT) as double? ?? 0.0) != 0.0)
+                {
+                    ElementInfoCS.SetParameterValue(opening, BuiltInParameter.GENERIC_WIDTH, MyUnit.CovertToAPI(wWidth, _currentDocument, UnitType.UT_Length));
+                    ElementInfoCS.SetParameterValue(opening, BuiltInParameter.GENERIC_HEIGHT, MyUnit.CovertToAPI(wHeigth, _currentDocument, UnitType.UT_Length));
+                }
+
                 newType = CommonOpening.FindFamilySymbolInFamily((opening as FamilyInstance).Symbol.Family, wWidth, wHeigth, _currentDocument);
                 if (newType == null)
                 {
