@@ -280,13 +280,13 @@ namespace Autodesk.Revit.UI
                 if (boundary.Count < 2)
                     return;
                 boundary.Add(Line.CreateBound(start, boundary[0].GetEndPoint(0)));
-                Transaction floorTransaction = new Transaction(document, "Place " + elementType.Name);
-                floorTransaction.Start();
+                Transaction sketchTransaction = new Transaction(document, "Place " + elementType.Name);
+                sketchTransaction.Start();
                 if (elementType is FloorType)
                     document.Create.NewFloor(boundary, (FloorType)elementType, level);
                 else
                     document.Create.NewFootPrintRoof(boundary, (RoofType)elementType, level);
-                floorTransaction.Commit();
+                sketchTransaction.Commit();
             });
         }
     }

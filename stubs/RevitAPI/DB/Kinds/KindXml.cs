@@ -1,5 +1,6 @@
 // Stand-in for the host's API (Revit), written from the add-in's calls: small helpers the element kinds use to read and write their extra model-file data.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -28,6 +29,19 @@ namespace Autodesk.Revit.DB
         internal static string Format(XYZ p)
         {
             return Format(p.X) + "," + Format(p.Y) + "," + Format(p.Z);
+        }
+
+        /// <summary>The straight segments of a sketch (&lt;Segment curve="x,y,z;x,y,z"/&gt;...).</summary>
+        internal static List<Curve> Segments(XElement sketch)
+        {
+            return sketch.Elements("Segment").Select(s => ((string)s.Attribute("curve")).Split(';'))
+                .Select(pts => (Curve)Line.CreateBound(Point(pts[0]), Point(pts[1]))).ToList();
+        }
+
+        internal static XElement Sketch(string name, IEnumerable<Curve> segments)
+        {
+            return new XElement(name, segments.Select(c => new XElement("Segment",
+                new XAttribute("curve", Format(c.GetEndPoint(0)) + ";" + Format(c.GetEndPoint(1))))));
         }
     }
 }

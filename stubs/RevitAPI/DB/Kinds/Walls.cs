@@ -473,8 +473,7 @@ namespace Autodesk.Revit.DB
             base.ReadXml(e);
             foreach (XElement b in e.Elements("Boundary"))
             {
-                Loops.Add(b.Elements("Segment").Select(s => ((string)s.Attribute("curve")).Split(';'))
-                    .Select(pts => (Curve)Line.CreateBound(KindXml.Point(pts[0]), KindXml.Point(pts[1]))).ToList());
+                Loops.Add(KindXml.Segments(b));
             }
         }
 
@@ -483,8 +482,7 @@ namespace Autodesk.Revit.DB
             base.WriteXml(e);
             foreach (List<Curve> loop in Loops)
             {
-                e.Add(new XElement("Boundary", loop.Select(c => new XElement("Segment",
-                    new XAttribute("curve", KindXml.Format(c.GetEndPoint(0)) + ";" + KindXml.Format(c.GetEndPoint(1)))))));
+                e.Add(KindXml.Sketch("Boundary", loop));
             }
         }
     }
@@ -544,8 +542,7 @@ namespace Autodesk.Revit.DB
             base.ReadXml(e);
             foreach (XElement f in e.Elements("Footprint"))
             {
-                Footprint.AddRange(f.Elements("Segment").Select(s => ((string)s.Attribute("curve")).Split(';'))
-                    .Select(pts => (Curve)Line.CreateBound(KindXml.Point(pts[0]), KindXml.Point(pts[1]))));
+                Footprint.AddRange(KindXml.Segments(f));
             }
         }
 
@@ -554,8 +551,7 @@ namespace Autodesk.Revit.DB
             base.WriteXml(e);
             if (Footprint.Count > 0)
             {
-                e.Add(new XElement("Footprint", Footprint.Select(c => new XElement("Segment",
-                    new XAttribute("curve", KindXml.Format(c.GetEndPoint(0)) + ";" + KindXml.Format(c.GetEndPoint(1)))))));
+                e.Add(KindXml.Sketch("Footprint", Footprint));
             }
         }
     }
