@@ -113,10 +113,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Assemblies
                                 string name = kvp.Value;
                                 int suffix = 1;
                                 bool named = false;
+                                int assemblyTypeCount = new FilteredElementCollector(doc).OfClass(typeof(AssemblyType)).GetElementCount();
                                 // Retries with a numeric suffix until the name is accepted: with
                                 // "B12" taken, it tries "B121", then "B122", and so on. The loop
-                                // only ends on success or when the assembly is gone, so a name
-                                // rejected for another reason keeps retrying.
+                                // ends on success, when the assembly is gone, when the name is not
+                                // a valid Revit name, or once more suffixes were tried than there
+                                // are assembly types that could clash.
                                 while (!named)
                                 {
                                     try
@@ -140,6 +142,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Assemblies
                                             // Reading Category throwing means the assembly was
                                             // removed, so this breaks out of the retry loop for
                                             // this entry only.
+                                            break;
+                                        }
+                                        if (!NamingUtils.IsValidName(kvp.Value) || suffix > assemblyTypeCount + 1)
+                                        {
                                             break;
                                         }
                                         name = kvp.Value + suffix.ToString();
