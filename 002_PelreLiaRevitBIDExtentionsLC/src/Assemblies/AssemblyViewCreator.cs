@@ -45,10 +45,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Assemblies
                         // Set the views to a scale of 100
                         ViewUtilities.SetViewScale(MyAssembly3DIso, 100);
 
-                        // Only the top and bottom sections get the scale here; the left section
-                        // keeps the scale it was created with.
+                        // The top, bottom and left sections all get the scale here.
                         ViewUtilities.SetViewScale(MyAssemblyElevationCameraA, 100);
                         ViewUtilities.SetViewScale(MyAssemblyElevationCameraB, 100);
+                        ViewUtilities.SetViewScale(MyAssemblyElevationCameraC, 100);
                         
                         ViewUtilities.SetViewScale(MyAssemblyPartList, 100);
                         ViewUtilities.SetViewScale(MyAssemblyMaterialTakeoff, 100);
@@ -117,7 +117,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Assemblies
                         // This view is the assembly detail view source
                         senderView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId,
                              AssemblyDetailViewOrientation.ElevationBottom);
-                        // As in CreateAllAssemblyViews, the left section is not rescaled.
+                        // As in CreateAllAssemblyViews, the left section is rescaled too.
                         ViewSection MyAssemblyElevationCameraC =
                             AssemblyViewUtils.CreateDetailSection(doc, assemblyId,
                             AssemblyDetailViewOrientation.ElevationLeft);
@@ -129,6 +129,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Assemblies
                         ViewUtilities.SetViewScale(MyAssembly3DIso, viewScale);
                         ViewUtilities.SetViewScale(MyAssemblyElevationCameraA, viewScale);
                         ViewUtilities.SetViewScale(senderView, viewScale);
+                        ViewUtilities.SetViewScale(MyAssemblyElevationCameraC, viewScale);
                         ViewUtilities.SetViewScale(MyAssemblyPartList, viewScale);
                         ViewUtilities.SetViewScale(MyAssemblyMaterialTakeoff, viewScale);
 
