@@ -152,6 +152,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
                     // it, so a reload does not keep the old rows twice.
                     _form.ExitCode = FormAnalyseQuantities1.ExitCodes.Undefined;
                     _allElements.Clear();
+                    _selectedElements.Clear();
 
                 } while (GetData());
                 
