@@ -96,10 +96,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 				this._selectedCategories = new List<arDB.Category>();
 				foreach(int categoryId in cats)
 				{
-					// This assumes each element's category id is a built-in category value, so
-					// that it can be looked up in the active document's categories.
+					// A built-in category id is looked up in the active document's categories.
+					// Any other id falls back to the category of an element that carries it.
 					arDB.BuiltInCategory bicCategory = (arDB.BuiltInCategory)categoryId;
-					arDB.Category category = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(bicCategory);
+					arDB.Category category = null;
+					try { category = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(bicCategory); }
+					catch { }
+					if (category == null)
+						category = elements.First(eli => eli.Element.Category != null && eli.Element.Category.Id.IntegerValue == categoryId).Element.Category;
 					_selectedCategories.Add(category);
 				}
 			}
