@@ -87,6 +87,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.FamilyBrowser
                     }
                     catch
                     {
+                        if (currentTransaction != null && currentTransaction.GetStatus() == TransactionStatus.Committed)
+                            currentTransaction.Start();
                     }
                 }
                 else
