@@ -683,6 +683,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID
                         // The DataSource is cleared before it is set again so the grid rebuilds
                         // its columns from the new table. SetFormFields must then be reapplied,
                         // because the column settings are lost.
+                        if (f._groupedTabels != null)
+                        {
+                            var tabKey = f._groupedTabels.FirstOrDefault(x => x.Value == source.Table).Key;
+                            if (tabKey != null)
+                            {
+                                f._groupedTabels[tabKey] = dt;
+                            }
+                        }
+
                         f.dataGrid.DataSource = null;
                         f.dataGrid.DataSource = dt.DefaultView;
 
