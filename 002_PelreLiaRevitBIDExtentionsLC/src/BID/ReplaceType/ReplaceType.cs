@@ -115,9 +115,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.ReplaceType
                             Progress.Hide();
                     }
                 }
-                catch { ; }
-                // Any OK on the dialog returns Succeeded, even when no type was chosen or an
-                // exception was swallowed.
+                catch
+                {
+                    if (Progress.IsShown)
+                        Progress.Hide();
+                    return Result.Failed;
+                }
+                // Any OK on the dialog that completes without an exception returns Succeeded,
+                // even when no type was chosen.
                 return Result.Succeeded;
             }
             return Result.Failed;
