@@ -337,6 +337,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
                 foreach (var item in wallEnds[endType].JoinsTo)
                 {
                     Wall wl = item.GetWall(commandData.Application.ActiveUIDocument.Document);
+                    if (wl == null)
+                    {
+                        continue;
+                    }
                     LocationCurve lcTarget = MyGeometry.GetLocationCurve(wl);
                     Curve lcLengthened = WallUtilities.LengthenCurve(lcTarget.Curve, commandData.Application.ActiveUIDocument.Document);
 
@@ -344,7 +348,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
                     if (proj != null)
                     {
                         XYZ vProj = MyGeometry.GetVector(wallEndPoint, proj);
-                        XYZ dir = (lc.Curve as Line).Direction;
+                        Line lcLine = lc.Curve as Line;
+                        if (lcLine == null)
+                        {
+                            return -1;
+                        }
+                        XYZ dir = lcLine.Direction;
 
                         if (vProj.IsAlmostEqualTo(dir) || vProj.IsAlmostEqualTo(dir.Negate()))
                         {
