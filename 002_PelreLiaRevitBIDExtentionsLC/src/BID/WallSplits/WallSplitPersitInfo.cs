@@ -106,7 +106,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallSplits
                 if (proj != null && proj.IsAlmostEqualTo(wallEndPoint))
                 {
                     XYZ vProj = MyGeometry.GetVector(wallEndPoint, proj);
-                    XYZ dir = (lc.Curve as Line).Direction;
+                    XYZ dir = lc.Curve is Line ? ((Line)lc.Curve).Direction : null;
 
                     WallEndType otherEnd = WallEndType.Start;
                     if (endType == WallEndType.Start)
