@@ -81,7 +81,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate
                                 MaterialGeneric mat = ElementInfoCS.GetElement(e.Document, csLayer.MaterialId) as MaterialGeneric;
                                 if (mat != null && csLayer.Function == MaterialFunctionAssignment.Structure)
                                 {
-                                    totalVolume += e.GetMaterialVolume(mat);
+                                    totalVolume += e.GetMaterialVolume(mat) * LayerShare(compoundStructureLayers, csLayer);
                                 }
                             }
                         }
@@ -126,7 +126,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate
                             {
                                 // Volume times unit weight gives a weight, a force, in API units,
                                 // not a mass.
-                                volume = e.GetMaterialVolume(mat) * mat.UnitWeight;
+                                volume = e.GetMaterialVolume(mat) * LayerShare(ccsl, csLayer) * mat.UnitWeight;
 
                                 if (csLayer.Function == MaterialFunctionAssignment.Structure)
                                 {
@@ -143,6 +143,21 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate
             // of kg. For example, 98.0665 kN gives 10, that is 10 t.
             totalMass = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILONEWTONS, totalMass) / 9.80665;
             structureMass = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILONEWTONS, structureMass) / 9.80665;
+        }
+
+        private static double LayerShare(IList<CompoundStructureLayer> layers, CompoundStructureLayer layer)
+        {
+            double width = 0;
+            int count = 0;
+            foreach (CompoundStructureLayer l in layers)
+            {
+                if (l.MaterialId.Equals(layer.MaterialId))
+                {
+                    width += l.Width;
+                    count++;
+                }
+            }
+            return width > 0 ? layer.Width / width : 1.0 / count;
         }
     }
 }
