@@ -452,10 +452,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
         {
             // The rule set is written only for a newly added row, because the base class leaves
             // dataRow unchanged when the radiator already has one.
-            base.AddInsertedRadiatorData(ref dataRow, radiator, window, serialize, ruleParametersSet_Serialized);
+            base.AddInsertedRadiatorData(ref dataRow, radiator, window, false, ruleParametersSet_Serialized);
             if (ruleParametersSet_Serialized != null && dataRow != null)
             {
                 dataRow[_rss_FieldName] = ruleParametersSet_Serialized;
+            }
+            if (serialize && _dataTable != null)
+            {
+                this.Serialize();
             }
         }
 
@@ -514,7 +518,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                     dr[SpatialElement_FieldName] = spatialElement;
                     dr[SpatialElementNumber_FieldName] = spatialElement.Number;
                     RuleParameterSet rps = dr[_rss_Object_FieldName] as RuleParameterSet;
-                    double offset_mm = rps.GetValueDouble("Offset", 0);
+                    double offset_mm = rps != null ? rps.GetValueDouble("Offset", 0) : 0;
                     // The offset is in millimetres. It shifts the target point along the vector
                     // toward the room, given the wall orientation.
                     if (Math.Abs(offset_mm) > 0.001)
