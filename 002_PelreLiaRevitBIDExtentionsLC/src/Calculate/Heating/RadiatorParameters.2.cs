@@ -95,7 +95,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 
 					// Получим данные о дополнительных приборах отопления
 					var addData = GetAdditionalHeatingElements(spatialElement, ref elements2,false);
-					addData.CheckBehavior(familist);
+					addData?.CheckBehavior(familist);
 
 
 					if (addData != null)
