@@ -362,14 +362,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 
                                         double minValue = ww * this.MinimalRadiatorWidthPercent;
                                         // Sorts by the distance between size length and window
-                                        // width, then by length. Only lengths greater than the
-                                        // window width and at least MinimalRadiatorWidthPercent of
-                                        // it are kept.
+                                        // width, then by length. Only lengths of at least
+                                        // MinimalRadiatorWidthPercent of the window width are
+                                        // kept.
                                         filteredRadiatorSymbols = allRadiatorSymbols.Select(r => new {r, rl = r.Length})
                                            .Select(function => new {function, delta = Math.Abs(ww - function.rl)})
                                            .OrderBy(function => function.delta)
                                            .ThenBy(function => function.function.rl)
-                                           .Where(function => function.function.rl > ww && function.function.rl >= minValue)
+                                           .Where(function => function.function.rl >= minValue)
                                            .Select(function => function.function.r).ToList();
 
                                         // Further limits the sizes to lengths no larger than the
