@@ -179,7 +179,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
             Autodesk.Revit.DB.Mechanical.Space roomSpace = elementInfo.Space;
             Autodesk.Revit.DB.Mechanical.Zone zo = null;
             // A space with no zone yields 0, which callers treat as "no temperature".
-            if (roomSpace.Zone != null)
+            if (roomSpace != null && roomSpace.Zone != null)
             {
                 zo = roomSpace.Zone;
                 ZoneTemperature = ElementInfoCS.GetParameterValueAsDoubleNotNullable(zo,
