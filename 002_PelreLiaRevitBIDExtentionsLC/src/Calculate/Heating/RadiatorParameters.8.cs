@@ -305,9 +305,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 
                                     DataRow dic = null;
                                     var outList = new List<string>();
-                                    // Each new radiator–window pair is stored, and radiator
+                                    // Each accepted radiator–window pair is stored, and radiator
                                     // positions are corrected only when a data row came back.
-                                    _radiatorParameters.InsertedRadiatorDataPersistenceData.AddInsertedRadiatorData(ref dic, fi, elementWin, true, null);
+                                    if (elementWin != null && foundRadiator.WindowsUid == elementWin.UniqueId)
+                                        _radiatorParameters.InsertedRadiatorDataPersistenceData.AddInsertedRadiatorData(ref dic, fi, elementWin, true, null);
                                     if (dic != null)
                                     {
                                         _radiatorParameters.InsertedRadiatorDataPersistenceData.CorrectRadiatorsPositions(dic, ref outList);
