@@ -51,8 +51,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Polygons
                     {
                         roomPoints.Add(MyGeometry.GetEndPoint(seg.Curve, 0));
                         roomPoints.Add(MyGeometry.GetEndPoint(seg.Curve, 1));
-                        // An arc's two endpoints alone would miss its bulge. The point at
-                        // normalized parameter 0.5 is added so that the hull reaches the curve.
+                        // An arc's two endpoints alone would miss its bulge. Points at
+                        // normalized parameters 0.25, 0.5 and 0.75 are added so that the hull reaches the curve.
                         if (seg.Curve.IsCyclic && seg.Curve is Arc)
                         {
                             Arc arc = seg.Curve as Arc;
@@ -61,11 +61,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Polygons
                             {
                                 XYZ arcPoint = arc.Evaluate(0.5, true);
                                 roomPoints.Add(arcPoint);
-                                XYZ arcVector = MyGeometry.GetVectorOfCurve(arc);
-                                // Taking absolute components means the extra point only moves
-                                // toward +X, +Y or +Z, one unit from the midpoint.
-                                arcVector = new XYZ(Math.Abs(arcVector.X), Math.Abs(arcVector.Y), Math.Abs(arcVector.Z));
-                                arcPoint = arcPoint + (arcVector * 1);
+                                // Further points on the arc itself, so none lies off the boundary.
+                                arcPoint = arc.Evaluate(0.25, true);
+                                roomPoints.Add(arcPoint);
+                                arcPoint = arc.Evaluate(0.75, true);
                                 roomPoints.Add(arcPoint);
                             }
                         }
