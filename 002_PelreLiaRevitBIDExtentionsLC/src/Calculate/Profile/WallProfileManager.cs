@@ -121,15 +121,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
                 }
 
                 CurveArray joinedProfile = new CurveArray();
-                // The merged outline replaces the raw edges whenever it has any curves, not only
-                // when it forms a rectangle (see the next check). The raw edge curves are kept
-                // only when merging produced nothing, for example when fewer than four straight
-                // lines were found.
-                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref edgeCurves, out joinedProfile))
+                // The merged outline replaces the raw edges whenever it has any curves and every
+                // raw edge is a straight line, not only when it forms a rectangle (see the next
+                // check). The raw edge curves are kept when merging produced nothing, for example
+                // when fewer than four straight lines were found, or when an edge is not a line.
+                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref edgeCurves, out joinedProfile) && edgeCurves.Cast<Curve>().All(c => c is Line))
                 {
                     profile = joinedProfile;
                 }
-                if (joinedProfile.Size > 0)
+                if (joinedProfile.Size > 0 && edgeCurves.Cast<Curve>().All(c => c is Line))
                 {
                     profile = joinedProfile;
                 }
@@ -215,12 +215,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
 
                 CurveArray joinedProfile = new CurveArray();
                 // The same replacement rule as in CalculateProfile applies: a non-empty merged
-                // result always wins over the raw edges.
-                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref edgeCurves, out joinedProfile))
+                // result wins over the raw edges when every raw edge is a line.
+                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref edgeCurves, out joinedProfile) && edgeCurves.Cast<Curve>().All(c => c is Line))
                 {
                     profile = joinedProfile;
                 }
-                if (joinedProfile.Size > 0)
+                if (joinedProfile.Size > 0 && edgeCurves.Cast<Curve>().All(c => c is Line))
                 {
                     profile = joinedProfile;
                 }
@@ -316,12 +316,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
 
                 CurveArray joinedProfile = new CurveArray();
                 // Merging works per connected set of lines, so separate loops stay separate sets
-                // in the joined result.
-                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref edgeCurves, out joinedProfile))
+                // in the joined result. As in CalculateProfile, it is used only when every raw edge is a line.
+                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref edgeCurves, out joinedProfile) && edgeCurves.Cast<Curve>().All(c => c is Line))
                 {
                     profile = joinedProfile;
                 }
-                if (joinedProfile.Size > 0)
+                if (joinedProfile.Size > 0 && edgeCurves.Cast<Curve>().All(c => c is Line))
                 {
                     profile = joinedProfile;
                 }
