@@ -21,11 +21,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     ss = Registry.CurrentUser.CreateSubKey(regPath);
                 }
 
-                // A missing value or one that is not a string yields null rather than
-                // defaultValue; the default is returned only when an exception is thrown.
+                // A missing value or one that is not a string yields defaultValue,
+                // as does an exception.
                 string val = ss.GetValue(name) as string;
 
-                return val;
+                return val ?? defaultValue;
             }
             catch
             {
