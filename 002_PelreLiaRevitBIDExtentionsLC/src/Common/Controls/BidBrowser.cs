@@ -1496,6 +1496,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             try
             {
                 DataTable dataTable = this.dataGridView.DataSource as DataTable;
+                Dictionary<DataRow, DataRow> previousRows = new Dictionary<DataRow, DataRow>(this._newOldRows);
                 this._newOldRows.Clear();
                 if (dataTable != null)
                 {
@@ -1517,8 +1518,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                 }
                             }
                             t.Rows.Add(newRow);
-                            // In this path each new row is mapped to itself.
-                            this._newOldRows.Add(newRow, newRow);
+                            // In this path each new row is mapped to the source row of the row it
+                            // was copied from, or to itself when that row had no entry.
+                            this._newOldRows.Add(newRow, previousRows.ContainsKey(row.Row) ? previousRows[row.Row] : newRow);
                         }
                         
                     }
@@ -1806,8 +1808,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         }
 
         /// <summary>
-        /// Copies by position: cell i goes to column i of _dataTable, so the grid's column order
-        /// must match the table's. Any column named guid, in any case, gets a fresh value so the
+        /// Copies by name: each cell goes to the _dataTable column named like its grid column. Any
+        /// column named guid, in any case, gets a fresh value so the
         /// copy does not share the original's key.
         /// </summary>
         private DataRow CloneWithValues(DataGridViewRow rowFrom, DataRow rowTo)
@@ -1816,11 +1818,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 if (rowFrom.Cells[i].OwningColumn.Name.ToLower().Equals("guid"))
                 {
-                    rowTo[i] = Guid.NewGuid().ToString();
+                    rowTo[rowFrom.Cells[i].OwningColumn.Name] = Guid.NewGuid().ToString();
                 }
                 else
                 {
-                    rowTo[i] = rowFrom.Cells[i].Value;
+                    rowTo[rowFrom.Cells[i].OwningColumn.Name] = rowFrom.Cells[i].Value;
                 }
             }
             return rowTo;
