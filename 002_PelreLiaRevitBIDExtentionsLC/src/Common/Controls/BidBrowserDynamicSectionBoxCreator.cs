@@ -77,7 +77,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     if (x != null)
                         llvs.Add(x);
                 }
-                // Never used; the code below takes the range from the unsorted llvs.
+                // Used as the fallback range when no selected level is found.
                 IEnumerable<Level> lvlsSorted = llvs.OrderBy(level => level.ProjectElevation);
                 #endregion
 
@@ -116,11 +116,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
 
 
-                        // Replaces the box with a fixed 200-unit cube first, so X and Y below come
-                        // from this cube, not from the user's box.
+                        // Starts from the view's current box, so X and Y below come from the
+                        // user's box.
                         BoundingBoxXYZ boundBoxx = new BoundingBoxXYZ();
-                        boundBoxx.Min = new XYZ(-100, -100, -100);
-                        boundBoxx.Max = new XYZ(100, 100, 100);
+                        boundBoxx.Min = _view3d.SectionBox.Min;
+                        boundBoxx.Max = _view3d.SectionBox.Max;
                         boundBoxx.Enabled = true;
                         var boundBox = boundBoxx;
                         _view3d.SectionBox = boundBox;
@@ -134,11 +134,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
 
                         IEnumerable<Level> lvlsSortedSelected = lvls.OrderBy(level => level.ProjectElevation);
-                        // With no selected levels the range falls back to all levels in collector
-                        // order, which may not be sorted by elevation.
+                        // With no selected levels the range falls back to all levels sorted by
+                        // elevation.
                         if (lvlsSortedSelected.Count() == 0)
                         {
-                            lvlsSortedSelected = llvs;
+                            lvlsSortedSelected = lvlsSorted;
                         }
                         // Throws when the document has no levels; the catch then rolls back.
                         double minSelected = lvlsSortedSelected.ElementAt(0).ProjectElevation;
@@ -236,7 +236,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         IEnumerable<Level> lvlsSortedSelected = lvls.OrderBy(level => level.ProjectElevation);
                         if (lvlsSortedSelected.Count() == 0)
                         {
-                            lvlsSortedSelected = llvs;
+                            lvlsSortedSelected = lvlsSorted;
                         }
                         double minSelected = lvlsSortedSelected.ElementAt(0).ProjectElevation;
                         double maxSelected = lvlsSortedSelected.ElementAt(lvlsSortedSelected.Count() - 1).ProjectElevation;
