@@ -399,16 +399,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     if (_checkBoxDynamicSectionBox.Checked)
                     {
                         _dynamicSectionBox  = new BidBrowserDynamicSectionBoxCreator(_uidoc);
+                        _dynamicSectionBoxStatus = true;
                         
-                        // When creation is refused, unchecking re-enters this handler and calls
-                        // ResetSectionBox on the new creator, yet the status below is still set
-                        // true.
+                        // When creation is refused, unchecking re-enters this handler, which calls
+                        // ResetSectionBox on the new creator and sets the status back to false.
                         if (_dynamicSectionBox.cantCreate)
                         {
                             _checkBoxDynamicSectionBox.Checked = false;
                         }
-
-                        _dynamicSectionBoxStatus = true;
                     }
                     else
                     {
@@ -577,7 +575,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     }
 
                     // check if hidden elements were successfully hidden
-                    foreach (Element element in _hiddenElements)
+                    foreach (Element element in _hiddenElements.Cast<Element>().ToList())
                     {
                         // Elements that stayed visible are dropped so the unhide list matches what
                         // this action really hid.
@@ -588,9 +586,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     }
 
                     // filter any elements that may already be hidden
-                    foreach (Element element in elementsToIsolate)
+                    foreach (Element element in elementsToIsolate.Cast<Element>().ToList())
                     {
-                        if ((null != element) && !element.IsHidden(view))
+                        if ((null != element) && element.IsHidden(view))
                         {
                             elementsToIsolate.Erase(element);
                         }
