@@ -297,8 +297,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 					_dynamicSectionBox = new BidBrowserDynamicSectionBoxCreator(_uidoc);
 					// Unchecking here re-enters this handler synchronously through the else
 					// branch.
-					if (_dynamicSectionBox.cantCreate) _checkBoxDynamicSectionBox.Checked = false;
 					_dynamicSectionBoxStatus = true;
+					if (_dynamicSectionBox.cantCreate) _checkBoxDynamicSectionBox.Checked = false;
 				}
 				else
 				{
@@ -356,7 +356,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		/// </summary>
 		private void miIsolateSelectedElementsInActiveView_Click(object sender, EventArgs e)
 		{
-			_selectedElements.Clear();
+			if (_selectedElements != null) _selectedElements.Clear();
 			RetrieveSelectedRows();
 			ElementSet elementsToIsolate = new ElementSet();
 
@@ -421,7 +421,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 				}
 				// Keeps in the set only the elements that actually ended up hidden, so Unhide
 				// restores exactly those.
-				foreach (Element element in _hiddenElements)
+				foreach (Element element in _hiddenElements.Cast<Element>().ToList())
 				{
 					if (element.IsHidden(view) == false)
 					{
@@ -429,7 +429,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 					}
 				}
 
-				foreach (Element element in elementsToIsolate)
+				foreach (Element element in elementsToIsolate.Cast<Element>().ToList())
 				{
 					if (element != null && element.IsHidden(view) == false)
 					{
