@@ -468,10 +468,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 							}
 						}
 						catch { }
-						// The status is set to true even if the box was unchecked just above; the
-						// recursive CheckedChanged call runs first and sets it false, so this line
-						// then overrides it.
-						_dynamicSectionBoxStatus = true;
+						// The status follows the checkbox, so if it was unchecked just above the
+						// status set false by the recursive CheckedChanged call is kept.
+						_dynamicSectionBoxStatus = _checkBoxDynamicSectionBox.Checked;
 					}
 					else
 					{
@@ -681,7 +680,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 						System.Windows.Forms.MessageBox.Show("ERROR: " + ex.Message);
 					}
 					//Remove any excluded elements that Revit didn't let us hide
-					foreach (Element current in _hiddenElements)
+					foreach (Element current in _hiddenElements.Cast<Element>().ToList())
 					{
 						if (!current.IsHidden(view))
 						{
@@ -690,10 +689,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 					}
 
 					//Remove any elements that are not hidden
-					foreach (Element current in elementsToIsolate)
+					foreach (Element current in elementsToIsolate.Cast<Element>().ToList())
 					{
-						// Erasing from elementsToIsolate while iterating it relies on ElementSet
-						// allowing this; the same applies to the _hiddenElements loop above.
+						// The loop runs over a copy, so erasing from elementsToIsolate is safe;
+						// the same applies to the _hiddenElements loop above.
 						if (current != null && !current.IsHidden(view))
 						{
 							elementsToIsolate.Erase(current);
