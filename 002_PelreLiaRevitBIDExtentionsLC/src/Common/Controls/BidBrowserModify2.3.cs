@@ -45,23 +45,22 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 //BEGIN - REMOVING ROWS FROM DATAGRIDVIEW
                 try
                 {
+                    HashSet<DataGridViewRow> removingDgvRows = new HashSet<DataGridViewRow>();
                     foreach (DataGridViewRow dgvRow in dataGridView.Rows)
                     {
-                        // The set is rebuilt for every row, so each match is removed on its own
-                        // turn while the grid is enumerated; the empty catch swallows any
-                        // exception that removal causes.
-                        HashSet<DataGridViewRow> removingDgvRows = new HashSet<DataGridViewRow>();
+                        // Matching rows are collected first and removed after the grid has been
+                        // enumerated; the empty catch swallows any exception that removal causes.
                         if (ElementIdsForRemove.Contains((int)dgvRow.Cells["Id"].Value) &&
                             !removingDgvRows.Contains(dgvRow))
                         {
                             removingDgvRows.Add(dgvRow);
                         }
-                        if (removingDgvRows != null && removingDgvRows.Count > 0)
+                    }
+                    if (removingDgvRows != null && removingDgvRows.Count > 0)
+                    {
+                        foreach (DataGridViewRow remeoveDgvRow in removingDgvRows)
                         {
-                            foreach (DataGridViewRow remeoveDgvRow in removingDgvRows)
-                            {
-                                dataGridView.Rows.Remove(remeoveDgvRow);
-                            }
+                            dataGridView.Rows.Remove(remeoveDgvRow);
                         }
                     }
                 }
@@ -626,7 +625,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 IEnumerable<object> enumvalues = (from DataGridViewRow row in dataGridView.Rows
                                                   where row.Cells[column.Name].Value != null
-                                                  orderby row.Cells[column.Name].Value
+                                                  orderby row.Cells[column.Name].Value is DBNull, row.Cells[column.Name].Value
                                                   select row.Cells[column.Name].Value).Distinct();
 
                 // Each column fills dt from row 0 downward independently, so the table has as many
