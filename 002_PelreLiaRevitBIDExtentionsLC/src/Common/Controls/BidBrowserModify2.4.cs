@@ -332,7 +332,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         /// <summary>
         /// Rebuilds a temporary table in sorted order and shows it in place of the current data.
-        /// _newOldRows is cleared first. When there is no ye handler, each new row maps to itself.
+        /// _newOldRows is cleared first. When there is no ye handler, each new row maps to the source
+        /// row of the row it was copied from, or to itself when that row had no entry.
         /// On any error, Sort is reset to an empty list.
         /// </summary>
         public void SortDataGridView(List<string> fields)
@@ -340,6 +341,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             try
             {
                 var dataTable = dataGridView.DataSource as DataTable;
+                var previousRows = new Dictionary<DataRow, DataRow>(_newOldRows);
 
                 _newOldRows.Clear();
 
@@ -365,7 +367,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             }
 
                             temporary.Rows.Add(r);
-                            _newOldRows.Add(r, r);
+                            _newOldRows.Add(r, previousRows.ContainsKey(dataRowView.Row) ? previousRows[dataRowView.Row] : r);
                         }
                     }
                     else
@@ -704,6 +706,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             // Groups are ordered by the string value of HostID, so "10" sorts before "9". The
             // order of this grouping decides the sortIndex each assembly receives.
             var sortedElements = from el in elementsForAssemblies
+                                 where el != null
                                  group el by el.HostID into groupedElements
                                  orderby groupedElements.Key
                                  select groupedElements;
@@ -711,7 +714,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             // This opens a dialog before any transaction starts. If the user cancels, or the first
             // host ID is not numeric, nothing is created.
-            Definition parameter = FindHostElementsParameters(elementsForAssemblies);
+            Definition parameter = FindHostElementsParameters(elementsForAssemblies.Where(el => el != null).ToList());
 
             if (parameter == null)
             {
@@ -732,6 +735,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             failOpt.SetClearAfterRollback(true);
             transaction.SetFailureHandlingOptions(failOpt);
             transaction.Start();
+            try
+            {
             foreach (var elementInfoFroAssembly in sortedElements)
             {
                 ElementId categoryId = null;
@@ -755,8 +760,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         // The parameter definition comes from the first group's host. A host of a
                         // different kind may not have it, so elementParameter can be null here.
-                        Parameter elementParameter = element.get_Parameter(parameter);
-                        StorageType type = elementParameter.StorageType;
+                        Parameter elementParameter = element != null ? element.get_Parameter(parameter) : null;
+                        StorageType type = elementParameter != null ? elementParameter.StorageType : StorageType.None;
 
                         switch (type)
                         {
@@ -866,6 +871,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             transaction.Start();
             // q is never incremented, so typeIndex always starts at 1.
             var q = 1;
+            var typeCount = new FilteredElementCollector(_commandData.Application.ActiveUIDocument.Document).WhereElementIsElementType().GetElementCount();
             foreach (var keyValuePair in dict)
             {
                 var typeName = keyValuePair.Value;
@@ -879,7 +885,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                 // If setting the type name throws, presumably because the name is already taken,
                 // the loop retries with a numeric suffix. For example, "Wall" becomes "Wall1",
-                // then "Wall2", and so on until a set succeeds. A blank name leaves the type name
+                // then "Wall2", and so on until a set succeeds or every suffix up to the number of
+                // element types in the document has been tried. A blank name leaves the type name
                 // unchanged and exits immediately.
                 while (true)
                 {
@@ -895,6 +902,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     catch (Exception ex)
                     {
                         DebugUtilities.WriteLine(ex);
+                        if (typeIndex > typeCount + 1)
+                        {
+                            break;
+                        }
+
                         typeName = keyValuePair.Value + typeIndex.ToString();
                         typeIndex++;
                     }
@@ -904,6 +916,20 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             }
             transaction.Commit();
+            }
+            catch
+            {
+                if (transaction.GetStatus() == TransactionStatus.Started)
+                {
+                    transaction.RollBack();
+                }
+
+                throw;
+            }
+            finally
+            {
+                transaction.Dispose();
+            }
 
             if (result != 0)
             {
