@@ -89,7 +89,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     ElementId elementId = new ElementId(hostIintId);
                     Element element = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, elementId);
-                    if (HostElementsParameters != null)
+                    if (HostElementsParameters != null && element != null)
                     {
                         // The Definition picked on the first host is looked up on every other
                         // host. A host without that parameter leaves hostValue empty.
@@ -228,6 +228,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         DebugUtilities.WriteLine(ex);
                         name = pair.Value + i.ToString();
+                        if (!NamingUtils.IsValidName(name))
+                        {
+                            break;
+                        }
                         i++;
                     }
                 }
@@ -272,6 +276,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     ElementId elementId = new ElementId(hostIintId);
                     Element element = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, elementId);
+                    if (element == null)
+                    {
+                        continue;
+                    }
 
                     // The names are sorted so that SelectedId indexes this same list. Duplicate
                     // names stay in the list, and the first parameter matching the picked name
@@ -623,10 +631,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             var newDictionary = FillElementsDictionaryWithSpatialeCategoryClashDependence();
 
-            // If no clash data is found, the tree currently shown is left as it is.
+            // If no clash data is found, the current tree and its row links are cleared.
             if (newDictionary != null && newDictionary.Count > 0)
             {
                 CreateTree(newDictionary);
+            }
+            else
+            {
+                _treeRows.Clear();
+                treeView.Nodes.Clear();
             }
         }
 
