@@ -98,11 +98,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         private void CreateTreeByDocumentCategoryElementDependence()
         {
             // The tree is rebuilt only when grouping produced at least one space. With empty
-            // input, the current tree stays on screen unchanged.
+            // input, the current tree and its row links are cleared.
             Dictionary<int, Dictionary<int, Dictionary<Element, List<Element>>>> elementsDictionaryCategory = FillElementsDictionaryWithSpatialeCategoryDependence(ElementsDictionary);
             if (elementsDictionaryCategory != null && elementsDictionaryCategory.Count > 0)
             {
                 CreateTree(elementsDictionaryCategory);
+            }
+            else
+            {
+                _treeRows.Clear();
+                treeView.Nodes.Clear();
             }
         }
 
@@ -206,7 +211,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         if (mainElementAndJoinedElements.Value != null && mainElementAndJoinedElements.Value.Count > 0)
                         {
                             // Red marks a main element that has at least one joined element.
-                            mainElementNode.ForeColor = Color.Red;
+                            mainElementNode.ForeColor = System.Drawing.Color.Red;
                             foreach (Element joinElement in mainElementAndJoinedElements.Value)
                             {
                                 // A joined element with the main element's own id is skipped, so
@@ -338,7 +343,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                         // code is reached.
                                         if (spaceCategoriElementGroup.Value != null && spaceCategoriElementGroup.Value.Count > 0)
                                         {
-                                            mainElementNode.ForeColor = Color.Red;
+                                            mainElementNode.ForeColor = System.Drawing.Color.Red;
                                             foreach (Element joinElement in mainElementAndJoinedElements.Value)
                                             {
                                                 if (joinElement != null && joinElement.Id != null && joinElement.Id.IntegerValue != mainElementAndJoinedElements.Key.Id.IntegerValue)
