@@ -245,8 +245,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         }
 
         /// <summary>
-        /// Same lookup as GetRelatedRows, but the relation row is matched on its UNIQUEID column
-        /// instead of ElementID.
+        /// Same lookup as GetRelatedRows, matching the relation row on its ElementID column.
         /// </summary>
         public List<DataRow> GetRelatedRowsREFACTORED(string UniqueId, System.Data.DataTable dt)
         {
@@ -255,7 +254,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             foreach (DataRow drRel in ElementRelations.Rows)
             {
-                if (UniqueId == drRel[UNIQUEID].ToString())
+                if (UniqueId == drRel["ElementID"].ToString())
                 {
 
                     var result = from myRow in dt.AsEnumerable()
