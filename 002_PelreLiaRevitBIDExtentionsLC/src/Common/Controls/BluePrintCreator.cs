@@ -182,8 +182,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             double sizeZ = bbox.Max.Z - bbox.Min.Z;
             double sizeY = bbox.Max.Y - bbox.Min.Y;
 
-            XYZ minPoint = new XYZ(-sizeX / 2, sizeY / 2, sizeZ / 2);
-            XYZ maxPoint = new XYZ(sizeX / 2, -sizeY / 2, -sizeZ / 2);        
+            XYZ minPoint = new XYZ(-sizeX / 2, -sizeY / 2, -sizeZ / 2);
+            XYZ maxPoint = new XYZ(sizeX / 2, sizeY / 2, sizeZ / 2);        
 
             BoundingBoxXYZ localBBox = new BoundingBoxXYZ();
             localBBox.Enabled = true;
@@ -282,8 +282,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             // In local section space, X spans the width, Y spans the height (world Z) and Z spans
             // the depth (world Y). For a size of 10 × 4 × 3 the box runs -5..5, -1.5..1.5 and
             // -2..2.
-            XYZ minPoint = new XYZ(sizeX/2, sizeZ/2, -sizeY/2);
-            XYZ maxPoint = new XYZ(-sizeX/2, -sizeZ/2, sizeY/2);
+            XYZ minPoint = new XYZ(sizeX/2, sizeZ/2, sizeY/2);
+            XYZ maxPoint = new XYZ(-sizeX/2, -sizeZ/2, -sizeY/2);
 
             BoundingBoxXYZ localBBox = new BoundingBoxXYZ();
             localBBox.Enabled = true;
@@ -578,10 +578,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     double umWidth = 0;
                     double umHeight = 0;
 
-                    if (print.ViewFront != null)
+                    if (print.ViewSide != null)
                     {
-                        umWidth = (print.ViewSide.CropBox.Max.X - print.ViewFront.CropBox.Min.X) / _scale;
-                        umHeight = (print.ViewSide.CropBox.Max.Y - print.ViewFront.CropBox.Min.Y) / _scale;
+                        umWidth = (print.ViewSide.CropBox.Max.X - print.ViewSide.CropBox.Min.X) / _scale;
+                        umHeight = (print.ViewSide.CropBox.Max.Y - print.ViewSide.CropBox.Min.Y) / _scale;
 
                         // The second view is placed to the right of the first, with a gap of 0.2
                         // minus the 0.1 left margin.
@@ -591,10 +591,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     double urWidth = 0;
                     double urHeight = 0;
 
-                    if (print.ViewFront != null)
+                    if (print.ViewTop != null)
                     {
-                        urWidth = (print.ViewTop.CropBox.Max.X - print.ViewFront.CropBox.Min.X) / _scale;
-                        urHeight = (print.ViewTop.CropBox.Max.Y - print.ViewFront.CropBox.Min.Y) / _scale;
+                        urWidth = (print.ViewTop.CropBox.Max.X - print.ViewTop.CropBox.Min.X) / _scale;
+                        urHeight = (print.ViewTop.CropBox.Max.Y - print.ViewTop.CropBox.Min.Y) / _scale;
 
                         // The third view is placed under the first, with a 0.1 gap: height -
                         // ulHeight - urHeight - 0.1.
