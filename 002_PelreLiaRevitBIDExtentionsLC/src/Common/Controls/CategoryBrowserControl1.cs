@@ -1046,11 +1046,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             List<Autodesk.Revit.DB.Family> fam_list = new List<Autodesk.Revit.DB.Family>();
             List<String> type = new List<String>();
             List<Autodesk.Revit.DB.FamilyInstance> fi_list = new List<Autodesk.Revit.DB.FamilyInstance>();
-            // Each id must be a FamilyInstance, or the cast throws. No two ids may share a family,
-            // because Dictionary.Add throws on a repeated key.
+            // Each id must be a FamilyInstance, or the cast throws. Only the first id of each
+            // family is kept.
             foreach (int selectedId in selectedElementsIds) {
                 Element element = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, selectedId);
                 Autodesk.Revit.DB.FamilyInstance inst = (Autodesk.Revit.DB.FamilyInstance)element;
+                if (families.ContainsKey(inst.Symbol.Family))
+                    continue;
                 fi_list.Add(inst);
                 type.Add(inst.Symbol.Name);
                 fam_list.Add(inst.Symbol.Family);
