@@ -420,10 +420,23 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     if (MulticonfigurationController == null) { return; }
 
-                    if (!MulticonfigurationController.ChangeConfigurationName(newConfigurationName)) { return; }
+                    if (!InputOutputUtilities.ValidateFileName(newConfigurationName))
+                    {
+                        Utilities.Utilities.ShowText(Ac.Mui.Localization.GetString("messageNotAllowedConfigurationNames"));
+                        return;
+                    }
 
                     string fileName = Path.Combine(MultiConfigurationFolder, newConfigurationName + ".xml");
                     string dspFFN = ApplicationData.GetFileName(fileName, ApplicationData.FileExistsAction.None);
+
+                    // Another existing configuration is never overwritten by Rename.
+                    if (!String.Equals(newConfigurationName, oldConfigurationName, StringComparison.OrdinalIgnoreCase) && File.Exists(dspFFN))
+                    {
+                        Utilities.Utilities.ShowText(Ac.Mui.Localization.GetString("messageConfiguration001", newConfigurationName));
+                        return;
+                    }
+
+                    if (!MulticonfigurationController.ChangeConfigurationName(newConfigurationName)) { return; }
 
                     string fileName1 = Path.Combine(MultiConfigurationFolder, oldConfigurationName + ".xml");
                     string dspFFN1 = ApplicationData.GetFileName(fileName1, ApplicationData.FileExistsAction.None);
