@@ -59,6 +59,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         }
 
         Document _document = null;
+
+        Document _tableDocument = null;
         
         public DataReaderData(Autodesk.Revit.DB.Document document, string txtFileName )
         {
@@ -313,6 +315,39 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             return regex.Replace(phrase, " ");           
         }
 
+        private string ValueInFileUnits(string columnName, object value)
+        {
+            string text = value.ToString();
+            if (_tableDocument == null || !(value is double) || !_dataReaderParameterInfo.ContainsKey(columnName) || _dataReaderParameterInfo[columnName].displayUnitType == null)
+                return text;
+            string units = null;
+            string unitTypeName = null;
+            foreach (var c in columns)
+            {
+                if (c.ColumnName == columnName)
+                {
+                    units = c.Units;
+                    unitTypeName = c.UnitTypeName;
+                    break;
+                }
+            }
+            if (String.IsNullOrEmpty(units))
+                return text;
+            try
+            {
+                var fileUnit = DataReader.UnitTypeEnumerator.GetDisplayUnitType(units);
+                var unitType = DataReader.UnitTypeEnumerator.GetUnitTypeFromFormatOptionsName(unitTypeName);
+                if (fileUnit == null || unitType == null)
+                    return text;
+                double apiValue = MyUnit.CovertToAPI((double)value, _tableDocument, (UnitType)unitType);
+                return MyUnit.CovertFromAPI((DisplayUnitType)fileUnit, apiValue).ToString();
+            }
+            catch
+            {
+                return text;
+            }
+        }
+
        
 
         public void SaveToFile(DataTable dataTable, string fileName)
@@ -351,7 +386,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                         newLine += "0";
                                 }
                                 else
-                                    newLine += row[col].ToString();
+                                    newLine += ValueInFileUnits(col.ColumnName, row[col]);
                               
                             }
 
@@ -424,6 +459,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             DataTable dataTable = new DataTable();
 
             _controlerFields = new List<string>();
+
+            _tableDocument = doc;
 
             SetColumnsToolTipsDictionary();
 
