@@ -19,6 +19,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
     {
       int procesedElems = 0;
       string labelElement = Localization.GetString("labelElement");
+      List<string> failedElements = new List<string>();
       {
 
         // Collected once for the whole run and reused as the candidate pool for every selected
@@ -284,11 +285,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
               }
 
           }
-          catch (Exception)
+          catch (Exception ex)
           {
-
+            failedElements.Add(labelElement + " " + bim_el.Id.IntegerValue + ": " + ex.Message);
           }
         }
+        if (failedElements.Count > 0)
+          TaskDialog.Show("SetLoads", string.Join(Environment.NewLine, failedElements));
       }
     }
 
