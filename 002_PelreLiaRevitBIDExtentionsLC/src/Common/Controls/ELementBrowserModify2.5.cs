@@ -235,6 +235,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             // The first selected tag row supplies the parameters offered in the picker, so at
             // least one selected tag row is needed here.
+            if (selectedVitalVerdiRow == null)
+            {
+                return;
+            }
             Element tempElement = (GetBoundRow(selectedVitalVerdiRow)["ZALTEZAElementHid"] as ElementInfoCS).Element;
 
             Parameter selectedParameter = ElementInfoCS.GetParameter(tempElement, copyParameterString);
