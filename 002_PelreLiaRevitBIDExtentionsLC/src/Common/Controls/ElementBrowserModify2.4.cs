@@ -184,6 +184,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 && cells != null)
             {
                 var startCell = bidBrowser.DataGridView.SelectedCells[0];
+                var copiedValues = cells.ToDictionary(c => c, c => c.Value);
                 foreach (var cell in cells)
                 {
                     // The copied block keeps its shape, anchored at the single selected cell.
@@ -204,8 +205,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         if (!nextCell.ReadOnly)
                         {
                             // The list holds the grid's own cell objects, so the value written is
-                            // what the source cell holds now, not what it held at copy time.
-                            nextCell.Value = cell.Value;
+                            // what the source cell held when the paste started, not at copy time.
+                            nextCell.Value = copiedValues[cell];
                         }
                     }
                 }
@@ -884,7 +885,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         void bidBrowser_RowDeleted(object sender, DataRowChangeEventArgs e)
         {
             // Deleting a grid row deletes its element from the active document.
-            var myHid = (ElementInfoCS)(e.Row["ZALTEZAElementHid"]);
+            var myHid = (ElementInfoCS)(e.Row["ZALTEZAElementHid", DataRowVersion.Original]);
             ElementInfoCS.DeleteElement(commandData.Application.ActiveUIDocument.Document, myHid.Element);
         }
 
@@ -999,13 +1000,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                     }
 
                                     // The model is regenerated after every single successful cell
-                                    // write. Any failure in the write is swallowed, so the grid
-                                    // can differ from the model without notice.
+                                    // write. Any failure in the write is reported to the user.
                                     DocumentManager.RegenerateWithRefreshActiveView(commandData.Application
                                         .ActiveUIDocument);
                                 }
                                 catch (System.Exception ex)
                                 {
+                                    MessageBox.Show(ex.Message, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                             }
                         }
