@@ -43,14 +43,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 				// holds the bool true.
 				List<global::System.Windows.Forms.DataGridViewRow> list6 = selectedRows2.Where((global::System.Windows.Forms.DataGridViewRow o) => o.Selected && !(o.Cells["ZALTEZAElementPinned"].Value is bool) && (o.Cells["ZALTEZAElementEditable"].Value is bool) && (bool)o.Cells["ZALTEZAElementEditable"].Value).ToList();
 				global::System.Windows.Forms.DataGridViewRow firstRowSelected = GetSelectedRows().FirstOrDefault();
-				// A single element is widened to every element in the grid, and the qualifying
-				// rows are then taken from all rows rather than only the selected ones.
+				// A single element is replaced by the elements of the qualifying rows, which are
+				// then taken from every selected row of the grid, so values and elements match by index.
 				if (list5.Count == 1)
 				{
-					list5 = GetAllElementsAsElements();
 					list6 = (from o in GetAllRows()
 					where o.Selected && !(o.Cells["ZALTEZAElementPinned"].Value is bool) && (o.Cells["ZALTEZAElementEditable"].Value is bool) && (bool)o.Cells["ZALTEZAElementEditable"].Value
 					select o).ToList();
+					list5 = list6.Select((global::System.Windows.Forms.DataGridViewRow o) => (GetBoundRow(o)["ZALTEZAElementHid"] as ElementInfoCS).Element).ToList();
 				}
 				// The first selected row decides which column receives results and which element
 				// supplies the parameter types.
@@ -163,6 +163,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 								{
 									Autodesk.Revit.DB.Element item4 = list5[num3];
 									Autodesk.Revit.DB.Parameter parameter3 = ElementInfoCS.GetParameter(item4, text3);
+									if (parameter3 == null)
+									{
+										continue;
+									}
 									switch (parameter3.StorageType)
 									{
 									case global::Autodesk.Revit.DB.StorageType.Integer:
