@@ -739,6 +739,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 Element elem = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, elemId);
                 Autodesk.Revit.DB.FamilyInstance fi = (Autodesk.Revit.DB.FamilyInstance)elem;
+                if (wdwFamilies.Any(f => f.Id.IntegerValue == fi.Symbol.Family.Id.IntegerValue))
+                {
+                    continue;
+                }
                 wdwFamilyInstancess.Add(fi);
                 wdwFamilyTypesNames.Add(fi.Symbol.Name);
                 wdwFamilies.Add(fi.Symbol.Family);
@@ -1343,7 +1347,40 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             _dataTable.AcceptChanges();
 
             //Refill the tree
-            this.fillTreeView(_catId);
+            if (_catId == null)
+            {
+                this.removeFamilyNodesFromTree(fam.Id);
+            }
+            else
+            {
+                this.fillTreeView(_catId);
+            }
+        }
+
+        private void removeFamilyNodesFromTree(Autodesk.Revit.DB.ElementId familyId)
+        {
+            List<TreeNode> nodes = new List<TreeNode>();
+            foreach (TreeNode root in familyTree.Nodes)
+            {
+                foreach (TreeNode node in root.Nodes)
+                {
+                    TreeNodeTagInfo tag = node.Tag as TreeNodeTagInfo;
+                    if (tag != null && tag.TypeId != null && tag.TypeId.IntegerValue == familyId.IntegerValue)
+                    {
+                        nodes.Add(node);
+                    }
+                }
+            }
+            foreach (TreeNode node in nodes)
+            {
+                node.Remove();
+            }
+            if (familyTree.Nodes.Count != 0)
+            {
+                this.familyTree.SelectedNode = null;
+                this.familyTree.SelectedNode = familyTree.Nodes[0];
+                ListViewImages.Refresh();
+            }
         }
 
         /// <summary>
@@ -1672,7 +1709,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 ListViewImages.Clear();
 
                 //Call add images
-                this.addTypeImagesToListView(tag.TypeId, e.Node);
+                if (e.Node.Nodes.Count > 0)
+                {
+                    this.addCategoryImagesToListView(tag.CategoryId, e.Node);
+                }
+                else
+                {
+                    this.addTypeImagesToListView(tag.TypeId, e.Node);
+                }
             }
 
             if (e.Node.Level == 2)
@@ -1688,13 +1732,26 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         }
 
         /// <summary>
-        /// Adds one item per direct child of the selected node, using each child's tag. A blank
+        /// Adds one item per type node under the selected node, using each type node's tag. A blank
         /// bitmap is written back into a tag that has no preview, so later selections reuse it.
         /// </summary>
         private void addCategoryImagesToListView(Autodesk.Revit.DB.ElementId catId, TreeNode rootNode)
         {
             List<ListViewItem> items = new List<ListViewItem>();
-            foreach (TreeNode node in rootNode.Nodes)
+            // Family nodes carry no type of their own, so their type nodes are listed instead.
+            List<TreeNode> typeNodes = new List<TreeNode>();
+            foreach (TreeNode child in rootNode.Nodes)
+            {
+                if (child.Nodes.Count > 0)
+                {
+                    typeNodes.AddRange(child.Nodes.Cast<TreeNode>());
+                }
+                else
+                {
+                    typeNodes.Add(child);
+                }
+            }
+            foreach (TreeNode node in typeNodes)
             {
                 TreeNodeTagInfo tag = (TreeNodeTagInfo)node.Tag;
                 if (tag.PreviewImage == null)
