@@ -1021,9 +1021,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public static HashSet<string> GetParameterNamesAndValuesTEMP(HashSet<string> hiddenParameters, Dictionary<string, Parameter> parameterValues, ElementInfoCS e)
         {
             HashSet<string> parameterNames1 = new HashSet<string>();
+            parameterValues.Clear();
             if (e != null)
             {
-                parameterValues.Clear();
                 foreach (Parameter p in e.Element.Parameters)
                 {
                     if (!hiddenParameters.Contains(p.Definition.Name) && !parameterValues.ContainsKey(p.Definition.Name))
@@ -1450,7 +1450,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             hiddenGroupingFields.Add("Host Keynote", new ParameterInfo("Host Keynote", Autodesk.Revit.DB.StorageType.String, "globalCaptionHostKeynote"));
             hiddenGroupingFields.Add("Host Type Mark", new ParameterInfo("Host Type Mark", Autodesk.Revit.DB.StorageType.String, "globalCaptionHostTypeMark"));
             hiddenGroupingFields.Add("NestLevel", new ParameterInfo("NestLevel", Autodesk.Revit.DB.StorageType.Integer, "globalCaptionNestLevel"));
-            hiddenGroupingFields.Add("Assembly Category", new ParameterInfo("Assembly Family", Autodesk.Revit.DB.StorageType.String, "globalCaptionAssemblyCategory"));
+            hiddenGroupingFields.Add("Assembly Category", new ParameterInfo("Assembly Category", Autodesk.Revit.DB.StorageType.String, "globalCaptionAssemblyCategory"));
             hiddenGroupingFields.Add("Assembly Family", new ParameterInfo("Assembly Family", Autodesk.Revit.DB.StorageType.String, "globalCaptionAssemblyFamily"));
             hiddenGroupingFields.Add("Assembly Type", new ParameterInfo("Assembly Type", Autodesk.Revit.DB.StorageType.String, "globalCaptionAssemblyType"));
             hiddenGroupingFields.Add("Assembly Mark", new ParameterInfo("Assembly Mark", Autodesk.Revit.DB.StorageType.String, "globalCaptionAssemblyMark"));
