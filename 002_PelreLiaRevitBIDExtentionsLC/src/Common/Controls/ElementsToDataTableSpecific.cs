@@ -261,7 +261,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 					row["ZALTEZAElementHid"] = element;
 					row["ZALTEZAElementHIDParameters"] = hashSet;
 					row["Type"] = element.Element.Name;
-					row["Document"] = element.Element.Document;
+					row["Document"] = element.Element.Document.Title;
 					row["Id"] = element.Id;
 					row["Category"] = element.Category;
 					row["Phase"] = element.Phase;
