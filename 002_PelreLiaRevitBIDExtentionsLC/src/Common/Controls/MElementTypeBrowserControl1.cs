@@ -358,6 +358,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public void Init(ExternalCommandData commandData, HashSet<ElementId> familiesHash, bool filteredFamilies)
         {
             _commandData = commandData;
+            _document = commandData.Application.ActiveUIDocument.Document;
             familyHash = familiesHash;
             SetFilteredElementTypes(familiesHash);
 
@@ -1285,6 +1286,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         public void ExcludeCategoryFamilyHavingBuiltinParameter(ElementId catId, BuiltInParameter parameter, StorageType st, object parameterValue)
         {
+            _catId = catId;
 
             // OrderBy buffers every group before the loop body runs, so rows deleted by
             // removeFamilyFormDataTable inside the loop do not disturb this enumeration. DataRow
@@ -1353,6 +1355,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         public void IncludeOnlyCategoryFamilyHavingBuiltinParameter(ElementId catId, BuiltInParameter parameter, StorageType st, object parameterValue)
         {
+            _catId = catId;
             var categories = _dataTable.AsEnumerable()
                 .Select(myRow => new { MyFullRow = myRow, Category = myRow })
                                    .GroupBy(a => a.Category.Field<string>("FamilyName"), a => a.MyFullRow)
@@ -1768,8 +1771,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         }
 
         /// <summary>
-        /// Level 0, a category, lists an image for every child node. Level 1 lists only the
-        /// selected node itself, and Level 2 lists one type. A node without a tag does nothing, and
+        /// Level 0, a category, lists an image for every child node. Level 1 lists the child types
+        /// of a node that has children, otherwise only the selected node itself, and Level 2 lists
+        /// one type. A node without a tag does nothing, and
         /// a tag of another type makes the cast throw.
         /// </summary>
         private void familyTree_AfterSelect(Object sender, TreeViewEventArgs e)
@@ -1789,7 +1793,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             if (e.Node.Level == 1)
             {
                 ListViewImages.Clear();
-                addTypeImagesToListView(ni.TypeId, e.Node);
+                if (e.Node.Nodes.Count > 0)
+                {
+                    addCategoryImagesToListView(ni.CategoryId, e.Node);
+                }
+                else
+                {
+                    addTypeImagesToListView(ni.TypeId, e.Node);
+                }
             }
             if (e.Node.Level == 2)
             {
