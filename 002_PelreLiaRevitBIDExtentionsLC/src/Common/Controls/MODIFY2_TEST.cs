@@ -459,11 +459,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 if (selectedCategories.Count == 1)
                 {
-                    // The configuration name comes from the active Revit selection, not from
-                    // elementsDictionary, even though selectedCategories was built from the
-                    // dictionary.
-                    foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
+                    // The configuration name comes from elementsDictionary, from which
+                    // selectedCategories was built.
+                    foreach (Element element in elementsDictionary.Keys)
                     {
+                        if (element == null || element.Category == null) continue;
                         categorySelectedParametersXmlFile = "sp_" + element.Category.Name + ".xml";
                         this.selectedCategoriesName = element.Category.Name;
                         break;
@@ -653,8 +653,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 if (selectedCategories.Count == 1)
                 {
-                    foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
+                    foreach (Element element in elementsDictionary.Keys)
                     {
+                        if (element == null || element.Category == null) continue;
                         categorySelectedParametersXmlFile = "sp_" + element.Category.Name + ".xml";
                         this.selectedCategoriesName = element.Category.Name;
                         break;
@@ -1285,10 +1286,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             // Position and size are saved on every close, including Cancel and adjust view. The
             // dynamic section-box choice is stored in the session only when the result is OK.
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            height = this.Height;
-            width = this.Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Minimized ? this.RestoreBounds : this.Bounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
             try
             {
                 splitterDistance = elementBrowser.bidBrowser.splitContainer1.SplitterDistance;
