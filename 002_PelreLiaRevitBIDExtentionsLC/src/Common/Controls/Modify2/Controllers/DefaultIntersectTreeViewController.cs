@@ -101,6 +101,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                     }
                 }
             }
+            bidBrowser.treeView.EndUpdate();
             root.Expand();
             // With only one top-level group it is expanded too, so the user sees the next level
             // straight away.
