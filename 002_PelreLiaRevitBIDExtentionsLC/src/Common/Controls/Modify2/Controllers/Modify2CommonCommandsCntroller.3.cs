@@ -163,9 +163,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                 if(linkedDocumentsInformation == null)
                                     linkedDocumentsInformation = new List<LinkedDocumentInformation>();
                                 
-                                // The host document is added with a null instance, so host
-                                // elements still match an entry. That entry is skipped by the
-                                // transform step because its instance is null.
+                                // The host document is added with a null instance. GetLinkedDocumentEPP
+                                // leaves that entry out, so host elements match no entry and are
+                                // placed as they are in the else branch below.
                                 linkedDocumentsInformation.Add(new LinkedDocumentInformation(_document, null));
                                 
                                 Element element = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, categoryBrowserForm.SelectedElementId);
@@ -197,11 +197,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                                         {
                                                             try
                                                             {
-                                                                // location is reassigned inside the loop. If several
-                                                                // link entries match, each transform is applied on
-                                                                // top of the previous result, and only the last
-                                                                // created instance is kept for counting.
-                                                                location = linkedDocumentInformation.instance.GetTransform().OfPoint(location);
+                                                                // Each matching link entry transforms the original
+                                                                // centre on its own, and only the last created
+                                                                // instance is kept for counting.
+                                                                location = linkedDocumentInformation.instance.GetTransform().OfPoint(pair.Value);
                                                                 // Each link attempt is wrapped in its own try, so a
                                                                 // failure in one link does not stop the others. That
                                                                 // failure is not added to errors.
