@@ -741,14 +741,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
         {
             List<Element> selectedElements = _elementBrowser.GetSelectedElements();
             Family fam = null;
-            if (!CheckIfChangeTypeIsAvailable(selectedElements, out fam))
+            if (!CheckIfChangeTypeIsAvailable(selectedElements, out fam) || fam == null)
                 return;
 
             DataTable dt = new DataTable();
             dt.Columns.Add("FamilySymbolName", typeof(string));
             dt.Columns.Add("FamilySymbolId", typeof(Autodesk.Revit.DB.ElementId));
-            // fam is non-null here only if the selection was not empty. An empty selection passes
-            // the check above and then throws at this line.
+            // fam is non-null here, because an empty selection returns at the check above.
             foreach (Autodesk.Revit.DB.FamilySymbol symbol in fam.Symbols)
             {
                 dt.Rows.Add(symbol.Name, symbol.Id);
