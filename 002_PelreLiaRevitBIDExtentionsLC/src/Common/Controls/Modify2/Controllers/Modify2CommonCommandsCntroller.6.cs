@@ -205,10 +205,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 }
             }
 
-            // Reads only the first element's Category, so an empty list or a null first element or
-            // category throws here. When that element is a window, the answer rests on the
+            // Reads only the first element's Category; an empty list or a first element without a
+            // category goes on to the loop below. When that element is a window, the answer rests on the
             // skylight checks alone and the loop below is skipped.
-            if (selectedElements[0].Category.Id.IntegerValue == (int)RevitApp3.OST_Windows)
+            if (selectedElements.Count > 0 && selectedElements[0] != null && selectedElements[0].Category != null
+                && selectedElements[0].Category.Id.IntegerValue == (int)RevitApp3.OST_Windows)
             {
                 List<int> selectedElements1 = EPUtils.GetElementIds(selectedElements);
                 // A mix of skylights and windows hides the command, because one dialog replaces
