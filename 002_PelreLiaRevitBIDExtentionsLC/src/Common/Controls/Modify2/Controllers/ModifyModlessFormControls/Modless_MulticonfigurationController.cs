@@ -180,6 +180,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
 
                     string configurationFileName = null;
                     string groupingFileName = null;
+                    if (!string.Equals(newConfigurationName, oldConfigurationName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        this.GetFiles(newConfigurationName, out configurationFileName, out groupingFileName);
+                        if (System.IO.File.Exists(configurationFileName))
+                        {
+                            Utilities.Utilities.ShowText(Ac.Mui.Localization.GetString("messageConfiguration001", newConfigurationName));
+                            return;
+                        }
+                    }
+
                     // The old names are needed only for deletion; the out variables are then
                     // reused for the new names.
                     this.GetFiles(oldConfigurationName, out configurationFileName, out groupingFileName);
