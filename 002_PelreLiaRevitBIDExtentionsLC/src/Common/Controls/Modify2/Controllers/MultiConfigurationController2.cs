@@ -301,6 +301,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
         /// </summary> 
         public void SetSavedConfiguration(ComboBox comboBox = null, Category category = null)
         {
+            bool wasLoaded = IsLoaded;
+            IsLoaded = false;
             #region Try
 
             try
@@ -338,6 +340,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 DebugUtilities.WriteLine(@" SetSavedConfiguration()  ", ex);
             }
             #endregion
+            IsLoaded = wasLoaded;
 
         }
 
@@ -1044,6 +1047,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 {
                     string dspFFN = null;
                     string dsgFFN = null;
+                    GetFiles(configurationNewName, out dspFFN, out dsgFFN);
+                    if (!string.Equals(configurationNewName, configurationName, StringComparison.OrdinalIgnoreCase) && File.Exists(dspFFN))
+                    {
+                        Utilities.ShowText(Mui.Localization.GetString("messageConfiguration001", configurationNewName));
+                        return;
+                    }
                     // Rename deletes the old files, then re-saves the current working files under
                     // the new name; any unsaved changes to the working state go into the renamed
                     // setup.
