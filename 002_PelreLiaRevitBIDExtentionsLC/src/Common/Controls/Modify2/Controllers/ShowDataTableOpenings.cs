@@ -34,7 +34,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 {
                     // Visible columns are matched case-insensitively and are skipped if already
                     // added as grouping columns.
-                    if (dataTable.Columns.Contains(visibleColumn, true) && !groupFields.Contains(visibleColumn) && !tmpDataTable.Columns.Contains(visibleColumn, true))
+                    if (dataTable.Columns.Contains(visibleColumn) && !groupFields.Contains(visibleColumn) && !tmpDataTable.Columns.Contains(visibleColumn))
                     {
                         tmpDataTable.Columns.Add(visibleColumn, dataTable.Columns[visibleColumn].DataType);
                     }
