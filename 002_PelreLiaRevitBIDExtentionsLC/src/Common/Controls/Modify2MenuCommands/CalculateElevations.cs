@@ -173,12 +173,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                         return false;
                 }
                 // One row, or cells on one row: no column is taken, so the parameter always comes
-                // from GetParameter and elements stays empty.
+                // from GetParameter and elements holds that row's element.
                 if (dg.SelectedRows.Count == 1 || DataGridViewUtilities.IsSelectedCellsOnSameRow(dg.SelectedCells))
                 {
                     Element element = null;
                     elements = new List<Element>();
                     element = ElementInfoCS.GetElement(doc, (int)dg.Rows[dg.SelectedCells[0].RowIndex].Cells["Id"].Value);
+                    elements.Add(element);
                     if (element.Category != null)
                         category = element.Category;
                     if (category != null)
