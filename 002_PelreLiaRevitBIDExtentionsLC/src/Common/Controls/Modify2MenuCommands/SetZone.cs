@@ -103,7 +103,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                     var zone = commandData.Application.ActiveUIDocument.Document.Create.NewZone(space.Level, phase);
                     zone.Name = newZoneName;
 
-                    if (zones.Any(x => x.Name == newZoneName))
+                    if (!zones.Any(x => x.Name == newZoneName))
                     {
                         zones.Add(zone);
                     }
