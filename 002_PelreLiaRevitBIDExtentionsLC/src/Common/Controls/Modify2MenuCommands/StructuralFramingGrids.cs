@@ -29,7 +29,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
 {
     /// <summary>
     /// Writes grid names into a beam's location mark parameters. A beam gets the name of a grid
-    /// whose line, projected to the beam's start height, meets it at its start, at its end, or
+    /// whose line, projected to the beam's start height (end height for the end mark), meets it at its start, at its end, or
     /// overlaps it along its length.
     /// </summary>
     public class StructuralFramingGrids
@@ -112,9 +112,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                         var actualLine = gridCurve as Line;
                         var point = MyGeometry.GetEndPoint(actualLine, 0);
                         var point2 = MyGeometry.GetEndPoint(actualLine, 1);
-                        // The grid is rebuilt at the beam's start Z so the intersection test works
-                        // in plan. For a sloped beam, only the start end lies on that plane.
-                        var gridLine = mRelatedElement.Document.Application.Create.NewLineBound(new XYZ(point.X, point.Y, MyGeometry.GetEndPoint(beamline, 0).Z), new XYZ(point2.X, point2.Y, MyGeometry.GetEndPoint(beamline, 0).Z));
+                        // The grid is rebuilt at the Z of the beam end being marked (the start for the
+                        // other marks) so the intersection test works in plan. For a sloped beam, only
+                        // that end lies on that plane.
+                        var markZ = MyGeometry.GetEndPoint(beamline, locationMarkType == LocationMarkType.EndLocationMark ? 1 : 0).Z;
+                        var gridLine = mRelatedElement.Document.Application.Create.NewLineBound(new XYZ(point.X, point.Y, markZ), new XYZ(point2.X, point2.Y, markZ));
                         var setResult = SetComparisonResult.Disjoint;
                         XYZ intersectionPoint = MyGeometry.GetLinesIntersectionPoint(beamline, gridLine, ref setResult);
                         switch (locationMarkType)
