@@ -623,14 +623,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
 
                 try
                 {
+                HashSet<DataGridViewRow> osumd_DataGridRows_TOremove_InTree = new HashSet<DataGridViewRow>();
                 foreach (DataGridViewRow drDataGridViewRow in dataGridView.Rows)
                 {
-                    HashSet<DataGridViewRow> osumd_DataGridRows_TOremove_InTree = new HashSet<DataGridViewRow>();
-                    if (ElementIdsForRemove.Contains((Int32)drDataGridViewRow.Cells["Id"].Value) 
+                    if (!drDataGridViewRow.IsNewRow && ElementIdsForRemove.Contains((Int32)drDataGridViewRow.Cells["Id"].Value) 
                                                     && !osumd_DataGridRows_TOremove_InTree.Contains(drDataGridViewRow))
                     {
                         osumd_DataGridRows_TOremove_InTree.Add(drDataGridViewRow);
                     }
+                }
                     if (osumd_DataGridRows_TOremove_InTree != null && osumd_DataGridRows_TOremove_InTree.Count > 0)
                     {
                         foreach (DataGridViewRow drDataRowTOremove_inTREE in osumd_DataGridRows_TOremove_InTree)
@@ -638,7 +639,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                             dataGridView.Rows.Remove(drDataRowTOremove_inTREE);
                         }
                     }
-                }
                 }catch
                 {
                 }
@@ -676,6 +676,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             }
             foreach (DataRow row in _dataTable.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                {
+                    continue;
+                }
                 DataRow workingNewRow = row;
                 TreeNode currentNode = rootNode;
                 foreach (String field in _groupFields)
@@ -1377,6 +1381,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             try
             {
                 DataTable dt = dataGridView.DataSource as DataTable;
+                Dictionary<DataRow, DataRow> sourceRows = new Dictionary<DataRow, DataRow>(_newOldRows);
                 _newOldRows.Clear();
                 if (dt != null)
                 {
@@ -1414,7 +1419,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
 
 
 
-                            _newOldRows.Add(newRow, newRow);
+                            _newOldRows.Add(newRow, sourceRows.ContainsKey(workingRowOld) ? sourceRows[workingRowOld] : workingRowOld);
                         }
                     }
                     else
@@ -1978,6 +1983,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             failureHandlingOptions.SetClearAfterRollback(true);
             t.SetFailureHandlingOptions(failureHandlingOptions);
 
+            try
+            {
             t.Start();
             foreach (IGrouping<string, ElementInfoCS> i3 in eibt3)
             {
@@ -1999,7 +2006,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                         // The parameter value becomes text by storage type. Yes/No integers become
                         // "true" or "false", doubles go through MyUnit, element ids become the
                         // referenced element's name, and None stays empty.
-                        switch (p.StorageType)
+                        switch (p != null ? p.StorageType : StorageType.None)
                         {
                             case StorageType.None:
                                 break;
@@ -2087,9 +2094,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 string astmp = pair.Value;
                 int mTMP = 1;
                 if (m > 1) { mTMP = m; }
-                // Retries until the name is accepted: "Wall A" rejected, then "Wall A1", then
-                // "Wall A2". m stays 1, so every assembly's numbering starts at 1. A blank name
-                // leaves the type name unchanged.
+                // Retries until the name is accepted, or stops when it is not a valid Revit name:
+                // "Wall A" rejected, then "Wall A1", then "Wall A2". m stays 1, so every
+                // assembly's numbering starts at 1. A blank name leaves the type name unchanged.
                 while (true)
                 {
                     try
@@ -2103,6 +2110,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                     catch (Exception ee)
                     {
                         Utilities.DebugUtilities.WriteLine(ee);
+                        if (!NamingUtils.IsValidName(pair.Value))
+                        {
+                            break;
+                        }
                         astmp = String.Concat(pair.Value, mTMP.ToString());
                         mTMP++;
                     }
@@ -2110,6 +2121,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             }
 
             t.Commit();
+            }
+            finally
+            {
+                if (t.GetStatus() == TransactionStatus.Started)
+                {
+                    t.RollBack();
+                }
+                t.Dispose();
+            }
 
 
 
