@@ -61,6 +61,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             // the chosen set.
             AddSpecialColumns();
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);
@@ -81,8 +82,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
 
             _dataTable = elementsToDataTable.BuildTableOpenings(elements, hiddenColumns, new HashSet<string>()
                 , ref allParameters, ref commonParameters, allDocuments,false, true, ref groupingParameters);
+            if (_dataTable == null)
+            {
+                return false;
+            }
             // The OpeningInfo column is added after the build, so the table must be non-null here;
-            // the null check below comes too late to guard this line.
+            // the null check above guards this line.
             _dataTable.Columns.Add("OpeningInfo", typeof(OpeningInfo));
             // Rows are grouped by change type first, then window, then opening, in this order.
             bidBrowser._groupFields=new List<string>{GlobalParametersOpenings.ChangeTypeOpeningFiledName,"WindowUID","OpeningUID"};
