@@ -333,6 +333,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3 {
                   // lives solely on the type.
                   Parameter selectedParameterValueCopyFromCell = ElementInfoCS.GetParameter( elem, selectedParamName );
 
+                  if( selectedParameterValueCopyFromCell != null )
                   {
                     StorageType st = selectedParameterValueCopyFromCell.StorageType;
 
