@@ -90,10 +90,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 // never deleted; a zone that still holds spaces is kept.
                 if (localZ != null && localZ.Spaces.Size == 0 && !localZ.IsDefaultZone)
                 {
-                    // Single() throws if the cache holds no zone with this id or holds it twice; a
+                    // FirstOrDefault() yields null if the cache holds no zone with this id; a
                     // zone can be missing when the Zones cache was filled before it was created
                     // and later adds were skipped for a duplicate name.
-                    var ewerezone = Zones.Where(z => z.Id.IntegerValue == localZ.Id.IntegerValue).Single();
+                    var ewerezone = Zones.Where(z => z.Id.IntegerValue == localZ.Id.IntegerValue).FirstOrDefault();
                     Zones.Remove(ewerezone);
                     ElementInfoCS.DeleteElement(wrapedCommandData.commandData.Application.ActiveUIDocument.Document, localZ);
                 }
@@ -162,7 +162,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 }
                 if (data.Columns.Contains("Zone") && setedZoneColVisible)
                 {
-                    data.Columns["Zone"].ReadOnly = false;
+                    data.Columns["Zone"].ReadOnly = true;
                 }
             }
             // Accepting changes marks the edited zone names as the unchanged baseline so they do
