@@ -369,6 +369,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 else
                     return false;
             }
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);
@@ -551,6 +552,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             // or default list.
             this.AddSpecialColumns();
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);
