@@ -76,6 +76,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 MyGUI.lastBgColors = new Dictionary<string, Color>();
             }
+            if (!MyGUI.lastBgColors.ContainsKey(tb.Parent.Name + " : " + tb.Name))
+            {
+                MyGUI.lastBgColors[tb.Parent.Name + " : " + tb.Name] = stdBackColor;
+            }
             Color badColor = Color.FromArgb(0, 0, 0, 0);
             if (tb.ReadOnly)
             {
