@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -266,14 +267,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                 // point coincides with this row's start point, within 0.001 on each axis. If that
                 // fails, the loop retries once with the opposite ends compared.
                 string sDataView = "WallId is not null" +
-                    " AND (LineEndX - " + rDataRow["LineStartX"] + ") > (-0.001) "
-                    + " AND (LineEndX - " + rDataRow["LineStartX"] + ") < (0.001) " +
+                    " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                    + " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") < (0.001) " +
 
-                    " AND (LineEndY - " + rDataRow["LineStartY"] + ") > (-0.001) "
-                    + " AND (LineEndY - " + rDataRow["LineStartY"] + ") < (0.001) " +
+                    " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                    + " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") < (0.001) " +
 
-                    " AND (LineEndZ - " + rDataRow["LineStartZ"] + ") > (-0.001) "
-                    + " AND (LineEndZ - " + rDataRow["LineStartZ"] + ") < (0.001) ";
+                    " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                    + " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
 
                 DataView dv = null;
 
@@ -299,14 +300,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                         break;
 
                     sDataView = "WallId is not null" +
-                        " AND (LineStartX - " + rDataRow["LineEndX"] + ") > (-0.001) "
-                        + " AND (LineStartX - " + rDataRow["LineEndX"] + ") < (0.001) " +
+                        " AND (LineStartX - " + Convert.ToString(rDataRow["LineEndX"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                        + " AND (LineStartX - " + Convert.ToString(rDataRow["LineEndX"], CultureInfo.InvariantCulture) + ") < (0.001) " +
 
-                        " AND (LineStartY - " + rDataRow["LineEndY"] + ") > (-0.001) "
-                        + " AND (LineStartY - " + rDataRow["LineEndY"] + ") < (0.001) " +
+                        " AND (LineStartY - " + Convert.ToString(rDataRow["LineEndY"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                        + " AND (LineStartY - " + Convert.ToString(rDataRow["LineEndY"], CultureInfo.InvariantCulture) + ") < (0.001) " +
 
-                        " AND (LineStartZ - " + rDataRow["LineEndZ"] + ") > (-0.001) "
-                        + " AND (LineStartZ - " + rDataRow["LineEndZ"] + ") < (0.001) ";
+                        " AND (LineStartZ - " + Convert.ToString(rDataRow["LineEndZ"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                        + " AND (LineStartZ - " + Convert.ToString(rDataRow["LineEndZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
 
                     shift = true;
                 }
@@ -2375,6 +2376,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                 dataRow["zaltezaId"] = zaltezaId;
                 dataRow["HostId"] = oWall.Id.IntegerValue;
                 dataRow["HostedId"] = drv.Row["Id"];
+                dataRow["HostedElement"] = drv.Row["ElementObject"];
 
                 if (oWall.Width > distance)
                     dataRow["Qualified"] = true;
@@ -2890,7 +2892,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                         if (rooms.Count > 1)
                         {
                             AddFoundElementDataRow(rooms, oElement, ref dtNotHosted, true);
-                            AddFoundElementDataRow(rooms, oElement, ref dtNotHosted, true);
                         }
                         // The sign flip reuses the same bounding box. Only the side on which
                         // probes are offset changes, and the FaceOriented flag records which side
@@ -3105,14 +3106,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                 DataRow rDataRow = drv.Row;
 
                 string sDataView = "WallId is not null" +
-                    " AND (LineEndX - " + rDataRow["LineStartX"] + ") > (-0.001) "
-                    + " AND (LineEndX - " + rDataRow["LineStartX"] + ") < (0.001) " +
+                    " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                    + " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") < (0.001) " +
 
-                    " AND (LineEndY - " + rDataRow["LineStartY"] + ") > (-0.001) "
-                    + " AND (LineEndY - " + rDataRow["LineStartY"] + ") < (0.001) " +
+                    " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                    + " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") < (0.001) " +
 
-                    " AND (LineEndZ - " + rDataRow["LineStartZ"] + ") > (-0.001) "
-                    + " AND (LineEndZ - " + rDataRow["LineStartZ"] + ") < (0.001) ";
+                    " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") > (-0.001) "
+                    + " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
 
                 DataView dv = new DataView(dtRoomsWalls, sDataView, "", DataViewRowState.CurrentRows);
 
