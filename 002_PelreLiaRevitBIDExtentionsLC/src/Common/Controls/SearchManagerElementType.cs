@@ -51,8 +51,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 if (item != null)
                 {
-                    // Both branches match on the ElementType name; they differ only in which
-                    // result set receives the id.
+                    // The first branch matches on the family name of the ElementType, the second
+                    // on the ElementType name; each fills its own result set.
                     if (SearchSettings.SearchType == strSerachFamilyName)
                     {
                         Element elem = ElementInfoCS.GetElement(doc, item);
@@ -61,7 +61,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         {
                             ElementType familyElem = elem as ElementType;
                             if (CompareType(SearchSettings.SearchText,
-                                familyElem.Name, false, SearchSettings.SearchCondition))
+                                familyElem.FamilyName, false, SearchSettings.SearchCondition))
                             {
                                 FoundFamilies.Add(item);
                             }
