@@ -185,6 +185,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark
                     el = ElementInfoCS.GetElement(doc, (int)dg.Rows[dg.SelectedCells[0].RowIndex].Cells["Id"].Value);
                     if (el.Category != null)
                     {
+                        elements.Add(el);
                         category = el.Category;
                     }
                     if (category != null)
