@@ -118,6 +118,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SwingDirection
                         // Not a Door column and row
                         return false;
                     }
+                    elements.Add(element);
                     if ((category != null))
                     {
                         //Default value
@@ -411,6 +412,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SwingDirection
             catch
             {
                 TransactionUtilities.RollBack(transaction);
+                FormProgressThread.Finish();
+                return false;
             }
             FormProgressThread.Finish();
             return true;
