@@ -631,9 +631,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     Parameter cmpTitlePara = ele.get_Parameter(BuiltInParameter.VIEWPORT_SHEET_NUMBER);
                     Parameter cmpViewPara = ele.get_Parameter(BuiltInParameter.VIEWPORT_VIEW_NAME);
 
-                    // The sheet-number parameter is compared with the view's Name. The match
+                    // The sheet-number parameter is compared with the sheet's number. The match
                     // therefore depends on what that parameter returns for a viewport.
-                    if (cmpVProPara.AsString() == cmpViewPara.AsString() && cmpTitlePara.AsString() == view.Name)
+                    if (cmpVProPara.AsString() == cmpViewPara.AsString() && cmpTitlePara.AsString() == sheet.SheetNumber)
                     {
                         viewport = ele;
                         break;
@@ -1613,8 +1613,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         }
 
         /// <summary>
-        /// For a FamilySymbol every instance of its category is returned, because the
-        /// FamilyInstanceFilter is built but never applied. For any other type, instances are
+        /// For a FamilySymbol the instances of its category are narrowed with a
+        /// FamilyInstanceFilter. For any other type, instances are
         /// matched by type id.
         /// </summary>
         public static List<Element> GetAllModelElementsByElementType(Element elementType, Document doc)
@@ -1627,7 +1627,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (elementType is FamilySymbol)
                 {
                     FamilyInstanceFilter familySymbolFilter = new FamilyInstanceFilter(doc, elementType.Id);
-                    IList<Element> elementsList = collector.WhereElementIsNotElementType().OfCategoryId(elementType.Category.Id).ToElements();
+                    IList<Element> elementsList = collector.WhereElementIsNotElementType().OfCategoryId(elementType.Category.Id).WherePasses(familySymbolFilter).ToElements();
                     if (elementsList != null)
                     {
                         elementsAll = new List<Element>();
