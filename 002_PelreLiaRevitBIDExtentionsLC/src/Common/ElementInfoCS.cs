@@ -4667,7 +4667,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     room = rooms.FirstOrDefault();
                 }
 
-                if (roomFirst || room != null) return room;
+                if (roomFirst && room != null) return room;
                 if (space != null) return space;
                 if (room != null) return room;
             }
