@@ -29,14 +29,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
                   System.Windows.Forms.VisualStyles.CheckBoxState.CheckedDisabled);
 
                 Point checkBoxLocation = cellBounds.Location;
-                // Offset of 2 px right and 3 px down from the cell's top-left corner positions the
-                // glyph inside the cell.
-                checkBoxLocation.Offset(2, 3);
+                // The glyph is centred in the cell so it covers the box drawn by the base painting.
+                checkBoxLocation.Offset((cellBounds.Width - glyphSize.Width) / 2,
+                    (cellBounds.Height - glyphSize.Height) / 2);
 
                 bool isChecked = true;
                 // Compares text forms, so a Value of true prints "True" and matches; a null Value
-                // throws here.
-                if (isChecked.ToString() == Value.ToString())
+                // becomes an empty string and draws as unchecked.
+                if (isChecked.ToString() == System.Convert.ToString(Value))
                 {
                     CheckBoxRenderer.DrawCheckBox(graphics, checkBoxLocation,
                       System.Windows.Forms.VisualStyles.CheckBoxState.CheckedDisabled);
