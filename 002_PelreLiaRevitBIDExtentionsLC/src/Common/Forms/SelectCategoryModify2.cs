@@ -381,7 +381,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
                         foreach (var item in collector.OfCategoryId(cat.Value.Id).WhereElementIsNotElementType())
                         {
                             var currentElement = new ElementInfoCS(item, true);
-                            if (_commandData.Application.ActiveUIDocument.Document.PathName != doc.PathName)
+                            if ((_dbDocument ?? _commandData.Application.ActiveUIDocument.Document).PathName != doc.PathName)
                             {
                                 currentElement.ReadOnly = true;
                             }
