@@ -133,7 +133,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
                     var values = new List<List<object>>();
                     // Each normative item becomes a named parameter with a one-value list; a
                     // repeated name makes Dictionary.Add throw and stops the whole loop.
-                    foreach(var i in f.NormativeData.NormativeDataItems)
+                    foreach(var i in (f.NormativeData != null && f.NormativeData.NormativeDataItems != null) ? f.NormativeData.NormativeDataItems : new List<NormativeDataItem>())
                     {
                         parameters.Add(i.Name, null);
                         var value = new List<object>();
