@@ -748,6 +748,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                 // ShowDialog blocks until the modal phase ends. Setting CanShowForm afterwards is
                 // what lets the Idling handler switch the form to modeless display.
                 modifyForm.ShowDialog(_commandData, _elementIntersectionDictionary, elementSpaceDictionary, InterferenceRunManager, "InterferenceCheck_SelectedParameters.xml", ElementRelations, AditionalInfo);
+                if (transaction != null)
+                {
+                    if (transaction.GetStatus() == Autodesk.Revit.DB.TransactionStatus.Started)
+                    {
+                        transaction.Commit();
+                    }
+                    transaction.Dispose();
+                }
                 CanShowForm = true;
             }
             else
