@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities;
@@ -185,14 +186,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                 {
                     MessageBox.Show("ERROR: " + ex.Message);
                 }
-                foreach (Element e in _hiddenElements)
+                foreach (Element e in _hiddenElements.Cast<Element>().ToList())
                 {
                     if (!e.IsHidden(view))
                     {
                         _hiddenElements.Erase(e);
                     }
                 }
-                foreach (Element e in elementsToIsolate)
+                foreach (Element e in elementsToIsolate.Cast<Element>().ToList())
                 {
                     if (e != null && !e.IsHidden(view))
                     {
