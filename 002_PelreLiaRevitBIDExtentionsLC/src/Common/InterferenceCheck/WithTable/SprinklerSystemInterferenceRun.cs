@@ -175,14 +175,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                                     exclude.Add(ei.HostElement.Id);
                                 exclude.Add(element.Id);
                                 collector.Excluding(exclude);
-                                // The same collector, with its exclusions, is reused for every
+                                // A fresh collector, with the same exclusions, is built for every
                                 // solid.
                                 foreach (Solid solid in solids)
                                 {
                                     if (solid != null)
                                     {
                                         ElementIntersectsSolidFilter filter = new ElementIntersectsSolidFilter(solid);
-                                        IList<Element> elements = collector.WherePasses(filter).ToElements();
+                                        var solidCollector = new FilteredElementCollector(element.Document, elementIdsInSpace);
+                                        solidCollector.Excluding(exclude);
+                                        IList<Element> elements = solidCollector.WherePasses(filter).ToElements();
                                         if (elements != null && elements.Count > 0)
                                         {
                                             if (intersectingElements == null)
@@ -201,6 +203,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                                             }
                                         }
                                         filter.Dispose();
+                                        solidCollector.Dispose();
                                         if (elements != null)
                                             elements.Clear();
                                     }
