@@ -79,7 +79,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                         // ID.
                         ElementInfoCS grandChild = dataRow["ZALTEZAElementHid"] as ElementInfoCS;
 
-                        if (grandChild != null)
+                        if (grandChild != null && grandChild.Element != null)
                         {
                             string familyName = "";
                             string typeName = "";
