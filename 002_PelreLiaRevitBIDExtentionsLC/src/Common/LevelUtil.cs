@@ -106,10 +106,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 string paramValue = workPlaneExtParam.AsString();
                 // The level name is taken as the text after the last ':'. For "Level : Level 1"
                 // that is "Level 1"; text without a colon is used whole after trimming. A null
-                // string throws here.
-                string[] parameterSplit = paramValue.Split(':');
-                string workPlaneName = parameterSplit[parameterSplit.Length - 1].Trim();
-                levelName = workPlaneName;
+                // string leaves levelName null.
+                if (paramValue != null)
+                {
+                    string[] parameterSplit = paramValue.Split(':');
+                    string workPlaneName = parameterSplit[parameterSplit.Length - 1].Trim();
+                    levelName = workPlaneName;
+                }
             }
 
             return;
