@@ -137,7 +137,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 // A table created here has only the text column. A later write with an element
-                // then fails on the column count, and that error is caught and logged.
+                // adds the column it needs.
                 if (data == null)
                 {
                     Init();
@@ -161,9 +161,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                // The element-array column exists only if this overload creates the table. If the
-                // table already has only text, the two-value row fails and is logged rather than
-                // thrown.
+                // The element-array column is added here if the table does not have it yet.
                 if (data == null)
                 {
                     data = new DataTable();
@@ -172,7 +170,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     // text.
                     data.Columns.Add(columnName_ElementArray, typeof(Element[]));
                 }
-                data.Rows.Add(new object[] { text, elements });
+                if (!data.Columns.Contains(columnName_ElementArray))
+                {
+                    data.Columns.Add(columnName_ElementArray, typeof(Element[]));
+                }
+                DataRow row = data.NewRow();
+                row[columnName_LogData] = text;
+                row[columnName_ElementArray] = (object)elements ?? DBNull.Value;
+                data.Rows.Add(row);
             }
             catch (Exception eX)
             {
@@ -189,15 +194,21 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                // The table gets the single-element column only if this call creates it. Once the
-                // table exists, its columns are fixed by whichever WriteLine ran first.
+                // The single-element column is added here if the table does not have it yet.
                 if (data == null)
                 {
                     data = new DataTable();
                     data.Columns.Add(columnName_LogData);
                     data.Columns.Add(columnName_ElementObject, typeof(Element));
                 }
-                data.Rows.Add(new object[] { text, element });
+                if (!data.Columns.Contains(columnName_ElementObject))
+                {
+                    data.Columns.Add(columnName_ElementObject, typeof(Element));
+                }
+                DataRow row = data.NewRow();
+                row[columnName_LogData] = text;
+                row[columnName_ElementObject] = (object)element ?? DBNull.Value;
+                data.Rows.Add(row);
             }
             catch (Exception eX)
             {
