@@ -152,15 +152,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 List<XYZ> list = new List<XYZ>
                                      {p1Line1, p2Line1, p1Line2, p2Line2};
 
-                // After sorting by distance to the shared point, the first entry is one of the
-                // coincident ends at distance 0. The last entry is the far end of the longer line,
-                // so the merged line runs from the shared point outward. Example: (0,0)-(2,0) and
-                // (2,0)-(5,0) share (2,0), giving the line (2,0)-(5,0).
+                // After sorting by distance to the shared point, the last entry is the far end of
+                // the longer line. The merged line runs from the point farthest from that end to
+                // that end. Example: (0,0)-(2,0) and (2,0)-(5,0) share (2,0), giving (0,0)-(5,0).
                 var alist = list.Select(p => new { point = p, distance = p.DistanceTo(commonPoint) }).OrderBy(p => p.distance)
                     .Select(p => new { p.point, p.distance }).ToList();
 
-                var newP1 = alist[0].point;
                 var newP2 = alist[alist.Count - 1].point;
+                var newP1 = GetMostDistantPoint(list, newP2);
 
                 var newLine = application.Create.NewLineBound(newP1, newP2);
                 // This final projection check rejects pairs whose ends stick out beyond the new
