@@ -535,9 +535,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     }
                     else
                     {
-                        if (DoubleUtilities.IsDoublesEqual(pt0.X, pt1.X) && pt0.Y > pt1.Y) return GetVector(pt1, pt0);
-                        // When X is equal at both ends and pt0.Y is not above pt1.Y, vec.X is near
-                        // zero, so the sign test can still reverse the vector in that case.
+                        if (DoubleUtilities.IsDoublesEqual(pt0.X, pt1.X)) return pt0.Y > pt1.Y ? GetVector(pt1, pt0) : vec;
+                        // When X is equal at both ends only the Y order decides the direction, so
+                        // the sign test below is used only when X differs.
                         if (vec.X < 0) return GetVector(pt1, pt0);
                         else return vec;
                     }
@@ -572,10 +572,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (IsVertical(vectorZ)) return;
 
                 // XDir lies horizontal and perpendicular to the axis. YDir is perpendicular to
-                // both XDir and the axis. The two are normalized only when the axis vector is a
-                // unit vector.
-                vectorX = vectorZ.CrossProduct(XYZ.BasisZ);
-                vectorY = vectorX.CrossProduct(vectorZ);
+                // both XDir and the axis. Both are normalized to unit length.
+                vectorX = vectorZ.CrossProduct(XYZ.BasisZ).Normalize();
+                vectorY = vectorX.CrossProduct(vectorZ).Normalize();
             }
             catch (Exception ex)
             {
@@ -747,6 +746,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
                     List<Solid> newSolids = new List<Solid>();
 
+                    if (oldSolids != null)
                     foreach (Solid solid in oldSolids)
                     {
                         try
