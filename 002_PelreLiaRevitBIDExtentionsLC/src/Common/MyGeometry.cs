@@ -103,8 +103,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         }
 
         /// <summary>
-        /// The sketch plane is derived from the chord between the curve's ends, as in DrawLine, and
-        /// the curve itself is passed to NewModelCurve.
+        /// The sketch plane is taken from three points on the curve, or from the chord between the
+        /// curve's ends as in DrawLine when those points are collinear, and the curve itself is
+        /// passed to NewModelCurve.
         /// </summary>
         public static ModelCurve DrawCurve(Document oDocument, Curve curve)
         {
@@ -123,10 +124,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 qVecOrtho = new XYZ(1, 0, 0);
             }
             XYZ n = pLine.CrossProduct(qVecOrtho).Normalize();
+            XYZ c0 = curve.Evaluate(0, true);
+            XYZ curveNormal = (curve.Evaluate(1.0 / 3.0, true) - c0).CrossProduct(curve.Evaluate(2.0 / 3.0, true) - c0);
+            if (curveNormal.GetLength() > 1e-9)
+            {
+                n = curveNormal.Normalize();
+            }
 
             Plane oSketchPlaneExt0 = oAppCreation.NewPlane(n, GetEndPoint(curve, 0));
             SketchPlane oSketchPlane = oDocCreation.NewSketchPlane(oSketchPlaneExt0);
-            Line oLine = oAppCreation.NewLine(GetEndPoint(curve, 0), GetEndPoint(curve, 1), true);
 
             return oDocCreation.NewModelCurve(curve, oSketchPlane);
         }
@@ -446,9 +452,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         }
 
         /// <summary>
-        /// Faces of top-level solids are paired with a null transform, faces from instance geometry
-        /// with that instance's transform; top-level solids and instances are read, but no deeper
-        /// level.
+        /// Faces of top-level solids are paired with a null transform, and so are faces from
+        /// instance geometry, which is already in model coordinates; top-level solids and instances
+        /// are read, but no deeper level.
         /// </summary>
         public static List<Tuple<Face, Transform>> GetFacesAndTheirTransforms(Element oElement)
         {
@@ -505,7 +511,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                                             if (oIterator4.Current is Face)
                                             {
                                                 Face oFace = (Face)oIterator4.Current;
-                                                oFacesAndTransforms.Add(new Tuple<Face, Transform>(oFace, gInstance.Transform));
+                                                oFacesAndTransforms.Add(new Tuple<Face, Transform>(oFace, null));
                                             }
                                         }
                                     }
