@@ -118,11 +118,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 				FamilySymbol symbol = familyInstance.Symbol;
 				try
 				{
-					double width = (double)el.GetParameterValue(BuiltInParameter.GENERIC_WIDTH);
-					double height = (double)el.GetParameterValue(BuiltInParameter.GENERIC_HEIGHT);
-					// The two casts above only read the values; this call overwrites both with
-					// converted, rounded project-unit values.
-					GetWidthAndHeightAsProjectUnits(el, out width, out height, doc);
+					object widthValue = el.GetParameterValue(BuiltInParameter.GENERIC_WIDTH);
+					object heightValue = el.GetParameterValue(BuiltInParameter.GENERIC_HEIGHT);
+					double width = 0.0;
+					double height = 0.0;
+					// When the instance carries both values, this call sets both to converted,
+					// rounded project-unit values; otherwise both stay 0.
+					if (widthValue != null && heightValue != null)
+					{
+						GetWidthAndHeightAsProjectUnits(el, out width, out height, doc);
+					}
 					double typeWidth = (double)symbol.GetParameterValue(BuiltInParameter.GENERIC_WIDTH);
 					double typeHeight = (double)symbol.GetParameterValue(BuiltInParameter.GENERIC_HEIGHT);
 					GetWidthAndHeightAsProjectUnits(symbol, out typeWidth, out typeHeight, doc);
