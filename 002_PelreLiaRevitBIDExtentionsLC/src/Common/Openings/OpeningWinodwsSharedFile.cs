@@ -29,6 +29,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             // Shared by every wall and link iteration, so after the loops it holds only the last
             // opening placed.
             FamilyInstance openingFamilyInstance = null;
+            bool plannedInfoRemoved = false;
 
             Transaction mainInsertOpeningTransaction = new Transaction(currentDocument, "Insert Opening");
             mainInsertOpeningTransaction.Start();
@@ -144,6 +145,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                             var fixPoint = new XYZ(curveProjectionResult.XYZPoint.X, curveProjectionResult.XYZPoint.Y,
                                                             transformedLocationPoint.Z);
 
+                                            var previousOpeningInstance = openingFamilyInstance;
+                                            openingFamilyInstance = null;
                                             try
                                             {
                                                 // A sub-transaction keeps the creation attempt
@@ -213,10 +216,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 
                                                     #region Insert opening info into doc
 
-                                                    // The old record is replaced. The new one keeps the
-                                                    // planned newOpeningUID and is keyed by the real
-                                                    // instance's UniqueId.
-                                                    openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                                    // The planned record is replaced on the first placement
+                                                    // only. The new one keeps the planned newOpeningUID and
+                                                    // is keyed by the real instance's UniqueId.
+                                                    if (!plannedInfoRemoved)
+                                                    {
+                                                        openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                                        plannedInfoRemoved = true;
+                                                    }
                                                     openingInfo = new OpeningInfo(openingFamilyInstance.UniqueId,
                                                                           linkedWindow.UniqueId, linkedDocumentInformation.instance.UniqueId, element.UniqueId, openingInfo.newOpeningUID,
                                                                                   openingFamilyInstance.Id.IntegerValue, true);
@@ -226,6 +233,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                                 }
                                             }
                                             catch { }
+                                            if (openingFamilyInstance == null)
+                                            {
+                                                openingFamilyInstance = previousOpeningInstance;
+                                            }
 
                                         } //end projection
                                     } //end family symbol was found or created 
@@ -310,6 +321,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                         {
                                             var fixPoint = new XYZ(curveProjectionResult.XYZPoint.X, curveProjectionResult.XYZPoint.Y,
                                                             locationPointPoint.Z);
+                                            var previousOpeningInstance = openingFamilyInstance;
+                                            openingFamilyInstance = null;
                                             try
                                             {
                                                 SubTransaction createNewTransaction = new SubTransaction(currentDocument);
@@ -362,7 +375,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 
                                                     #region Insert opening info into doc
 
-                                                    openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                                    if (!plannedInfoRemoved)
+                                                    {
+                                                        openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                                        plannedInfoRemoved = true;
+                                                    }
                                                     // "-1" stands in the link instance field for a
                                                     // window in the current document.
                                                     openingInfo = new OpeningInfo(openingFamilyInstance.UniqueId,
@@ -375,6 +392,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                             }
 
                                             catch { }
+                                            if (openingFamilyInstance == null)
+                                            {
+                                                openingFamilyInstance = previousOpeningInstance;
+                                            }
 
                                         } //end projection
                                     } //end family symbol was found or created 
