@@ -391,7 +391,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 
                             foreach (var wallItem in wallsIntersects)
                             {
-                                if (wallItem != null && wallItem.Id == wall.Id)
+                                if (wallItem != null && wall != null && wallItem.Id == wall.Id)
                                 {
                                     changeHost = false;
                                     break;
@@ -524,7 +524,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 
                     rowItemWall[GlobalParametersOpenings.ChangeTypeOpeningFiledName] = ElementChangeType.Add;
                     rowItemWall["ChangeTypeWindow"] = ElementChangeType.None;
-                    rowItemWall["OpeningCutsUID"] = wallElement.UniqueId;
+                    if (wallElement != null)
+                        rowItemWall["OpeningCutsUID"] = wallElement.UniqueId;
                     rowItemWall[GlobalConstantsBid.ZALTEZARowVisible_ParameterName] = true;
                     rowItemWall[GlobalConstantsBid.VIRTUAL_ROW] = true;
                     rowItemWall["PelreLiaHasWHParam"] = newOpening.HasWHParam;
@@ -560,7 +561,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                     rowItemVer2["IS_VIRTUAL_ROW"] = true;
 
                     AditionalInfo.Rows.Add(rowItemVer2);
-                    ElementRelations.Rows.Add(newOpening.openingUID, wallElement.UniqueId);
+                    if (wallElement != null)
+                        ElementRelations.Rows.Add(newOpening.openingUID, wallElement.UniqueId);
                 }
                 #endregion
 
@@ -755,23 +757,23 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                 IList<Wall> wallsForHost = collBound.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(myBoundBoxMinMax).Cast<Wall>().ToList();
                                 if (selectedLinkedDocumentInformationData != null)
                                 {
-                                    walls = CommonOpening.GetValidWallsForLinkedWindow(wallsForHost, localWindowInstance, window);
+                                    wallsForHost = CommonOpening.GetValidWallsForLinkedWindow(wallsForHost, localWindowInstance, window);
                                 }
                                 else
                                 {
-                                    walls = CommonOpening.GetValidWallsForLocalWindow(wallsForHost, window);
+                                    wallsForHost = CommonOpening.GetValidWallsForLocalWindow(wallsForHost, window);
                                 }
 
                                 bool changeHostLog = true;
 
                                 // If the recorded wall is still among the candidates, the host is
                                 // kept. Otherwise newHost becomes the last candidate checked, and
-                                // the host is changed.
-                                foreach (var wallItem in walls)
+                                // the host is changed. A record naming no wall keeps the wall found.
+                                foreach (var wallItem in wallsForHost)
                                 {
                                     if (wallItem != null)
                                     {
-                                        if (wallItem.Id == wall.Id)
+                                        if (wall == null || wallItem.Id == wall.Id)
                                         {
                                             changeHostLog = false;
                                             break;
@@ -860,6 +862,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                                 openingInfo2.openingID = newOpening.Id.IntegerValue;
                                                 _openingsPersistance.SetOpeningInfo(newOpening.UniqueId, openingInfo2);
                                                 opening = newOpening;
+                                                walls = new List<Wall> { newHost as Wall };
 
                                                 // REFRESH ELEMENT BROWSER
                                                 try
@@ -886,10 +889,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                                 }
                                             }
                                         }
+                                        catch
+                                        {
+                                            transaction.RollBack();
+                                            throw;
+                                        }
                                         finally
                                         {
-                                            // Commit runs even after an exception, so any deletion
-                                            // already done is kept.
+                                            // Commit keeps the changes only when no exception was
+                                            // thrown; otherwise the transaction was rolled back.
                                             try
                                             {
                                                 transaction.Commit();
