@@ -26,10 +26,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Serialization
                 {
                     // Unbounded guide line through the start of line 0, running along the
                     // direction from the end of line 1 to that start. Each offset line is trimmed
-                    // against this guide and the next one.
+                    // at the bisectors of its own two corners instead.
                     Line l0 = commandData.Application.Application.Create.NewLineUnbound(MyGeometry.GetEndPoint(lines[0], 0), (MyGeometry.GetEndPoint(lines[0], 0) - MyGeometry.GetEndPoint(lines[1], 1)).Normalize());
                     // Second guide line through the end of line 0, running toward the end of line
-                    // 2, so the pair bound the offset lines on both sides.
+                    // 2.
                     Line l1 = commandData.Application.Application.Create.NewLineUnbound(MyGeometry.GetEndPoint(lines[0], 1), (MyGeometry.GetEndPoint(lines[0], 1) - MyGeometry.GetEndPoint(lines[2], 1)).Normalize());
 
                     Line offsetLine = null;
@@ -71,7 +71,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Serialization
         }
         /// <summary>
         /// Offsets line0 against the direction of line1 by the given distance, then trims it to the
-        /// two guide lines. Requires line1 to start within 0.001 of line0's end on every axis and
+        /// bisectors of its two corners. Requires line1 to start within 0.001 of line0's end on every axis and
         /// to sit at pi/2 from line0 within 0.001 rad.
         /// </summary>
         private static bool GetOffsetLine(ExternalCommandData commandData, XYZ normal, Line line0, Line line1, double offset, Line line10, Line line11, out Line offsetLine)
@@ -98,6 +98,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Serialization
                         XYZ interSection0 = null;
                         XYZ interSection1 = null;
 
+                        // Corner bisectors at the start and end of line0 bound the offset side.
+                        line10 = commandData.Application.Application.Create.NewLineUnbound(line0start, (line0dir + line1dir).Normalize());
+                        line11 = commandData.Application.Application.Create.NewLineUnbound(line0end, (line0dir - line1dir).Normalize());
                         IntersectionResultArray result;
                         offLine.Intersect(line10, out result);
                         // Exactly one crossing is required. A guide parallel to or coincident with
