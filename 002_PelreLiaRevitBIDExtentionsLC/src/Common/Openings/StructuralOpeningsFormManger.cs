@@ -131,6 +131,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                     catch (Exception e)
                     {
                         Ac.Gui.Forms.Progress.Hide();
+                        Utilities.MessageBoxUtilities.ShowMessage1(e.Message, MessageBoxIcon.Error);
+                        return Result.Failed;
                     }
                 }
             }
@@ -264,6 +266,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                     catch (Exception e)
                     {
                         Ac.Gui.Forms.Progress.Hide();
+                        Utilities.MessageBoxUtilities.ShowMessage1(e.Message, MessageBoxIcon.Error);
+                        return Result.Failed;
                     }
                 }
 
