@@ -41,9 +41,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
         public void ShowToolTips()
         {
-            var myData = this._toolTipsData.DefaultView;
-            FormShowData formShowData = new FormShowData(myData, "Tool Tips", DataGridViewSelectionMode.FullRowSelect, new bool[] { true, true }, new int[2] { 100, 300 });
-            formShowData.ShowDialog();
+            try
+            {
+                var myData = this._toolTipsData.DefaultView;
+                FormShowData formShowData = new FormShowData(myData, "Tool Tips", DataGridViewSelectionMode.FullRowSelect, new bool[] { true, true }, new int[2] { 100, 300 });
+                formShowData.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                DebugUtilities.WriteLine(" ShowToolTips()  ", ex);
+            }
         }
 
 
