@@ -139,13 +139,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             if (null != room) { return room; }
 
             // Each member calls GetRoom with checkGroup false, so the recursion stops after one
-            // level. SingleOrDefault throws if the members resolve to more than one distinct room.
+            // level. If the members resolve to more than one distinct room, the result is null.
             if (checkGroup && null != element.Group)
             {
                 var g = from el in element.Group.Members.Cast<Element>().Where(el => !(el is ElementType))
                         where (null != GetRoom(el, false))
                         select GetRoom(el, false);
-                room = g.Distinct(ElementComparer<Room>.Instance).SingleOrDefault();
+                var distinctRooms = g.Distinct(ElementComparer<Room>.Instance).Take(2).ToList();
+                room = distinctRooms.Count == 1 ? distinctRooms[0] : null;
             }
 
            return room;
