@@ -299,6 +299,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
             catch (Exception ex)
             {
                 DebugUtilities.WriteLine(" aaaa  ", ex);
+                MessageBox.Show("The rules could not be saved: " + ex.Message, "Rule Parameter Configuration", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
