@@ -29,6 +29,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
             bool initTransaction4Modless = false)
         {
             Transaction transaction = null;
+            SubTransaction subTransaction = null;
             // A transaction is opened here only for modeless calls; otherwise the caller is
             // expected to hold one open.
             if (initTransaction4Modless)
@@ -39,6 +40,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
 
             try
             {
+                // Inside the caller's transaction the table is drawn in a sub-transaction, so a
+                // failed drawing can be undone without touching the caller's changes.
+                if (transaction == null)
+                {
+                    subTransaction = new SubTransaction(_commandData.Application.ActiveUIDocument.Document);
+                    subTransaction.Start();
+                }
                 FormProgressThread.Start("Drawing table");
                 FormProgressThread.ProgressStatus("Processing data...");
                 ElementSet elementSet = new ElementSet();
@@ -332,7 +340,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
                                 // Empty or blank cells in column 0 get no note, and this includes
                                 // the header cell. Other columns always draw the header text
                                 // because of the k == 0 clause below.
-                                if (!string.IsNullOrEmpty(data[dataRow][j]) && data[dataRow][j].Trim() != "")
+                                if (!string.IsNullOrEmpty(data[k == 0 ? 0 : dataRow][j]) && data[k == 0 ? 0 : dataRow][j].Trim() != "")
                                 {
                                     TextNote note = null;
                                     if (k == 0)
@@ -454,7 +462,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
                     }
                 }
                 else
+                {
+                    GroupType oldType = new FilteredElementCollector(doc).OfClass(typeof(GroupType)).Cast<GroupType>()
+                        .FirstOrDefault(t => t.Name == view.Name && t.Id != group2.GroupType.Id && t.Groups.IsEmpty);
+                    if (oldType != null)
+                        doc.Delete(oldType.Id);
                     group2.GroupType.Name = view.Name;
+                }
 
                 FormProgressThread.Finish();
                 MessageBox.Show(Localization.GetString("messageTableSuccess"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -463,19 +477,23 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
                 // changes are still uncommitted.
                 if (transaction != null)
                     transaction.Commit();
+                if (subTransaction != null)
+                    subTransaction.Commit();
             }
-            catch
+            catch (Exception ex)
             {
                 try
                 {
-                    // When no transaction was started, transaction is null and this call throws,
-                    // which the empty catch then swallows, so errors are never reported to the
-                    // user.
-                    transaction.RollBack();
+                    if (transaction != null)
+                        transaction.RollBack();
+                    if (subTransaction != null && subTransaction.GetStatus() == TransactionStatus.Started)
+                        subTransaction.RollBack();
                 }
                 catch
                 {
                 }
+                FormProgressThread.Finish();
+                MessageBox.Show(ex.Message, ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }
