@@ -28,9 +28,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
                 if (propertyNames.Contains(column.ColumnName))
                 {
                     // DBNull becomes an empty string, which still counts as a set value and still
-                    // yields a filter term, since only null is skipped. A non-string cell set on a
-                    // string property, or on one of the int properties, throws.
-                    this.GetType().GetProperty(column.ColumnName).SetValue(this, (row[column.ColumnName] is System.DBNull) ? string.Empty : row[column.ColumnName], null);
+                    // yields a filter term, since only null is skipped. DBNull leaves an int property
+                    // at Int32.MinValue. A non-string cell set on a string property, or on one of the
+                    // int properties, throws.
+                    PropertyInfo property = this.GetType().GetProperty(column.ColumnName);
+                    if (row[column.ColumnName] is System.DBNull && property.PropertyType == typeof(int))
+                        continue;
+                    property.SetValue(this, (row[column.ColumnName] is System.DBNull) ? string.Empty : row[column.ColumnName], null);
                 }
             }
 
