@@ -11,14 +11,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
 	public class TypedEnumerable<T> : IEnumerable<T>
 	{
 		/// <summary>
-		/// A single enumerator is captured and shared, so every GetEnumerator call continues from
-		/// wherever that enumerator currently stands.
+		/// When built from an enumerator, that single enumerator is shared, so every GetEnumerator
+		/// call continues from wherever it currently stands.
 		/// </summary>
 		IEnumerator iterator;
 
+		IEnumerable enumerable;
+
 		public TypedEnumerable(IEnumerable enumerable)
 		{
-			this.iterator = enumerable.GetEnumerator();
+			this.enumerable = enumerable;
 		}
 
 		public TypedEnumerable(IEnumerator iterator)
@@ -38,7 +40,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
 
 		public IEnumerator<T> GetEnumerator()
 		{
-			return new TypedEnumerator<T>(this.iterator) as IEnumerator<T>;
+			IEnumerator source = this.enumerable != null ? this.enumerable.GetEnumerator() : this.iterator;
+			return new TypedEnumerator<T>(source) as IEnumerator<T>;
 		}
 	}
 }
