@@ -65,8 +65,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
 
         /// <summary>
         /// Steps run in a fixed order: collect walls, record their joins, compute offset curves,
-        /// trim the curves at corners, delete the originals, create the new walls, then trim at
-        /// T-junctions. The joins are read before anything is deleted, because
+        /// trim the curves at corners, trim them at T-junctions, delete the originals, then create
+        /// the new walls. The joins are read before anything is deleted, because
         /// LocationCurve.get_ElementsAtJoin only reports walls that still exist. In this entry
         /// point the corner pass also runs when one side is a one-layer wall.
         /// </summary>
@@ -198,8 +198,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             //connecting decompsed walls
             foreach (WallsToConnect wallsToConnect in listWallsToConnect)
             {
-                // This pass handles corner and end joins only. T-junctions are handled after the
-                // new walls exist, in the pass near the end of this method.
+                // This pass handles corner and end joins only. T-junctions are handled in the pass
+                // that follows, before the originals are deleted.
                 if(wallsToConnect.WallConenctionType!=WallConnectionType.TType)
                 {
                     List<NewWallInformation> wi0s = dictNewWalls[wallsToConnect.Wall0Id];
@@ -305,6 +305,130 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                 
 
             }
+            // T-junctions are handled before the originals are deleted, while those walls still
+            // exist. Everything in this pass goes into one sub-transaction, committed in finally.
+            SubTransaction _subTransaction2 = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
+            _subTransaction2.Start();
+            try
+            {
+                foreach (WallsToConnect wc in listWallsToConnect)
+                {
+                    if (wc.WallConenctionType == WallConnectionType.TType)
+                    {
+                        List<NewWallInformation> wi0s = dictNewWalls[wc.Wall0Id];
+                        List<NewWallInformation> wi1s = dictNewWalls[wc.Wall1Id];
+                        try
+                        {
+                            // Walls that were both one-layer are skipped. The catch covers an
+                            // empty list for either wall, which lets the code below run and fail
+                            // on wi0s[0].
+                            if (wi0s[0].OriginalWall.OneLayerWall && wi1s[0].OriginalWall.OneLayerWall)
+                            {
+                                continue;
+                            }
+                        }
+                        catch { }
+                        ClearWasConnected(wi0s);
+                        ClearWasConnected(wi1s);
+                        wi0s = wi0s.ToList();
+                        wi1s = wi1s.ToList();
+
+                        NewWallInformation connections_with = null;
+                        double minDistance = double.MaxValue;
+
+                        XYZ intersectionPoint = null;
+
+                        // connectorId is the wall whose end meets the other's side. Only that
+                        // wall's layers are trimmed; the wall it meets is left whole.
+                        if (wc.connectorId == wc.Wall0Id)
+                        {
+                            foreach (NewWallInformation niw1 in wi1s)
+                            {
+                                XYZ ipoint = null;
+                                XYZ niw1Vector00 = wi0s[0].Curve.GetEndPoint(0);
+                                // The end points of the connector's first layer are lifted to the
+                                // candidate layer's height. The distance test then compares plan
+                                // positions only.
+                                niw1Vector00 = new XYZ(niw1Vector00.X, niw1Vector00.Y, niw1.Curve.GetEndPoint(0).Z);
+
+                                XYZ niw1Vector01 = wi0s[0].Curve.GetEndPoint(1);
+                                niw1Vector01 = new XYZ(niw1Vector01.X, niw1Vector01.Y, niw1.Curve.GetEndPoint(0).Z);
+                                // Takes the end farther from this candidate layer. The nearest
+                                // layer is then chosen by how close that far end lies.
+                                if (niw1.Curve.Distance(niw1Vector00) > niw1.Curve.Distance(niw1Vector01))
+                                {
+                                    ipoint = niw1Vector00;
+                                }
+                                else
+                                {
+                                    ipoint = niw1Vector01;
+                                }
+
+                                if (niw1.Curve.Distance(ipoint) < minDistance)
+                                {
+                                    minDistance = niw1.Curve.Distance(ipoint);
+                                    connections_with = niw1;
+                                    // For an arc, the other end point is projected instead.
+                                    if (wi0s[0].IsArc)
+                                    {
+                                        if (ipoint.IsAlmostEqualTo(niw1Vector00))
+                                        {
+                                            ipoint = niw1Vector01;
+                                        }
+                                        else if (ipoint.IsAlmostEqualTo(niw1Vector01))
+                                        {
+                                            ipoint = niw1Vector00;
+                                        }
+                                    }
+                                    intersectionPoint = MyGeometry.GetPointProjected(connections_with.Curve, ipoint);
+                                }
+                            }
+                            // Every connector layer is trimmed to the same projected point on the
+                            // nearest layer of the wall it meets.
+                            for (int j = 0; j < wi0s.Count; j++)
+                            {
+                                ConnectWallTType(wi0s[j], connections_with, intersectionPoint);
+                            }
+                        }
+                        else if (wc.connectorId == wc.Wall1Id)
+                        {
+                            foreach (NewWallInformation niw0 in wi0s)
+                            {
+                                XYZ ipoint = null;
+                                XYZ niw1Vector00 = wi1s[0].Curve.GetEndPoint(0);
+                                niw1Vector00 = new XYZ(niw1Vector00.X, niw1Vector00.Y, niw0.Curve.GetEndPoint(0).Z);
+
+                                XYZ niw1Vector01 = wi1s[0].Curve.GetEndPoint(1);
+                                niw1Vector01 = new XYZ(niw1Vector01.X, niw1Vector01.Y, niw0.Curve.GetEndPoint(0).Z);
+
+                                if (niw0.Curve.Distance(niw1Vector00) > niw0.Curve.Distance(niw1Vector01))
+                                {
+                                    ipoint = niw1Vector00;
+                                }
+                                else
+                                {
+                                    ipoint = niw1Vector01;
+                                }
+                                if (niw0.Curve.Distance(ipoint) < minDistance)
+                                {
+                                    minDistance = niw0.Curve.Distance(ipoint);
+                                    connections_with = niw0;
+                                    intersectionPoint = MyGeometry.GetPointProjected(connections_with.Curve, ipoint);
+                                }
+                            }
+                            for (int j = 0; j < wi1s.Count; j++)
+                            {
+                                ConnectWallTType(wi1s[j], connections_with, intersectionPoint);
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                _subTransaction2.Commit();
+            }
+
             //deleting original  walls
             FormProgressThread.ProgressStatus("Deleting walls");
             FormProgressThread.ProgressInit(listExplodeWalls.Count);
@@ -472,130 +596,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
 
                 FormProgressThread.ProgressNext();
                 FormProgressThread.ProgressComment("Creating wall " + ++num + " out of " + dictNewWalls.Values.Count);
-            }
-
-            // T-junctions are handled last, against walls that now exist. Everything in this pass
-            // goes into one sub-transaction, committed in finally.
-            SubTransaction _subTransaction2 = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
-            _subTransaction2.Start();
-            try
-            {
-                foreach (WallsToConnect wc in listWallsToConnect)
-                {
-                    if (wc.WallConenctionType == WallConnectionType.TType)
-                    {
-                        List<NewWallInformation> wi0s = dictNewWalls[wc.Wall0Id];
-                        List<NewWallInformation> wi1s = dictNewWalls[wc.Wall1Id];
-                        try
-                        {
-                            // Walls that were both one-layer are skipped. The catch covers an
-                            // empty list for either wall, which lets the code below run and fail
-                            // on wi0s[0].
-                            if (wi0s[0].OriginalWall.OneLayerWall && wi1s[0].OriginalWall.OneLayerWall)
-                            {
-                                continue;
-                            }
-                        }
-                        catch { }
-                        ClearWasConnected(wi0s);
-                        ClearWasConnected(wi1s);
-                        wi0s = wi0s.ToList();
-                        wi1s = wi1s.ToList();
-
-                        NewWallInformation connections_with = null;
-                        double minDistance = double.MaxValue;
-
-                        XYZ intersectionPoint = null;
-
-                        // connectorId is the wall whose end meets the other's side. Only that
-                        // wall's layers are trimmed; the wall it meets is left whole.
-                        if (wc.connectorId == wc.Wall0Id)
-                        {
-                            foreach (NewWallInformation niw1 in wi1s)
-                            {
-                                XYZ ipoint = null;
-                                XYZ niw1Vector00 = wi0s[0].Curve.GetEndPoint(0);
-                                // The end points of the connector's first layer are lifted to the
-                                // candidate layer's height. The distance test then compares plan
-                                // positions only.
-                                niw1Vector00 = new XYZ(niw1Vector00.X, niw1Vector00.Y, niw1.Curve.GetEndPoint(0).Z);
-
-                                XYZ niw1Vector01 = wi0s[0].Curve.GetEndPoint(1);
-                                niw1Vector01 = new XYZ(niw1Vector01.X, niw1Vector01.Y, niw1.Curve.GetEndPoint(0).Z);
-                                // Takes the end farther from this candidate layer. The nearest
-                                // layer is then chosen by how close that far end lies.
-                                if (niw1.Curve.Distance(niw1Vector00) > niw1.Curve.Distance(niw1Vector01))
-                                {
-                                    ipoint = niw1Vector00;
-                                }
-                                else
-                                {
-                                    ipoint = niw1Vector01;
-                                }
-
-                                if (niw1.Curve.Distance(ipoint) < minDistance)
-                                {
-                                    minDistance = niw1.Curve.Distance(ipoint);
-                                    connections_with = niw1;
-                                    // For an arc, the other end point is projected instead.
-                                    if (wi0s[0].IsArc)
-                                    {
-                                        if (ipoint.IsAlmostEqualTo(niw1Vector00))
-                                        {
-                                            ipoint = niw1Vector01;
-                                        }
-                                        else if (ipoint.IsAlmostEqualTo(niw1Vector01))
-                                        {
-                                            ipoint = niw1Vector00;
-                                        }
-                                    }
-                                    intersectionPoint = MyGeometry.GetPointProjected(connections_with.Curve, ipoint);
-                                }
-                            }
-                            // Every connector layer is trimmed to the same projected point on the
-                            // nearest layer of the wall it meets.
-                            for (int j = 0; j < wi0s.Count; j++)
-                            {
-                                ConnectWallTType(wi0s[j], connections_with, intersectionPoint);
-                            }
-                        }
-                        else if (wc.connectorId == wc.Wall1Id)
-                        {
-                            foreach (NewWallInformation niw0 in wi0s)
-                            {
-                                XYZ ipoint = null;
-                                XYZ niw1Vector00 = wi1s[0].Curve.GetEndPoint(0);
-                                niw1Vector00 = new XYZ(niw1Vector00.X, niw1Vector00.Y, niw0.Curve.GetEndPoint(0).Z);
-
-                                XYZ niw1Vector01 = wi1s[0].Curve.GetEndPoint(1);
-                                niw1Vector01 = new XYZ(niw1Vector01.X, niw1Vector01.Y, niw0.Curve.GetEndPoint(0).Z);
-
-                                if (niw0.Curve.Distance(niw1Vector00) > niw0.Curve.Distance(niw1Vector01))
-                                {
-                                    ipoint = niw1Vector00;
-                                }
-                                else
-                                {
-                                    ipoint = niw1Vector01;
-                                }
-                                if (niw0.Curve.Distance(ipoint) < minDistance)
-                                {
-                                    minDistance = niw0.Curve.Distance(ipoint);
-                                    connections_with = niw0;
-                                    intersectionPoint = MyGeometry.GetPointProjected(connections_with.Curve, ipoint);
-                                }
-                            }
-                            for (int j = 0; j < wi1s.Count; j++)
-                            {
-                                ConnectWallTType(wi1s[j], connections_with, intersectionPoint);
-                            }
-                        }
-                    }
-                }
-            }
-            finally
-            {
-                _subTransaction2.Commit();
             }
             
             
@@ -1855,17 +1855,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
 
         }
         /// <summary>
-        /// Variant of ConnectWallTType used after creation. For two lines, it trims from the
-        /// location of wall0's original wall instead of from the stored layer curve, and it keeps
-        /// the height of the end being replaced.
+        /// Variant of ConnectWallTType used after creation. For two lines with a one-layer wall0,
+        /// it trims from the location of wall0's original wall instead of from the stored layer
+        /// curve, and it keeps the height of the end being replaced.
         /// </summary>
         private void ConnectWallTType2(NewWallInformation wall0, NewWallInformation wall1, XYZ originalPoint)
         {
             if (wall0.IsLine && wall1.IsLine)
             {
-                // Reads the live location, which for a one-layer wall is the wall left in the
-                // model.
-                Line l0 = (wall0.OriginalWall.Wall.Location as LocationCurve).Curve as Line;
+                // For a one-layer wall, reads the live location of the wall left in the model;
+                // otherwise the original is gone and the stored layer curve is used.
+                Line l0 = (wall0.OriginalWall.OneLayerWall ? (wall0.OriginalWall.Wall.Location as LocationCurve).Curve : wall0.Curve) as Line;
                 Line l1 = wall1.Curve as Line;
 
                 Line l0u = commandData.Application.Application.Create.NewLineUnbound(GetPointWithZ(l0.GetEndPoint(0)), l0.GetEndPoint(0) - l0.GetEndPoint(1));
