@@ -518,8 +518,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             {
                 EdgeArray firstEdges = face.EdgeLoops.get_Item(0);
                 EdgeArray secondEdges = f.EdgeLoops.get_Item(0);
-                // The index walks the first face's loop; a shorter second loop would make get_Item
-                // fail.
+                // The index walks the first face's loop; a shorter second loop gives false.
+                if (secondEdges.Size < firstEdges.Size)
+                {
+                    return false;
+                }
                 for (int i = 0; i < firstEdges.Size; i++)
                 {
                     if (!IsCurvesEqual(firstEdges.get_Item(i).AsCurve(), secondEdges.get_Item(i).AsCurve()))
@@ -671,9 +674,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                     Parameter unconnectHeight = fi.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
                     if (unconnectHeight != null && !unconnectHeight.IsReadOnly)
                     {
-                        // Height is the top offset plus the absolute base offset, e.g. top 3.0 and
-                        // base -0.5 give 3.5.
-                        unconnectHeight.Set(profileZTopOffset + Math.Abs(profileZBaseOffset));
+                        // Height is the full vertical span of the source profile.
+                        unconnectHeight.Set(unConnectedHeight);
                     }
                 }
                 catch
