@@ -231,9 +231,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
         private void CollectFamilyInstances()
         {
             FilteredElementCollector fec1 = new FilteredElementCollector(commandRunner.Document);
-            // Uses the bounding box in the active view. Elements outside that box are never
-            // considered, even if the wall hosts them.
-            BoundingBoxXYZ bbx = wall.get_BoundingBox(commandRunner.Document.ActiveView);
+            // Uses the bounding box in the active view, or the model box when the wall is not
+            // shown there. Elements outside that box are never considered, even if the wall hosts
+            // them.
+            BoundingBoxXYZ bbx = wall.get_BoundingBox(commandRunner.Document.ActiveView) ?? wall.get_BoundingBox(null);
+            if (bbx == null)
+            {
+                familyInstances = new List<FamilyInstanceInformation>();
+                return;
+            }
             Outline outlineFilter = new Outline(bbx.Min, bbx.Max);
             BoundingBoxIntersectsFilter bbFilter = new BoundingBoxIntersectsFilter(outlineFilter);
             ElementCategoryFilter windowCatFilter = new ElementCategoryFilter(BuiltInCategory.OST_Windows);
@@ -252,10 +258,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             foreach (Element element in fec1)
             {
                 FamilyInstance fi = element as FamilyInstance;
+                if (fi == null)
+                    continue;
                 Parameter parameter = fi.get_Parameter(BuiltInParameter.INSTANCE_SKETCH_BASED_ID_PARAM);
                 // Keeps only instances whose sketch-based host id equals this wall's id.
                 // Neighbouring elements that merely overlap the box are dropped.
-                if (parameter.AsElementId().IntegerValue == this.wallId)
+                if (parameter != null && parameter.AsElementId().IntegerValue == this.wallId)
                 {
                     Location location = fi.Location;
                     FamilyInstanceInformation fii = new FamilyInstanceInformation(fi);
