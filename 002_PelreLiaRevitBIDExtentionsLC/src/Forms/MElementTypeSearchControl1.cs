@@ -202,7 +202,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 
         /// <summary>
-        /// Returns the ids of window families that have an assembly kind of 0 and at least one type
+        /// Returns the ids of families of the given category (windows when no category is given)
+        /// that have an assembly kind of 0 and at least one type
         /// with a non-zero direction. It always reads the active UI document, so SetCommandData
         /// must be called first.
         /// </summary>
@@ -213,8 +214,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
             FilteredElementCollector collector = new FilteredElementCollector(_commandData.Application.ActiveUIDocument.Document);
 
-            IList<Element> familyTypes1 = collector
-                .OfCategory(BuiltInCategory.OST_Windows)
+            IList<Element> familyTypes1 = (categoryId != null
+                    ? collector.OfCategoryId(categoryId)
+                    : collector.OfCategory(BuiltInCategory.OST_Windows))
                 .WhereElementIsElementType().ToElements();
 
             Dictionary<ElementId, Family> familyIdDict = new Dictionary<ElementId, Family>();
