@@ -52,9 +52,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
                         if (filterElement != null && filterElement is ElementType)
                         {
                             var s = filterElement as ElementType;
-                            // Both branches compare the ElementType's own Name and differ only in
-                            // which set the id goes into.
-                            if (CompareType(SearchSettings.SearchText, s.Name, false, SearchSettings.SearchCondition))
+                            // This branch compares the ElementType's FamilyName; the type-name
+                            // branch below compares its own Name.
+                            if (CompareType(SearchSettings.SearchText, s.FamilyName, false, SearchSettings.SearchCondition))
                             {
                                 FoundFamilies.Add(element);
                             }
