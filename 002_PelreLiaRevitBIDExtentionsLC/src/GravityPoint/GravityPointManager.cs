@@ -624,6 +624,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.GravityPoint
             try
             {
                 _elementIdParentIdDictionary = new Dictionary<int, ElementId>();
+                _parentsId = new List<ElementId>();
                 List<Element> elementsForCalculation = new List<Element>();
                 // With lookForSuperElement the mass covers the whole owning curtain wall,
                 // assembly, truss, group or nested family. Here trusses are tested before groups,
@@ -888,8 +889,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.GravityPoint
                     {
                         // The same rule applies to every parent kind: _parentsId is shared by
                         // curtain walls, assemblies, groups, trusses and nested families and is
-                        // never cleared, so a repeated call on the same instance skips parents
-                        // seen earlier.
+                        // cleared only by CalculateMassForElement, so a repeated point run on the
+                        // same instance skips parents seen earlier.
                         if (!_parentsId.Contains(parentId)) // parenr id was not already proccesed
                         {
                             _parentsId.Add(parentId);
@@ -1480,11 +1481,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.GravityPoint
                                         continue; // look for another material
                                     }
                                     // Dividing by 0.01 multiplies by 100. For example, 25 becomes
-                                    // 2500, and with a solid volume of 2 the mass is 5000. Only
-                                    // the ratio between solids affects the point, but
+                                    // 2500, and with a solid volume of 2 cubic metres the mass is
+                                    // 5000. Only the ratio between solids affects the point, but
                                     // CalculateMassForElement returns this scaled value as it is.
                                     unitWeight = unitWeight / 0.01; //kN to kg conversion
-                                    massKG = unitWeight * s.Volume;
+                                    massKG = unitWeight * MyUnit.CovertFromAPI(DisplayUnitType.DUT_CUBIC_METERS, s.Volume);
                                     entireElementMassKG = entireElementMassKG + massKG;
                                     // A solid never contributes twice: break leaves the face loop
                                     // right after its mass is added.
