@@ -96,34 +96,24 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
                 double IOK = wallCompoundStructureWidth - symbolWidth;
                 if (SortOptimization == "W")
                 {
-                    // Using <= lets a later type with an equally close width still replace the
-                    // current pick when it is shorter.
-                    if (Math.Abs(IOK) <= minIOK)
+                    // Only fitting types are weighed. A later type with an equally close width
+                    // still replaces the current pick when it is shorter.
+                    if (AOK >= 0 && (Math.Abs(IOK) < minIOK || (Math.Abs(IOK) == minIOK && AOK < optimal)))
                     {
                         minIOK = Math.Abs(IOK);
-                        // minIOK has already been lowered here even when this type is too short,
-                        // so a too-short type can shut out wider-gap types that come after it.
-                        if (AOK >= 0 && AOK < optimal)
-                        {
-                            optimal = AOK;
-                            optimalSymbol = symbol;
-                        }
+                        optimal = AOK;
+                        optimalSymbol = symbol;
                     }
                 }
                 else if (SortOptimization == "L")
                 {
-                    if (AOK >= 0 && AOK < optimal)
+                    // A type that ties on the shortest length replaces the pick only when its
+                    // width is closer.
+                    if (AOK >= 0 && (AOK < optimal || (AOK == optimal && Math.Abs(IOK) < minIOK)))
                     {
                         optimal = AOK;
-
-                        // The width check only runs for types that set a new shortest length, so
-                        // the result depends on list order.
-                        if (Math.Abs(IOK) <= minIOK)
-                        {
-                            minIOK = Math.Abs(IOK);
-                            optimalSymbol = symbol;
-                        }
-
+                        minIOK = Math.Abs(IOK);
+                        optimalSymbol = symbol;
                     }
                 }
             }
@@ -255,7 +245,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
                         // This set also takes gaps from pairs that are too wide, which are stored
                         // by absolute value.
                         SymbolWidthIOKSet.Add(Math.Abs(IOK));
-                        if (SymbolWidthIOKSet.Min() >= IOK)
+                        if (SymbolWidthIOKSet.Min() >= Math.Abs(IOK))
                         {
                             // Keeps the combined width of the last pair that matches the smallest
                             // gap found so far. The second pass then looks for pairs that add up
