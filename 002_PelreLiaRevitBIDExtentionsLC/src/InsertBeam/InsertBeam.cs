@@ -170,8 +170,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
                                 {
                                     if (width1 < width2)
                                     {                                        
-                                        MoveBeam._MoveBeam(commandData, FamilyInstanceItem, NewBeam1, width / 2 + width1 / 2);
-                                        MoveBeam._MoveBeam(commandData, FamilyInstanceItem, NewBeam2, width / 2 - width2 / 2);
+                                        MoveBeam._MoveBeam(commandData, FamilyInstanceItem, NewBeam1, width / 2 + width1 / 2 - ZZ);
+                                        MoveBeam._MoveBeam(commandData, FamilyInstanceItem, NewBeam2, width / 2 - width2 / 2 - ZZ);
                                     }
                                     else
                                     {
