@@ -57,9 +57,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
                     LocationPoint locationPoint = beam.Location as LocationPoint;
                     LocationCurve beamLocationCurve = curtainWall.Location as LocationCurve;
                     Line beamCurveLocation = beamLocationCurve.Curve as Line;
-                    // The pivot is the midpoint of the wall's location line, which must be a
-                    // straight Line; with a curved wall this cast yields null.
-                    XYZ beamMiddlePoint = MyGeometry._GetLineMiddle(beamCurveLocation);
+                    // The pivot is the midpoint of the wall's location line; for a curved wall
+                    // this cast yields null and the midpoint of the curve is used instead.
+                    XYZ beamMiddlePoint = beamCurveLocation != null
+                        ? MyGeometry._GetLineMiddle(beamCurveLocation)
+                        : beamLocationCurve.Curve.Evaluate(0.5, true);
                     double rotationAngle = 0;
                     if (curtainWall.Orientation.X > 0)
                     {
