@@ -258,6 +258,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                 elementBrowser.bidBrowser.cmGrid.Opening += cmGrid_Opening;
 
                 Load += MODIFY2_TEST_Load;
+                Shown += MODIFY2_TEST_Shown;
                 buttonAdjustView.Click += buttonAdjustView_Click;
                 buttonCancel.Click += buttonCancel_Click;
                 buttonOK.Click += buttonOK_Click;
@@ -423,6 +424,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                 {
                     foreach (Element elem in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (elem == null || elem.Category == null)
+                        {
+                            continue;
+                        }
                         categorySelectedParameterXmlFile = "sp_" + elem.Category.Name + ".xml";
                         this.selectedCategoriesName = elem.Category.Name;
                         break;
@@ -738,8 +743,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
 
                 if (categories.Count == 1)
                 {
-                    foreach (Element elem in commandData.Application.ActiveUIDocument.Selection.Elements)
+                    foreach (Element elem in elementsDictionary.Keys)
                     {
+                        if (elem == null || elem.Category == null)
+                        {
+                            continue;
+                        }
                         categorySelectedParameterXmlFile = "sp_" + elem.Category.Name + ".xml";
                         this.selectedCategoriesName = elem.Category.Name;
                         break;
@@ -1526,6 +1535,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                 {
                     foreach (Element elem in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (elem == null || elem.Category == null)
+                        {
+                            continue;
+                        }
                         categorySelectedParameterXmlFile = "sp_" + elem.Category.Name + ".xml";
                         this.selectedCategoriesName = elem.Category.Name;
                         break;
