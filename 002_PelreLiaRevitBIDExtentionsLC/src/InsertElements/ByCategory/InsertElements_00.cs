@@ -153,7 +153,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
             this.ClientSize = new System.Drawing.Size(855, 466);
             this.Controls.Add(this.splitContainerMain);
             this.Controls.Add(this.tableLayoutPanel1);
-            this.Controls.Add(this.elementBrowser);
             this.Name = "MODIFY2_TEST";
             this.ShowIcon = false;
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Show;
@@ -361,6 +360,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (element == null || element.Category == null) continue;
                         configFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
                         break;
@@ -586,14 +586,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
             }
 
             // Unlike the plain ShowDialog, a passed file name is kept here when there are several
-            // categories. The single-category name is taken from the active selection, not from
-            // the dictionary.
+            // categories. The single-category name is taken from the dictionary.
             if (FormController == null)
             {
                 if (categories.Count == 1)
                 {
-                    foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
+                    foreach (Element element in elementsDictionary.Keys)
                     {
+                        if (element == null || element.Category == null) continue;
                         configFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
                         break;
@@ -1182,6 +1182,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (element == null || element.Category == null) continue;
                         configFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
                         break;
