@@ -175,6 +175,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.Rules
           foundSE.Add(se3);
           if (dataSwitch == false) return true;
         }
+        if (foundSE.Count == 1) return true;
       }
       catch (Exception ex)
       {
