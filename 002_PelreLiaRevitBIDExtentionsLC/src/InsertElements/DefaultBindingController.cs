@@ -64,6 +64,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements
             if (groupIds != null)
             {
                 var newVgGroupElements = new List<FamilyInstance>();
+                // The document is taken from the first non-null element before any deletion, so
+                // this cleanup needs at least one non-null element.
+                Document doc = vgGroupElements.Where(x => x != null).Select(x => x.Document).FirstOrDefault();
                 foreach (var fi in vgGroupElements)
                 {
                     if (fi != null && groupIds.Any(x => x == fi.Id.IntegerValue))
@@ -78,21 +81,19 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements
                     }
                 }
 
-                // The document is taken from the first element, so this cleanup needs a non-empty
-                // list; it also needs one non-null first element.
-                if (vgGroupElements.Count > 0)
+                if (doc != null)
                 {
                     // Walks backwards so RemoveAt does not shift ids still to be checked; ids with
                     // no matching instance are deleted and dropped from the shared list.
                     for (int i = groupIds.Count - 1; i >= 0; i--)
                     {
-                        if (!vgGroupElements.Any(x => x != null && x.Id.IntegerValue == groupIds[i]))
+                        if (!newVgGroupElements.Any(x => x.Id.IntegerValue == groupIds[i]))
                         {
                             ElementId id = new ElementId(groupIds[i]);
                             // An id of -1 is never deleted or removed and stays in the list.
                             if (id.IntegerValue != -1)
                             {
-                                ElementInfoCS.DeleteElement(vgGroupElements[0].Document, id);
+                                ElementInfoCS.DeleteElement(doc, id);
                                 groupIds.RemoveAt(i);
                             }
                         }
