@@ -217,7 +217,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping
             // Diffuser groups are stored under their GroupName. Other groups are stored under
             // their virtual-grid GroupID. In both cases the key comes from the first member after
             // resizing.
-            if (diffusers == false)
+            if (groupElements.Count > 0 && diffusers == false)
             {
                 var groupIdsPersistence = GroupProjectInfoPersistence.Init(doc, true);
 
@@ -225,7 +225,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping
                     InsertedElement.ToElementIds(groupElements));
                 groupIdsPersistence.Serialize(false);
             }
-            else
+            else if (groupElements.Count > 0)
             {
                 var groupIdsPersistence = GroupProjectInfoPersistence.Init(doc, true);
 
