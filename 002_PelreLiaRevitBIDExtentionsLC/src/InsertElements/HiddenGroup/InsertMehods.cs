@@ -102,8 +102,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.HiddenGroup
 
                 string libPath = LibraryUtilities.GetLibraryPath(doc, libraryPath);
 
-                libPath = libraryPath;
-
                 bool blnSinglePrecision = false;
                 FamilyLoaderUtilities.LoadFamilyResult loadStatus = FamilyLoaderUtilities.LoadFamilyResult.Unknown;
                 if (!found_ofg)
