@@ -67,21 +67,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                     {
                         if (startPoint.Y > endPoint.Y)
                         {
-                            _justification = Justification.End;
+                            _justification = _justification == Justification.End ? Justification.Start : Justification.End;
                             ChangeSEExtensionOption(ref optSE);
                         }
-                        else
-                            _justification = Justification.Start;
                     }
                     else
                     {
                         if (startPoint.X > endPoint.X)
                         {
-                            _justification = Justification.End;
+                            _justification = _justification == Justification.End ? Justification.Start : Justification.End;
                             ChangeSEExtensionOption(ref optSE);
                         }
-                        else
-                            _justification = Justification.Start;
                     }
                 }
             }
