@@ -106,13 +106,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
         {
             try
             {
-                // Setting DataSource to null raises SelectionChanged on the rules grid; the flag
-                // makes SetRulesSelection ignore those events so they do not write into
-                // RulesSelection.
+                // Setting DataSource to null or rebinding it raises SelectionChanged on the rules
+                // grid; the flag makes SetRulesSelection ignore those events so they do not write
+                // into RulesSelection.
                 _setsNull = true;
                 _dataGridViewRules.DataSource = null;
                 _dataGridViewParameters.DataSource = null;
-                _setsNull = false;
 
                 if (dataTable != null)
                 {
@@ -125,6 +124,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                     _dataGridViewRules.Columns["RulesConfigurationItem"].Visible = false ;
                     _dataGridViewRules.Columns["Name"].HeaderText = Rules_HeaderText;
                     
+                    _setsNull = false;
                     SetRulesSelection();
                 }
 
@@ -132,6 +132,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
             catch (Exception e)
             {
                 DebugUtilities.WriteLine(" SetRules(DataTable dataTable)  ", e);
+            }
+            finally
+            {
+                _setsNull = false;
             }
 
         }
