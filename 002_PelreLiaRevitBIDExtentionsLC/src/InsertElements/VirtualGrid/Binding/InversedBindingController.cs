@@ -77,6 +77,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Binding
       if (groupIds != null)
       {
         List<FamilyInstance> synchronizedVgGroupElements = new List<FamilyInstance>();
+        Document doc = vgGroupElements.FirstOrDefault(x => x != null)?.Document;
 
         foreach (FamilyInstance fi in vgGroupElements)
         {
@@ -100,13 +101,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid.Binding
         {
           for (int i = groupIds.Count - 1; i >= 0; i--)
           {
-            if (!vgGroupElements.Any(x => x != null && x.Id.IntegerValue == groupIds[i]))
+            if (!synchronizedVgGroupElements.Any(x => x != null && x.Id.IntegerValue == groupIds[i]))
             {
               // this is a sign that now is a mark, not a real ElementId
               ElementId elementId = new ElementId(groupIds[i]);
               if (elementId.IntegerValue != -1)
               {
-                ElementInfoCS.DeleteElement(vgGroupElements[0].Document, elementId);
+                ElementInfoCS.DeleteElement(doc, elementId);
                 groupIds.RemoveAt(i);
               }
             }
