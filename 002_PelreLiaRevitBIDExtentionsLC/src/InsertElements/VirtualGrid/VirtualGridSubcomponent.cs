@@ -93,10 +93,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
             {
                 String spatialElemUniqueID = spatialElem.UniqueId;
                 BoundingBoxXYZ bbSectionsBoundingBox = spatialElem.get_BoundingBox(null);
+                if (bbSectionsBoundingBox == null)
+                {
+                    continue;
+                }
                 Outline outSpatialElem = new Outline(bbSectionsBoundingBox.Min, bbSectionsBoundingBox.Max);
-                // The Outline constructor above runs first, so this test cannot catch a missing
-                // bounding box. Returning null here would also throw away the matches already
-                // gathered for earlier rooms.
                 if (outSpatialElem == null)
                 {
                     return null;
@@ -181,6 +182,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
             {
                 String spatialElemUniqueID = spatialElem.UniqueId;
                 BoundingBoxXYZ bbSectionsBoundingBox = spatialElem.get_BoundingBox(null);
+                if (bbSectionsBoundingBox == null)
+                {
+                    continue;
+                }
                 Outline outSpatialElem = new Outline(bbSectionsBoundingBox.Min, bbSectionsBoundingBox.Max);
                 if (outSpatialElem == null)
                 {
