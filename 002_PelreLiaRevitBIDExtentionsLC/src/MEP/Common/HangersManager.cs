@@ -454,7 +454,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 					XYZ vect2 = MyGeometry.GetVector(pointOnLocationLine, point2rotate);
 					// Bound line of length 3000 internal units from the axis, long enough to pass
 					// through the duct wall.
-					Line l3 = _commandData.Application.Application.Create.NewLineBound(pointOnLocationLine, vect2 * (3000));
+					Line l3 = _commandData.Application.Application.Create.NewLineBound(pointOnLocationLine, pointOnLocationLine + vect2 * (3000));
 					List<Face> faces1 = null;
 					List<XYZ> points1 = MyGeometry.GetIntersections(l3, mepCurve, ref faces1);
 					if (points1.Count == 1 && faces1.Count == 1)
@@ -570,7 +570,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 			{
 				try
 				{
-					Line line = _commandData.Application.Application.Create.NewLineBound(pointOnLocationLine, fi.FacingOrientation * (3000));
+					Line line = _commandData.Application.Application.Create.NewLineBound(pointOnLocationLine, pointOnLocationLine + fi.FacingOrientation * (3000));
 
 					var f1 = mepCurve.GetParameterValueAsDoubleNotNullable(BuiltInParameter.RBS_CURVE_WIDTH_PARAM);
 					var f2 = mepCurve.GetParameterValueAsDoubleNotNullable(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM);
