@@ -530,13 +530,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     // Два варианта работы метода: для коаксиальных наборов моделей, и для системы с трубами.
                     // Если для полного набора элементов установлены параметры, тогда переходим на другой уровень вложенности.
                     // Проверка для вырожденного случая в системе с коаксильными моделями, когда цепочка из спринклеров является корневым элементом.
-                    if (systemTreeElement.Childs.Count == 1 && child.SystemTreeElementAdditionalInfo != null && child.SystemTreeElementAdditionalInfo.PipeAssignedType == PipeAssignedType.Range ||
-                        child.SystemTreeElementAdditionalInfo.PipeAssignedType == PipeAssignedType.Sprinkler)
+                    if (systemTreeElement.Childs.Count == 1 && child.SystemTreeElementAdditionalInfo != null && (child.SystemTreeElementAdditionalInfo.PipeAssignedType == PipeAssignedType.Range ||
+                        child.SystemTreeElementAdditionalInfo.PipeAssignedType == PipeAssignedType.Sprinkler))
                     {
                         return;
                     }
 
-                    if (child.SystemTreeElementAdditionalInfo.PipeAssignedType != PipeAssignedType.Range
+                    if (child.SystemTreeElementAdditionalInfo != null && child.SystemTreeElementAdditionalInfo.PipeAssignedType != PipeAssignedType.Range
                         && child.SystemTreeElementAdditionalInfo.PipeAssignedType != PipeAssignedType.Sprinkler)
                     {
                         bool wasSet = false;
