@@ -133,7 +133,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 Parameter balanced = e.get_Parameter(BalancingGlobalParameters.Balanced_ParameterName);
                 if (balanced != null)
                 {
-                    balanced.Set(1);
+                    balanced.Set(value ? 1 : 0);
                 }
             }
         }
