@@ -130,6 +130,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             Element element = elementInfo.Element;
 
             string parameterName = dataGridView.Columns[e.ColumnIndex].Name;
+            // The grid shows a copy; the table it is rebuilt from keeps the new value too.
+            DataRow sourceRow = GetDataRowByElementId(elementInfo.Id);
+            if (sourceRow != null && _dataTable.Columns.Contains(parameterName) && !_dataTable.Columns[parameterName].ReadOnly)
+                sourceRow[parameterName] = row.Cells[e.ColumnIndex].Value ?? DBNull.Value;
             Parameter p = element.get_Parameter(parameterName);
             if (p != null)
             {
@@ -593,6 +597,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 // The selection handler is attached only after the first fill, so the initial
                 // binding does not change the document selection.
                 this.dataGridView.SelectionChanged += new EventHandler(dataGridView_SelectionChanged);
+                this.dataGridView.ColumnWidthChanged -= new DataGridViewColumnEventHandler(dataGridView_ColumnWidthChanged);
                 this.dataGridView.ColumnWidthChanged += new DataGridViewColumnEventHandler(dataGridView_ColumnWidthChanged);
             }
         }
@@ -605,7 +610,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             foreach (SystemTreeElement te in e.Childs)
             {
                 //Отображение в таблице
-                DataRow r = GetDataRowByElementId(te.Element.Id.IntegerValue);
+                DataRow r = te.Element != null ? GetDataRowByElementId(te.Element.Id.IntegerValue) : null;
                 if (r != null)
                 {
                     //Вывод основного дерева в частном 
@@ -1157,7 +1162,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
         {
             foreach (SystemTreeElement te in e.Childs)
             {
-                if (te.Element.Category != null)
+                if (te.Element != null && te.Element.Category != null)
                 {
                     // Both plumbing fixtures and sprinklers count toward SK.
                     if (te.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PlumbingFixtures || te.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Sprinklers)
@@ -1178,7 +1183,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
         {
             foreach (SystemTreeElement te in e.Childs)
             {
-                if (!this.pipeFixtureInformationDictionary.ContainsKey(te.Element.Id.IntegerValue))
+                if (te.Element != null && !this.pipeFixtureInformationDictionary.ContainsKey(te.Element.Id.IntegerValue))
                 {
                     if (te.Element.Category != null)
                     {
