@@ -159,7 +159,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 double              pd  = child.PressureDrop + child.TotalLineDrop + gsr.sectionDrop;
 
                 Parameter           p   = child.Element.get_Parameter( SystemGlobalParameters.PressureDropB_ParameterName);
-                p.Set( maxPressureDrop - pd);
+                if( p != null)
+                    p.Set( maxPressureDrop - pd);
                 child.PressureDropB = maxPressureDrop - pd;
                 child.Balanced      = true;
                 SetLeavesBalanced( child);
@@ -697,9 +698,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             if (child.Element != null)
             {
                 // && binds tighter than ||. The test is either a fitting whose first child is a
-                // range pipe, or the element itself being a range pipe. The count checked is
-                // parent.Childs, not child.Childs.
-                if (child.Element.Category.Id.IntegerValue == -2008049 && child.Childs != null && parent.Childs.Count == 1 &&
+                // range pipe, or the element itself being a range pipe. parent.Childs must hold one
+                // child, and child.Childs at least one.
+                if (child.Element.Category.Id.IntegerValue == -2008049 && child.Childs != null && child.Childs.Count > 0 && parent.Childs.Count == 1 &&
                     child.Childs[0].Element != null && child.Childs[0].Element is MEPCurve &&
                     IsRangePipe(child.Childs[0].Element) ||
                     child.Element is MEPCurve && IsRangePipe(child.Element))
