@@ -353,10 +353,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                             int rangeSprinklerPipesCount = 0;
                             int distributionTypeCount = 0;
 
-                            // Parent.Element is read without a null check. An invisible-point
-                            // parent therefore throws, and the inner catch skips setting the count
-                            // and connection type, leaving only FittingType set.
-                            if (systemTreeElement.Parent != null && systemTreeElement.Parent.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeCurves)
+                            // An invisible-point parent has no element, so it is treated as a
+                            // parent that is not a pipe.
+                            if (systemTreeElement.Parent != null && systemTreeElement.Parent.Element != null && systemTreeElement.Parent.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeCurves)
                             {
                                 if (!IsRangePipe(systemTreeElement.Parent.Element))
                                 {
@@ -635,11 +634,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             if (direction != TreeWalkDirection.Direction.Bidirectional)
             {
                 twd = new TreeWalkDirection(direction);
-                Parameter sn = eSystem.get_Parameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM);
+                Parameter sn = eSystem.get_Parameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM) ?? eSystem.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM);
                 if (sn != null)
                 {
-                    if (sn.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0
-                        || sn.AsString().IndexOf(SystemGlobalParameters.supplyDirection) >= 0)
+                    string snText = sn.StorageType == StorageType.String ? sn.AsString() : sn.AsValueString();
+                    if (snText != null && (snText.IndexOf(SystemGlobalParameters.returnDirection) >= 0
+                        || snText.IndexOf(SystemGlobalParameters.supplyDirection) >= 0))
                     {
                         SknNotInRange = true;
                     }
