@@ -612,7 +612,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     Parameter paramViscosity = null;
                     if (ps != null)
                     {
-                        paramViscosity = ps.get_Parameter(BuiltInParameter.RBS_CALCULATED_VISCOSITY);
+                        // The fluid density is a parameter of the piping system's type.
+                        Element psType = ps.Document.GetElement(ps.GetTypeId());
+                        paramViscosity = psType != null ? psType.get_Parameter(BuiltInParameter.RBS_PIPE_FLUID_DENSITY_PARAM) : null;
                     }
 
                     double paramViscosityValue = 0;
@@ -625,15 +627,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     }
                     try
                     {
-                        paramViscosityValue = MyUnit.CovertFromAPI(DisplayUnitType.DUT_PA_S, paramViscosityValue);
+                        paramViscosityValue = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, paramViscosityValue);
                     }
                     catch
                     {
                         paramViscosityValue = 0;
                     }
                     double resultValue = 0;
-                    double velocity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_FEET_PER_SECOND, te.Velocity);
-                    if (ps != null)
+                    double velocity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+                    if (paramViscosityValue > 0)
                     {
                         resultValue = K * Math.Pow(velocity, 2) / 2 * paramViscosityValue;
                     }
@@ -747,10 +749,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 double K = y2 * te.ConnectorIn.Angle / (Math.PI / 2);
 
                 //pressure drop
-                double v1 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_FEET_PER_SECOND, te.Velocity);
-                // The head loss K·v²/(2g) in metres of column is multiplied by 9807 to give
-                // pascals, then stored in API units.
-                double result = K * Math.Pow(v1, 2) / (2 * g) * 9807;
+                double v1 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+                double airDensity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
+                // The dynamic pressure K·ρ·v²/2 with the document's air density gives pascals,
+                // then stored in API units.
+                double result = K * Math.Pow(v1, 2) / 2 * airDensity;
                 te.PressureDrop = MyUnit.CovertToAPI(result, DisplayUnitType.DUT_PASCALS);
             }
         }
@@ -812,8 +815,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     }
 
                     //pressure drop
-                    double velocity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_FEET_PER_SECOND, te.Velocity);
-                    double result = w * Math.Pow(velocity, 2) / (2 * g) * 9807;
+                    double velocity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+                    double airDensity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
+                    double result = w * Math.Pow(velocity, 2) / 2 * airDensity;
                     te.PressureDrop = MyUnit.CovertToAPI(result, DisplayUnitType.DUT_PASCALS);
                 }
             }
@@ -969,9 +973,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             else if (countInConnectors == 2 && countOutConnectors == 1)
                 K = 1;
 
-            // Unlike the other fittings, the velocity is used in API units and the result is not
-            // converted to pascals.
-            te.PressureDrop = K * Math.Pow(te.Velocity, 2) / (2 * g);
+            // The velocity is converted to metres per second and the result in pascals is stored
+            // in API units.
+            double velocity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+            double airDensity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
+            te.PressureDrop = MyUnit.CovertToAPI(K * Math.Pow(velocity, 2) / 2 * airDensity, DisplayUnitType.DUT_PASCALS);
         }
         #endregion
 
