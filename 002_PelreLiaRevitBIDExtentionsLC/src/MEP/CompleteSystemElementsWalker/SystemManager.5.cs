@@ -109,9 +109,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 double p = 2 * Math.PI * Math.Pow(0.5 * (Math.Pow(w / 2, 2) + Math.Pow(h / 2, 2)), 0.5);
                 double s = Math.PI * w * h / 4;
                 // Equivalent diameter of an oval from area s and perimeter p: 1.55 * s^0.625 /
-                // p^0.2. For w = h = 2, s = pi and p = 2*pi, so eqD is about 1.55 * 2.045 / 1.444,
-                // about 2.195.
-                eqD = 1.55 * Math.Pow(s, 0.625) / Math.Pow(p, 0.2);
+                // p^0.25. For w = h = 2, s = pi and p = 2*pi, so eqD is about 1.55 * 2.045 / 1.583,
+                // about 2.00.
+                eqD = 1.55 * Math.Pow(s, 0.625) / Math.Pow(p, 0.25);
             }
             catch
             {
@@ -250,6 +250,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     // The omit list must be empty for the main walk. CountRangesAndDistributions
                     // fills it for each leaf probe and resets it afterwards.
                     elementsToOmmitForRangePipeLeave = null;
+                    if (startFitting != null)
+                    {
+                        firstPipeWithTapsId = startFitting.Id;
+                    }
                     if (BuildSystemTreeWithInvisiblePoints(false, ref connFound,
                                                            connectorToGoFrom,
                                                            st0,
