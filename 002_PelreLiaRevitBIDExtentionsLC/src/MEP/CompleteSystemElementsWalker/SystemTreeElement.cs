@@ -135,7 +135,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 Parameter p = e.get_Parameter(SystemGlobalParameters.Balanced_ParameterName);
                 if (p != null)
                 {
-                    p.Set(1);
+                    p.Set(value ? 1 : 0);
                 }
             }
         }
