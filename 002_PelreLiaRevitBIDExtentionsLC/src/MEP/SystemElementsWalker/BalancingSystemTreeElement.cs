@@ -141,13 +141,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
                         return true;
                 return false;
             }
-            // Any assigned value, including false, writes 1, and nothing is written when the
+            // True writes 1 and false writes 0, and nothing is written when the
             // parameter is absent.
             set
             {
                 Parameter p = e.get_Parameter(BalancingGlobalParameters.Balanced_ParameterName);
                 if (p != null)
-                    p.Set(1);
+                    p.Set(value ? 1 : 0);
 
             }
         }
