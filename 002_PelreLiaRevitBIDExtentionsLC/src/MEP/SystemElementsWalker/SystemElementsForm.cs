@@ -156,6 +156,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
 
             var element = elementInfoCS.Element;
             var colName = dataGridView.Columns[e.ColumnIndex].Name;
+            var sourceRow = GetDataRowByElementId(elementInfoCS.Id);
+            if (sourceRow != null && _dataTable.Columns.Contains(colName) && !_dataTable.Columns[colName].ReadOnly)
+                sourceRow[colName] = row.Cells[e.ColumnIndex].Value ?? DBNull.Value;
             var parameter = element.get_Parameter(colName);
 
             if (parameter != null)
