@@ -55,7 +55,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
 			Parameter pSys = eSystem.get_Parameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM);
 			SetSystemTypeEnumeration(eSystem);
 			bool IsConteinSystemClasification = false;
-			if (pSys != null)
+			if (pSys != null && pSys.AsString() != null)
 			{
 				// Classification checking is enabled only when the start element's system type
 				// names supply or return.
@@ -730,16 +730,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
 					r = xyzCircleCenter.DistanceTo(te.ConnectorIn.CoordinateSystem.Origin);
 				}
 
+				if (r == 0)
+				{ return; }
 				double outD = this.GetDiameter(te.ConnectorOut);
 				double dif = r / outD;
 				// Loss falls with the square of the radius-to-diameter ratio. Example: r/D of 1
 				// gives 0.2758, and 2 gives about 0.069. Both are scaled by the bend angle over
-				// 90°. An r of 0 makes E infinite.
+				// 90°. An r of 0 gives no estimate.
 				double E = 0.2758 / Math.Pow(dif, 2);
 				double F = E * (te.ConnectorIn.Angle / (Math.PI / 2.0));
 
 				double curVelocity = Common.MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
-				double Zi = F * Math.Pow(curVelocity, 2.0) / (2.0 * gravity) * (9807.0);
+				double Zi = F * Math.Pow(curVelocity, 2.0) / 2.0 * Common.MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
 				te.PressureDrop = Common.MyUnit.CovertToAPI(Zi, DisplayUnitType.DUT_PASCALS);
 
 			}
@@ -792,7 +794,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
 					if (Math.Abs(dif - 1.0) < 0.001)
 					{ zeta = 1.0; }
 					double curVelocity = Common.MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
-					double Zi = zeta * Math.Pow(curVelocity, 2.0) / (2.0 * gravity) * (9807.0);
+					double Zi = zeta * Math.Pow(curVelocity, 2.0) / 2.0 * Common.MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
 					te.PressureDrop = Common.MyUnit.CovertToAPI(Zi, DisplayUnitType.DUT_PASCALS);
 				}
 			}
@@ -908,9 +910,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
 			else if (conIn == 2 && conOut == 1)
 			{ zeta = 1.0; }
 			//V1 = V2 = V3
-			double curVelocity = Math.Pow(te.Velocity, 2.0);
-			double Zi = zeta * curVelocity / (2.0 * gravity);
-			te.PressureDrop = Zi;
+			double curVelocity = Common.MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+			double Zi = zeta * Math.Pow(curVelocity, 2.0) / 2.0 * Common.MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
+			te.PressureDrop = Common.MyUnit.CovertToAPI(Zi, DisplayUnitType.DUT_PASCALS);
 		}
 		#endregion private methods BALANCE
 
