@@ -49,7 +49,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
                 Parameter parameter = e.get_Parameter(SystemGlobalParameters.Balanced_ParameterName);
                 if(parameter!=null)
                 {
-                    parameter.Set(1);
+                    parameter.Set(value ? 1 : 0);
                 }
             }
         }
