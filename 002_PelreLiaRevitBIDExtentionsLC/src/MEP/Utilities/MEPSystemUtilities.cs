@@ -188,9 +188,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
         }
 
         /// <summary>
-        /// Moves an MEPCurve into mepSystem. Unlike the other overloads, the connectors are read
-        /// from the curve's current system (element2Move.MEPSystem), not from the curve itself, so
-        /// that system must not be null.
+        /// Moves an MEPCurve into mepSystem. The connectors are read from the curve itself
+        /// (element2Move.ConnectorManager).
         /// </summary>
         public static void MoveElement2MEPSystemMEPCurve(MEPSystem mepSystem, MEPCurve element2Move)
         {
@@ -201,7 +200,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                     List<MEPSystem> systems = new List<MEPSystem>();
                     // The connector list is copied first so the systems can be changed later
                     // without touching the collection being enumerated.
-                    foreach (Connector connector in element2Move.MEPSystem.ConnectorManager.Connectors)
+                    foreach (Connector connector in element2Move.ConnectorManager.Connectors)
                     {
                         systems.Add(connector.MEPSystem);
                     }
@@ -240,9 +239,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                         {
                             mepSystem.Remove(elements);
                         }
-                        // The connectors added to mepSystem are the connectors of the curve's
-                        // former system.
-                        mepSystem.Add(element2Move.MEPSystem.ConnectorManager.Connectors);
+                        // The connectors added to mepSystem are the curve's own connectors.
+                        mepSystem.Add(element2Move.ConnectorManager.Connectors);
                     }
                 }
             }
@@ -591,7 +589,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                         }
 
                         // Any connector axis with a Z part above 0.001 uses two rotations: a tilt
-                        // about the world Y axis, then a spin about the connector axis. A purely
+                        // about the axis perpendicular to world X and the connector axis, then a
+                        // spin about the connector axis. A purely
                         // horizontal axis needs only one turn about world Z.
                         if (Math.Abs(insertionDirectionVector.Z) > 0.001)
                         {
@@ -605,7 +604,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                                 directionAngle = directionAngle + Math.PI;
                             }
 
-                            XYZ pt1 = new XYZ(0, 1, 0).Normalize();
+                            XYZ pt1 = XYZ.BasisX.CrossProduct(insertionDirectionVector).Normalize();
                             // The axis lines are 2 units long only because NewLineBound needs two
                             // separate points. The length has no effect on the rotation.
                             XYZ pt2 = origin + 2 * pt1;
