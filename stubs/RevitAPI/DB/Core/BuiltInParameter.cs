@@ -150,5 +150,6 @@ namespace Autodesk.Revit.DB
         TEXT_ALIGN_VERT_HORZ = -1900037,
         XY_JUSTIFICATION = -1900038,
         ZONE_UNITARY_TEMP = -1900039,
+        RBS_PIPE_FLUID_DENSITY_PARAM = -1900040,
     }
 }

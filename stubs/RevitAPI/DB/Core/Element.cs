@@ -43,6 +43,8 @@ namespace Autodesk.Revit.DB
             {
                 string old = _name;
                 if (old == value) return;
+                if (!string.IsNullOrEmpty(value) && !NamingUtils.IsValidName(value))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The name contains characters that are not allowed.");
                 _name = value ?? "";
                 if (Document != null)
                     Document.NoteModified(this, "Name", old, _name, () => _name = old);
@@ -387,6 +389,15 @@ namespace Autodesk.Revit.DB
             Bitmap bitmap = new Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
             using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.White);
             return bitmap;
+        }
+    }
+
+    /// <summary>Names the host accepts: not empty and without the characters it refuses.</summary>
+    public static class NamingUtils
+    {
+        public static bool IsValidName(string name)
+        {
+            return !string.IsNullOrEmpty(name) && name.IndexOfAny(@"\:{}[]|;<>?`~".ToCharArray()) < 0;
         }
     }
 }

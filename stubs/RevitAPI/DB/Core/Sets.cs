@@ -39,6 +39,9 @@ namespace Autodesk.Revit.DB
         public ElementSetIterator ForwardIterator() { return new ElementSetIterator(Items); }
     }
 
+    /// <summary>The groups of a group type.</summary>
+    public class GroupSet : ElementSet { }
+
     public class ElementSetIterator : ListIterator
     {
         internal ElementSetIterator(List<Element> items) : base(new List<Element>(items)) { }

@@ -99,6 +99,19 @@ namespace Autodesk.Revit.DB
     public class GroupType : ElementType
     {
         protected internal GroupType() { }
+
+        /// <summary>The placed groups of this type.</summary>
+        public GroupSet Groups
+        {
+            get
+            {
+                GroupSet groups = new GroupSet();
+                if (Document != null)
+                    foreach (Group g in new FilteredElementCollector(Document).OfClass(typeof(Group)).Cast<Group>().Where(g => g.GetTypeId() == Id))
+                        groups.Insert(g);
+                return groups;
+            }
+        }
     }
 
     /// <summary>A work plane.</summary>

@@ -660,6 +660,16 @@ namespace Autodesk.Revit.DB.Mechanical
         }
     }
 
+    /// <summary>The project's duct settings; the air density is the host's default for new projects (1.2041 kg/m³ at 20 °C), in kg/ft³.</summary>
+    public class DuctSettings
+    {
+        private DuctSettings() { AirDensity = 1.2041 * 0.028316846592; }
+
+        public static DuctSettings GetDuctSettings(Autodesk.Revit.DB.Document document) { return new DuctSettings(); }
+
+        public double AirDensity { get; private set; }
+    }
+
     public class MechanicalSystem : Autodesk.Revit.DB.MEPSystem
     {
         protected internal MechanicalSystem() { }

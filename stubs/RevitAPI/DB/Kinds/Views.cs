@@ -252,6 +252,11 @@ namespace Autodesk.Revit.DB
 
         protected internal ViewSheet() { }
 
+        public string SheetNumber
+        {
+            get { Parameter p = LookupParameter("Sheet Number"); return p == null ? "" : p.AsString(); }
+        }
+
         /// <summary>The drawing area in feet (an A1 sheet: 841 x 594 mm).</summary>
         public BoundingBoxUV Outline
         {
