@@ -203,6 +203,30 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void ElementBrowserAddsTheCategoryCheckedBesideThePreselectedOne()
+        {
+            string[] offered = null;
+            MODIFY2_TEST first = null;
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                first = form;
+                form.elementBrowser.bidBrowser.GenericButton1.PerformClick();
+            });
+            // The walls of the selection come preselected; the doors are checked as well.
+            Dialogs.WhenShown<FormShowData>(form =>
+            {
+                offered = form.dataGrid.Rows.Cast<DataGridViewRow>().Where(r => (bool)r.Cells["Selection"].Value).Select(r => (string)r.Cells["Category"].Value).ToArray();
+                form.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Category"].Value == "Doors").Cells["Selection"].Value = true;
+                form.buttonOK.PerformClick();
+            });
+            // The browser opens again on the elements of the categories chosen, which it selects.
+            Dialogs.WhenShown<MODIFY2_TEST>(form => form.buttonOK.PerformClick(), form => first != null && form != first);
+            string output = BidHost.Run(Room, "CommandElementBrowser", 0, "--select", "3");
+            Assert.Equal(new[] { "Walls" }, offered);
+            Assert.Contains("Selection: 3,4,6", output);
+        }
+
+        [Fact]
         public void FilterElementsSelectsTheChosenDoor()
         {
             string rows = null;
@@ -238,6 +262,15 @@ namespace Tests.BID
             Assert.Contains("changed 7 Name: \"Assembly 1\" -> \"B-01\"", output);
             Assert.Contains("added 8 View3D \"B-01 - 3D Ortho\"", output);
             Assert.Contains("added 14 ViewSheet \"B-01 - Sheet\"", output);
+        }
+
+        [Fact]
+        public void CreateAssembliesKeepsRevitsNameWhenTheMarkIsNoValidName()
+        {
+            // Revit refuses ':' in a type name, whatever suffix is added.
+            string output = BidHost.Run(Beam.Replace(">B-01<", ">B:01<"), "CommandCreateAssemblies", 0, "--select", "4");
+            Assert.Contains("added 7 AssemblyInstance \"Assembly 1\"", output);
+            Assert.Contains("added 14 ViewSheet \"Assembly 1 - Sheet\"", output);
         }
 
         // A 3 ft door in a wall with a 1 ft structural layer, and two lintel types of 4 and 6 ft.
@@ -375,6 +408,21 @@ namespace Tests.BID
         {
             BidHost.PickParameter("Mass");
             string output = BidHost.Run(LayeredWall, command, 0, "--select", "5");
+            Assert.Contains("changed 5 Mass: \"0\" -> \"" + value, output);
+        }
+
+        // The structural layer's concrete also finishes the inside face (0.5 + 0.25 ft of concrete, 0.25 ft of
+        // insulation): 7.5 ft³ of concrete, of which 5 ft³ are structural, weigh 75, 2.5 ft³ of insulation 2.5.
+        [Theory]
+        [InlineData("CommandTotalMass", "0.00240877")]
+        [InlineData("CommandStructureVolume", "0.14158")]
+        public void LayersOfOneMaterialShareItsVolume(string command, string value)
+        {
+            string model = LayeredWall.Replace(@"<Layer function=""Insulation"" width=""0.5"" material=""2""/>",
+                @"<Layer function=""Insulation"" width=""0.25"" material=""2""/>
+    <Layer function=""Finish1"" width=""0.25"" material=""1""/>");
+            BidHost.PickParameter("Mass");
+            string output = BidHost.Run(model, command, 0, "--select", "5");
             Assert.Contains("changed 5 Mass: \"0\" -> \"" + value, output);
         }
 
