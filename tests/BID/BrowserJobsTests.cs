@@ -115,6 +115,39 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void BrowserDeletesTheElementOfARowSelectedAfterSorting()
+        {
+            string marks = null;
+            string output = RunBrowser(Walls, "CommandElementBrowser", "3,4", form =>
+            {
+                DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                grid.CurrentCell = grid.Rows[0].Cells["Mark"];
+                ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                menu.Show(grid, 1, 1);
+                ToolStripMenuItem item = Find(menu.Items, "menuItemSort");
+                Assert.True(item.Available);
+                menu.Close();
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Forms.FormConfgirueFilter>(filter =>
+                {
+                    ListView fields = (ListView)filter.Controls.Find("listViewFields", true).Single();
+                    fields.Items["Mark"].Checked = true;
+                    ((Button)filter.Controls.Find("buttonOK", true).Single()).PerformClick();
+                });
+                item.PerformClick();
+                grid.ClearSelection();
+                grid.Rows[1].Selected = true;
+                menu.Show(grid, 1, 1);
+                item = Find(menu.Items, "menuItemDeleteRows");
+                Assert.True(item.Available);
+                menu.Close();
+                item.PerformClick();
+                marks = string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Mark"].Value));
+            });
+            Assert.True(output.Contains("deleted 4\n") || output.Contains("deleted 4\r"), output);
+            Assert.Equal("W1", marks);
+        }
+
+        [Fact]
         public void ModelessBrowserShowsTheElementsSelectedInTheModel()
         {
             string marks = null;
