@@ -191,6 +191,25 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void SetFramingLocationMarkWritesTheGridAtTheEndOfASlopedBeam()
+        {
+            // The beam rises from 3 ft at grid A to 5 ft at grid B.
+            const string model = @"<Model title=""Beams"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Grid"" name=""A"" category=""OST_Grids""><Location curve=""0,-5,0;0,5,0""/></Element>
+  <Element id=""3"" class=""Grid"" name=""B"" category=""OST_Grids""><Location curve=""10,-5,0;10,5,0""/></Element>
+  <Element id=""7"" class=""Family"" name=""Beam"" category=""OST_StructuralFraming""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Beam"" category=""OST_StructuralFraming"" family=""7""/>
+  <Element id=""5"" class=""FamilyInstance"" name=""Beam"" category=""OST_StructuralFraming"" type=""4"" level=""1"">
+    <Location curve=""0,0,3;10,0,5""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
+  </Element>
+</Model>";
+            string output = RunMenuItem(model, "5", "Mark", "menuItemSetFramingLocationMarkEnd");
+            Assert.True(output.Contains("changed 5 Mark: \" \" -> \"B\""), output);
+        }
+
+        [Fact]
         public void CopyHostElementMarkWritesTheWallMarkIntoItsDoors()
         {
             const string model = @"<Model title=""Doors"">
