@@ -356,6 +356,32 @@ namespace Tests.BID
             Assert.True(error == null && output.Contains("changed 3 Fire Rating: \"\" -> \"EI 60\"") && !output.Contains("changed 4 Fire Rating"), output + error);
         }
 
+        [Fact]
+        public void CreateParametersSavesTheFileInTheUnitsOfItsHeader()
+        {
+            // A width column in metres; the model shows lengths in millimetres.
+            Directory.CreateDirectory(configHome);
+            string file = Path.Combine(configHome, "Sizes.PG_TEXT.OST_Walls.csv");
+            File.WriteAllText(file, "Type##Text,Width##Length##METERS\nA,0.3\n");
+            Exception error = null;
+            Dialogs.WhenShown<GeneralParameterCreatorForm>(form =>
+            {
+                try
+                {
+                    form.dataReader.OpenFileFromString(file);
+                    form.dataReader.menuItemSave.PerformClick();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                ((Button)form.Controls.Find("buttonCancel", true).Single()).PerformClick();
+            });
+            string output = BidHost.Run(Walls, "CommandCreateParameters", 0, "--select", "3");
+            string saved = File.ReadAllText(file);
+            Assert.True(error == null && saved.Split('\n').Select(l => l.Trim()).Contains("A,0.3"), output + saved + error);
+        }
+
         // A sprinkler in a space with a pipe running through it: the interference check lists both.
         private const string Clash = @"<Model title=""Clash"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
