@@ -291,6 +291,104 @@ namespace Tests.BID
             }
         }
 
+        [Fact]
+        public void StructuralOpeningsKeepTheRecordsOfBothOpeningsOneLinkedWindowCutsIntoTwoWalls()
+        {
+            const string arch = @"<Model title=""Arch"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Brick"" category=""OST_Walls""><Layer function=""Finish1"" width=""0.4"" material=""-1""/></Element>
+  <Element id=""3"" class=""Family"" name=""Window"" category=""OST_Windows""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""1200x1500"" category=""OST_Windows"" family=""3"">
+    <Parameter name=""Width"" builtin=""GENERIC_WIDTH"" storage=""Double"">4</Parameter>
+    <Parameter name=""Height"" builtin=""GENERIC_HEIGHT"" storage=""Double"">5</Parameter>
+  </Element>
+  <Element id=""5"" class=""Wall"" name=""Brick"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;30,0,0""/></Element>
+  <Element id=""6"" class=""FamilyInstance"" name=""1200x1500"" category=""OST_Windows"" type=""4"" level=""1""><Location point=""10,0,3"" rotation=""0""/>
+    <Box min=""8,-0.2,3"" max=""12,0.2,8""/>
+    <Parameter name=""Host Id"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">5</Parameter>
+    <Parameter name=""Width"" builtin=""GENERIC_WIDTH"" storage=""Double"">4</Parameter>
+    <Parameter name=""Height"" builtin=""GENERIC_HEIGHT"" storage=""Double"">5</Parameter>
+  </Element>
+</Model>";
+            string archFile = Path.Combine(Path.GetTempPath(), "bid-arch-" + Guid.NewGuid().ToString("N") + ".xml");
+            // Two structural walls side by side behind the linked window: it cuts into both.
+            string model = @"<Model title=""Struct"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Concrete"" category=""OST_Walls""><Layer function=""Structure"" width=""0.65"" material=""-1""/></Element>
+  <Element id=""3"" class=""Family"" name=""Opening"" category=""OST_Windows""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Rect Opening"" category=""OST_Windows"" family=""3"">
+    <Parameter name=""Width"" builtin=""GENERIC_WIDTH"" storage=""Double"">1</Parameter>
+    <Parameter name=""Height"" builtin=""GENERIC_HEIGHT"" storage=""Double"">1</Parameter>
+  </Element>
+  <Element id=""5"" class=""Wall"" name=""Concrete"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;30,0,0""/>
+    <Parameter name=""Structural"" builtin=""WALL_STRUCTURAL_SIGNIFICANT"" storage=""Integer"">1</Parameter>
+  </Element>
+  <Element id=""7"" class=""Wall"" name=""Concrete"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,-0.9,0;30,-0.9,0""/>
+    <Parameter name=""Structural"" builtin=""WALL_STRUCTURAL_SIGNIFICANT"" storage=""Integer"">1</Parameter>
+  </Element>
+  <Element id=""8"" class=""RevitLinkType"" name=""Arch"" category=""OST_RvtLinks"" path=""" + archFile + @"""/>
+  <Element id=""9"" class=""RevitLinkInstance"" name=""Arch"" category=""OST_RvtLinks"" type=""8""><Location point=""0,0,0""/></Element>
+</Model>";
+            File.WriteAllText(archFile, arch);
+            List<string> rows = new List<string>();
+            List<string> groups = new List<string>();
+            Exception error = null;
+            // The first run processes the window's first row, the second only lists the rows.
+            Action<bool> browse = process => Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                try
+                {
+                    DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                    foreach (DataGridViewRow row in grid.Rows)
+                        rows.Add(row.Cells["Type"].Value.ToString());
+                    groups.Add(form.elementBrowser.bidBrowser.treeView.Nodes[0].Nodes[0].Text);
+                    if (process)
+                    {
+                        // One row of the two (one a wall) is enough: the window's openings are placed in both walls.
+                        grid.ClearSelection();
+                        grid.Rows[0].Selected = true;
+                        ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                        menu.Show(grid, 1, 1);
+                        ToolStripItem item = menu.Items.Find("menuItemProccessTree", false).Single();
+                        menu.Close();
+                        Dialogs.WhenShown<CategoryBrowserForm>(types =>
+                        {
+                            TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
+                            families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
+                            types.Controls.Find("ListViewImages", true).OfType<ListView>().First().Items[0].Selected = true;
+                            types.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+                        });
+                        item.PerformClick();
+                    }
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                form.buttonOK.PerformClick();
+            });
+            try
+            {
+                browse(true);
+                string savedModel;
+                string output = BidHost.RunAndSave(model, "CommandStructuralOpenings", out savedModel, "--select", "9");
+                if (error != null) throw new Exception(output, error);
+                Assert.True(Regex.Matches(output, "added \\d+ FamilyInstance \"1219x1524\"").Count == 2, output);
+
+                // The next run finds both openings recorded and as they should be.
+                browse(false);
+                output = BidHost.Run(savedModel, "CommandStructuralOpenings", 0, "--select", "9");
+                if (error != null) throw new Exception(output, error);
+
+                Assert.Equal(new[] { "1200x1500", "1200x1500", "1219x1524", "1219x1524" }, rows);
+                Assert.Equal(new[] { "Created", "None" }, groups);
+            }
+            finally
+            {
+                File.Delete(archFile);
+            }
+        }
+
         /// <summary>Dialogs.WhenShown, with act run once ready says the form has finished showing (or after 50 tries).</summary>
         private static void WhenShownAndReady<T>(Func<T, bool> ready, Action<T> act) where T : Form
         {
