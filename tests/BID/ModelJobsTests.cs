@@ -333,8 +333,8 @@ namespace Tests.BID
             List<string> rows = new List<string>();
             List<string> groups = new List<string>();
             Exception error = null;
-            // The first run processes the window's first row, the second only lists the rows.
-            Action<bool> browse = process => Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            // The first run processes the window's first row, the second only lists the rows, the third processes them all.
+            Action<int> browse = process => Dialogs.WhenShown<MODIFY2_TEST>(form =>
             {
                 try
                 {
@@ -342,16 +342,18 @@ namespace Tests.BID
                     foreach (DataGridViewRow row in grid.Rows)
                         rows.Add(row.Cells["Type"].Value.ToString());
                     groups.Add(form.elementBrowser.bidBrowser.treeView.Nodes[0].Nodes[0].Text);
-                    if (process)
+                    if (process > 0)
                     {
                         // One row of the two (one a wall) is enough: the window's openings are placed in both walls.
                         grid.ClearSelection();
-                        grid.Rows[0].Selected = true;
+                        for (int i = 0; i < process; i++)
+                            grid.Rows[i].Selected = true;
                         ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
                         menu.Show(grid, 1, 1);
                         ToolStripItem item = menu.Items.Find("menuItemProccessTree", false).Single();
                         menu.Close();
-                        Dialogs.WhenShown<CategoryBrowserForm>(types =>
+                        if (groups.Count == 1)
+                            Dialogs.WhenShown<CategoryBrowserForm>(types =>
                         {
                             TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
                             families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
@@ -369,19 +371,28 @@ namespace Tests.BID
             });
             try
             {
-                browse(true);
+                browse(1);
                 string savedModel;
                 string output = BidHost.RunAndSave(model, "CommandStructuralOpenings", out savedModel, "--select", "9");
                 if (error != null) throw new Exception(output, error);
                 Assert.True(Regex.Matches(output, "added \\d+ FamilyInstance \"1219x1524\"").Count == 2, output);
 
                 // The next run finds both openings recorded and as they should be.
-                browse(false);
+                browse(0);
                 output = BidHost.Run(savedModel, "CommandStructuralOpenings", 0, "--select", "9");
                 if (error != null) throw new Exception(output, error);
 
                 Assert.Equal(new[] { "1200x1500", "1200x1500", "1219x1524", "1219x1524" }, rows);
                 Assert.Equal(new[] { "Created", "None" }, groups);
+
+                // The window made 6 ft high: each opening takes the new height and stays in its own wall.
+                File.WriteAllText(archFile, arch.Replace("\"Double\">5<", "\"Double\">6<").Replace("12,0.2,8", "12,0.2,9"));
+                browse(2);
+                output = BidHost.Run(savedModel, "CommandStructuralOpenings", 0, "--select", "9");
+                if (error != null) throw new Exception(output, error);
+                Assert.Equal("Change dimension", groups[2]);
+                Assert.True(Regex.Matches(output, "changed \\d+ Type: \"11\" -> \"\\d+\"").Count == 2, output);
+                Assert.DoesNotMatch("Location: \"10,0,3\" -> \"10,-0.9,3\"|Location: \"10,-0.9,3\" -> \"10,0,3\"", output);
             }
             finally
             {
