@@ -54,6 +54,67 @@ namespace Tests.BID
             Assert.Equal("Mechanical Equipment: PD=9.843;  LPD=0; NPF=0;|Pipe Accessories: PD=16.404;  LPD=9.843; NPF=0;|Mechanical Equipment: PD=0;  LPD=26.247; NPF=0;", nodes);
         }
 
+        // A boiler (20) feeds an elbow (21), a pipe (24) and a radiator (22): water at 1 m/s (3.28084 ft/s) in a
+        // piping system (40) whose type (41) holds the fluid density, 1000 kg/m³ (28.316846592 kg/ft³).
+        private const string ElbowLine = @"<Model title=""Heating"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""Family"" name=""Heating"" category=""OST_MechanicalEquipment""/>
+  <Element id=""6"" class=""Family"" name=""Elbow"" category=""OST_PipeFitting"">
+    <Parameter name=""Part Type"" builtin=""FAMILY_CONTENT_PART_TYPE"" storage=""Integer"">6</Parameter>
+  </Element>
+  <Element id=""3"" class=""FamilySymbol"" name=""Boiler"" category=""OST_MechanicalEquipment"" family=""2""/>
+  <Element id=""4"" class=""FamilySymbol"" name=""Elbow"" category=""OST_PipeFitting"" family=""6""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""Radiator"" category=""OST_MechanicalEquipment"" family=""2""/>
+  <Element id=""20"" class=""FamilyInstance"" name=""Boiler"" category=""OST_MechanicalEquipment"" type=""3"" level=""1"">
+    <Location point=""0,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Connector origin=""1,0,0"" flow=""Out"" connectedTo=""21:0""/>
+  </Element>
+  <Element id=""21"" class=""FamilyInstance"" name=""Elbow"" category=""OST_PipeFitting"" type=""4"" level=""1"">
+    <Location point=""5,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Connector origin=""4,0,0"" flow=""In"" connectedTo=""20:0""/>
+    <Connector origin=""6,0,0"" flow=""Out"" connectedTo=""24:0""/>
+  </Element>
+  <Element id=""7"" class=""Plumbing.PipeType"" name=""Standard"" category=""OST_PipeCurves""/>
+  <Element id=""24"" class=""Plumbing.Pipe"" name=""Standard"" category=""OST_PipeCurves"" type=""7"" level=""1"">
+    <Location curve=""6,0,0;9,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Parameter name=""Velocity"" builtin=""RBS_PIPE_VELOCITY_PARAM"" storage=""Double"">3.280839895</Parameter>
+    <Connector flow=""In"" connectedTo=""21:1""/>
+    <Connector flow=""Out"" connectedTo=""22:0""/>
+  </Element>
+  <Element id=""22"" class=""FamilyInstance"" name=""Radiator"" category=""OST_MechanicalEquipment"" type=""5"" level=""1"">
+    <Location point=""10,0,0""/>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String""></Parameter>
+    <Parameter name=""Pressure Drop"" builtin=""ROHC_PRESSURE_DROP"" storage=""Double"">3</Parameter>
+    <Connector origin=""9,0,0"" flow=""In"" connectedTo=""24:1""/>
+  </Element>
+  <Element id=""41"" class=""ElementType"" name=""Hydronic Supply"">
+    <Parameter name=""Fluid Density"" builtin=""RBS_PIPE_FLUID_DENSITY_PARAM"" storage=""Double"">28.316846592</Parameter>
+  </Element>
+  <Element id=""40"" class=""Plumbing.PipingSystem"" name=""Hydronic Supply 1"" type=""41"">
+    <Member id=""20""/><Member id=""21""/><Member id=""24""/><Member id=""22""/>
+  </Element>
+</Model>";
+
+        [Fact]
+        public void SystemBrowserAddsTheElbowDropFromTheFluidDensity()
+        {
+            string nodes = null;
+            Dialogs.WhenShown<SystemElementsForm>(form =>
+            {
+                TreeView tree = form.Controls.Find("treeViewIn", true).OfType<TreeView>().First();
+                nodes = string.Join("|", Flatten(tree.Nodes).Select(n => n.Text));
+                form.Close();
+            });
+            string output = BidHost.Run(ElbowLine, "CommandSystemBrowser", 0, "--select", "24");
+            Assert.Contains("Result: Cancelled", output);
+            // Walked from the pipe back to the boiler. The elbow (K 0.7 without radius and diameter) drops
+            // 0.7 · 1000 kg/m³ · (1 m/s)² / 2 = 350 Pa, which the boiler's line drop adds to the radiator's 9.843.
+            Assert.Equal("Pipes: PD=0;  LPD=9.843; NPF=0;|Pipe Fittings: PD=0;  LPD=9.843; NPF=0;|Mechanical Equipment: PD=0;  LPD=359.843; NPF=0;", nodes);
+        }
+
         // A two-circuit heating network: the boiler's supply (20) feeds through a tee (23) two radiators with
         // balancing valves, 26 (drop 1 on the supply side, 3 on the return: 4 in all) and 27 (4 and 5: 9 in all),
         // which return through a tee (31) to the boiler's return (30).
