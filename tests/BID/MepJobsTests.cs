@@ -54,6 +54,34 @@ namespace Tests.BID
             Assert.Equal("Mechanical Equipment: PD=9.843;  LPD=0; NPF=0;|Pipe Accessories: PD=16.404;  LPD=9.843; NPF=0;|Mechanical Equipment: PD=0;  LPD=26.247; NPF=0;", nodes);
         }
 
+        [Fact]
+        public void SystemBrowserShowsAnEditedValueAfterAnotherNodeWasSelected()
+        {
+            System.Exception error = null;
+            string shown = null;
+            Dialogs.WhenShown<SystemElementsForm>(form =>
+            {
+                try
+                {
+                    TreeView tree = form.Controls.Find("treeViewIn", true).OfType<TreeView>().First();
+                    DataGridView grid = form.Controls.Find("dataGridView", true).OfType<DataGridView>().First();
+                    // The user types a mark for the radiator, selects the valve's node, then the radiator's again.
+                    Type(grid, grid.Rows[0].Cells["Mark"], "R1");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                    tree.SelectedNode = tree.Nodes[0];
+                    shown = string.Join("|", grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Mark"].FormattedValue));
+                }
+                catch (System.Exception e)
+                {
+                    error = e;
+                }
+                form.Close();
+            });
+            string output = BidHost.Run(HeatingLine, "CommandSystemBrowser", 0, "--select", "22");
+            if (error != null) throw new System.Exception(output, error);
+            Assert.Equal("R1||", shown);
+        }
+
         // A boiler (20) feeds an elbow (21), a pipe (24) and a radiator (22): water at 1 m/s (3.28084 ft/s) in a
         // piping system (40) whose type (41) holds the fluid density, 1000 kg/m³ (28.316846592 kg/ft³).
         private const string ElbowLine = @"<Model title=""Heating"" units=""METRIC"">
