@@ -102,7 +102,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
                 // Entries that are still visible are dropped, so the record lists only elements
                 // this class actually hid.
-                foreach (Element e in _hiddenElements)
+                foreach (Element e in _hiddenElements.Cast<Element>().ToList())
                   {
                     if (!e.IsHidden(view))
                       {
@@ -110,7 +110,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                       }
                   }
 
-                foreach (Element e in elementsToIsolate)
+                foreach (Element e in elementsToIsolate.Cast<Element>().ToList())
                   {
                     if (e != null && !e.IsHidden(view))
                       {

@@ -173,7 +173,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
 
                 // Every input becomes one named field with a single value, so the evaluator sees a
                 // one-row table, e.g. fields A and B give listValues [[a], [b]].
-                foreach (NormativeDataItem normativeDataItem in formulaData.NormativeData.NormativeDataItems)
+                foreach (NormativeDataItem normativeDataItem in (formulaData.NormativeData != null && formulaData.NormativeData.NormativeDataItems != null) ? formulaData.NormativeData.NormativeDataItems : new List<NormativeDataItem>())
                 {
                     fieldNames.Add(normativeDataItem.Name, null);
                     List<object> values = new List<object>();

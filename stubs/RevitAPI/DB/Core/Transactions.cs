@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus GetStatus() { return Status; }
 
-        public bool HasStarted() { return Status != TransactionStatus.Uninitialized; }
+        public bool HasStarted() { return Status == TransactionStatus.Started || Status == TransactionStatus.Pending; }
 
         public bool HasEnded() { return Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack; }
 
