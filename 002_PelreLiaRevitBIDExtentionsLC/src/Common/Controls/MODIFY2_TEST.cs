@@ -260,6 +260,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (element == null || element.Category == null)
+                        {
+                            continue;
+                        }
                         // The name comes from the first selected element. For a selection of walls
                         // this gives "sp_Walls.xml", and later "grouping_sp_Walls.xml" for the
                         // grouping file.
@@ -1408,6 +1412,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (element == null || element.Category == null)
+                        {
+                            continue;
+                        }
                         categorySelectedParametersXmlFile = "sp_" + element.Category.Name + ".xml";
                         this.selectedCategoriesName = element.Category.Name;
                         break;
