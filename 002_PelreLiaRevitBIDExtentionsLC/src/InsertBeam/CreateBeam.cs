@@ -57,7 +57,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
 
             LocationCurve lc = curtainWall.Location as LocationCurve;
             Autodesk.Revit.DB.Line l = lc.Curve as Autodesk.Revit.DB.Line;
-            XYZ middlepnt = Common.MyGeometry._GetLineMiddle(l);
+            XYZ middlepnt = l != null ? Common.MyGeometry._GetLineMiddle(l) : lc.Curve.Evaluate(0.5, true);
 
             // Same level-relative Z as _CreateBeam, with the base offset added: Z + h0 + beamH +
             // offset - level elevation.
