@@ -328,6 +328,22 @@ namespace Tests.BID
         }
     
         [Fact]
+        public void ExplodeWallTrimsTheLayersOfAWallThatMeetsAnotherInATee()
+        {
+            // Wall 4 runs from the middle of wall 3 and both are exploded: wall 4's layers start at
+            // the near face of wall 3's layers (y = 0.3), not inside them.
+            string model = CompoundWall.Replace("</Model>", @"  <Element id=""4"" class=""Wall"" name=""Compound"" category=""OST_Walls"" type=""2"" level=""1"">
+    <Location curve=""5,0,0;5,10,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">W2</Parameter>
+    <Parameter name=""Top Constraint"" builtin=""WALL_HEIGHT_TYPE"" storage=""ElementId"">-1</Parameter>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">10</Parameter>
+  </Element>
+</Model>");
+            string output = RunMenuItem(model, "3,4", "Mark", "menuItemExplodeWall", null, true);
+            Assert.True(output.Contains("-> \"4.7,0.3,0;4.7,10,0\"") && output.Contains("-> \"5.05,0.3,0;5.05,10,0\""), output);
+        }
+    
+        [Fact]
         public void ChangeTypeGivesTheDoorsTheChosenTypeOfTheirFamily()
         {
             string model = Doors.Replace("<Element id=\"6\"", "<Element id=\"8\" class=\"FamilySymbol\" name=\"Wide Door\" category=\"OST_Doors\" family=\"11\"/>\n  <Element id=\"6\"");
