@@ -461,6 +461,41 @@ namespace Tests.BID
             Assert.Contains("added 15 FamilyInstance \"Radiator\"", output);
         }
 
+        [Fact]
+        public void InsertElementsPlacesARadiatorUnderAWindowWhoseRoomIsOnTheWallsOuterSide()
+        {
+            // The wall runs the other way, so its orientation points into the room.
+            string model = WindowAndRadiator.Replace(@"<Location curve=""0,10,0;10,10,0""/>", @"<Location curve=""10,10,0;0,10,0""/>");
+            ChooseRadiatorInInsertElements();
+            string output = BidHost.Run(model, "CommandInsertElements", 0, "--select", "8");
+            Assert.Contains("FamilyInstance \"Radiator\"", output);
+        }
+
+        [Fact]
+        public void InsertElementsTakesASelectionThatStartsWithAnElementWithoutCategory()
+        {
+            string model = WindowAndRadiator.Replace("</Model>", @"  <Element id=""50"" class=""Element"" name=""Loose""/>
+</Model>");
+            ChooseRadiatorInInsertElements();
+            string output = BidHost.Run(model, "CommandInsertElements", 0, "--select", "50,8");
+            Assert.True(output.Contains("FamilyInstance \"Radiator\""), output);
+        }
+
+        private static void ChooseRadiatorInInsertElements()
+        {
+            Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.InsertElements>(form =>
+            {
+                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Forms.CategoryBrowserForm>(browser =>
+                {
+                    TreeView families = browser.Controls.Find("familyTree", true).OfType<TreeView>().First();
+                    families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Radiator");
+                    browser.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+                });
+                form.Controls.Find("buttonAdd", true).OfType<Button>().First().PerformClick();
+                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+            });
+        }
+
         private const string RadiatorRating = @"<Parameter name=""Temperature-Values"" storage=""String"">75;65;20</Parameter>"
             + @"<Parameter name=""Factor"" storage=""Double"">1</Parameter><Parameter name=""n"" storage=""Double"">1.3</Parameter>";
 
