@@ -509,6 +509,24 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void SystemTypeBrowserFindsTheTypesByTheirFamilyName()
+        {
+            // "Basic" is the family of the two basic wall types and the name of a curtain wall type.
+            string model = ThreeWalls.Replace("</Model>", @"  <Element id=""7"" class=""WallType"" name=""Basic Glazing"" kind=""Curtain"" category=""OST_Walls""/>
+</Model>");
+            string[] found = null;
+            Dialogs.WhenShown<MCategoryBrowserForm>(form =>
+            {
+                form.Controls.Find("textBoxSearch", true)[0].Text = "Basic";
+                ((Button)form.Controls.Find("buttonFilter", true)[0]).PerformClick();
+                found = ((ListView)form.Controls.Find("ListViewImages", true)[0]).Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                form.Close();
+            });
+            string output = BidHost.Run(model, "CommandElementTypeBrowserModeless", 0);
+            Assert.True(found != null && found.SequenceEqual(new[] { "Basic Wall: Thin", "Basic Wall: Thick" }), output + string.Join("|", found ?? new string[0]));
+        }
+
+        [Fact]
         public void SystemTypeBrowserSketchesAFloorOfTheDraggedFloorTypeThroughThePicks()
         {
             string model = ThreeWalls.Replace("</Model>", @"  <Element id=""7"" class=""FloorType"" name=""Slab 250"" category=""OST_Floors""><Layer width=""0.82""/></Element>
