@@ -45,10 +45,20 @@ namespace Autodesk.Revit.DB
                 if (old == value) return;
                 if (!string.IsNullOrEmpty(value) && !NamingUtils.IsValidName(value))
                     throw new Autodesk.Revit.Exceptions.ArgumentException("The name contains characters that are not allowed.");
+                if (this is ElementType && Document != null && Document.AllElements.Any(e => e != this && e.GetType() == GetType() && e.Name == value && SameTypeScope(e)))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The name is already in use for this element type.");
                 _name = value ?? "";
                 if (Document != null)
                     Document.NoteModified(this, "Name", old, _name, () => _name = old);
             }
+        }
+
+        /// <summary>Whether other, a type of this type's class, is of the same category and (for family types) family.</summary>
+        private bool SameTypeScope(Element other)
+        {
+            if ((other.Category == null ? -1 : other.Category.Id.IntegerValue) != (Category == null ? -1 : Category.Id.IntegerValue)) return false;
+            FamilySymbol symbol = this as FamilySymbol;
+            return symbol == null || symbol.Family == null || ((FamilySymbol)other).Family == null || ((FamilySymbol)other).Family.Id == symbol.Family.Id;
         }
 
         /// <summary>The name as stored, without change tracking (model reader, copies).</summary>
