@@ -273,6 +273,19 @@ namespace Tests.BID
             Assert.Contains("added 14 ViewSheet \"Assembly 1 - Sheet\"", output);
         }
 
+        [Fact]
+        public void CreateAssembliesGivesASecondAssemblyOfTheSameMarkANumberedName()
+        {
+            string model = Beam.Replace("</Model>", @"  <Element id=""5"" class=""FamilyInstance"" name=""B1"" category=""OST_StructuralFraming"" type=""3"" level=""1"">
+    <Location point=""10,0,0""/>
+    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String"">B-01</Parameter>
+  </Element>
+</Model>");
+            string output = BidHost.Run(model, "CommandCreateAssemblies", 0, "--select", "4,5");
+            Assert.Contains("changed 8 Name: \"Assembly 1\" -> \"B-01\"", output);
+            Assert.Contains("changed 17 Name: \"Assembly 2\" -> \"B-011\"", output);
+        }
+
         // A 3 ft door in a wall with a 1 ft structural layer, and two lintel types of 4 and 6 ft.
         private const string DoorAndLintels = @"<Model title=""Lintel"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
