@@ -569,7 +569,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.GravityPoint
                     {
                         CalculateGravityPointForGroupElement(_originLocation, ref elementGravityPoints, ref elementsWhichDoNotHaveUnitWeightOrMaterial, e);
                     }
-                    else if (e is FamilyInstance && (((e as FamilyInstance).SubComponents != null && (e as FamilyInstance).SubComponents.Size > 0) || ((e as FamilyInstance).SuperComponent != null))) // FamilyNestedInstance element
+                    else if (e is FamilyInstance && (SubComponentsUtilities.HasSubComponents(e as FamilyInstance) || ((e as FamilyInstance).SuperComponent != null))) // FamilyNestedInstance element
                     {
                         CalculateGravityPointForNestedElement(_originLocation, ref elementGravityPoints, ref elementsWhichDoNotHaveUnitWeightOrMaterial, e);
                     }
@@ -660,7 +660,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.GravityPoint
                         elementsForCalculation = GetAllGroupElements(e, ref parentElementId);
                         AddToParentElementDictionay(elementsForCalculation, parentElementId);
                     }
-                    else if (e is FamilyInstance && (((e as FamilyInstance).SubComponents != null && (e as FamilyInstance).SubComponents.Size > 0) || ((e as FamilyInstance).SuperComponent != null))) // FamilyNestedInstance element
+                    else if (e is FamilyInstance && (SubComponentsUtilities.HasSubComponents(e as FamilyInstance) || ((e as FamilyInstance).SuperComponent != null))) // FamilyNestedInstance element
                     {
                         ElementId parentElementId = null;
                         elementsForCalculation = GetAllNestedElements(e, ref parentElementId);
@@ -828,7 +828,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.GravityPoint
                             allElementsAndSubElements.AddRange(elements);
                         }
                     }
-                    else if (e is FamilyInstance && (((e as FamilyInstance).SubComponents != null && (e as FamilyInstance).SubComponents.Size > 0) || ((e as FamilyInstance).SuperComponent != null))) // NESTED ELEMENT
+                    else if (e is FamilyInstance && (SubComponentsUtilities.HasSubComponents(e as FamilyInstance) || ((e as FamilyInstance).SuperComponent != null))) // NESTED ELEMENT
                     {
                         ElementId parentElementId = null;
                         List<Element> elements = GetAllNestedElements(e, ref parentElementId);

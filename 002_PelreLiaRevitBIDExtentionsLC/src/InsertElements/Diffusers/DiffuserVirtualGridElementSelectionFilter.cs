@@ -22,7 +22,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Diffusers
             FamilyInstance instance = element as FamilyInstance;
             if (instance != null)
             {
-                if ((instance.SubComponents != null && instance.SubComponents.Size > 0) || instance.SuperComponent != null)
+                if (Utilities.SubComponentsUtilities.HasSubComponents(instance) || instance.SuperComponent != null)
                     return false;
                 symbol = instance.Symbol;
             }

@@ -26,7 +26,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Sprinklers
           var familyInstanceSprinkler = element as FamilyInstance;
           // Nested family instances, those with a super component or sub-components, are refused
           // so only standalone sprinkler instances can be picked.
-          if (familyInstanceSprinkler != null && ((familyInstanceSprinkler.SubComponents != null && familyInstanceSprinkler.SubComponents.Size > 0) || familyInstanceSprinkler.SuperComponent != null))
+          if (familyInstanceSprinkler != null && (Utilities.SubComponentsUtilities.HasSubComponents(familyInstanceSprinkler) || familyInstanceSprinkler.SuperComponent != null))
           {
             return false;
           }
