@@ -749,12 +749,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 double K = y2 * te.ConnectorIn.Angle / (Math.PI / 2);
 
                 //pressure drop
-                double v1 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
-                double airDensity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
-                // The dynamic pressure K·ρ·v²/2 with the document's air density gives pascals,
-                // then stored in API units.
-                double result = K * Math.Pow(v1, 2) / 2 * airDensity;
-                te.PressureDrop = MyUnit.CovertToAPI(result, DisplayUnitType.DUT_PASCALS);
+                te.PressureDrop = DuctFittingPressureDrop(te, K);
             }
         }
 
@@ -815,10 +810,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     }
 
                     //pressure drop
-                    double velocity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
-                    double airDensity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
-                    double result = w * Math.Pow(velocity, 2) / 2 * airDensity;
-                    te.PressureDrop = MyUnit.CovertToAPI(result, DisplayUnitType.DUT_PASCALS);
+                    te.PressureDrop = DuctFittingPressureDrop(te, w);
                 }
             }
         }
@@ -973,11 +965,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             else if (countInConnectors == 2 && countOutConnectors == 1)
                 K = 1;
 
-            // The velocity is converted to metres per second and the result in pascals is stored
-            // in API units.
+            te.PressureDrop = DuctFittingPressureDrop(te, K);
+        }
+
+        /// <summary>
+        /// The dynamic pressure K·ρ·v²/2 of a duct fitting, with its velocity in metres per second and the
+        /// document's air density: pascals, stored in API units.
+        /// </summary>
+        private static double DuctFittingPressureDrop(SystemTreeElement te, double K)
+        {
             double velocity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
             double airDensity = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DuctSettings.GetDuctSettings(te.Element.Document).AirDensity);
-            te.PressureDrop = MyUnit.CovertToAPI(K * Math.Pow(velocity, 2) / 2 * airDensity, DisplayUnitType.DUT_PASCALS);
+            return MyUnit.CovertToAPI(K * Math.Pow(velocity, 2) / 2 * airDensity, DisplayUnitType.DUT_PASCALS);
         }
         #endregion
 
