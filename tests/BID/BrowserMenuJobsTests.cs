@@ -425,10 +425,8 @@ namespace Tests.BID
             Assert.True(output.Contains("changed 20 Hazard Class: \"\" -> \"OH1\"") && output.Contains("changed 20 Design Density: \"\" -> \"5\""), output);
         }
 
-        [Fact]
-        public void ShowRoomDataListsTheWallSegmentsOfTheRoom()
-        {
-            const string model = @"<Model title=""Rooms"">
+        // A room (10) of 10 x 10 ft with two walls (3 and 4) on two of its sides.
+        private const string OfficeRoom = @"<Model title=""Rooms"">
   <VolumeCalculation roomAreaBoundaryLocation=""Center""/>
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels"">
     <Parameter name=""Elevation"" builtin=""LEVEL_ELEV"" storage=""Double"">0</Parameter>
@@ -451,13 +449,25 @@ namespace Tests.BID
     </Boundary>
   </Element>
 </Model>";
+
+        /// <summary>Shows the room data of room 10 without walls and gives the wall segments' rows (wall, length, area).</summary>
+        private static string RoomDataSegments(string model, out string output)
+        {
             string rows = null;
-            string output = RunMenuItem(model, "10", null, "menuItemShowRoomDataLessWall", () => Dialogs.WhenShown<FormShowRoomsData>(form =>
+            output = RunMenuItem(model, "10", null, "menuItemShowRoomDataLessWall", () => Dialogs.WhenShown<FormShowRoomsData>(form =>
             {
                 DataGridView segments = (DataGridView)form.Controls.Find("dataGridViewSegments", true).Single();
-                rows = string.Join("\n", segments.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", new[] { "WallId", "Length", "AreaBrutto" }.Select(c => r.Cells.Cast<DataGridViewCell>().Single(x => x.OwningColumn.DataPropertyName == c).Value))));
+                rows = string.Join("\n", segments.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", new[] { "WallId", "Length", "AreaBrutto" }.Select(c => Convert.ToString(r.Cells.Cast<DataGridViewCell>().Single(x => x.OwningColumn.DataPropertyName == c).Value, System.Globalization.CultureInfo.InvariantCulture)))));
                 form.Close();
             }));
+            return rows;
+        }
+
+        [Fact]
+        public void ShowRoomDataListsTheWallSegmentsOfTheRoom()
+        {
+            string output;
+            string rows = RoomDataSegments(OfficeRoom, out output);
             // 10 ft walls, 10 ft high: 3048 mm long, 100 sq ft (9.290304 m2) each; the unbounded segments give no rows.
             Assert.True(rows == "3|3048|9.290304\n4|3048|9.290304", output + rows);
         }
@@ -465,44 +475,16 @@ namespace Tests.BID
         [Fact]
         public void ShowRoomDataListsTheWallSegmentsUnderACommaDecimalLocale()
         {
-            // The room of ShowRoomDataListsTheWallSegmentsOfTheRoom moved by half a foot, so the
-            // segments without a wall start at x = 0.5 and 10.5, run by a user whose locale writes
-            // decimals with a comma.
-            const string model = @"<Model title=""Rooms"">
-  <VolumeCalculation roomAreaBoundaryLocation=""Center""/>
-  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels"">
-    <Parameter name=""Elevation"" builtin=""LEVEL_ELEV"" storage=""Double"">0</Parameter>
-  </Element>
-  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""/>
-  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0.5,0,0;10.5,0,0""/>
-    <Parameter name=""Base Offset"" builtin=""WALL_BASE_OFFSET"" storage=""Double"">0</Parameter>
-    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">10</Parameter>
-  </Element>
-  <Element id=""4"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""10.5,10,0;0.5,10,0""/>
-    <Parameter name=""Base Offset"" builtin=""WALL_BASE_OFFSET"" storage=""Double"">0</Parameter>
-    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">10</Parameter>
-  </Element>
-  <Element id=""10"" class=""Architecture.Room"" name=""Office"" category=""OST_Rooms"" level=""1"">
-    <Location point=""5.5,5,0""/>
-    <Parameter name=""Name"" builtin=""ROOM_NAME"" storage=""String"">Office</Parameter>
-    <Boundary>
-      <Segment curve=""0.5,0,0;10.5,0,0"" element=""3""/><Segment curve=""10.5,0,0;10.5,10,0""/>
-      <Segment curve=""10.5,10,0;0.5,10,0"" element=""4""/><Segment curve=""0.5,10,0;0.5,0,0""/>
-    </Boundary>
-  </Element>
-</Model>";
-            string rows = null;
+            // The room moved by half a foot in x, so the segments without a wall start at x = 0.5 and
+            // 10.5, run by a user whose locale writes decimals with a comma.
+            string model = System.Text.RegularExpressions.Regex.Replace(OfficeRoom, @"(?<=[""; ])(\d+)(?=,\d+,0)", m => m.Value + ".5");
             System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             string output;
+            string rows;
             try
             {
-                output = RunMenuItem(model, "10", null, "menuItemShowRoomDataLessWall", () => Dialogs.WhenShown<FormShowRoomsData>(form =>
-                {
-                    DataGridView segments = (DataGridView)form.Controls.Find("dataGridViewSegments", true).Single();
-                    rows = string.Join("\n", segments.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", new[] { "WallId", "Length", "AreaBrutto" }.Select(c => Convert.ToString(r.Cells.Cast<DataGridViewCell>().Single(x => x.OwningColumn.DataPropertyName == c).Value, System.Globalization.CultureInfo.InvariantCulture)))));
-                    form.Close();
-                }));
+                rows = RoomDataSegments(model, out output);
             }
             finally
             {

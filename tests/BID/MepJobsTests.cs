@@ -38,8 +38,8 @@ namespace Tests.BID
   </Element>
 </Model>";
 
-        [Fact]
-        public void SystemBrowserShowsTheTreeWithPressureAndLineDrops()
+        /// <summary>Runs the system browser on the selection, closes it and gives its tree's node texts, top down.</summary>
+        private static string SystemBrowserTree(string model, string select, out string output)
         {
             string nodes = null;
             Dialogs.WhenShown<SystemElementsForm>(form =>
@@ -48,7 +48,15 @@ namespace Tests.BID
                 nodes = string.Join("|", Flatten(tree.Nodes).Select(n => n.Text));
                 form.Close();
             });
-            string output = BidHost.Run(HeatingLine, "CommandSystemBrowser", 0, "--select", "22");
+            output = BidHost.Run(model, "CommandSystemBrowser", 0, "--select", select);
+            return nodes;
+        }
+
+        [Fact]
+        public void SystemBrowserShowsTheTreeWithPressureAndLineDrops()
+        {
+            string output;
+            string nodes = SystemBrowserTree(HeatingLine, "22", out output);
             Assert.Contains("Result: Cancelled", output);
             // Walked from the radiator back to the boiler; each node's line drop sums the drops downstream of it.
             Assert.Equal("Mechanical Equipment: PD=9.843;  LPD=0; NPF=0;|Pipe Accessories: PD=16.404;  LPD=9.843; NPF=0;|Mechanical Equipment: PD=0;  LPD=26.247; NPF=0;", nodes);
@@ -129,14 +137,8 @@ namespace Tests.BID
         [Fact]
         public void SystemBrowserAddsTheElbowDropFromTheFluidDensity()
         {
-            string nodes = null;
-            Dialogs.WhenShown<SystemElementsForm>(form =>
-            {
-                TreeView tree = form.Controls.Find("treeViewIn", true).OfType<TreeView>().First();
-                nodes = string.Join("|", Flatten(tree.Nodes).Select(n => n.Text));
-                form.Close();
-            });
-            string output = BidHost.Run(ElbowLine, "CommandSystemBrowser", 0, "--select", "24");
+            string output;
+            string nodes = SystemBrowserTree(ElbowLine, "24", out output);
             Assert.Contains("Result: Cancelled", output);
             // Walked from the pipe back to the boiler. The elbow (K 0.7 without radius and diameter) drops
             // 0.7 · 1000 kg/m³ · (1 m/s)² / 2 = 350 Pa, which the boiler's line drop adds to the radiator's 9.843.
@@ -442,19 +444,11 @@ namespace Tests.BID
         public void InsertElementsPlacesARadiatorUnderTheWindow()
         {
             string chosen = null;
-            Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.InsertElements>(form =>
+            ChooseRadiatorInInsertElements(form =>
             {
-                Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.Forms.CategoryBrowserForm>(browser =>
-                {
-                    TreeView families = browser.Controls.Find("familyTree", true).OfType<TreeView>().First();
-                    families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Radiator");
-                    browser.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
-                });
-                form.Controls.Find("buttonAdd", true).OfType<Button>().First().PerformClick();
                 // The chosen type shows in the lower grid with its rule.
                 DataGridView types = form.Controls.Find("elementBrowserSymbols", true)[0].Controls.Find("dataGridView", true).OfType<DataGridView>().First();
                 chosen = string.Join("|", types.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Type"].Value + " " + r.Cells["res_InsertRule"].Value));
-                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
             });
             string output = BidHost.Run(WindowAndRadiator, "CommandInsertElements", 0, "--select", "8");
             Assert.Equal("Radiator UnderWindowsPower", chosen);
@@ -481,7 +475,11 @@ namespace Tests.BID
             Assert.True(output.Contains("FamilyInstance \"Radiator\""), output);
         }
 
-        private static void ChooseRadiatorInInsertElements()
+        /// <summary>
+        /// Answers the insert-elements dialog: adds the Radiator type from the family browser, lets added (if any)
+        /// look at the dialog, and confirms.
+        /// </summary>
+        private static void ChooseRadiatorInInsertElements(System.Action<Form> added = null)
         {
             Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.InsertElements>(form =>
             {
@@ -492,6 +490,8 @@ namespace Tests.BID
                     browser.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
                 });
                 form.Controls.Find("buttonAdd", true).OfType<Button>().First().PerformClick();
+                if (added != null)
+                    added(form);
                 form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
             });
         }

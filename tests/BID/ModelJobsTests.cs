@@ -242,13 +242,7 @@ namespace Tests.BID
                     menu.Close();
                     // The opening type is asked for: the project's opening family.
                     if (askType)
-                        Dialogs.WhenShown<CategoryBrowserForm>(types =>
-                        {
-                            TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
-                            families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
-                            types.Controls.Find("ListViewImages", true).OfType<ListView>().First().Items[0].Selected = true;
-                            types.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
-                        });
+                        AnswerOpeningType();
                     process.PerformClick();
                 }
                 catch (Exception e)
@@ -289,6 +283,18 @@ namespace Tests.BID
             {
                 File.Delete(archFile);
             }
+        }
+
+        /// <summary>Answers the opening type asked when the tree is processed: the project's opening family.</summary>
+        private static void AnswerOpeningType()
+        {
+            Dialogs.WhenShown<CategoryBrowserForm>(types =>
+            {
+                TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
+                families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
+                types.Controls.Find("ListViewImages", true).OfType<ListView>().First().Items[0].Selected = true;
+                types.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+            });
         }
 
         [Fact]
@@ -353,13 +359,7 @@ namespace Tests.BID
                         ToolStripItem item = menu.Items.Find("menuItemProccessTree", false).Single();
                         menu.Close();
                         if (groups.Count == 1)
-                            Dialogs.WhenShown<CategoryBrowserForm>(types =>
-                        {
-                            TreeView families = types.Controls.Find("familyTree", true).OfType<TreeView>().First();
-                            families.SelectedNode = Flatten(families.Nodes).First(n => n.Text == "Rect Opening");
-                            types.Controls.Find("ListViewImages", true).OfType<ListView>().First().Items[0].Selected = true;
-                            types.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
-                        });
+                            AnswerOpeningType();
                         item.PerformClick();
                     }
                 }
