@@ -168,10 +168,8 @@ namespace Tests.BID
             Assert.True(output.Contains("changed 3 Top: \"0\" -> \"10\""), output);
         }
 
-        [Fact]
-        public void SetFramingLocationMarkWritesTheGridsAtTheBeamEnds()
-        {
-            const string model = @"<Model title=""Beams"">
+        // Grids A and B 10 ft apart and two beams at 3 ft: 5 from A to B, 6 from B along it.
+        private const string BeamsAtGrids = @"<Model title=""Beams"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""2"" class=""Grid"" name=""A"" category=""OST_Grids""><Location curve=""0,-5,0;0,5,0""/></Element>
   <Element id=""3"" class=""Grid"" name=""B"" category=""OST_Grids""><Location curve=""10,-5,0;10,5,0""/></Element>
@@ -186,26 +184,19 @@ namespace Tests.BID
     <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
   </Element>
 </Model>";
-            string output = RunMenuItem(model, "5,6", "Mark", "menuItemSetFramingLocationMarkEnd");
+
+        [Fact]
+        public void SetFramingLocationMarkWritesTheGridsAtTheBeamEnds()
+        {
+            string output = RunMenuItem(BeamsAtGrids, "5,6", "Mark", "menuItemSetFramingLocationMarkEnd");
             Assert.True(output.Contains("changed 5 Mark: \" \" -> \"B\"") && !output.Contains("changed 6 Mark: \" \" ->"), output);
         }
 
         [Fact]
         public void SetFramingLocationMarkWritesTheGridAtTheEndOfASlopedBeam()
         {
-            // The beam rises from 3 ft at grid A to 5 ft at grid B.
-            const string model = @"<Model title=""Beams"">
-  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
-  <Element id=""2"" class=""Grid"" name=""A"" category=""OST_Grids""><Location curve=""0,-5,0;0,5,0""/></Element>
-  <Element id=""3"" class=""Grid"" name=""B"" category=""OST_Grids""><Location curve=""10,-5,0;10,5,0""/></Element>
-  <Element id=""7"" class=""Family"" name=""Beam"" category=""OST_StructuralFraming""/>
-  <Element id=""4"" class=""FamilySymbol"" name=""Beam"" category=""OST_StructuralFraming"" family=""7""/>
-  <Element id=""5"" class=""FamilyInstance"" name=""Beam"" category=""OST_StructuralFraming"" type=""4"" level=""1"">
-    <Location curve=""0,0,3;10,0,5""/>
-    <Parameter name=""Mark"" builtin=""ALL_MODEL_MARK"" storage=""String""/>
-  </Element>
-</Model>";
-            string output = RunMenuItem(model, "5", "Mark", "menuItemSetFramingLocationMarkEnd");
+            // Beam 5 rises from 3 ft at grid A to 5 ft at grid B.
+            string output = RunMenuItem(BeamsAtGrids.Replace("0,0,3;10,0,3", "0,0,3;10,0,5"), "5", "Mark", "menuItemSetFramingLocationMarkEnd");
             Assert.True(output.Contains("changed 5 Mark: \" \" -> \"B\""), output);
         }
 
