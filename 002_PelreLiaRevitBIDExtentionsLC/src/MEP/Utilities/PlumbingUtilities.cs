@@ -248,6 +248,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
         {
           if( connectors.Count == 3 )
           {
+            if( !MyGeometry.IsCollinearVectors( connectors[ 0 ].CoordinateSystem.BasisZ, connectors[ 1 ].CoordinateSystem.BasisZ, 0.001 ) )
+            {
+              if( MyGeometry.IsCollinearVectors( connectors[ 0 ].CoordinateSystem.BasisZ, connectors[ 2 ].CoordinateSystem.BasisZ, 0.001 ) )
+              {
+                SwapConnectors( connectors, 1, 2 );
+              }
+              else if( MyGeometry.IsCollinearVectors( connectors[ 1 ].CoordinateSystem.BasisZ, connectors[ 2 ].CoordinateSystem.BasisZ, 0.001 ) )
+              {
+                SwapConnectors( connectors, 0, 2 );
+              }
+            }
             fi = MEPSystemUtilities.NewTeeFitting( _document, connectors[ 0 ], connectors[ 1 ], connectors[ 2 ] );
 
             DocumentManager.RegenerateDocument( _document );
@@ -266,11 +277,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
               && MyGeometry.IsCollinearVectors( connectors[ 1 ].CoordinateSystem.BasisZ, connectors[ 3 ].CoordinateSystem.BasisZ, 0.001 ) )
             {
               flag = true;
+              SwapConnectors( connectors, 1, 2 );
             }
             else if( MyGeometry.IsCollinearVectors( connectors[ 0 ].CoordinateSystem.BasisZ, connectors[ 3 ].CoordinateSystem.BasisZ, 0.001 )
               && MyGeometry.IsCollinearVectors( connectors[1].CoordinateSystem.BasisZ, connectors[2].CoordinateSystem.BasisZ, 0.001) )
             {
               flag = true;
+              SwapConnectors( connectors, 1, 3 );
             }
             if( flag )
             {
@@ -323,8 +336,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                 double d2 = pipe[ 0 ].GetParameterValueAsDoubleNotNullable( BuiltInParameter.RBS_PIPE_DIAMETER_PARAM );
                 double d3 = pipe[ 1 ].GetParameterValueAsDoubleNotNullable( BuiltInParameter.RBS_PIPE_DIAMETER_PARAM );
                 // A zero angle means the curve directions point the same way. Pipes whose
-                // directions are opposite, with an angle near pi, get no fitting.
-                if( Math.Abs( angle ) < 0.001 && Math.Abs( d2 - d3 ) > 0.001 )
+                // directions are opposite, with an angle near pi, are treated the same.
+                if( ( Math.Abs( angle ) < 0.001 || Math.Abs( Math.PI - angle ) < 0.001 ) && Math.Abs( d2 - d3 ) > 0.001 )
                 {
                   fi = MEPSystemUtilities.NewTransitionFitting( _document, connectors[ 0 ], connectors[ 1 ] );
                   DocumentManager.RegenerateDocument( _document );
@@ -338,6 +351,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
       {
         DebugUtilities.WriteLine( " aaaa  ", exception );
       }
+    }
+
+    private static void SwapConnectors( List<Connector> connectors, int i, int j )
+    {
+      Connector c = connectors[ i ];
+      connectors[ i ] = connectors[ j ];
+      connectors[ j ] = c;
     }
 
     /// <summary>
