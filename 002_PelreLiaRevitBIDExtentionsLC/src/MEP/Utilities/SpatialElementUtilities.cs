@@ -126,9 +126,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                                     if (elementSpace.UniqueId == spatialElementUniqueId)
                                     {
                                         
-                                        // The three filters are independent checks, not
-                                        // alternatives: with both familyFilter and typeFilter set,
-                                        // an instance matching both is added twice, and with only
+                                        // The family check takes precedence over the type check:
+                                        // with both familyFilter and typeFilter set, an instance
+                                        // of the same family is added once, and with only
                                         // one set, instances failing it are never added.
                                         if(!familyFilter && !typeFilter)
                                         { // if no filter
@@ -147,7 +147,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                                             }
                                         }
 
-                                        if (typeFilter)
+                                        else if (typeFilter)
                                         { // if type filter
                                             if (familyInstance.Symbol.UniqueId == inserteedfamilyInstance.Symbol.UniqueId)
                                             {
@@ -181,9 +181,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
 
             String spatialElementUniqueId = spatialElement.UniqueId; // Get unique elementId
 
-            // Unlike the other overloads, the collector is not null-checked here, so a spatial
-            // element without a usable bounding box throws on the next call.
+            // As in the other overloads, a spatial element without a usable bounding box yields
+            // no collector and an empty result.
             FilteredElementCollector collector = FilteredElementCollectorUtilities.GetFilteredElementCollectorByBoundingBoxXYZ(spatialElement, false);
+
+            if (collector == null)
+            {
+                return resultElements;
+            }
 
             // Apply the filter to the elements in the active document
             // Use shortcut WhereElementIsNotElementType() to find all family instances quickly
