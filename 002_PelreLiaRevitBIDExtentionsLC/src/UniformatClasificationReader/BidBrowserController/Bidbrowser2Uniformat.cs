@@ -75,15 +75,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.BidBrowse
             foreach (UniformatEntry unEntry in UniformatEntries)
             {
                 List<DataRow> rows = new List<DataRow>();
-                // This row may be null when no row has the code; the write below then throws,
-                // because this loop has no catch.
+                // This row may be null when no row has the code; null rows are skipped by the
+                // write below.
                 DataRow row = GetDataRowByUniformatCode(unEntry.Key);
                 rows.Add(row);
                 CollectAllRowsForEntry(unEntry, rows);
 
                 foreach (DataRow r in rows)
                 {
-                    r[GlobalParameters.GetLevelNameTitle(LevelTitle, unEntry.Level)] = unEntry.Key + " - " + unEntry.Note;
+                    if (r != null)
+                        r[GlobalParameters.GetLevelNameTitle(LevelTitle, unEntry.Level)] = unEntry.Key + " - " + unEntry.Note;
                 }
 
                 RefillDataTableWithMissingLevelNames(unEntry);
@@ -100,7 +101,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.BidBrowse
                 CollectAllRowsForEntry(unEntryChild, rows);
                 foreach (DataRow r in rows)
                 {
-                    r[GlobalParameters.GetLevelNameTitle(LevelTitle, unEntryChild.Level)] = unEntryChild.Key + " - " + unEntryChild.Note;
+                    if (r != null)
+                        r[GlobalParameters.GetLevelNameTitle(LevelTitle, unEntryChild.Level)] = unEntryChild.Key + " - " + unEntryChild.Note;
                 }
 
                 RefillDataTableWithMissingLevelNames(unEntryChild);
