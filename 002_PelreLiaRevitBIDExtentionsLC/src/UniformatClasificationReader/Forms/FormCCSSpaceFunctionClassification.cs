@@ -141,6 +141,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms
                 catch
                 {
                     filePath = filePathTMP;
+                    xDoc.Save(filePath);
                 }
 
                 cunecoCssClassification = new CunecoCCSSpaceFunctionClassification.CCSSpaceFunctionClassification();
