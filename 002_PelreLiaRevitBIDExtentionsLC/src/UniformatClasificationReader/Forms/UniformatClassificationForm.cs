@@ -323,62 +323,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms
                 var entry0 = new UniformatEntry(parts0[0], parts0[1], level0, parts0[3], lines[0], null);
                 uniformatEntries.Add(entry0);
                 var dr = _dt.NewRow();
-                if (!string.IsNullOrEmpty(parts0[3]))
-                {
-                    try
-                    {
-                        int builtInCategory = 0;
-                        // The fourth field is read as a BuiltInCategory integer. If it is empty or
-                        // non-numeric, the category cell stays empty.
-                        if (int.TryParse(parts0[3], out builtInCategory))
-                        {
-                            Category curentCategory = null;
-                            try
-                            {
-                                // Any integer is cast. A lookup that throws is treated as no
-                                // category.
-                                curentCategory = _categories.get_Item((BuiltInCategory) builtInCategory);
-                            }
-                            catch
-                            {
-                                curentCategory = null;
-                            }
-                            if (curentCategory != null && !OpenedFileCategories.ContainsKey(builtInCategory))
-                            {
-                                OpenedFileCategories.Add(builtInCategory, curentCategory);
-                            }
-                            if (curentCategory != null)
-                            {
-                                try
-                                {
-                                    // Filtering turns on at the first entry whose category name
-                                    // matches the preselected name. An empty name or the "all"
-                                    // name never turns it on.
-                                    if (!string.IsNullOrEmpty(SelectedElementCategoryName) &&
-                                        !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) &&
-                                        !FilterDataByCategories &&
-                                        !string.IsNullOrEmpty(curentCategory.Name) &&
-                                        SelectedElementCategoryName.Equals(curentCategory.Name))
-                                    {
-                                        FilterDataByCategories = true;
-                                    }
-                                }
-                                catch
-                                {
-                                }
-                                dr[GlobalParameters.Column_Category] = curentCategory.Name;
-
-                                if (!FileCategoryNames.Contains(curentCategory.Name))
-                                {
-                                    FileCategoryNames.Add(curentCategory.Name);
-                                }
-                            }
-                        }
-                    }
-                    catch
-                    {
-                    }
-                }
+                SetCategoryName(dr, parts0[3]);
                 dr[Column_Code] = parts0[0];
                 if (isFlat)
                 {
@@ -472,54 +417,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms
                     {
                         var entryB = new UniformatEntry(parts[0], parts[1], levelB, parts[3], lines[b], entry);
                         var drB = _dt.NewRow();
-                        if (!string.IsNullOrEmpty(parts[3]))
-                        {
-                            try
-                            {
-                                int builtInCategory = 0;
-                                if (int.TryParse(parts[3], out builtInCategory))
-                                {
-                                    Category curentCategory = null;
-                                    try
-                                    {
-                                        curentCategory = _categories.get_Item((BuiltInCategory) builtInCategory);
-                                    }
-                                    catch
-                                    {
-                                        curentCategory = null;
-                                    }
-                                    if (curentCategory != null && !OpenedFileCategories.ContainsKey(builtInCategory))
-                                    {
-                                        OpenedFileCategories.Add(builtInCategory, curentCategory);
-                                    }
-                                    if (curentCategory != null)
-                                    {
-                                        try
-                                        {
-                                            if (!string.IsNullOrEmpty(SelectedElementCategoryName) &&
-                                                !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) &&
-                                                !FilterDataByCategories &&
-                                                !string.IsNullOrEmpty(curentCategory.Name) &&
-                                                SelectedElementCategoryName.Equals(curentCategory.Name))
-                                            {
-                                                FilterDataByCategories = true;
-                                            }
-                                        }
-                                        catch
-                                        {
-                                        }
-                                        drB[GlobalParameters.Column_Category] = curentCategory.Name;
-                                        if (!FileCategoryNames.Contains(curentCategory.Name))
-                                        {
-                                            FileCategoryNames.Add(curentCategory.Name);
-                                        }
-                                    }
-                                }
-                            }
-                            catch
-                            {
-                            }
-                        }
+                        SetCategoryName(drB, parts[3]);
                         drB[Column_Code] = parts[0];
                         if (isFlat)
                         {
@@ -543,7 +441,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms
                             var entryX1 = new UniformatEntry(parts[0], parts[1], levelB, parts[3], lines[b], null);
                             uniformatEntries.Add(entryX1);
                             var drX = _dt.NewRow();
-                            drX[GlobalParameters.Column_Category] = parts[3];
+                            SetCategoryName(drX, parts[3]);
                             drX[Column_Code] = parts[0];
                             if (isFlat)
                             {
@@ -569,6 +467,70 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms
                         // A shallower line closes this subtree and is handled by an ancestor call.
                         return;
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Puts the name of the built-in category numbered in the fourth field into the row, and
+        /// offers it in the category filter.
+        /// </summary>
+        private void SetCategoryName(DataRow row, string categoryField)
+        {
+            if (!string.IsNullOrEmpty(categoryField))
+            {
+                try
+                {
+                    int builtInCategory = 0;
+                    // The fourth field is read as a BuiltInCategory integer. If it is empty or
+                    // non-numeric, the category cell stays empty.
+                    if (int.TryParse(categoryField, out builtInCategory))
+                    {
+                        Category curentCategory = null;
+                        try
+                        {
+                            // Any integer is cast. A lookup that throws is treated as no
+                            // category.
+                            curentCategory = _categories.get_Item((BuiltInCategory) builtInCategory);
+                        }
+                        catch
+                        {
+                            curentCategory = null;
+                        }
+                        if (curentCategory != null && !OpenedFileCategories.ContainsKey(builtInCategory))
+                        {
+                            OpenedFileCategories.Add(builtInCategory, curentCategory);
+                        }
+                        if (curentCategory != null)
+                        {
+                            try
+                            {
+                                // Filtering turns on at the first entry whose category name
+                                // matches the preselected name. An empty name or the "all"
+                                // name never turns it on.
+                                if (!string.IsNullOrEmpty(SelectedElementCategoryName) &&
+                                    !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) &&
+                                    !FilterDataByCategories &&
+                                    !string.IsNullOrEmpty(curentCategory.Name) &&
+                                    SelectedElementCategoryName.Equals(curentCategory.Name))
+                                {
+                                    FilterDataByCategories = true;
+                                }
+                            }
+                            catch
+                            {
+                            }
+                            row[GlobalParameters.Column_Category] = curentCategory.Name;
+
+                            if (!FileCategoryNames.Contains(curentCategory.Name))
+                            {
+                                FileCategoryNames.Add(curentCategory.Name);
+                            }
+                        }
+                    }
+                }
+                catch
+                {
                 }
             }
         }
