@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Classes;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
@@ -93,9 +94,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             {
                 return "[" + field + "]= '" + SqlEncode(value.ToString()) + "'";
             }
-            if (value is double || value is int || value is bool)
+            if (value is double || value is int || value is bool || value is long || value is decimal)
             {
-                return "[" + field + "]= " + SqlEncode(value.ToString());
+                return "[" + field + "]= " + SqlEncode(Convert.ToString(value, CultureInfo.InvariantCulture));
+            }
+            if (value is DateTime)
+            {
+                return "[" + field + "]= #" + ((DateTime)value).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "#";
             }
             return "";
         }
@@ -329,7 +334,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
         /// <summary>
         /// Only columns that exist in both tables are copied. If the add fails, the source row is
-        /// still deleted and the data is lost.
+        /// kept and not deleted.
         /// </summary>
         public static void MoveDataRow(ref DataRow oDataRow, ref DataTable dtTo)
         {
@@ -348,6 +353,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             }
             catch
             {
+                return;
             }
             try
             {
