@@ -319,8 +319,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
     /// <summary>
     /// Centres the form on the mouse pointer, then clamps it to the working area of the monitor
-    /// under the pointer. The clamping uses the working area's width and height as if it started at
-    /// 0,0. For example, with a form 400 wide, a pointer at x=100 gives x=-100, which is clamped to
+    /// under the pointer. The clamping uses the working area's edges. For example, with a form 400
+    /// wide and a working area starting at 0, a pointer at x=100 gives x=-100, which is clamped to
     /// 0.
     /// </summary>
     public static Point GetFormLocationByMouse(Form form)
@@ -331,30 +331,30 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
       Screen screen = Screen.FromPoint(Control.MousePosition);
 
       // Проверяем задание нулевой координаты в левой области экрана
-      if (result.X < 0)
+      if (result.X < screen.WorkingArea.Left)
       {
-        result = new Point(0, result.Y);
+        result = new Point(screen.WorkingArea.Left, result.Y);
       }
       else
       {
         // Правая область экрана
-        if (result.X + form.Width > screen.WorkingArea.Width)
+        if (result.X + form.Width > screen.WorkingArea.Right)
         {
-          result = new Point(screen.WorkingArea.Width - form.Width, result.Y);
+          result = new Point(screen.WorkingArea.Right - form.Width, result.Y);
         }
       }
 
       // Проверяем задание нулевой координаты в далекой области экрана
-      if (result.Y < 0)
+      if (result.Y < screen.WorkingArea.Top)
       {
-        result = new Point(result.X, 0);
+        result = new Point(result.X, screen.WorkingArea.Top);
       }
       else
       {
         // Противоположная область экрана
-        if (result.Y + form.Height > screen.WorkingArea.Height)
+        if (result.Y + form.Height > screen.WorkingArea.Bottom)
         {
-          result = new Point(result.X, screen.WorkingArea.Height - form.Height);
+          result = new Point(result.X, screen.WorkingArea.Bottom - form.Height);
         }
       }
 
