@@ -27,7 +27,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 Stream s = response.GetResponseStream();
                 stream = s;
                 if ((s != null))
-                    img = new Bitmap(stream);
+                {
+                    using (var tmp = new Bitmap(stream))
+                        img = new Bitmap(tmp);
+                }
             }
             catch
             {
@@ -58,7 +61,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 {
                     using (var fs = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                     {
-                        img = System.Drawing.Image.FromStream(fs);
+                        using (var tmp = System.Drawing.Image.FromStream(fs))
+                            img = new Bitmap(tmp);
                     }
                     s = true;
                 }
