@@ -519,9 +519,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
                 XYZ tDir = MyGeometry.GetVectorOfCurve(line);
 
                 // The two perpendicular axes set the plane of the circle profile. A curve parallel
-                // to global Z gives a zero cross product here. Building the arc then throws, and
-                // this method returns null.
+                // to global Z gives a zero cross product here, so global X is used instead.
                 XYZ tDir1 = tDir.CrossProduct(XYZ.BasisZ);
+                if (tDir1.IsZeroLength())
+                    tDir1 = tDir.CrossProduct(XYZ.BasisX);
                 XYZ tDir2 = tDir.CrossProduct(tDir1);
 
                 double dia = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.RBS_CURVE_DIAMETER_PARAM);
@@ -570,9 +571,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
                 }
 
                 List<Connector> connectors = MEPSystemUtilities.GetConnectors(familyInstance);
-                // The connector list is only rejected when it is null. An empty list makes
-                // connectors[0] throw, which the catch below turns into null.
-                if (connectors == null && connectors.Count != 1)
+                // The connector list is rejected unless it holds exactly one connector.
+                if (connectors == null || connectors.Count != 1)
                 {
                     return null;
                 }
@@ -643,9 +643,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
                 }
 
                 List<Connector> connectors = MEPSystemUtilities.GetConnectors(familyInstance);
-                // As in the cylinder method, an empty connector list throws at connectors[0] and
-                // the catch returns null.
-                if (connectors == null && connectors.Count != 1)
+                // As in the cylinder method, the list must hold exactly one connector.
+                if (connectors == null || connectors.Count != 1)
                 {
                     return null;
                 }
