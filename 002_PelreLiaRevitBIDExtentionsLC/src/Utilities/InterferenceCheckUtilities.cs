@@ -727,8 +727,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         }
         /// <summary>
         /// Opens the results window. Nothing is shown while no clashes exist; a message is
-        /// displayed instead. A transaction is started when createTransaction is true, but this
-        /// method never commits or ends it.
+        /// displayed instead. A transaction is started when createTransaction is true and is
+        /// committed once the window is prepared, before the command returns; the window itself
+        /// is shown modelessly from the idling handler.
         /// </summary>
         public void ShowInterferenceCheckData(bool createTransaction=false)
         {
@@ -806,6 +807,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 modifyForm.elementBrowser.bidBrowser.initTransaction4Modless = true;
 
                 modifyForm.ShowDialog(_commandData, _elementIntersectionDictionary,elementSpaceDictionary, InterferenceRunManager, "InterferenceCheck_SelectedParameters.xml");
+                if (t != null && t.GetStatus() == TransactionStatus.Started)
+                {
+                    t.Commit();
+                }
                 // Set only after ShowDialog returns. The next idle event then reopens the window
                 // modelessly instead of tearing everything down.
                 CanShowForm = true;
@@ -994,6 +999,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                             // own state. It reuses the window's space map and run manager.
                             InterferenceCheckUtilities interferenceInstance = new InterferenceCheckUtilities(modifyForm.elementBrowser.commandData);
                             interferenceInstance.SetSelectedFamilyInstance = selectedElements;
+                            interferenceInstance.categoryIds = categoryIds;
+                            interferenceInstance.DefaultRadius = DefaultRadius;
 
                            
                             interferenceInstance.elementSpaceDictionary = modifyForm.elementBrowser.bidBrowser.elementSpaceDictionary;
