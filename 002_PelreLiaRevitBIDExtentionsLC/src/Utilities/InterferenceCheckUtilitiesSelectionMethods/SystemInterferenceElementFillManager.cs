@@ -54,7 +54,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckUtilitiesSe
 									// A connected element is dropped when it has no classification
 									// parameter, when its space has no sprinklers, or when its
 									// classification is empty or not used by any sprinkler there.
-									var systemClassificationInSpace = elementInSpace.get_Parameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM);
+									var systemClassificationInSpace = elementInSpace.get_Parameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM);
 									if (systemClassificationInSpace != null)
 									{
 										if (sprinklerSystemClasificationDictionary.ContainsKey(pair.Key))
@@ -138,7 +138,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheckUtilitiesSe
 					{
 						if (elementInSpace != null && elementInSpace is FamilyInstance)
 						{
-							var systemClassificationInSpace = elementInSpace.get_Parameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM);
+							var systemClassificationInSpace = elementInSpace.get_Parameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM);
 							if (systemClassificationInSpace != null)
 							{
 								var classificationString = systemClassificationInSpace.AsString();
