@@ -218,9 +218,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                     bool result = false;
                     try
                     {
-                        // This overwrites the caller's Definition, so its Categories hold only the
-                        // newly added categories afterwards.
-                        curDef.Categories = catSet;
+                        // A copy of the caller's Definition holds only the newly added categories.
+                        curDef = new Definition(paramDef.Name, paramDef.ParameterType, paramDef.ParameterGroup, paramDef.InstanceParameter, catSet, paramDef.Visible);
 
                         result = InsertParameterBindings(app, oDocument, oDefinitionGroup, curDef);
                         added = true;
