@@ -22,13 +22,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 {
                     if (!table.Columns.Contains(p.Name))
                     {
-                        var column = new DataColumn(p.Name, p.FieldType);
+                        var column = new DataColumn(p.Name, Nullable.GetUnderlyingType(p.FieldType) ?? p.FieldType);
                         table.Columns.Add(column);
                     }                    
                 }
             }
             catch
             {
+                throw;
             }
         }
     }
