@@ -185,14 +185,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
         /// <summary>
         /// Returns -1 for a null room. Example: upper level at 10, limit offset 2, room level at 0,
-        /// base offset 1 gives 10 + 2 - 0 + 1 = 13.
+        /// base offset 1 gives 10 + 2 - 0 - 1 = 11.
         /// </summary>
         public static double CalculateRoomHeigth(Autodesk.Revit.DB.Architecture.Room oRoom)
         {
             double height = -1;
             if (oRoom != null)
             {
-                height = oRoom.UpperLimit.Elevation + oRoom.LimitOffset - oRoom.Level.Elevation + oRoom.BaseOffset;
+                height = oRoom.UpperLimit.Elevation + oRoom.LimitOffset - oRoom.Level.Elevation - oRoom.BaseOffset;
             }
             return height;
         }
