@@ -565,7 +565,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                         var par = el.get_Parameter(builtInParameter);
                         // The instance parameter is checked first. It must exist and be
                         // string-typed, and both sides are lowercased before comparing.
-                        if (par != null && par.StorageType == StorageType.String && par.AsString().ToLower().Equals(valueForCheck.ToLower()))
+                        if (par != null && par.StorageType == StorageType.String && par.AsString() != null && par.AsString().ToLower().Equals(valueForCheck.ToLower()))
                         {
                             return el;
                         }
@@ -575,7 +575,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                         {
                             var symb = (el as FamilyInstance).Symbol;
                             par = symb.get_Parameter(builtInParameter);
-                            if (par != null && par.StorageType == StorageType.String && par.AsString().ToLower().Equals(valueForCheck.ToLower()))
+                            if (par != null && par.StorageType == StorageType.String && par.AsString() != null && par.AsString().ToLower().Equals(valueForCheck.ToLower()))
                             {
                                 return el;
                             }
