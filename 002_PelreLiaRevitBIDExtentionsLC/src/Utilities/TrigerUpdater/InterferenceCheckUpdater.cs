@@ -88,9 +88,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.TrigerUpdater
                 // Both _document and elementIds must be set before this call.
                 UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds, Element.GetChangeTypeGeometry());
                 // Added and deleted elements raise the updater the same way as geometry changes.
-                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds, ChangeType.ConcatenateChangeTypes
-                                                   (Element.GetChangeTypeElementDeletion(),
-                                                   Element.GetChangeTypeElementAddition()));
+                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds, Element.GetChangeTypeElementDeletion());
+                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document,
+                                                   new LogicalOrFilter(new ElementIsElementTypeFilter(false), new ElementIsElementTypeFilter(true)),
+                                                   Element.GetChangeTypeElementAddition());
             }
         }
 
