@@ -22,28 +22,28 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         /// </summary>
         private static Dictionary<string, Color> lastBgColors;
         /// <summary>
-        /// Centres the form on the mouse and keeps it inside the working area; the bounds use
-        /// working-area width and height only, as if the screen started at zero.
+        /// Centres the form on the mouse and keeps it inside the working area of the monitor under
+        /// the mouse.
         /// </summary>
         public static void SetFormLocationByMouse(Form form)
         {
             Point location = MyGUI.CalcUpperCornerFromCenterPoint(Control.MousePosition, form.Size);
             Screen screen = Screen.FromPoint(Control.MousePosition);
-            if (location.X < 0)
+            if (location.X < screen.WorkingArea.Left)
             {
-                location = new Point(0, location.Y);
+                location = new Point(screen.WorkingArea.Left, location.Y);
             }
-            else if (location.X + form.Width > screen.WorkingArea.Width)
+            else if (location.X + form.Width > screen.WorkingArea.Right)
             {
-                location = new Point(screen.WorkingArea.Width - form.Width, location.Y);
+                location = new Point(screen.WorkingArea.Right - form.Width, location.Y);
             }
-            if (location.Y < 0)
+            if (location.Y < screen.WorkingArea.Top)
             {
-                location = new Point(location.X, 0);
+                location = new Point(location.X, screen.WorkingArea.Top);
             }
-            else if (location.Y + form.Height > screen.WorkingArea.Height)
+            else if (location.Y + form.Height > screen.WorkingArea.Bottom)
             {
-                location = new Point(location.X, screen.WorkingArea.Height - form.Height);
+                location = new Point(location.X, screen.WorkingArea.Bottom - form.Height);
             }
             form.Location = location;
         }
