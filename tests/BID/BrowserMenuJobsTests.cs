@@ -416,6 +416,31 @@ namespace Tests.BID
             Assert.True(output.Contains("changed 20 Hazard Class: \"\" -> \"OH1\"") && output.Contains("changed 20 Design Density: \"\" -> \"5\""), output);
         }
 
+        [Fact]
+        public void InterferenceCheckAlsoChecksThePipesOfTheSprinklersSystem()
+        {
+            // The Clash model's sprinkler and pipe (30) in one fire protection system, and a cold
+            // water pipe (40) crossing pipe 30 far from the sprinkler: the window lists that clash too.
+            const string wet = "\n    <Parameter name=\"System Classification\" builtin=\"RBS_SYSTEM_CLASSIFICATION_PARAM\" storage=\"String\">Fire Protection Wet</Parameter>";
+            string model = Clash.Replace("\"10,10,8\"/>", "\"10,10,8\"/>" + wet).Replace(">0.2</Parameter>", ">0.2</Parameter>" + wet).Replace("</Model>",
+                @"<Element id=""40"" class=""Plumbing.Pipe"" name=""Standard"" category=""OST_PipeCurves"" type=""2"" level=""1"">
+    <Location curve=""3,0,8;3,20,8""/>
+    <Parameter name=""Diameter"" builtin=""RBS_PIPE_DIAMETER_PARAM"" storage=""Double"">0.2</Parameter>
+    <Parameter name=""System Classification"" builtin=""RBS_SYSTEM_CLASSIFICATION_PARAM"" storage=""String"">Domestic Cold Water</Parameter>
+  </Element>
+</Model>");
+            string[] nodes = null;
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                Func<TreeNodeCollection, string[]> texts = null;
+                texts = c => c.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(texts(n.Nodes))).ToArray();
+                nodes = texts(form.elementBrowser.bidBrowser.treeView.Nodes);
+                form.buttonCancel.PerformClick();
+            });
+            BidHost.Run(model, "CommandInterferenceCheck", 0, "--select", "20");
+            Assert.True(nodes.Contains("PipeType : Standard;  ID : 40"), string.Join("\n", nodes));
+        }
+
         // A room (10) of 10 x 10 ft with two walls (3 and 4) on two of its sides.
         private const string OfficeRoom = @"<Model title=""Rooms"">
   <VolumeCalculation roomAreaBoundaryLocation=""Center""/>
