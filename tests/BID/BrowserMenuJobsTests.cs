@@ -600,5 +600,31 @@ namespace Tests.BID
                 }), true);
             Assert.True(output.Contains("changed 10 CCSSpaceClassCode: \"\" -> \"AB\"") && output.Contains("changed 10 CCSSpaceClassDescription: \"\" -> \"Bedroom\""), output);
         }
+
+        [Fact]
+        public void UniformatClassificationNamesTheCategoryOfALaterLevelOneCode()
+        {
+            // The library's Uniformat file, with a second level-1 code for rooms (-2000160): with a
+            // room selected, the dialog narrows to that code and shows the category's name.
+            string file = Path.Combine(Path.GetDirectoryName(typeof(MODIFY2_TEST).Assembly.Location), "UniformatClassifications.txt");
+            byte[] shipped = File.ReadAllBytes(file);
+            File.WriteAllText(file, "A\tSubstructure\t1\t\nA10\tFoundations\t2\t\nB\tShell\t1\t-2000160\n");
+            string[] shown = null;
+            try
+            {
+                RunMenuItem("CommandElementBrowserModeless", Room, "10", null, "menuItemUniformatClassification", () =>
+                    Dialogs.WhenShown<PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms.UniformatClassificationForm>(form =>
+                    {
+                        DataGridView codes = (DataGridView)form.Controls.Find("dataGridView", true).First();
+                        shown = codes.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Uniformat Code"].Value + " " + r.Cells["Category"].Value).ToArray();
+                        ((Button)form.Controls.Find("buttonCancel", true).Single()).PerformClick();
+                    }, form => ((DataGridView)form.Controls.Find("dataGridView", true).First()).Rows.Count > 0), true);
+            }
+            finally
+            {
+                File.WriteAllBytes(file, shipped);
+            }
+            Assert.Equal(new[] { "B Rooms" }, shown);
+        }
     }
 }
