@@ -247,6 +247,23 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
         }
 
         /// <summary>
+        /// The row filter of the wall rows whose ends point (LineStart or LineEnd) coincides with
+        /// the row's rowEnds point within 0.001 on each axis. The row's numbers are written in the
+        /// invariant culture, as the filter syntax needs.
+        /// </summary>
+        private static string GetCoincidentPointFilter(string ends, DataRow row, string rowEnds)
+        {
+            string filter = "WallId is not null";
+            foreach (string axis in new[] { "X", "Y", "Z" })
+            {
+                string value = Convert.ToString(row[rowEnds + axis], CultureInfo.InvariantCulture);
+                filter += " AND (" + ends + axis + " - " + value + ") > (-0.001) "
+                    + " AND (" + ends + axis + " - " + value + ") < (0.001) ";
+            }
+            return filter;
+        }
+
+        /// <summary>
         /// Metoda ustawia parametry ścian do których należą boundary 
         /// </summary>
         /// <param name="app">Referencja do UIAplication</param>
@@ -266,15 +283,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                 // A boundary row without an element is matched to the single wall row whose end
                 // point coincides with this row's start point, within 0.001 on each axis. If that
                 // fails, the loop retries once with the opposite ends compared.
-                string sDataView = "WallId is not null" +
-                    " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                    + " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") < (0.001) " +
-
-                    " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                    + " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") < (0.001) " +
-
-                    " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                    + " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
+                string sDataView = GetCoincidentPointFilter("LineEnd", rDataRow, "LineStart");
 
                 DataView dv = null;
 
@@ -299,15 +308,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                     if (shift)
                         break;
 
-                    sDataView = "WallId is not null" +
-                        " AND (LineStartX - " + Convert.ToString(rDataRow["LineEndX"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                        + " AND (LineStartX - " + Convert.ToString(rDataRow["LineEndX"], CultureInfo.InvariantCulture) + ") < (0.001) " +
-
-                        " AND (LineStartY - " + Convert.ToString(rDataRow["LineEndY"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                        + " AND (LineStartY - " + Convert.ToString(rDataRow["LineEndY"], CultureInfo.InvariantCulture) + ") < (0.001) " +
-
-                        " AND (LineStartZ - " + Convert.ToString(rDataRow["LineEndZ"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                        + " AND (LineStartZ - " + Convert.ToString(rDataRow["LineEndZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
+                    sDataView = GetCoincidentPointFilter("LineStart", rDataRow, "LineEnd");
 
                     shift = true;
                 }
@@ -3105,15 +3106,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
             {
                 DataRow rDataRow = drv.Row;
 
-                string sDataView = "WallId is not null" +
-                    " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                    + " AND (LineEndX - " + Convert.ToString(rDataRow["LineStartX"], CultureInfo.InvariantCulture) + ") < (0.001) " +
-
-                    " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                    + " AND (LineEndY - " + Convert.ToString(rDataRow["LineStartY"], CultureInfo.InvariantCulture) + ") < (0.001) " +
-
-                    " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") > (-0.001) "
-                    + " AND (LineEndZ - " + Convert.ToString(rDataRow["LineStartZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
+                string sDataView = GetCoincidentPointFilter("LineEnd", rDataRow, "LineStart");
 
                 DataView dv = new DataView(dtRoomsWalls, sDataView, "", DataViewRowState.CurrentRows);
 
