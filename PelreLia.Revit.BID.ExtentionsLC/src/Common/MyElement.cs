@@ -178,7 +178,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 Selection m_set = uidoc.Selection;
-                IList<Element> pickedRefs = m_set.PickElementsByRectangle(prompt) as IList<Element>;
+                IList<Element> pickedRefs = m_set.PickElementsByRectangle(prompt);
                 if (pickedRefs.Count == 0)
                 {
                     return false;
@@ -294,11 +294,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 if (moveToLast)
                 {
-                    outputElementIds = LinearArray.ArrayElementsWithoutAssociation(document, view, (ICollection<ElementId>)elementIds, number, moveVector, ArrayAnchorMember.Last).ToList();
+                    outputElementIds = LinearArray.ArrayElementsWithoutAssociation(document, view, elementIds, number, moveVector, ArrayAnchorMember.Last).ToList();
                 }
                 else
                 {
-                    outputElementIds = LinearArray.ArrayElementsWithoutAssociation(document, view, (ICollection<ElementId>)elementIds, number, moveVector, ArrayAnchorMember.Second).ToList();
+                    outputElementIds = LinearArray.ArrayElementsWithoutAssociation(document, view, elementIds, number, moveVector, ArrayAnchorMember.Second).ToList();
                 }
                 foreach (ElementId elementId in outputElementIds)
                 {
@@ -472,7 +472,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (Math.Abs(startOffset) > 0.001)
                 {
                     XYZ beamCenterPoint = MyGeometry.GetPointLineMiddle(bottomLine);
-                    Line verticalLine = oApplication.Create.NewLineUnbound(beamCenterPoint, new XYZ(0, 0, 1)) as Line;
+                    Line verticalLine = oApplication.Create.NewLineUnbound(beamCenterPoint, new XYZ(0, 0, 1));
                     List<Face> intersectingFaces = null;
 
                     // First() throws when the vertical line meets no face. The outer catch then
@@ -579,7 +579,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (Math.Abs(startOffset) > 0.001)
                 {
                     XYZ beamCenterPoint = MyGeometry.GetPointLineMiddle(bottomLine);
-                    Line verticalLine = oApplication.Create.NewLineUnbound(beamCenterPoint, new XYZ(0, 0, 1)) as Line;
+                    Line verticalLine = oApplication.Create.NewLineUnbound(beamCenterPoint, new XYZ(0, 0, 1));
                     List<Face> intersectingFaces = null;
                     // Of all the hits along the vertical line through the midpoint, only the one
                     // closest to the midpoint is used.

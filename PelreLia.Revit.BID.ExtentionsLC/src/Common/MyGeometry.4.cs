@@ -452,7 +452,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     }
                     // The clone is made unbound so that Distance measures to the infinite line
                     // rather than to the segment.
-                    Line line1 = ((Curve)line[0].Line).Clone() as Line;
+                    Line line1 = line[0].Line.Clone() as Line;
                     line1.MakeUnbound();
 
 

@@ -61,7 +61,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 List<Curve> currentLinesContinuos = new List<Curve>();
                 Line currentLine = (Line)Data[0].Line.Clone();
                 XYZ endPoint = GetEndPoint(currentLine, 1);                
-                currentLinesContinuos.Add((Curve)currentLine);           
+                currentLinesContinuos.Add(currentLine);           
                 Data[0].Proceeded = true;
                 // Each pass places exactly one segment, so the 9999 cap limits how many segments
                 // one call can place.
@@ -96,7 +96,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         LinesContinuos.Add(currentLinesContinuos); 
                         currentLinesContinuos = new List<Curve>();
                         currentLine = (Line)elements.item.Line.Clone();                        
-                        currentLinesContinuos.Add((Curve)currentLine);
+                        currentLinesContinuos.Add(currentLine);
                         endPoint = GetEndPoint(currentLine, 1);
                         elements.item.Proceeded = true;
                     }
@@ -106,7 +106,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         // segment drawn backwards is turned to follow the chain. Its original near
                         // endpoint is replaced by the current end.
                         currentLine = _application.Create.NewLineBound(endPoint, elements.nextPoint);                         
-                        currentLinesContinuos.Add((Curve)currentLine);
+                        currentLinesContinuos.Add(currentLine);
                         endPoint = GetEndPoint(currentLine, 1);
                         elements.item.Proceeded = true;
 

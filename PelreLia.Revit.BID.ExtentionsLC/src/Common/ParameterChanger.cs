@@ -73,7 +73,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
           if (addHostId)
           {
             var hostId = elementFrom.Id.IntegerValue;
-            ElementInfoCS.SetParameterValue(ElementTo, GlobalConstantsBid.HostID, (double)hostId);
+            ElementInfoCS.SetParameterValue(ElementTo, GlobalConstantsBid.HostID, hostId);
           }
         }
         catch (Exception ex)

@@ -153,7 +153,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
             foreach (string field in fields)
             {
                 string value = ElementFilter.GetValue(info, field);
-                row[field] = string.IsNullOrEmpty(value) ? (object)DBNull.Value : value;
+                row[field] = string.IsNullOrEmpty(value) ? DBNull.Value : value;
             }
             _table.Rows.Add(row);
         }

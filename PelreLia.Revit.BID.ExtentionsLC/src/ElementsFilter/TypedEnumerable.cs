@@ -41,7 +41,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
 		public IEnumerator<T> GetEnumerator()
 		{
 			IEnumerator source = this.enumerable != null ? this.enumerable.GetEnumerator() : this.iterator;
-			return new TypedEnumerator<T>(source) as IEnumerator<T>;
+			return new TypedEnumerator<T>(source);
 		}
 	}
 }

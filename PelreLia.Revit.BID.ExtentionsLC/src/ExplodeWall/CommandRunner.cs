@@ -1632,7 +1632,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                             {
                                 WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                                 WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = l as Curve;
+                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = l;
 
                                 WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                                 WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
@@ -1837,7 +1837,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                         {
                             WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                             WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = resLine as Curve;
+                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = resLine;
 
                             WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                             WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
@@ -1896,7 +1896,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                             {
                                 WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                                 WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = l as Curve;
+                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = l;
 
                                 WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                                 WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
@@ -2079,7 +2079,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                         {
                             WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                             WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = resLine as Curve;
+                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = resLine;
 
                             WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
                             WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);

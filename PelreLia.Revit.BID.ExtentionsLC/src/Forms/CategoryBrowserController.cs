@@ -129,7 +129,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				// changed in place only when both families host the same way.
 				if (hostingBehaviourSelectedFamilyInstance != hostingBehaviourNewFamily)
 				{
-					if (hostingBehaviourNewFamily == (int)0)
+					if (hostingBehaviourNewFamily == 0)
 					{
 						FamilyInstance fi = doc.Create.NewFamilyInstance(selInfo.InsertionPoint, header, el.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 						if (!fi.FacingOrientation.IsAlmostEqualTo(selInfo.FacingOrientation))
@@ -156,7 +156,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 					}
 					// A free-standing element cannot take a hosted type. It is skipped and left in
 					// place, and its transaction is never committed.
-					if (hostingBehaviourSelectedFamilyInstance == (int)0)
+					if (hostingBehaviourSelectedFamilyInstance == 0)
 					{
 						continue;
 					}
@@ -429,7 +429,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				if (hostingBehaviourNewFamily2 != hostingBehaviourSelectedFamilyInstance2)
 				{
 					// hosted to not hosted
-					if(hostingBehaviourNewFamily2 == (int)0)
+					if(hostingBehaviourNewFamily2 == 0)
 					{
 						ElementInfoCS.DeleteElement(doc, tempLine);
 						ElementInfoCS.DeleteElement(doc, info.Id);
@@ -455,7 +455,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 					}
 					// As above, a free element cannot become hosted. It is skipped after the
 					// temporary line is removed.
-					if (hostingBehaviourSelectedFamilyInstance2 == (int)0)
+					if (hostingBehaviourSelectedFamilyInstance2 == 0)
 					{
 						ElementInfoCS.DeleteElement(doc, tempLine);
 						continue;
@@ -610,13 +610,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 				String originalNameLength = currtainWall.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsValueString();
 				String originalNameheigth = currtainWall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsValueString();
-				double originalLength = (double)ElementInfoCS.GetParameterValue((Element)currtainWall, BuiltInParameter.CURVE_ELEM_LENGTH);
-				double originalHeigth = (double)ElementInfoCS.GetParameterValue((Element)currtainWall, BuiltInParameter.WALL_USER_HEIGHT_PARAM);
+				double originalLength = (double)ElementInfoCS.GetParameterValue(currtainWall, BuiltInParameter.CURVE_ELEM_LENGTH);
+				double originalHeigth = (double)ElementInfoCS.GetParameterValue(currtainWall, BuiltInParameter.WALL_USER_HEIGHT_PARAM);
 				// The curtain wall's raw length and unconnected height are converted into project
 				// units and rounded, so they compare with type sizes in the same form that
 				// FindFamilySymbolInFamily uses.
-				GetWidthAndHeightAsProjectUnits((Element)currtainWall, out originalLength, out originalHeigth, originalLength, originalHeigth, doc);
-				double heightOffset = (double)ElementInfoCS.GetParameterValue((Element)currtainWall, BuiltInParameter.WALL_BASE_OFFSET);
+				GetWidthAndHeightAsProjectUnits(currtainWall, out originalLength, out originalHeigth, originalLength, originalHeigth, doc);
+				double heightOffset = (double)ElementInfoCS.GetParameterValue(currtainWall, BuiltInParameter.WALL_BASE_OFFSET);
 
 				string nameSyylable = "";
 
@@ -923,7 +923,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				List<int> newList = new List<int>();
 
 				ElementId newwindowId = null;
-				if (hostingBehaviourNewFamily == (int)0)
+				if (hostingBehaviourNewFamily == 0)
 				{
 					FamilyInstance fi = doc.Create.NewFamilyInstance(info.InsertionPoint, newType, elWindow.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 					// A curtain wall that is not flipped must end up facing away from its
@@ -1089,9 +1089,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				Element e = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, id);
 				Wall currtainWall = (Wall)e;
 
-				double originalLength = (double)ElementInfoCS.GetParameterValue((Element)currtainWall, BuiltInParameter.CURVE_ELEM_LENGTH);
-				double originalHeigth = (double)ElementInfoCS.GetParameterValue((Element)currtainWall, BuiltInParameter.WALL_USER_HEIGHT_PARAM);
-				double heightOffset = (double)ElementInfoCS.GetParameterValue((Element)currtainWall, BuiltInParameter.WALL_BASE_OFFSET);
+				double originalLength = (double)ElementInfoCS.GetParameterValue(currtainWall, BuiltInParameter.CURVE_ELEM_LENGTH);
+				double originalHeigth = (double)ElementInfoCS.GetParameterValue(currtainWall, BuiltInParameter.WALL_USER_HEIGHT_PARAM);
+				double heightOffset = (double)ElementInfoCS.GetParameterValue(currtainWall, BuiltInParameter.WALL_BASE_OFFSET);
 
 				LocationCurve curve = currtainWall.Location as LocationCurve;
 
@@ -1292,7 +1292,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				List<int> newList = new List<int>();
 
 				ElementId newwindowId = null;
-				if (hostingBehaviourNewFamily == (int)0)
+				if (hostingBehaviourNewFamily == 0)
 				{
 					// This path places the chosen type itself, so the new window keeps that type's
 					// size and not the curtain wall's.
@@ -1601,7 +1601,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 		private int NewFamilyInstance(Document doc, int hostingBehaviour, FamilySymbol newType, Element element, ElementInsertionInfo insertInfo)
 		{
-			if (hostingBehaviour == (int)0)
+			if (hostingBehaviour == 0)
 			{
 				FamilyInstance fi = doc.Create.NewFamilyInstance(insertInfo.InsertionPoint, newType, element.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 				if (!fi.FacingOrientation.IsAlmostEqualTo(insertInfo.Direction))
@@ -1639,7 +1639,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 		private int NewFamilyInstance(Document doc, int hostingBehaviour, FamilySymbol newType, Element element, ElementInsertionInfo insertInfo, ElementId realAssId)
 		{
-			if (hostingBehaviour == (int)0)
+			if (hostingBehaviour == 0)
 			{
 				FamilyInstance fi = doc.Create.NewFamilyInstance(insertInfo.InsertionPoint, newType, element.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 				if (!fi.FacingOrientation.IsAlmostEqualTo(insertInfo.Direction))
@@ -1697,10 +1697,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			double width = 0;
 			double height = 0;
 			InsertBeam.Util.GetWidthAndHeight(curtainWall, ref width, ref height);
-			GetWidthAndHeightAsProjectUnits((Element)curtainWall, out width, out height, width, height, _commandData.Application.ActiveUIDocument.Document);
-			LocationPoint lp = ((Element)curtainWall).Location as LocationPoint;
+			GetWidthAndHeightAsProjectUnits(curtainWall, out width, out height, width, height, _commandData.Application.ActiveUIDocument.Document);
+			LocationPoint lp = curtainWall.Location as LocationPoint;
 			XYZ insertionPoint = lp.Point;
-			eii.Id = ((Element)curtainWall).Id;
+			eii.Id = curtainWall.Id;
 			eii.Name = name;
 			eii.Length = width;
 			eii.Heigth = height;

@@ -508,12 +508,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
         private Element GetSuperSuperComponent(FamilyInstance windowFi)
         {
             
-            Element superSuperComponent = (Element)windowFi;
+            Element superSuperComponent = windowFi;
             if (windowFi.SuperComponent != null)
             {
                 Element superComponent = windowFi.SuperComponent;
                 FamilyInstance fiSuperComponent = (FamilyInstance)superComponent;
-                superSuperComponent =(Element) this.GetSuperSuperComponent(fiSuperComponent);
+                superSuperComponent = this.GetSuperSuperComponent(fiSuperComponent);
                 return superSuperComponent;
             }
             return superSuperComponent;

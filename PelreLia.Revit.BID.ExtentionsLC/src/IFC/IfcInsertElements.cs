@@ -59,7 +59,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                 bool result = false;
                 // Only pipe and duct categories are handled; any other category falls through and
                 // returns false without creating anything.
-                switch ((BuiltInCategory)insertElementData.Category)
+                switch (insertElementData.Category)
                 {
                     case BuiltInCategory.OST_PipeCurves:
                         result = InsertPipe(insertElementData);

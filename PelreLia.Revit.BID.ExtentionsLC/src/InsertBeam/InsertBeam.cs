@@ -29,7 +29,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
             {
                 foreach (FamilySymbol itemFamily in family)
                 {
-                    FamilySymbol FamilySimbol = itemFamily as FamilySymbol;
+                    FamilySymbol FamilySimbol = itemFamily;
                     listSymbol.Add(FamilySimbol);
                 }
             }

@@ -112,7 +112,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
       //
       // tlpCommands
       //
-      tlpCommands.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+      tlpCommands.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
       tlpCommands.AutoSize = true;
       tlpCommands.AutoSizeMode = AutoSizeMode.GrowAndShrink;
       tlpCommands.ColumnCount = 2;

@@ -90,8 +90,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 float finalScale = 0;
                 float hScale = 0;
                 float vScale = 0;
-                hScale = (float)newWidth / (float)sourceWidth;
-                vScale = (float)newHeight / (float)sourceHeight;
+                hScale = newWidth / (float)sourceWidth;
+                vScale = newHeight / (float)sourceHeight;
                 // Both scales come from the same percentage, so the smaller one only absorbs
                 // rounding differences. 200x100 at 25% gives 50x25.
                 if (vScale < hScale)
@@ -145,8 +145,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 // Fits inside the box while keeping the aspect ratio, and scales up as well as
                 // down. Fitting 400x200 into 100x100 gives hScale 0.25 and vScale 0.5, so the
                 // result is 100x50.
-                hScale = (float)maxWidth / (float)sourceWidth;
-                vScale = (float)maxHeight / (float)sourceHeight;
+                hScale = maxWidth / (float)sourceWidth;
+                vScale = maxHeight / (float)sourceHeight;
                 if (vScale < hScale)
                     finalScale = vScale;
                 else
@@ -213,7 +213,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             // the image bounds.
             Bitmap bmpImage = new Bitmap(img);
             Bitmap bmpCrop = bmpImage.Clone(cropArea, bmpImage.PixelFormat);
-            return (Image)(bmpCrop);
+            return bmpCrop;
         }
 
         public static void FillImageWhithWhite(Bitmap image)

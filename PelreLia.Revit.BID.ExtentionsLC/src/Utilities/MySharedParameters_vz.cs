@@ -140,11 +140,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 if (oDocument == null) {
                     // Without an explicit document the active document's bindings are checked and
                     // changed.
-                    iter = app.ActiveUIDocument.Document.ParameterBindings.ForwardIterator() as DefinitionBindingMapIterator;
+                    iter = app.ActiveUIDocument.Document.ParameterBindings.ForwardIterator();
                 }
                 else
                 {
-                    iter = oDocument.ParameterBindings.ForwardIterator() as DefinitionBindingMapIterator;
+                    iter = oDocument.ParameterBindings.ForwardIterator();
                 }
 
                 while (iter.MoveNext())
@@ -152,7 +152,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
                     Binding binding     = iter.Current as Binding;
 
-                    Autodesk.Revit.DB.Definition itrDef   = iter.Key as Autodesk.Revit.DB.Definition;
+                    Autodesk.Revit.DB.Definition itrDef   = iter.Key;
                     string itrName      = itrDef.Name;
                     if (paramDefs.ContainsKey(itrName) && binding is ElementBinding)
                     {

@@ -447,11 +447,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 double scale = 1;
                 if (image.Width > width)
                 {
-                    scale = (double)width / (double)image.Width;
+                    scale = width / (double)image.Width;
                 }
                 if (image.Height > height)
                 {
-                    scale = Math.Min(scale, (double)height / (double)image.Height);
+                    scale = Math.Min(scale, height / (double)image.Height);
                 }
                 // Convert.ToInt32 rounds halves to even.
                 int scaledWidth = Convert.ToInt32(image.Width * scale);

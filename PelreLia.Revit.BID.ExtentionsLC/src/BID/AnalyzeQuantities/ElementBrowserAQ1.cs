@@ -378,7 +378,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 			{
 				selectedParameters.Add(item.Name);
 			}
-			bidBrowser.Init(commandData, _dataTable, selectedParameters, (arCMD.BidBrowserControler)controler);
+			bidBrowser.Init(commandData, _dataTable, selectedParameters, controler);
 			bidBrowser.buttonConfigureGrouping.Enabled = ButtonConfigureGroupingEnabled;
 			bidBrowser.dataGridView.ReadOnly = true;
 			// A new manager is made on each aggregation, but the menu is generated only on the
@@ -506,7 +506,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 
 				#region s
 				// apply selected parameters
-				bidBrowser.Init(commandData, _dataTable, selectedParameters, (arCMD.BidBrowserControler)controler);
+				bidBrowser.Init(commandData, _dataTable, selectedParameters, controler);
 
 				if (selectedElementsFromCurrentGridView != null && selectedElementsFromCurrentGridView.Count > 0)
 				{

@@ -141,7 +141,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.ReplaceType
             bool isCatSelected = false;
 
             // ************* Replace Windows ************
-            if ((int)famInstances[0].Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+            if (famInstances[0].Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
             {
                 isCatSelected = true;
                 List<int> elementIntIds = EPUtils.GetElementIds(famInstances);
@@ -185,7 +185,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.ReplaceType
                 catBrowserForm.SetFormCaption(Localization.GetString("menuItemReplaceWindow"));
             }
             // ************* Replace Door ***************
-            else if ((int)famInstances[0].Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
+            else if (famInstances[0].Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
             {
                 isCatSelected = true;
                 List<int> elementIntIds = EPUtils.GetElementIds(famInstances);

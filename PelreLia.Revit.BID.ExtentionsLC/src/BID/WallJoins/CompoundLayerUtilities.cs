@@ -20,7 +20,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
             if (wall != null)
             {
                 // The cast throws if WallType does not derive from HostObjAttributes.
-                CompoundStructure cs = ((HostObjAttributes)wall.WallType).GetCompoundStructure();
+                CompoundStructure cs = wall.WallType.GetCompoundStructure();
                 if (cs != null)
                 {
                     // Get a list of the layers within the compound structure.
@@ -51,7 +51,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
             if (wall != null)
             {
-                CompoundStructure cs = ((HostObjAttributes)wall.WallType).GetCompoundStructure();
+                CompoundStructure cs = wall.WallType.GetCompoundStructure();
                 if (cs != null)
                 {
                     // Get a list of the layers within the compound structure.

@@ -131,13 +131,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
                     var orgPoint = this.GetOrgPoint();
                     if (endType == Enums.WallEndType.Start)
                     {
-                        locationCurve.Curve = (Autodesk.Revit.DB.Curve)(commandData.Application.Application.Create.NewLineBound(orgPoint,
-                                                        MyGeometry.GetEndPoint(locationCurve.Curve, MyGeometry.CurveSide.End)));
+                        locationCurve.Curve = commandData.Application.Application.Create.NewLineBound(orgPoint,
+                                                        MyGeometry.GetEndPoint(locationCurve.Curve, MyGeometry.CurveSide.End));
                     }
                     else if (endType == Enums.WallEndType.End)
                     {
-                        locationCurve.Curve = (Autodesk.Revit.DB.Curve)(commandData.Application.Application.Create.NewLineBound(
-                                                        MyGeometry.GetEndPoint(locationCurve.Curve, MyGeometry.CurveSide.Begin), orgPoint));
+                        locationCurve.Curve = commandData.Application.Application.Create.NewLineBound(
+                                                        MyGeometry.GetEndPoint(locationCurve.Curve, MyGeometry.CurveSide.Begin), orgPoint);
                     }
                 }
             }

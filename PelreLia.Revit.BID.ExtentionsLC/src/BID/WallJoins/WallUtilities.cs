@@ -106,8 +106,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
                                 doc.Application.Create.NewLineBound
 
-                                (newEnd, MyGeometry.GetEndPoint(curve, 1))
-                                as Curve;
+                                (newEnd, MyGeometry.GetEndPoint(curve, 1));
                         }
                         else if (wallEnd == 1)
                         {
@@ -115,8 +114,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
                                 doc.Application.Create.NewLineBound
 
-                                (MyGeometry.GetEndPoint(curve, 0), newEnd)
-                                as Curve;
+                                (MyGeometry.GetEndPoint(curve, 0), newEnd);
                         }
                     }
                     // Null when the location curve is not a line, because newEnd is only set in
@@ -162,8 +160,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
                                 doc.Application.Create.NewLineBound
 
-                                (newEnd, MyGeometry.GetEndPoint(curve, 1)) 
-                                as Curve;
+                                (newEnd, MyGeometry.GetEndPoint(curve, 1));
                         }
                         else if (wallEnd == 1)
                         {
@@ -171,8 +168,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
                                 doc.Application.Create.NewLineBound
 
-                                (MyGeometry.GetEndPoint(curve, 0), newEnd) 
-                                as Curve;
+                                (MyGeometry.GetEndPoint(curve, 0), newEnd);
                         }
                     }
                     return newEnd;

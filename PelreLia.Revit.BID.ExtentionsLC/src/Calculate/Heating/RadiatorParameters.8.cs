@@ -356,7 +356,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
 
                 if (_initWindowsInRoom == true)
                 {
-                    ElementInfoCS eis = new ElementInfoCS(element, (List<Document>)null, true, _linkedDocumentInformationData);
+                    ElementInfoCS eis = new ElementInfoCS(element, null, true, _linkedDocumentInformationData);
 
                     SpatialElement sp1 = ElementInfoCS.GetSpatialElement(eis, false);
                     SpatialElement sp2 = ElementInfoCS.GetSpatialElement(foundRadiator.Radiator, false);

@@ -54,10 +54,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
                     }
                     try
                     {
-                        CompoundStructure compoundStructure = (wall.WallType as WallType).GetCompoundStructure();
+                        CompoundStructure compoundStructure = wall.WallType.GetCompoundStructure();
                         compoundStructure.ClearWallSweeps(WallSweepType.Sweep);
                         compoundStructure.ClearWallSweeps(WallSweepType.Reveal);
-                        (wall.WallType as WallType).SetCompoundStructure(compoundStructure);
+                        wall.WallType.SetCompoundStructure(compoundStructure);
                     }
                     catch
                     {
@@ -159,10 +159,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
                     // into the face while it is read.
                     try
                     {
-                        CompoundStructure compoundStructure = (wall.WallType as WallType).GetCompoundStructure();
+                        CompoundStructure compoundStructure = wall.WallType.GetCompoundStructure();
                         compoundStructure.ClearWallSweeps(WallSweepType.Sweep);
                         compoundStructure.ClearWallSweeps(WallSweepType.Reveal);
-                        (wall.WallType as WallType).SetCompoundStructure(compoundStructure);
+                        wall.WallType.SetCompoundStructure(compoundStructure);
                     }
                     catch
                     {
@@ -255,10 +255,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
                     }
                     try
                     {
-                        CompoundStructure compoundStructure = (wall.WallType as WallType).GetCompoundStructure();
+                        CompoundStructure compoundStructure = wall.WallType.GetCompoundStructure();
                         compoundStructure.ClearWallSweeps(WallSweepType.Sweep);
                         compoundStructure.ClearWallSweeps(WallSweepType.Reveal);
-                        (wall.WallType as WallType).SetCompoundStructure(compoundStructure);
+                        wall.WallType.SetCompoundStructure(compoundStructure);
                     }
                     catch
                     {
@@ -447,7 +447,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
                     // Projecting each curve's midpoint onto the wall direction line gives its
                     // position along the wall. A null projection leaves the curve out of the side
                     // search.
-                    XYZ proj = MyGeometry.GetPointProjected(intWallLocationLine, MyGeometry.GetMiddlePointOfCurve(pCurve)) as XYZ;
+                    XYZ proj = MyGeometry.GetPointProjected(intWallLocationLine, MyGeometry.GetMiddlePointOfCurve(pCurve));
                     if (proj != null)
                     {
                         XYZ orient = MyGeometry.GetVector(wallLocationMiddlePoint, proj);
@@ -571,7 +571,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
                 foreach (Curve pCurve in profile)
                 {
                     curvz.Add(pCurve);
-                    XYZ proj = MyGeometry.GetPointProjected(intWallLocationLine, MyGeometry.GetMiddlePointOfCurve(pCurve)) as XYZ;
+                    XYZ proj = MyGeometry.GetPointProjected(intWallLocationLine, MyGeometry.GetMiddlePointOfCurve(pCurve));
                     if (proj != null)
                     {
                         XYZ orient = MyGeometry.GetVector(wallLocationMiddlePoint, proj);

@@ -1003,7 +1003,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 dataTableForComboBox.Rows.Add(new object[] { Ac.Mui.Localization.GetString("comboBoxItemSearchEndsWith"), Ac.Mui.Localization.GetString("comboBoxItemSearchEndsWith") });
                 dataTableForComboBox.Rows.Add(new object[] { Ac.Mui.Localization.GetString("comboBoxItemSearchDoesNotEndWith"), Ac.Mui.Localization.GetString("comboBoxItemSearchDoesNotEndWith") });
 
-                frm.comboBoxValues.DataSource = dataTableForComboBox.DefaultView as DataView;
+                frm.comboBoxValues.DataSource = dataTableForComboBox.DefaultView;
                 frm.comboBoxValues.DisplayMember = "Value";
                 frm.comboBoxValues.ValueMember = "Key";
                 frm.comboBoxValues.SelectedValue = Ac.Mui.Localization.GetString("comboBoxItemSearchBeginsWith");

@@ -628,7 +628,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		{
 			try
 			{
-				Autodesk.Revit.DB.View v = _document.ActiveView as Autodesk.Revit.DB.View;
+				Autodesk.Revit.DB.View v = _document.ActiveView;
 				IsolateElements(elementsToIsolate, v);
 			}
 			catch { }

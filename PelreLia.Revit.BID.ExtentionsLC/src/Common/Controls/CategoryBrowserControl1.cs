@@ -444,7 +444,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         // A linked assembly type is looked up only for category ids -2000014 and
                         // -2000023. Other categories go straight to the instance lookup below.
-                        var assemblyId = ((int)catId.IntegerValue == -2000014) ? GetAssemblyId(elementFs) : ((int)catId.IntegerValue == -2000023) ? GetAssemblyId(elementFs) : null;
+                        var assemblyId = (catId.IntegerValue == -2000014) ? GetAssemblyId(elementFs) : (catId.IntegerValue == -2000023) ? GetAssemblyId(elementFs) : null;
                         if (assemblyId == null)
                         {
                             try
@@ -1092,11 +1092,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             // Categories other than -2000014 and -2000023 keep an empty prefix. An empty string is
             // contained in every name, so every window family then matches.
             string assemblyPrefix = "";
-            if ((int)categoryId.IntegerValue == -2000014)
+            if (categoryId.IntegerValue == -2000014)
             {
                 assemblyPrefix = PelreLia.Revit.BID.ExtentionsLC.Forms.WindowsAssemblyName.AssemblyNameConst;
             }
-            else if ((int)categoryId.IntegerValue == -2000023)
+            else if (categoryId.IntegerValue == -2000023)
             {
                 assemblyPrefix = PelreLia.Revit.BID.ExtentionsLC.Forms.WindowsAssemblyName.AssemblyNameConst;
             }
@@ -2074,7 +2074,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         ListViewItem item = new ListViewItem();
                         item.Name = elementType.Name;
                         item.Text = (string)ElementInfoCS.GetParameterValue(elementType, BuiltInParameter.SYMBOL_NAME_PARAM);
-                        item.ImageKey = ((int)elementType.Id.IntegerValue).ToString();
+                        item.ImageKey = elementType.Id.IntegerValue.ToString();
                             if (fsTag)
                             {
                                 item.Tag = elementType.Id;
@@ -2138,10 +2138,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
             }
 
-                item.ImageKey = ((int)elementType.Id.IntegerValue).ToString();
+                item.ImageKey = elementType.Id.IntegerValue.ToString();
             if (fsTag)
             {
-                item.Tag = ((Autodesk.Revit.DB.FamilySymbol)elementType).Id;
+                item.Tag = elementType.Id;
             }
             else
             {

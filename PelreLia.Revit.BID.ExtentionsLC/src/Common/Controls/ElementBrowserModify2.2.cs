@@ -248,7 +248,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             if (_dataTable == null)
                 return false;
 
-            bidBrowser.Init(commandData, _dataTable, selectedParameters, (BidBrowserControler)controler, elements, allDocuments);
+            bidBrowser.Init(commandData, _dataTable, selectedParameters, controler, elements, allDocuments);
             // This is subscribed on every call with no unsubscribe, so repeated Init calls make
             // FillMoreElementInfoIfNeeded run once per subscription.
             bidBrowser.AfterConfigure += bidBrowser.FillMoreElementInfoIfNeeded;
@@ -408,7 +408,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 return false;
 
 
-            bidBrowser.Init(commandData, _dataTable, selectedParameters, (BidBrowserControler)controler, elements, elementsDictionary, allDocuments, elementSpaceDictionary, InterferenceRunManager);
+            bidBrowser.Init(commandData, _dataTable, selectedParameters, controler, elements, elementsDictionary, allDocuments, elementSpaceDictionary, InterferenceRunManager);
             bidBrowser.AfterConfigure += bidBrowser.FillMoreElementInfoIfNeeded;
 
 

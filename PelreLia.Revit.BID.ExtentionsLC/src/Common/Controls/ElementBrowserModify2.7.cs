@@ -153,7 +153,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 return false;
             }
             //Zone deleting
-            foreach (var z in zonesToDelete.Select(zz => zz as Zone))
+            foreach (var z in zonesToDelete.Select(zz => zz))
             {
                 // Only zones left with no spaces are deleted, and the default zone never is,
                 // matching the Zones list, which never holds it.
@@ -471,7 +471,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 bidBrowser.Init(commandData,
                             data,
                             selectedParameters,
-                            (BidBrowserControler)controler,
+                            controler,
                             _allElements, _allDocuments);
                 // The interference tree is built once and keeps its selected node, so Init shows
                 // no new rows there; the node is shown again, with the refilled columns.
@@ -762,7 +762,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     FormGetValue fgv = new FormGetValue(Localization.GetString("messageEnterNewZoneName"), typeof(string));
                     if (fgv.ShowDialog() == DialogResult.OK)
                     {
-                        string val = (string)fgv.ReturnValue;
+                        string val = fgv.ReturnValue;
                         // An empty or cancelled name creates no zone.
                         if (!string.IsNullOrEmpty(val))
                         {

@@ -54,7 +54,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     string parameterName = str;
                     // A name is removed only if it is still selected and is a known parameter.
                     // Other names stay in the saved list as they are.
-                    if ((this.selectedParameters != null) && this.selectedParameters.Any((Func<string, bool>)(x => x == parameterName)))
+                    if ((this.selectedParameters != null) && this.selectedParameters.Any(x => x == parameterName))
                     {
                         KeyValuePair<string, ParameterInfo> pair = this.allParameters.FirstOrDefault(x => x.Key == parameterName);
                         if (pair.Value != null)
@@ -256,7 +256,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 return false;
             }
-            this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler, elements, allDocuments);
+            this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, controler, elements, allDocuments);
             // A handler is added on every call, so calling InitTypes more than once on the same
             // bidBrowser attaches FillMoreElementInfoIfNeeded more than once.
             this.bidBrowser.AfterConfigure += new EventHandler(this.bidBrowser.FillMoreElementInfoIfNeeded);
@@ -461,7 +461,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public List<ElementInfoCS> GetGridViewElementInfos()
         {
             List<ElementInfoCS> list = new List<ElementInfoCS>();
-            foreach (DataGridViewRow row in (IEnumerable)this.bidBrowser.dataGridView.Rows)
+            foreach (DataGridViewRow row in bidBrowser.dataGridView.Rows)
             {
                 try
                 {
@@ -515,7 +515,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             this.selectedParameters = new List<string>(from x in this._selectedParametersInfoList
                                                        select x.Name);
             this.AddSpecialColumns();
-            this.bidBrowser.Init(this.commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+            this.bidBrowser.Init(this.commandData, this._dataTable, this.selectedParameters, controler);
         }
 
         private void RefreshParameterInfoForSharedParameters(List<ParameterInfo> selectedParametersInfoList)

@@ -39,7 +39,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             miCopy.Size = new System.Drawing.Size(203, 22);
             miCopy.Text = Localization.GetString("menuItemCopy");
             miCopy.Click += new EventHandler(this.miCopy_Click);
-            miCopy.ShortcutKeys = ((Keys)(Keys.Control | Keys.C));
+            miCopy.ShortcutKeys = Keys.Control | Keys.C;
 
             bidBrowser.GridContextMenu.Items.Add(miCopy);
 
@@ -49,7 +49,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             miPaste.Size = new System.Drawing.Size(203, 22);
             miPaste.Text = Localization.GetString("menuItemPaste");
             miPaste.Click += new EventHandler(this.miPaste_Click);
-            miPaste.ShortcutKeys = ((Keys)(Keys.Control | Keys.V));
+            miPaste.ShortcutKeys = Keys.Control | Keys.V;
 
             bidBrowser.GridContextMenu.Items.Add(miPaste);
 

@@ -467,18 +467,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             Autodesk.Revit.DB.Element wa = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyID);
                             Autodesk.Revit.DB.FamilySymbol assclassCodes = (Autodesk.Revit.DB.FamilySymbol)wa;
                             tni = new TreeNodeTagInfo(catId, (Autodesk.Revit.DB.ElementId)r["TypeId"],
-                            (Bitmap)assclassCodes.GetPreviewImage(new Size(128, 128)));
+                            assclassCodes.GetPreviewImage(new Size(128, 128)));
                         }
                         else
                         {
                             tni = new TreeNodeTagInfo(catId, (Autodesk.Revit.DB.ElementId)r["TypeId"],
-                                (Bitmap)fsSymbol.GetPreviewImage(new Size(128, 128)));
+                                fsSymbol.GetPreviewImage(new Size(128, 128)));
                         }
                     }
                     else
                     {
                         tni = new TreeNodeTagInfo(catId, (Autodesk.Revit.DB.ElementId)r["TypeId"],
-                        (Bitmap)fsSymbol.GetPreviewImage(new Size(128, 128)));
+                        fsSymbol.GetPreviewImage(new Size(128, 128)));
                     }
                     nodeTemp.Tag = tni;
                     node.Nodes.Add(nodeTemp);
@@ -573,7 +573,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                 }
                                 TreeNode typeNode = new TreeNode(elemType.Name);
                                 typeNode.Tag = new TreeNodeTagInfo(catId, elemType.Id,
-                                    (Bitmap)elemType.GetPreviewImage(new Size(128, 128)));
+                                    elemType.GetPreviewImage(new Size(128, 128)));
 
                                 catNode.Nodes.Add(typeNode);
                             }
@@ -667,18 +667,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                 Autodesk.Revit.DB.Element wa = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyID);
                                 Autodesk.Revit.DB.FamilySymbol assclassCodes = (Autodesk.Revit.DB.FamilySymbol)wa;
                                 tni = new TreeNodeTagInfo(catId, fs.Id,
-                                (Bitmap)assclassCodes.GetPreviewImage(new Size(128, 128)));
+                                assclassCodes.GetPreviewImage(new Size(128, 128)));
                             }
                             else
                             {
                                 tni = new TreeNodeTagInfo(catId, fs.Id,
-                                (Bitmap)fs.GetPreviewImage(new Size(128, 128)));
+                                fs.GetPreviewImage(new Size(128, 128)));
                             }
                         }
                         else
                         {
                             tni = new TreeNodeTagInfo(catId, fs.Id,
-                                (Bitmap)fs.GetPreviewImage(new Size(128, 128)));
+                                fs.GetPreviewImage(new Size(128, 128)));
                         }
 
                         nodeTemp.Tag = tni;
@@ -1017,7 +1017,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         fsSymbol = fs;
 
                         TreeNodeTagInfo tni = new TreeNodeTagInfo(catId, fs.Id,
-                            (Bitmap)fs.GetPreviewImage(new Size(128, 128)));
+                            fs.GetPreviewImage(new Size(128, 128)));
 
                         nodeTemp.Tag = tni;
 
@@ -1112,7 +1112,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
                 if (fsFamily != null)
                 {
-                    switch ((Autodesk.Revit.DB.StorageType)st)
+                    switch (st)
                     {
                         case Autodesk.Revit.DB.StorageType.Integer:
                             int intValue = (int)(ElementInfoCS.GetParameterValue(fsFamily, parameter));
@@ -1175,7 +1175,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
                 if (fsFamily != null)
                 {
-                    switch ((Autodesk.Revit.DB.StorageType)st)
+                    switch (st)
                     {
                         case Autodesk.Revit.DB.StorageType.Integer:
                             int intValue = (int)(ElementInfoCS.GetParameterValue(fsFamily, parameter));
@@ -1477,7 +1477,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     TreeNode nodeTemp = new TreeNode(fs.Name);
                     TreeNodeTagInfo tni = new TreeNodeTagInfo(fam.Id, fs.Id,
-                       (Bitmap)fs.GetPreviewImage(new Size(128, 128)));
+                       fs.GetPreviewImage(new Size(128, 128)));
 
                     nodeTemp.Tag = tni;
 
@@ -1539,7 +1539,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     TreeNode nodeTemp = new TreeNode(fs.Name);
                     fsSymbol = fs;
                     TreeNodeTagInfo tni = new TreeNodeTagInfo(categoryId, fs.Id,
-                        (Bitmap)fs.GetPreviewImage(new Size(128, 128)));
+                        fs.GetPreviewImage(new Size(128, 128)));
 
                     nodeTemp.Tag = tni;
 
@@ -1606,7 +1606,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             TreeNode nodeTemp = new TreeNode(fs.Name);
                             fsSymbol = fs;
                             TreeNodeTagInfo tni = new TreeNodeTagInfo(catHash, fs.Id,
-                                (Bitmap)fs.GetPreviewImage(new Size(128, 128)));
+                                fs.GetPreviewImage(new Size(128, 128)));
 
                             nodeTemp.Tag = tni;
 
@@ -1655,7 +1655,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         TreeNode nodeTemp = new TreeNode(fs.Name);
                         fsSymbol = fs;
                         TreeNodeTagInfo tni = new TreeNodeTagInfo(categoryId, fs.Id,
-                            (Bitmap)fs.GetPreviewImage(new Size(128, 128)));
+                            fs.GetPreviewImage(new Size(128, 128)));
 
                         nodeTemp.Tag = tni;
 

@@ -893,7 +893,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         foreach (var fsd in gr)
                         {
                             TreeNode fsNode = new TreeNode(fsd.Name);
-                            fs = fsd as FamilySymbol;
+                            fs = fsd;
 
                             TreeNodeTagInfo tagInfo = null;
 
@@ -1083,7 +1083,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         previewImage = new System.Drawing.Bitmap(128, 128);
                     }
-                    imageListAssemblies.Images.Add(fs2.Id.IntegerValue.ToString(), (System.Drawing.Image)previewImage);
+                    imageListAssemblies.Images.Add(fs2.Id.IntegerValue.ToString(), previewImage);
 
                     Autodesk.Revit.DB.Element elem = ElementInfoCS.GetElement(_document, fs2.Id);
                     FamilySymbol fs = (FamilySymbol)elem;
@@ -1137,7 +1137,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         {
                             previewImage = new System.Drawing.Bitmap(128, 128);
                         }
-                        imageListAssemblies.Images.Add(smb.Id.IntegerValue.ToString(), (System.Drawing.Image)previewImage);
+                        imageListAssemblies.Images.Add(smb.Id.IntegerValue.ToString(), previewImage);
 
                         listItem.Text = (string)ElementInfoCS.GetParameterValue(smb, TypeNameParameter);
                         listItem.ImageKey = smb.Id.IntegerValue.ToString();
@@ -1164,7 +1164,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         previewImage = new System.Drawing.Bitmap(128, 128);
                     }
-                    imageListAssemblies.Images.Add(smb.Id.IntegerValue.ToString(), (System.Drawing.Image)previewImage);
+                    imageListAssemblies.Images.Add(smb.Id.IntegerValue.ToString(), previewImage);
 
                     listItem.Text = (string)ElementInfoCS.GetParameterValue(smb, TypeNameParameter);
                     listItem.ImageKey = smb.Id.IntegerValue.ToString();
@@ -1225,7 +1225,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         foreach (var fsd in g)
                         {
                             TreeNode fsNode = new TreeNode(fsd.Name);
-                            fs = fsd as FamilySymbol;
+                            fs = fsd;
                             TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(number, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                             fsNode.Tag = tagInfo;
                             childNode.Nodes.Add(fsNode);
@@ -1667,7 +1667,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         break;
                     }
                     TreeNode fsNode = new TreeNode(fsd.Name);
-                    fs = fsd as FamilySymbol;
+                    fs = fsd;
                     TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(categoryId, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                     fsNode.Tag = tagInfo;
                     childNode.Nodes.Add(fsNode);
@@ -1721,7 +1721,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             foreach (var fsd in g)
                             {
                                 TreeNode fsNode = new TreeNode(fsd.Name);
-                                fs = fsd as FamilySymbol;
+                                fs = fsd;
                                 TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(number, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                                 fsNode.Tag = tagInfo;
                                 childNode.Nodes.Add(fsNode);
@@ -1758,7 +1758,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     foreach (var fsd in g)
                     {
                         TreeNode fsNode = new TreeNode(fsd.Name);
-                        fs = fsd as FamilySymbol;
+                        fs = fsd;
                         TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(categoryId, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                         fsNode.Tag = tagInfo;
                         childNode.Nodes.Add(fsNode);
@@ -2347,8 +2347,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             string strSecondString = string.Empty;
             double width = (double)elementFs.get_Parameter(WidthParameter).AsDouble();
             double height = (double)elementFs.get_Parameter(HeightParameter).AsDouble();
-            string stringWidth = (string)elementFs.get_Parameter(WidthParameter).AsValueString();
-            string stringHeight = (string)elementFs.get_Parameter(HeightParameter).AsValueString();
+            string stringWidth = elementFs.get_Parameter(WidthParameter).AsValueString();
+            string stringHeight = elementFs.get_Parameter(HeightParameter).AsValueString();
 
             getWithoutEmptyDecimals(width, height, ref stringWidth, ref stringHeight);
 
@@ -2438,7 +2438,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public string getWxH(
           Autodesk.Revit.DB.Element windowElement)
         {
-            FamilySymbol familySymbol = (FamilySymbol)null;
+            FamilySymbol familySymbol = null;
             if (windowElement is FamilySymbol)
             {
                 familySymbol = windowElement as FamilySymbol;
@@ -2450,8 +2450,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
             double num1 = (double)ElementInfoCS.GetParameterValue(windowElement, WidthParameter);
             double num2 = (double)ElementInfoCS.GetParameterValue(windowElement, HeightParameter);
-            double num3 = (double)ElementInfoCS.GetParameterValue((Autodesk.Revit.DB.Element)familySymbol, WidthParameter);
-            double num4 = (double)ElementInfoCS.GetParameterValue((Autodesk.Revit.DB.Element)familySymbol, HeightParameter);
+            double num3 = (double)ElementInfoCS.GetParameterValue(familySymbol, WidthParameter);
+            double num4 = (double)ElementInfoCS.GetParameterValue(familySymbol, HeightParameter);
             double number1;
             double number2;
             if (num1 == 0.0 && num2 == 0.0)
@@ -2558,9 +2558,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             // 
             // splitContainer1
             // 
-            this.splitContainer1.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+            this.splitContainer1.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
             | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)));
+            | System.Windows.Forms.AnchorStyles.Right);
             this.splitContainer1.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
             this.splitContainer1.Location = new System.Drawing.Point(0, 0);
             this.splitContainer1.Name = "splitContainer1";

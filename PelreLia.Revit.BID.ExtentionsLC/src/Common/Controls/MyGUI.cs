@@ -261,7 +261,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // The header uses padding 3 before the combo-box padding of 21 is set, so only
                 // cells get the wider padding.
                 int extra = 3;
-                float new_column_width = g.MeasureString(column.HeaderText, font).Width + (float)extra;
+                float new_column_width = g.MeasureString(column.HeaderText, font).Width + extra;
                 if (column is DataGridViewComboBoxColumn)
                 {
                     extra = 21;
@@ -269,7 +269,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 foreach (DataGridViewRow row in dataGridView.Rows)
                 {
                     string s = row.Cells[column.Name].FormattedValue.ToString();
-                    float width = g.MeasureString(s, font).Width + (float)extra;
+                    float width = g.MeasureString(s, font).Width + extra;
                     if (width > new_column_width)
                     {
                         new_column_width = width;

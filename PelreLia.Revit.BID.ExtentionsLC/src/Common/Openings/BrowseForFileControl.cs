@@ -233,7 +233,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             // 
             // _lblBrowse
             // 
-            this._lblBrowse.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+            this._lblBrowse.Anchor = AnchorStyles.Left;
             this._lblBrowse.AutoSize = true;
             this._lblBrowse.Location = new System.Drawing.Point(3, 8);
             this._lblBrowse.Name = "_lblBrowse";
@@ -243,7 +243,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             // 
             // _tbBrowse
             // 
-            this._tbBrowse.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._tbBrowse.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this._tbBrowse.Location = new System.Drawing.Point(35, 6);
             this._tbBrowse.Name = "_tbBrowse";
             this._tbBrowse.Size = new System.Drawing.Size(258, 20);
@@ -251,7 +251,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             // 
             // _buttonBrowse
             // 
-            this._buttonBrowse.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._buttonBrowse.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this._buttonBrowse.Location = new System.Drawing.Point(299, 3);
             this._buttonBrowse.Name = "_buttonBrowse";
             this._buttonBrowse.Size = new System.Drawing.Size(75, 23);
@@ -262,7 +262,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             // 
             // checkBoxFaceBasedOpening
             // 
-            this._checkBoxFaceBasedOpening.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._checkBoxFaceBasedOpening.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this._checkBoxFaceBasedOpening.AutoSize = true;
             this._checkBoxFaceBasedOpening.Location = new System.Drawing.Point(486, 9);
             this._checkBoxFaceBasedOpening.Name = "checkBoxFaceBasedOpening";
@@ -274,7 +274,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             // 
             // checkBoxShowHideHost
             // 
-            this._checkBoxShowHideHost.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._checkBoxShowHideHost.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this._checkBoxShowHideHost.AutoSize = true;
             this._checkBoxShowHideHost.Location = new System.Drawing.Point(618, 9);
             this._checkBoxShowHideHost.Name = "checkBoxShowHideHost";

@@ -208,7 +208,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             modifyFormModless.FormController = new Utilities.Modify2CommonCommandsForInterference();
 
             MenuCommandsController controller = new MenuCommandsController();
-            controller.RefreshChanges = (Action<bool>)this.RefreshChanges;
+            controller.RefreshChanges = RefreshChanges;
             modifyFormModless.FormController = controller;
             // Same as the controller above: browseControl overwrites this assignment, so
             // controllerMC never stays on the form.

@@ -194,7 +194,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                                         openingFamilyInstance.flipFacing();
                                                         openingFamilyInstance.flipFacing();
 
-                                                        CommonOpening.FlipFacingIfNeeded(openingFamilyInstance, element as Wall);
+                                                        CommonOpening.FlipFacingIfNeeded(openingFamilyInstance, element);
                                                     }
                                                     catch { }
                                                     #endregion
@@ -356,7 +356,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                                                         openingFamilyInstance.flipFacing();
                                                         openingFamilyInstance.flipFacing();
 
-                                                        CommonOpening.FlipFacingIfNeeded(openingFamilyInstance, element as Wall);
+                                                        CommonOpening.FlipFacingIfNeeded(openingFamilyInstance, element);
                                                     }
                                                     catch { }
                                                     #endregion

@@ -266,7 +266,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
                 // The new-row placeholder is always last, so stopping there skips only it.
                 for (int i = 0; i <= dgData.Rows.Count - 1; i++)
                 {
-                    DataGridViewRow row = (DataGridViewRow)dgData.Rows[i];
+                    DataGridViewRow row = dgData.Rows[i];
 
                     if (row.IsNewRow)
                     {

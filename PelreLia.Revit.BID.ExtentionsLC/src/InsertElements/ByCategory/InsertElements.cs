@@ -154,7 +154,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
             // 
             // tableLayoutPanelFormControls
             // 
-            this.tableLayoutPanelFormControls.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.tableLayoutPanelFormControls.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.tableLayoutPanelFormControls.AutoSize = true;
             this.tableLayoutPanelFormControls.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.tableLayoutPanelFormControls.ColumnCount = 3;
@@ -562,7 +562,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
 
                 foreach (int catIdx in this.CategoryIds)
                 {
-                    if (catIdx == (Int32)catID.IntegerValue)
+                    if (catIdx == catID.IntegerValue)
                     {
                         found = true;
                         break;

@@ -232,7 +232,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.HiddenGroup
 
                             if (newlyCreated[0].Fi != null)
                             {
-                                VirtualGridManager vgm = new VirtualGridManager(newlyCreated[0].Fi as FamilyInstance, vgr, se, true);
+                                VirtualGridManager vgm = new VirtualGridManager(newlyCreated[0].Fi, vgr, se, true);
 
                             if (vgm.GridInfo != null)
                                 {
@@ -800,7 +800,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.HiddenGroup
 
                                     if (newlyCreated[0].Fi != null)
                                     {
-                                        VirtualGridManager vgm = new VirtualGridManager(newlyCreated[0].Fi as FamilyInstance, vgr, se, true);
+                                        VirtualGridManager vgm = new VirtualGridManager(newlyCreated[0].Fi, vgr, se, true);
 
                                         if (vgm.GridInfo != null)
                                         {

@@ -148,7 +148,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
                 }
                 else
                 {
-                    Element host = RPlane != null ? (Element)RPlane : hostWall;
+                    Element host = RPlane != null ? RPlane : hostWall;
                     fi = l != null
                         ? doc.Create.NewFamilyInstance(p, fs, host, l, StructuralType.NonStructural)
                         : doc.Create.NewFamilyInstance(p, fs, host, StructuralType.NonStructural);

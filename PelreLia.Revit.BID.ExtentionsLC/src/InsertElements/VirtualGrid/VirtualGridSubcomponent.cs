@@ -58,7 +58,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
             if (vgSubcomponents.Count == 0)
             {
                 // prompt user for a selection ...
-                Element elem = (Element)PelreLia.Revit.BID.ExtentionsLC.Utilities.SelectionUtils.
+                Element elem = PelreLia.Revit.BID.ExtentionsLC.Utilities.SelectionUtils.
                     PromptUserToSelectInModel(new UIDocument(doc), ObjectType.Element, filter, Ac.Mui.Localization.GetString("globalCaptionSelectVirtuallGrid"));
                 if (elem != null)
                 {
@@ -283,7 +283,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
             }
 
             // If we get here, make the user select it....
-            Element targetElem = (Element)PelreLia.Revit.BID.ExtentionsLC.Utilities.SelectionUtils.
+            Element targetElem = PelreLia.Revit.BID.ExtentionsLC.Utilities.SelectionUtils.
                 PromptUserToSelectInModel(new UIDocument(doc), ObjectType.Element, vgFilter, Ac.Mui.Localization.GetString("globalCaptionSelectVirtuallGrid"));
 
             if (targetElem != null)

@@ -125,7 +125,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
            if (elementVisiting != null)
            {
                CancelEventArgs cancelEventArgs = new CancelEventArgs(false);
-               this.elementVisiting((object)e, cancelEventArgs);
+               this.elementVisiting(e, cancelEventArgs);
                if (cancelEventArgs.Cancel)
                    return false;
            }
@@ -218,7 +218,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                try
                {
                    var pipe = (MEPCurve)e.Element;
-                   Curve kri = (((Element)pipe).Location as LocationCurve).Curve;
+                   Curve kri = (pipe.Location as LocationCurve).Curve;
                    var len = kri.Length;
 
                    Dictionary<XYZ, double> distDic = new Dictionary<XYZ, double>();
@@ -315,7 +315,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                if (e.Element is MEPCurve)
                {
                    var pipe = (MEPCurve)e.Element;
-                   LocationCurve kri = ((Element)pipe).Location as LocationCurve;
+                   LocationCurve kri = pipe.Location as LocationCurve;
                    distFromCordToEnd = kri.Curve.Length;
                }
 

@@ -120,7 +120,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader.Forms
             this.tableLayoutPanelSuper.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanelSuper.Size = new System.Drawing.Size(764, 405);
             this.tableLayoutPanelSuper.TabIndex = 0;
-            this.comboBoxCategoryFilter.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.comboBoxCategoryFilter.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.comboBoxCategoryFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.comboBoxCategoryFilter.FormattingEnabled = true;
             this.comboBoxCategoryFilter.Name = "comboBoxCategoryFilter";

@@ -193,7 +193,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader
 
         private string AskFile(bool save)
         {
-            FileDialog dialog = save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
+            FileDialog dialog = save ? new SaveFileDialog() : new OpenFileDialog();
             using (dialog)
             {
                 dialog.Filter = "Data files (*.txt;*.csv)|*.txt;*.csv|All files (*.*)|*.*";

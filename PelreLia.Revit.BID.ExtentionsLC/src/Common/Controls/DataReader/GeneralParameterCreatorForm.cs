@@ -496,7 +496,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader
                                                               (BuiltInParameterGroup)dataReader.PG_ParameterGroup, true, false);
                           else
                             paramDefs[parameterName] = new SharedParameters.Definition(parameterName, (ParameterType)_dataReaderParameterInfo[parameterName].parameterType, set,
-                                                              (BuiltInParameterGroup)BuiltInParameterGroup.INVALID, true, false);
+                                                              BuiltInParameterGroup.INVALID, true, false);
                         }
                         catch (Exception error)
                         {
@@ -539,7 +539,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader
               {
                 // The category name parsed but is absent from this document, so creation is
                 // disabled.
-                MessageBox.Show(String.Format(Ac.Mui.Localization.GetString("messageCategoryFromFileNotFound"), ((BuiltInCategory)_builtInCategory).ToString()), Ac.Mui.Localization.GetString("messageBoxCaptionMessage"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(String.Format(Ac.Mui.Localization.GetString("messageCategoryFromFileNotFound"), _builtInCategory.ToString()), Ac.Mui.Localization.GetString("messageBoxCaptionMessage"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 buttonCreateProjectParameters.Enabled = false;
               }
             }
@@ -681,7 +681,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader
                     {
                       // Project information mode writes to the active document's project
                       // information, never to the selected elements.
-                      param = (_commandData.Application.ActiveUIDocument.Document.ProjectInformation as Element).get_Parameter(dgvCol.Name);
+                      param = _commandData.Application.ActiveUIDocument.Document.ProjectInformation.get_Parameter(dgvCol.Name);
                     }
                     catch
                     {

@@ -887,11 +887,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader
                     {
                         if ((Boolean)value)
                         {
-                            return ((int)1).ToString();
+                            return 1.ToString();
                         }
                         else
                         {
-                            return ((int)0).ToString();
+                            return 0.ToString();
                         }
                     }
                 }

@@ -142,7 +142,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
                                   select new
                                   {
                                     familyInstance = a.a.a.a.a.a.a.a.a.a.familyInstance,
-                                    Id = ((Element)a.a.a.a.a.a.a.a.a.a.familyInstance).Id.IntegerValue,
+                                    Id = a.a.a.a.a.a.a.a.a.a.familyInstance.Id.IntegerValue,
                                     familyName = a.a.a.a.a.a.a.a.familyName,
                                     FramingLocationMark = a.a.a.a.a.a.a.flm,
                                     FramingStartLocationMark = a.a.a.a.a.a.flmStart,

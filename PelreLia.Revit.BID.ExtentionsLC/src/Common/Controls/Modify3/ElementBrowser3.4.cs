@@ -385,7 +385,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             // The visible rows are captured before Init so the reloaded grid can be filtered back
             // to the same elements, matched by integer element id.
             var selectedElementsFromCurrentGridView = GetCurrentGridViewRows();
-            bidBrowser.Init(wrapedCommandData.commandData, dataTable, selectedParameters, (BidBrowserControler)controler);
+            bidBrowser.Init(wrapedCommandData.commandData, dataTable, selectedParameters, controler);
             bidBrowser.RowCountChanged += new System.EventHandler(SetRowsCountCallBack);
             if (selectedElementsFromCurrentGridView != null && selectedElementsFromCurrentGridView.Count > 0)
             {
@@ -451,7 +451,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                             DataRow row = (DataRow)o;
 
                             if (row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName) != null
-                            && selectedElementsFromCurrentGridView.Any(k => k.Id == ((Element)row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName)).Id.IntegerValue))
+                            && selectedElementsFromCurrentGridView.Any(k => k.Id == row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName).Id.IntegerValue))
                             {
                                 return true;
                             }
@@ -539,7 +539,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                         {
                             DataRow row = (DataRow)o;
                             if (row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName) != null
-                            && _formState.selectedElementsFromCurrentGridView.Any(k => k.Id == ((Element)row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName)).Id.IntegerValue))
+                            && _formState.selectedElementsFromCurrentGridView.Any(k => k.Id == row.Field<Autodesk.Revit.DB.Element>(WellKnownStrings.GridViewColumnNames.ElementColumnName).Id.IntegerValue))
                             {
                                 return true;
                             }
@@ -599,7 +599,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 FormGetValue frm = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.FormGetValue(Ac.Mui.Localization.GetString("messageEnterNewZoneName"), typeof(string));
                 if (frm.ShowDialog() == DialogResult.OK)
                 {
-                    string newZoneName = frm.ReturnValue as string;
+                    string newZoneName = frm.ReturnValue;
                     // An empty or null name creates no zone and changes nothing.
                     if (!string.IsNullOrEmpty(newZoneName))
                     {

@@ -143,9 +143,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             // 
             // tableLayoutPanel1
             // 
-            this.tableLayoutPanel1.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom)
+            this.tableLayoutPanel1.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom)
             | AnchorStyles.Left)
-            | AnchorStyles.Right));
+            | AnchorStyles.Right;
             this.tableLayoutPanel1.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.tableLayoutPanel1.ColumnCount = 1;
             this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle());
@@ -233,9 +233,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             // 
             // bidBrowser
             // 
-            this.bidBrowser.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom)
+            this.bidBrowser.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom)
             | AnchorStyles.Left)
-            | AnchorStyles.Right));
+            | AnchorStyles.Right;
             this.bidBrowser.AutoSize = true;
             this.bidBrowser.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.bidBrowser.DataTable = null;
@@ -300,7 +300,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
         {
 
             // The cast selects the SelectCategoryModify2 overload.
-            return Init(commandData, allDocuments, elements, selectedElements, (SelectCategoryModify2)null);
+            return Init(commandData, allDocuments, elements, selectedElements, null);
         }
 
         /// <summary>

@@ -991,7 +991,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark
                         {
                             // Failure to get the type, or a null type, only skips type parameters
                             // for this element.
-                            tEl = ElementInfoCS.GetObjectTypeAsElement(elem) as Element;
+                            tEl = ElementInfoCS.GetObjectTypeAsElement(elem);
                             if (tEl != null && tEl.Parameters != null && tEl.Parameters.Size > 0)
                             {
                                 foreach (Parameter item in tEl.Parameters)

@@ -812,7 +812,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters
 
 		public void EditData()
 		{
-			FormRuleParameters form = new FormRuleParameters(this, Caption, false, (Document)null);
+			FormRuleParameters form = new FormRuleParameters(this, Caption, false, null);
 			form.ShowDialog();
 		}
 

@@ -1201,7 +1201,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                     {
                         // Throws if nothing is selected; the catch then leaves the grid as it is.
                         SortFilterController.SetSortAndFilter(ref _elementBrowser.bidBrowser, singleCategory, _comboBoxSavedConfiguration.SelectedValue.ToString() + ".xml");
-                        _elementBrowser.SetRowsCountCallBack((object)_elementBrowser.bidBrowser.dataGridView.RowCount, null);
+                        _elementBrowser.SetRowsCountCallBack(_elementBrowser.bidBrowser.dataGridView.RowCount, null);
                     }
                     catch
                     {

@@ -77,7 +77,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 // T is the row of the element being joined to, and is null when no row has that
                 // id. NewMethod then returns the change node unchanged, and the later reads of T
                 // throw inside try blocks, adding nothing.
-                DataRow T = (DataRow)GetDataRowUniqueID(ref this.bidBrowser._dataTable, UniqueId);
+                DataRow T = GetDataRowUniqueID(ref this.bidBrowser._dataTable, UniqueId);
                 paterNode = _rootNode;
 
                 // WE GROUP WITH THIS PARENT
@@ -169,7 +169,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                             string elementTitle = "";
                                             Autodesk.Revit.DB.Mechanical.Space spaces = null;
                                             ElementInfoCS.GetFamilyAndTypeInfo(elementInfo.Element, ref familyName, ref typeName, ref elementTitle, ref spaces);
-                                            TreeNode childNode = (TreeNode)newOpeningNodes.Nodes.Add(elementTitle);
+                                            TreeNode childNode = newOpeningNodes.Nodes.Add(elementTitle);
                                             // A node created just above is never already a key,
                                             // since keys compare by reference. The ContainsKey
                                             // check only guards the shared pattern.
@@ -205,7 +205,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
 
                                         // This node carries the virtual row itself, while the
                                         // sibling created above carries the joined-to row T.
-                                        TreeNode openingTitle = (TreeNode)newOpeningNodes.Nodes.Add("Opening form Xml");
+                                        TreeNode openingTitle = newOpeningNodes.Nodes.Add("Opening form Xml");
 
                                         if (!this.bidBrowser._treeRows.ContainsKey(openingTitle))
                                         {
@@ -271,7 +271,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                             Autodesk.Revit.DB.Mechanical.Space spaces = null;
                             ElementInfoCS.GetFamilyAndTypeInfo(elementInfo.Element, ref familyName, ref typeName, ref elementTitle, ref spaces);
 
-                            TreeNode childNode = (TreeNode)parent.Nodes.Add(elementTitle);
+                            TreeNode childNode = parent.Nodes.Add(elementTitle);
                             childNode.Tag = new TreeViewTag("ahaaa", dr[UNIQUEID], null);
                             if (!this.bidBrowser._treeRows.ContainsKey(childNode))
                             {
@@ -295,7 +295,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                             Autodesk.Revit.DB.Mechanical.Space spaces = null;
                             ElementInfoCS.GetFamilyAndTypeInfo(elementInfo.Element, ref familyName, ref typeName, ref elementTitle, ref spaces);
 
-                            TreeNode childNode = (TreeNode)parent.Nodes.Add(elementTitle);
+                            TreeNode childNode = parent.Nodes.Add(elementTitle);
                             childNode.Tag = new TreeViewTag("ahaaa", dr[UNIQUEID], null);
                             if (!this.bidBrowser._treeRows.ContainsKey(childNode))
                             {

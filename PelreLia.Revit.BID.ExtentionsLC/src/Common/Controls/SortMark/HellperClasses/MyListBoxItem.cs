@@ -68,7 +68,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.HellperClasse
                 // would accept the other.
                 if (other.Key != null & Key != null)
                 {
-                    if ((object)other.Key.GetType() != (object)Key.GetType())
+                    if (other.Key.GetType() != (object)Key.GetType())
                     {
                         return false;
                     }

@@ -50,7 +50,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
             this.SetSelectedValue(ref form);
             if (form.ShowDialog() == DialogResult.OK)
             {
-                newConfigurationName = form.ReturnValue as string;
+                newConfigurationName = form.ReturnValue;
             }
 
             // A cancelled dialog or an empty name leaves both values null or empty, so nothing is
@@ -114,7 +114,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
                 var dataRow = _comboBoxSavedConfiguration.SelectedItem as System.Data.DataRowView;
                 // A DBNull value marks the placeholder row, which has no files of its own; this is
                 // treated like a first save.
-                if (((dataRow != null) && ((object)dataRow["Value"] is System.DBNull)))
+                if (((dataRow != null) && (dataRow["Value"] is System.DBNull)))
                 {
                     this.SaveFileAs();
                     return;
@@ -163,7 +163,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
                 string oldConfigurationName = null;
                 var dataRow = _comboBoxSavedConfiguration.SelectedItem as System.Data.DataRowView;
                 // The placeholder row has no files, so it is skipped.
-                if ((object)dataRow["Value"] is System.DBNull) { return; }
+                if (dataRow["Value"] is System.DBNull) { return; }
 
                 oldConfigurationName = dataRow["Value"].ToString();
                 string newConfigurationName = null;
@@ -172,7 +172,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
                 this.SetSelectedValue(ref form);
                 if (form.ShowDialog() == DialogResult.OK)
                 {
-                    newConfigurationName = form.ReturnValue as string;
+                    newConfigurationName = form.ReturnValue;
                 }
 
                 if (!string.IsNullOrEmpty(newConfigurationName))
@@ -240,7 +240,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
             try
             {
                 var dataRow = _comboBoxSavedConfiguration.SelectedItem as System.Data.DataRowView;
-                if (((dataRow != null) && ((object)dataRow["Value"] is System.DBNull)))
+                if (((dataRow != null) && (dataRow["Value"] is System.DBNull)))
                 {
                     return;
                 }
