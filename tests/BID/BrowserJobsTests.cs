@@ -9,8 +9,8 @@ using Xunit;
 namespace Tests.BID
 {
     /// <summary>
-    /// The element browser (J01 modal, J02 modeless), its Draw Table button (J03) and the context-menu
-    /// jobs J04–J12: the browser is opened through its command, the rows are selected in the grid, the
+    /// The element browser (modal and modeless), its Draw Table button and the first context-menu
+    /// jobs: the browser is opened through its command, the rows are selected in the grid, the
     /// menu item is clicked, the job's own dialog is answered and the browser is closed with OK.
     /// </summary>
     public class BrowserJobsTests : OwnSettings

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.BID
 {
     /// <summary>
-    /// The element browser's context-menu jobs J13–J26: the browser is opened through
+    /// The element browser's other context-menu jobs: the browser is opened through
     /// CommandElementBrowser, the rows are selected in the grid, the menu item is clicked and the
     /// browser is closed with OK.
     /// </summary>

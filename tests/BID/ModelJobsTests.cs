@@ -14,7 +14,7 @@ namespace Tests.BID
 {
     /// <summary>
     /// The part 002 jobs that rest on what the model keeps between runs (extensible storage, view settings,
-    /// linked models) and on several commands in one session (J39, J46, J59, J62, J63, J64).
+    /// linked models) and on several commands in one session.
     /// </summary>
     public class ModelJobsTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.BID
 {
     /// <summary>
-    /// The virtual grid commands of part 002 (J43) as the host program runs them.
+    /// The virtual grid commands of part 002 as the host program runs them.
     /// </summary>
     public class VirtualGridJobsTests : OwnSettings
     {
