@@ -1721,8 +1721,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				}
 				else if (curtainWall.Host is RoofBase)
 				{
-					XYZ normalRoof = new XYZ(insertionPoint.X, insertionPoint.Y + 1, insertionPoint.Z);
-					normal = normalRoof;
+					normal = new XYZ(insertionPoint.X, insertionPoint.Y + 1, insertionPoint.Z);
 				}
 			}
 			eii.TempLinePoint2 = normal;

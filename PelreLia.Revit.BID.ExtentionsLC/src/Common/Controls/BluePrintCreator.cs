@@ -211,8 +211,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             // The origin sits 0.2 feet below the middle of the bounding box, in Revit internal
             // units.
-            XYZ newOrigin = new XYZ(middlePoint.X, middlePoint.Y, bboxmiddle.Z - 0.2);
-            newTransf.Origin = newOrigin;
+            newTransf.Origin = new XYZ(middlePoint.X, middlePoint.Y, bboxmiddle.Z - 0.2);
 
             XYZ newBasisXDir = null;
             XYZ newBasisYDir = null;
@@ -313,8 +312,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 middlePoint = bboxmiddle;
             }
 
-            XYZ newOrigin = new XYZ(middlePoint.X, middlePoint.Y, bboxmiddle.Z);
-            newTransf.Origin = newOrigin;
+            newTransf.Origin = new XYZ(middlePoint.X, middlePoint.Y, bboxmiddle.Z);
 
             XYZ newBasisXDir = null;
             XYZ newBasisYDir = null;

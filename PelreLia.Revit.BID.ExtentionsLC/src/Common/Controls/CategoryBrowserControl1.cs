@@ -1286,10 +1286,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         firstfamilyType = g2;
                         /// TreeNode tag for preview image
 
-                        TreeNodeTagInfo treeNodeTag = new TreeNodeTagInfo(categoryId,
+                        node.Tag = new TreeNodeTagInfo(categoryId,
                             g2.Id, g2.GetPreviewImage(new System.Drawing.Size(128, 128)));
-
-                        node.Tag = treeNodeTag;
 
                         group.Nodes.Add(node);
                     }
@@ -1696,9 +1694,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             TreeNode node = new TreeNode(familyType.Name);
 
                                         /// TreeNode tag for preview image
-                            TreeNodeTagInfo treeNodeTag = new TreeNodeTagInfo(fam.Id,
+                            node.Tag = new TreeNodeTagInfo(fam.Id,
                                                 familyType.Id, familyType.GetPreviewImage(new System.Drawing.Size(128, 128)));
-                                        node.Tag = treeNodeTag;
 
                             group.Nodes.Add(node);
                         }
@@ -1751,9 +1748,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     
                     TreeNode node = new TreeNode(fs.Name);
                     familySymbol = fs;
-                    TreeNodeTagInfo treeNodeTag = new TreeNodeTagInfo(categoryId,
+                    node.Tag = new TreeNodeTagInfo(categoryId,
                         fs.Id, fs.GetPreviewImage(new System.Drawing.Size(128, 128)));
-                    node.Tag = treeNodeTag;
 
                     group.Nodes.Add(node);
                 }
@@ -1810,9 +1806,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             firstfamilyType = g2;
 
                             /// TreeNode tag for preview image
-                            TreeNodeTagInfo treeNodeTag = new TreeNodeTagInfo(tmpCategoryId,
+                            node.Tag = new TreeNodeTagInfo(tmpCategoryId,
                                 g2.Id, g2.GetPreviewImage(new System.Drawing.Size(128, 128)));
-                            node.Tag = treeNodeTag;
 
                             group.Nodes.Add(node);
                         }
@@ -1853,9 +1848,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         firstfamilyType = g2;
 
                         /// TreeNode tag for preview image
-                        TreeNodeTagInfo treeNodeTag = new TreeNodeTagInfo(categoryId,
+                        node.Tag = new TreeNodeTagInfo(categoryId,
                             g2.Id, g2.GetPreviewImage(new System.Drawing.Size(128, 128)));
-                        node.Tag = treeNodeTag;
 
                         group.Nodes.Add(node);
                     }

@@ -1016,10 +1016,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                         fsSymbol = fs;
 
-                        TreeNodeTagInfo tni = new TreeNodeTagInfo(catId, fs.Id,
+                        nodeTemp.Tag = new TreeNodeTagInfo(catId, fs.Id,
                             fs.GetPreviewImage(new Size(128, 128)));
-
-                        nodeTemp.Tag = tni;
 
                         node.Nodes.Add(nodeTemp);
                     }
@@ -1476,10 +1474,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 foreach (Autodesk.Revit.DB.FamilySymbol fs in fam.Symbols)
                 {
                     TreeNode nodeTemp = new TreeNode(fs.Name);
-                    TreeNodeTagInfo tni = new TreeNodeTagInfo(fam.Id, fs.Id,
+                    nodeTemp.Tag = new TreeNodeTagInfo(fam.Id, fs.Id,
                        fs.GetPreviewImage(new Size(128, 128)));
-
-                    nodeTemp.Tag = tni;
 
                     node.Nodes.Add(nodeTemp);
                 }
@@ -1538,10 +1534,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     // build new node.
                     TreeNode nodeTemp = new TreeNode(fs.Name);
                     fsSymbol = fs;
-                    TreeNodeTagInfo tni = new TreeNodeTagInfo(categoryId, fs.Id,
+                    nodeTemp.Tag = new TreeNodeTagInfo(categoryId, fs.Id,
                         fs.GetPreviewImage(new Size(128, 128)));
-
-                    nodeTemp.Tag = tni;
 
                     node.Nodes.Add(nodeTemp);
                 }
@@ -1605,10 +1599,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             // build new node.
                             TreeNode nodeTemp = new TreeNode(fs.Name);
                             fsSymbol = fs;
-                            TreeNodeTagInfo tni = new TreeNodeTagInfo(catHash, fs.Id,
+                            nodeTemp.Tag = new TreeNodeTagInfo(catHash, fs.Id,
                                 fs.GetPreviewImage(new Size(128, 128)));
-
-                            nodeTemp.Tag = tni;
 
                             node.Nodes.Add(nodeTemp);
                         }
@@ -1654,10 +1646,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         // build new node.
                         TreeNode nodeTemp = new TreeNode(fs.Name);
                         fsSymbol = fs;
-                        TreeNodeTagInfo tni = new TreeNodeTagInfo(categoryId, fs.Id,
+                        nodeTemp.Tag = new TreeNodeTagInfo(categoryId, fs.Id,
                             fs.GetPreviewImage(new Size(128, 128)));
-
-                        nodeTemp.Tag = tni;
 
                         node.Nodes.Add(nodeTemp);
                     }
@@ -2381,8 +2371,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
 
             getWithoutEmptyDecimals(sizeWidth, sizeHeight, ref sizeWidthString, ref sizeHeightString);
-            string wxh = sizeWidthString + "x" + sizeHeightString;
-            return wxh;
+            return sizeWidthString + "x" + sizeHeightString;
         }
 
         /// <summary>

@@ -1226,8 +1226,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         {
                             TreeNode fsNode = new TreeNode(fsd.Name);
                             fs = fsd;
-                            TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(number, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
-                            fsNode.Tag = tagInfo;
+                            fsNode.Tag = new TreeNodeTagInfo(number, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                             childNode.Nodes.Add(fsNode);
                         }
                         childNode.Tag = new TreeNodeTagInfo(number, fs.Family.Id, null);
@@ -1617,8 +1616,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     foreach (FamilySymbol fsd in fam.Symbols)
                     {
                         TreeNode fsNode = new TreeNode(fsd.Name);
-                        TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(fam.Id, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
-                        fsNode.Tag = tagInfo;
+                        fsNode.Tag = new TreeNodeTagInfo(fam.Id, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                         childNode.Nodes.Add(fsNode);
                     }
                     childNode.Tag = new TreeNodeTagInfo(null, fam.Id, null);
@@ -1668,8 +1666,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     }
                     TreeNode fsNode = new TreeNode(fsd.Name);
                     fs = fsd;
-                    TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(categoryId, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
-                    fsNode.Tag = tagInfo;
+                    fsNode.Tag = new TreeNodeTagInfo(categoryId, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                     childNode.Nodes.Add(fsNode);
                 }
                 if (!isSkylight)
@@ -1722,8 +1719,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             {
                                 TreeNode fsNode = new TreeNode(fsd.Name);
                                 fs = fsd;
-                                TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(number, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
-                                fsNode.Tag = tagInfo;
+                                fsNode.Tag = new TreeNodeTagInfo(number, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                                 childNode.Nodes.Add(fsNode);
                             }
                             childNode.Tag = new TreeNodeTagInfo(number, fs.Family.Id, null);
@@ -1759,8 +1755,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         TreeNode fsNode = new TreeNode(fsd.Name);
                         fs = fsd;
-                        TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(categoryId, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
-                        fsNode.Tag = tagInfo;
+                        fsNode.Tag = new TreeNodeTagInfo(categoryId, fsd.Id, fsd.GetPreviewImage(new Size(128, 128)));
                         childNode.Nodes.Add(fsNode);
                     }
                     childNode.Tag = new TreeNodeTagInfo(categoryId, fs.Family.Id, null);
