@@ -198,13 +198,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			Element window = ElementInfoCS.GetElement(doc, windowId);
 			NewTypeNaming ntn = null;
 
-			// Category ids -2000014 and -2000023 pick the windows or the doors naming file. Any
+			// The categories OST_Windows and OST_Doors pick the windows or the doors naming file. Any
 			// other category leaves ntn null, and default size-based names are used.
-			if (window.Category.Id.IntegerValue == -2000014)
+			if (window.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 			{
 				ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 			}
-			else if (window.Category.Id.IntegerValue == -2000023)
+			else if (window.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 			{
 				ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 			}
@@ -482,11 +482,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			// DefaultString record is written back, which resets the file.
 			if (ntn != null)
 			{
-				if (window.Category.Id.IntegerValue == -2000014)
+				if (window.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ApplicationData.SerializeXml(ntn, TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (window.Category.Id.IntegerValue == -2000023)
+				else if (window.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ApplicationData.SerializeXml(ntn, TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -495,11 +495,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			else
 			{
 				ntn = new NewTypeNaming(TypeNamingXML.DefaultString, TypeNamingXML.DefaultString, TypeNamingXML.DefaultString);
-				if (window.Category.Id.IntegerValue == -2000014)
+				if (window.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ApplicationData.SerializeXml(ntn, TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (window.Category.Id.IntegerValue == -2000023)
+				else if (window.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ApplicationData.SerializeXml(ntn, TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -2312,11 +2312,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 				NewTypeNaming ntn = null;
 
-				if (assemblyElement.Category.Id.IntegerValue == -2000014)
+				if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (assemblyElement.Category.Id.IntegerValue == -2000023)
+				else if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -2492,11 +2492,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 				NewTypeNaming ntn = null;
 
-				if (assemblyElement.Category.Id.IntegerValue == -2000014)
+				if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (assemblyElement.Category.Id.IntegerValue == -2000023)
+				else if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -2658,11 +2658,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				FamilySymbol assemblySymbol = (FamilySymbol)assemblyElement;
 
 				NewTypeNaming ntn = null;
-				if (assemblyElement.Category.Id.IntegerValue == -2000014)
+				if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (assemblyElement.Category.Id.IntegerValue == -2000023)
+				else if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -2829,11 +2829,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				FamilySymbol assemblySymbol = (FamilySymbol)assemblyElement;
 
 				NewTypeNaming ntn = null;
-				if (assemblyElement.Category.Id.IntegerValue == -2000014)
+				if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (assemblyElement.Category.Id.IntegerValue == -2000023)
+				else if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -2966,11 +2966,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				FamilySymbol assemblySymbol = (FamilySymbol)assemblyElement;
 				Document doc = _commandData.Application.ActiveUIDocument.Document;
 				NewTypeNaming ntn = null;
-				if (assemblyElement.Category.Id.IntegerValue == -2000014)
+				if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (assemblyElement.Category.Id.IntegerValue == -2000023)
+				else if (assemblyElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}

@@ -442,9 +442,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     // assembly-linked types.
                     if (changeImage)
                     {
-                        // A linked assembly type is looked up only for category ids -2000014 and
-                        // -2000023. Other categories go straight to the instance lookup below.
-                        var assemblyId = (catId.IntegerValue == -2000014) ? GetAssemblyId(elementFs) : (catId.IntegerValue == -2000023) ? GetAssemblyId(elementFs) : null;
+                        // A linked assembly type is looked up only for the categories OST_Windows and
+                        // OST_Doors. Other categories go straight to the instance lookup below.
+                        var assemblyId = (catId.IntegerValue == (int)BuiltInCategory.OST_Windows) ? GetAssemblyId(elementFs) : (catId.IntegerValue == (int)BuiltInCategory.OST_Doors) ? GetAssemblyId(elementFs) : null;
                         if (assemblyId == null)
                         {
                             try
@@ -583,7 +583,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                     TreeNodeTagInfo treeNodeTag = null;
                                     if (changeImage)
                                     {
-                                        var assemblyId = (categoryId.IntegerValue == -2000014) ? GetAssemblyId(fs) : (categoryId.IntegerValue == -2000023) ? GetAssemblyId(fs) : null;
+                                        var assemblyId = (categoryId.IntegerValue == (int)BuiltInCategory.OST_Windows) ? GetAssemblyId(fs) : (categoryId.IntegerValue == (int)BuiltInCategory.OST_Doors) ? GetAssemblyId(fs) : null;
                                         if (assemblyId != null)
                                         {
                                             Element elemAssemblyHolder = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, assemblyId);
@@ -641,7 +641,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                                         TreeNodeTagInfo treeNodeTag = null;
                                         if (changeImage)
                                         {
-                                            var assemblyId = (firstfamilyType.Category.Id.IntegerValue == -2000014) ? GetAssemblyId(fs) : (firstfamilyType.Category.Id.IntegerValue == -2000023) ? GetAssemblyId(fs) : null;
+                                            var assemblyId = (firstfamilyType.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows) ? GetAssemblyId(fs) : (firstfamilyType.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors) ? GetAssemblyId(fs) : null;
                                             if (assemblyId != null)
                                             {
                                                 Element elemAssemblyHolder = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, assemblyId);
@@ -746,7 +746,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         TreeNodeTagInfo treeNodeTag = null;
                         if (changeImage)
                         {
-                            var assemblyId = (categoryId.IntegerValue == -2000014) ? GetAssemblyId(g2) : (categoryId.IntegerValue == -2000023) ? GetAssemblyId(g2) : null;
+                            var assemblyId = (categoryId.IntegerValue == (int)BuiltInCategory.OST_Windows) ? GetAssemblyId(g2) : (categoryId.IntegerValue == (int)BuiltInCategory.OST_Doors) ? GetAssemblyId(g2) : null;
                             if (assemblyId != null)
                             {
                                 Element elemAssemblyHolder = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, assemblyId);
@@ -787,7 +787,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             familyHash = new HashSet<ElementId>();
             cat = cats[BuiltInCategory.OST_DuctTerminal];
             familyHash.Add(cat.Id);
-            cat = cats[(BuiltInCategory)(-2005301)];
+            cat = cats[BuiltInCategory.OST_BoundaryConditions];
             familyHash.Add(cat.Id);
             cat = cats[BuiltInCategory.OST_CableTrayFitting];
             familyHash.Add(cat.Id);
@@ -1089,14 +1089,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         private void FillDataTableAssembliesForReplace(ElementId categoryId)
         {
-            // Categories other than -2000014 and -2000023 keep an empty prefix. An empty string is
+            // Categories other than OST_Windows and OST_Doors keep an empty prefix. An empty string is
             // contained in every name, so every window family then matches.
             string assemblyPrefix = "";
-            if (categoryId.IntegerValue == -2000014)
+            if (categoryId.IntegerValue == (int)BuiltInCategory.OST_Windows)
             {
                 assemblyPrefix = PelreLia.Revit.BID.ExtentionsLC.Forms.WindowsAssemblyName.AssemblyNameConst;
             }
-            else if (categoryId.IntegerValue == -2000023)
+            else if (categoryId.IntegerValue == (int)BuiltInCategory.OST_Doors)
             {
                 assemblyPrefix = PelreLia.Revit.BID.ExtentionsLC.Forms.WindowsAssemblyName.AssemblyNameConst;
             }

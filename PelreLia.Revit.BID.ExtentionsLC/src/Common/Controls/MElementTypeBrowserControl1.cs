@@ -16,13 +16,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 {
     public class MElementTypeBrowserControl1 : UserControl
     {
-        private const BuiltInParameter TypeNameParameter = (BuiltInParameter)(-1002003);
+        private const BuiltInParameter TypeNameParameter = BuiltInParameter.SYMBOL_FAMILY_AND_TYPE_NAMES_PARAM;
 
-        private const BuiltInParameter WidthParameter = (BuiltInParameter)(-1001301);
+        private const BuiltInParameter WidthParameter = BuiltInParameter.FAMILY_WIDTH_PARAM;
 
-        private const BuiltInParameter HeightParameter = (BuiltInParameter)(-1001300);
+        private const BuiltInParameter HeightParameter = BuiltInParameter.FAMILY_HEIGHT_PARAM;
 
-        private const BuiltInParameter WindowTypeParameter = (BuiltInParameter)(-1012843);
+        private const BuiltInParameter WindowTypeParameter = BuiltInParameter.FAMILY_HOSTING_BEHAVIOR;
 
         public static SearchRequestManager _searchRequest;
 
@@ -2252,7 +2252,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             category = categories[BuiltInCategory.OST_DuctTerminal];
             familyHash.Add(category.Id);
-            category = categories[(BuiltInCategory)(-2005301)];
+            category = categories[BuiltInCategory.OST_BoundaryConditions];
             familyHash.Add(category.Id);
             category = categories[BuiltInCategory.OST_CableTrayFitting];
             familyHash.Add(category.Id);
