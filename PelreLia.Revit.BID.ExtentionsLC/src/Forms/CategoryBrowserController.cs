@@ -260,11 +260,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				elementInsertInfo.FamilyFS = fs;
 				elementInsertList.Add(elementInsertInfo);
 			}
-			Element eee = ElementInfoCS.GetElement(doc, windowId);
-			FamilySymbol header2 = (FamilySymbol)eee;
+			Element windowTypeElement = ElementInfoCS.GetElement(doc, windowId);
+			FamilySymbol header2 = (FamilySymbol)windowTypeElement;
 			Family headerFamily = header2.Family;
 
-			ElementId assemblyId = GetAssemblyId(eee);
+			ElementId assemblyId = GetAssemblyId(windowTypeElement);
 			List<int> newWindowsList = new List<int>();
 			foreach (ElementInsertionInfo info in elementInsertList)
 			{
@@ -434,7 +434,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 						ElementInfoCS.DeleteElement(doc, tempLine);
 						ElementInfoCS.DeleteElement(doc, info.Id);
 
-						FamilyInstance fi = doc.Create.NewFamilyInstance(info.InsertionPoint, newType, eee.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+						FamilyInstance fi = doc.Create.NewFamilyInstance(info.InsertionPoint, newType, windowTypeElement.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 						if (!fi.FacingOrientation.IsAlmostEqualTo(info.Direction))
 						{
 							fi.flipFacing();
@@ -675,7 +675,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 				// searching for intersected walls
 
-				XYZ oo = new XYZ(originalTempLinePoint1.X, originalTempLinePoint1.Y, originalTempLinePoint1.Z);
+				XYZ tempLinePoint2 = new XYZ(originalTempLinePoint1.X, originalTempLinePoint1.Y, originalTempLinePoint1.Z);
 				ElementInsertionInfo elementInsertInfo = new ElementInsertionInfo();
 
 				List<Wall> parrallelWallsList = new List<Wall>();
@@ -688,18 +688,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 						Wall wall = (Wall)ewall;
 						if (wall.WallType.Kind != WallKind.Curtain)
 						{
-							LocationCurve distShaftLocCurve = ewall.Location as LocationCurve;
-							Line distantLine = distShaftLocCurve.Curve as Line;
+							LocationCurve wallLocationCurve = ewall.Location as LocationCurve;
+							Line distantLine = wallLocationCurve.Curve as Line;
 							Wall wall2 = (Wall)ewall;
 							double th = GetWallThickness(wall2);
 							// The point is pushed one wall thickness along the curtain wall's
 							// orientation only to check that a bound line can be built. Walls
 							// where that fails, such as a zero-length line, are skipped. The point
 							// is reset after each wall.
-							oo = oo + (def1 * th);
+							tempLinePoint2 = tempLinePoint2 + (def1 * th);
 							try
 							{
-								_commandData.Application.Application.Create.NewLineBound(originalTempLinePoint1, oo);
+								_commandData.Application.Application.Create.NewLineBound(originalTempLinePoint1, tempLinePoint2);
 							}
 							catch (Exception rr)
 							{
@@ -716,7 +716,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 								parrallelWallsList.Add(wall2);
 							}
 
-							oo = originalTempLinePoint1;
+							tempLinePoint2 = originalTempLinePoint1;
 						}
 					}
 				}
@@ -744,8 +744,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 						// the wall can be within 1 or 2 ext. walls
 						for (int ss = 0; ss < parrallelWallsList.Count; ss++)
 						{
-							Line l4D1 = (Line)((LocationCurve)parrallelWallsList[ss].Location).Curve;
-							IntersectionResult project = l4D1.Project(originalTempLinePoint1);
+							Line parallelWallLine = (Line)((LocationCurve)parrallelWallsList[ss].Location).Curve;
+							IntersectionResult project = parallelWallLine.Project(originalTempLinePoint1);
 							XYZ nearestPnt = project.XYZPoint;
 							XYZ nearestPoint = MyGeometry.GetXYZWithZ(nearestPnt, originalTempLinePoint1.Z);
 							double d1 = nearestPoint.DistanceTo(originalTempLinePoint1);
@@ -756,7 +756,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 									dd1 = d1;
 									elementInsertInfo.Host = parrallelWallsList[ss];
 									double th = GetWallThickness(parrallelWallsList[ss]);
-									oo = oo + (def1 * th);
+									tempLinePoint2 = tempLinePoint2 + (def1 * th);
 									isTRUE = true;
 								}
 							}
@@ -767,7 +767,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 									dd1Max = d1;
 									elementInsertInfo.Host = parrallelWallsList[ss];
 									double th = GetWallThickness(parrallelWallsList[ss]);
-									oo = oo + (def1 * th);
+									tempLinePoint2 = tempLinePoint2 + (def1 * th);
 									isTRUE = true;
 								}
 							}
@@ -819,7 +819,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 				elementInsertInfo.InsertionPoint = insertPoint;
 				elementInsertInfo.TempLinePoint1 = originalTempLinePoint1;
-				elementInsertInfo.TempLinePoint2 = oo;
+				elementInsertInfo.TempLinePoint2 = tempLinePoint2;
 				try
 				{
 					LocationPoint lp = (LocationPoint)window.Location;
@@ -1029,10 +1029,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 						if (IsWindowAndAssemblyEqual(newwindowId, assemblyFsNew.Id, doc) == false)
 						{
 							// resize assembly
-							double dww = 0;
-							double dhh = 0;
-							GetDimensions(el1, ref dww, ref dhh, doc);
-							FamilySymbol replaceWithAssemblyFs = FindFamilySymbolInFamily(assemblyFsNew.Family, dww, dhh, doc);
+							double windowWidth = 0;
+							double windowHeight = 0;
+							GetDimensions(el1, ref windowWidth, ref windowHeight, doc);
+							FamilySymbol replaceWithAssemblyFs = FindFamilySymbolInFamily(assemblyFsNew.Family, windowWidth, windowHeight, doc);
 							SubTransaction subTransaction = new Autodesk.Revit.DB.SubTransaction(doc);
 							subTransaction.Start();
 							if (replaceWithAssemblyFs == null)
@@ -1111,7 +1111,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 				// searching for intersected walls
 
-				XYZ oo = new XYZ(originalTempLinePoint1.X, originalTempLinePoint1.Y, originalTempLinePoint1.Z);
+				XYZ tempLinePoint2 = new XYZ(originalTempLinePoint1.X, originalTempLinePoint1.Y, originalTempLinePoint1.Z);
 				ElementInsertionInfo elementInsertInfo = new ElementInsertionInfo();
 
 				List<Wall> parrallelWallsList = new List<Wall>();
@@ -1134,14 +1134,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 						Wall wall = (Wall)ewall;
 						if (wall.WallType.Kind != WallKind.Curtain)
 						{
-							LocationCurve distShaftLocCurve = ewall.Location as LocationCurve;
-							Line distantLine = distShaftLocCurve.Curve as Line;
+							LocationCurve wallLocationCurve = ewall.Location as LocationCurve;
+							Line distantLine = wallLocationCurve.Curve as Line;
 							Wall wall2 = (Wall)ewall;
 							double th = GetWallThickness(wall2);
-							oo = oo + (def1 * th);
+							tempLinePoint2 = tempLinePoint2 + (def1 * th);
 							try
 							{
-								_commandData.Application.Application.Create.NewLineBound(originalTempLinePoint1, oo);
+								_commandData.Application.Application.Create.NewLineBound(originalTempLinePoint1, tempLinePoint2);
 							}
 							catch (Exception rr)
 							{
@@ -1157,7 +1157,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 								parrallelWallsList.Add(wall2);
 							}
 
-							oo = originalTempLinePoint1;
+							tempLinePoint2 = originalTempLinePoint1;
 						}
 					}
 				}
@@ -1171,8 +1171,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 						// the wall can be within 1 or 2 ext. walls
 						for (int ss = 0; ss < parrallelWallsList.Count; ss++)
 						{
-							Line l4D1 = (Line)((LocationCurve)parrallelWallsList[ss].Location).Curve;
-							IntersectionResult project = l4D1.Project(originalTempLinePoint1);
+							Line parallelWallLine = (Line)((LocationCurve)parrallelWallsList[ss].Location).Curve;
+							IntersectionResult project = parallelWallLine.Project(originalTempLinePoint1);
 							XYZ nearestPnt = project.XYZPoint;
 							XYZ nearestPoint = MyGeometry.GetXYZWithZ(nearestPnt, originalTempLinePoint1.Z);
 							double d1 = nearestPoint.DistanceTo(originalTempLinePoint1);
@@ -1183,7 +1183,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 									dd1 = d1;
 									elementInsertInfo.Host = parrallelWallsList[ss];
 									double th = GetWallThickness(parrallelWallsList[ss]);
-									oo = oo + (def1 * th);
+									tempLinePoint2 = tempLinePoint2 + (def1 * th);
 									isTRUE = true;
 								}
 							}
@@ -1194,7 +1194,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 									dd1Max = d1;
 									elementInsertInfo.Host = parrallelWallsList[ss];
 									double th = GetWallThickness(parrallelWallsList[ss]);
-									oo = oo + (def1 * th);
+									tempLinePoint2 = tempLinePoint2 + (def1 * th);
 									isTRUE = true;
 								}
 							}
@@ -1246,7 +1246,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				elementInsertInfo.InsertionPoint = insertPoint;
 
 				elementInsertInfo.TempLinePoint1 = originalTempLinePoint1;
-				elementInsertInfo.TempLinePoint2 = oo;
+				elementInsertInfo.TempLinePoint2 = tempLinePoint2;
 				try
 				{
 					LocationPoint lp = (LocationPoint)window.Location;
@@ -1754,7 +1754,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 		/// </summary>
 		private static FamilySymbol FindFamilySymbolInFamilyUsingInstanceDimensions(Family assemblyFamily, double requiredWidth, double requiredHeight, Document doc)
 		{
-			FilteredElementCollector wArrangeElementCollector = new FilteredElementCollector(doc);
+			FilteredElementCollector instanceCollector = new FilteredElementCollector(doc);
 			double width = 0;
 			double height = 0;
 			foreach (FamilySymbol fs in assemblyFamily.Symbols)
@@ -1762,10 +1762,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				// finding all instances which have the family symbol fs in the document doc
 				FamilyInstanceFilter familyInstanceFilter = new FamilyInstanceFilter(doc, fs.Id);
 
-				wArrangeElementCollector = new FilteredElementCollector(doc);
-				ICollection<Element> wArrangeElementCollection = wArrangeElementCollector.WherePasses(familyInstanceFilter).ToElements();
+				instanceCollector = new FilteredElementCollector(doc);
+				ICollection<Element> instances = instanceCollector.WherePasses(familyInstanceFilter).ToElements();
 
-				foreach (Element assemblySample in wArrangeElementCollection)
+				foreach (Element assemblySample in instances)
 				{
 					// get width and height of instance
 					GetDimensions(assemblySample, ref width, ref height, doc);
@@ -3255,12 +3255,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			{
 				String messageAssemblyLockedWidthHeight = Ac.Mui.Localization.GetString("messageAssemblyLockedWidthHeight");
 				String messageBoxCaptionAssemblyLockedWidthHeight = Ac.Mui.Localization.GetString("messageBoxCaptionAssemblyLockedWidthHeight");
-				DialogResult forumulaResultLine = MessageBox.Show(messageAssemblyLockedWidthHeight,
+				DialogResult dialogResult = MessageBox.Show(messageAssemblyLockedWidthHeight,
 				messageBoxCaptionAssemblyLockedWidthHeight,
 				MessageBoxButtons.OK,
 				MessageBoxIcon.Warning,
 				MessageBoxDefaultButton.Button1);
-				if (forumulaResultLine == DialogResult.OK)
+				if (dialogResult == DialogResult.OK)
 				{
 					return true;
 				}

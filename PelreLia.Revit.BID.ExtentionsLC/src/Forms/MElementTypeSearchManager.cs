@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.UI;
 using System.Linq;
 using System.Globalization;
-using SearchStringCompare = System.StringComparison;
 using Ac.Mui;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 

@@ -9,7 +9,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
         public NewTypeNaming ShowForm(Autodesk.Revit.DB.FamilySymbol fs)
         {
-            NamingConfigurationForm nntyForm = new NamingConfigurationForm();
+            NamingConfigurationForm namingForm = new NamingConfigurationForm();
             string inputValue = "";
             string outputValue = "";
             string unitValue = "";
@@ -17,13 +17,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
             // Only the output value is used; the input and unit values are filled in by the call
             // and then ignored.
             CategoryBrowserController.findUnitNameAddin(fs.Name, ref inputValue, ref outputValue, ref unitValue);
-            nntyForm.Initialize(outputValue, fs, fs.Category.Id.IntegerValue);
+            namingForm.Initialize(outputValue, fs, fs.Category.Id.IntegerValue);
            
-            nntyForm.ShowDialog();
+            namingForm.ShowDialog();
 
             // Returns whatever the form set, including when the dialog is closed without
             // confirming.
-            return nntyForm.ntnReturn;
+            return namingForm.ntnReturn;
         }
 
         #endregion

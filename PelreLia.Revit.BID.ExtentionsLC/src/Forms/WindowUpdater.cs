@@ -84,7 +84,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
             String calculations = "";
             try
             {
-                CategoryBrowserController boardRevitCognosActive = new CategoryBrowserController();
+                CategoryBrowserController categoryBrowserController = new CategoryBrowserController();
                 Document doc = data.GetDocument();
 
                 ICollection<ElementId> changed = data.GetModifiedElementIds();

@@ -425,14 +425,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     TreeNode node = new TreeNode(myRow["TypeName"].ToString());
 
                     ElementId myId = (ElementId)myRow["TypeId"];
-                    Autodesk.Revit.DB.Element aaa = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, myId);
+                    Autodesk.Revit.DB.Element typeElement = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, myId);
                     if (!flag)
                     {
-                        rootNode.Text = aaa.Category.Name;
+                        rootNode.Text = typeElement.Category.Name;
                         flag = true;
                     }
 
-                    FamilySymbol elementFs = (FamilySymbol)aaa;
+                    FamilySymbol elementFs = (FamilySymbol)typeElement;
                     firstfamilyType = elementFs;
 
                     /// TreeNode tag for preview image
@@ -1376,8 +1376,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 foreach (var myRow in g)
                 {
                     ElementId myId = (ElementId)myRow["TypeId"];
-                    Autodesk.Revit.DB.Element aaa = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, myId);
-                    FamilySymbol elementFs = (FamilySymbol)aaa;
+                    Autodesk.Revit.DB.Element typeElement = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, myId);
+                    FamilySymbol elementFs = (FamilySymbol)typeElement;
                     fam = elementFs.Family;
                     break;
                 }
@@ -1442,8 +1442,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 foreach (var myRow in g)
                 {
                     ElementId myId = (ElementId)myRow["TypeId"];
-                    Autodesk.Revit.DB.Element aaa = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, myId);
-                    FamilySymbol elementFs = (FamilySymbol)aaa;
+                    Autodesk.Revit.DB.Element typeElement = ElementInfoCS.GetElement(this._commandData.Application.ActiveUIDocument.Document, myId);
+                    FamilySymbol elementFs = (FamilySymbol)typeElement;
                     fam = elementFs.Family;
                     break;
                 }

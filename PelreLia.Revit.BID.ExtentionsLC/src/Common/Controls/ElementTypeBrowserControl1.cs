@@ -417,16 +417,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     // reads the "TypeID" column. The same applies to "InstanceId" and "FamilyId"
                     // elsewhere in this class.
                     Autodesk.Revit.DB.ElementId typeId = (Autodesk.Revit.DB.ElementId)r["TypeId"];
-                    Autodesk.Revit.DB.Element classCodes = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, typeId);
+                    Autodesk.Revit.DB.Element typeElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, typeId);
                     // The root text comes from the first row's category, which assumes all rows
                     // belong to one category.
                     if (!categoryFilled)
                     {
-                        rootNode.Text = classCodes.Category.Name;
+                        rootNode.Text = typeElement.Category.Name;
                         categoryFilled = true;
                     }
-                    // save charge code for later
-                    fsSymbol = (Autodesk.Revit.DB.FamilySymbol)classCodes;
+                    // keep the type as a family symbol for later
+                    fsSymbol = (Autodesk.Revit.DB.FamilySymbol)typeElement;
                     TreeNodeTagInfo tni = null;
                     if (changeImage)
                     {
@@ -434,11 +434,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         // Windows and doors look for an assembly on the type first.
                         if (catId.IntegerValue == (int)Autodesk.Revit.DB.BuiltInCategory.OST_Windows)
                         {
-                            assemblyID = GetAssemblyId(classCodes);
+                            assemblyID = GetAssemblyId(typeElement);
                         }
                         else if (catId.IntegerValue == (int)Autodesk.Revit.DB.BuiltInCategory.OST_Doors)
                         {
-                            assemblyID = GetAssemblyId(classCodes);
+                            assemblyID = GetAssemblyId(typeElement);
                         }
                         // Falls back to the placed instance stored in InstanceID. Rows without an
                         // instance hold DBNull there, so the cast throws; the exception is logged
@@ -465,9 +465,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         if (assemblyID != null)
                         {
                             Autodesk.Revit.DB.Element wa = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyID);
-                            Autodesk.Revit.DB.FamilySymbol assclassCodes = (Autodesk.Revit.DB.FamilySymbol)wa;
+                            Autodesk.Revit.DB.FamilySymbol assemblySymbol = (Autodesk.Revit.DB.FamilySymbol)wa;
                             tni = new TreeNodeTagInfo(catId, (Autodesk.Revit.DB.ElementId)r["TypeId"],
-                            assclassCodes.GetPreviewImage(new Size(128, 128)));
+                            assemblySymbol.GetPreviewImage(new Size(128, 128)));
                         }
                         else
                         {
@@ -665,9 +665,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             if (assemblyID != null)
                             {
                                 Autodesk.Revit.DB.Element wa = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyID);
-                                Autodesk.Revit.DB.FamilySymbol assclassCodes = (Autodesk.Revit.DB.FamilySymbol)wa;
+                                Autodesk.Revit.DB.FamilySymbol assemblySymbol = (Autodesk.Revit.DB.FamilySymbol)wa;
                                 tni = new TreeNodeTagInfo(catId, fs.Id,
-                                assclassCodes.GetPreviewImage(new Size(128, 128)));
+                                assemblySymbol.GetPreviewImage(new Size(128, 128)));
                             }
                             else
                             {
@@ -1103,8 +1103,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 foreach (var r in g)  //groupByClassCodeResults
                 {
                     Autodesk.Revit.DB.ElementId typeId = (Autodesk.Revit.DB.ElementId)r["TypeId"];
-                    Autodesk.Revit.DB.Element classCodes = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, typeId);
-                    Autodesk.Revit.DB.FamilySymbol fs = (Autodesk.Revit.DB.FamilySymbol)classCodes;
+                    Autodesk.Revit.DB.Element typeElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, typeId);
+                    Autodesk.Revit.DB.FamilySymbol fs = (Autodesk.Revit.DB.FamilySymbol)typeElement;
                     fsFamily = fs.Family;
                     break;
                 }
@@ -1166,8 +1166,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 foreach (var r in g)  //groupByClassCodeResults
                 {
                     Autodesk.Revit.DB.ElementId typeId = (Autodesk.Revit.DB.ElementId)r["TypeId"];
-                    Autodesk.Revit.DB.Element classCodes = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, typeId);
-                    Autodesk.Revit.DB.FamilySymbol fs = (Autodesk.Revit.DB.FamilySymbol)classCodes;
+                    Autodesk.Revit.DB.Element typeElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, typeId);
+                    Autodesk.Revit.DB.FamilySymbol fs = (Autodesk.Revit.DB.FamilySymbol)typeElement;
                     fsFamily = fs.Family;
                     break;
                 }
@@ -1768,8 +1768,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     if (assemblyID != null)
                     {
                         Autodesk.Revit.DB.Element wa = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyID);
-                        Autodesk.Revit.DB.FamilySymbol assclassCodes = (Autodesk.Revit.DB.FamilySymbol)wa;
-                        item.Text += "\n" + assclassCodes.Family.Name + " : " + getWxH(assclassCodes);
+                        Autodesk.Revit.DB.FamilySymbol assemblySymbol = (Autodesk.Revit.DB.FamilySymbol)wa;
+                        item.Text += "\n" + assemblySymbol.Family.Name + " : " + getWxH(assemblySymbol);
                     }
                 }
 
@@ -1854,8 +1854,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 if (assemblyID != null)
                 {
                     Autodesk.Revit.DB.Element wa = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyID);
-                    Autodesk.Revit.DB.FamilySymbol assclassCodes = (Autodesk.Revit.DB.FamilySymbol)wa;
-                    item.Text += "\n" + assclassCodes.Family.Name + " : " + getWxH(assclassCodes);
+                    Autodesk.Revit.DB.FamilySymbol assemblySymbol = (Autodesk.Revit.DB.FamilySymbol)wa;
+                    item.Text += "\n" + assemblySymbol.Family.Name + " : " + getWxH(assemblySymbol);
                 }
             }
             item.ImageKey = tag.TypeId.IntegerValue.ToString();
@@ -1978,8 +1978,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 if (assemblyID != null)
                 {
                     Autodesk.Revit.DB.Element wa = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyID);
-                    Autodesk.Revit.DB.FamilySymbol assclassCodes = (Autodesk.Revit.DB.FamilySymbol)wa;
-                    item.Text += "\n" + assclassCodes.Family.Name + " : " + getWxH(assclassCodes);
+                    Autodesk.Revit.DB.FamilySymbol assemblySymbol = (Autodesk.Revit.DB.FamilySymbol)wa;
+                    item.Text += "\n" + assemblySymbol.Family.Name + " : " + getWxH(assemblySymbol);
                 }
             }
 

@@ -142,10 +142,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             this.elementBrowser.pnDynamicSection.Visible = false;
 
             // The controller hook runs only after the browser is filled and trimmed.
-            if (elementBrowser.controler is IFormModifyElementsGroupingByParametersController iets)
+            if (elementBrowser.controler is IFormModifyElementsGroupingByParametersController groupingController)
             {
                 ElementBrowser browser = elementBrowser;
-                iets.InitController(ref browser);
+                groupingController.InitController(ref browser);
             }
             IsLoaded = true;
 

@@ -22,7 +22,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         private const BuiltInParameter HeightParameter = BuiltInParameter.FAMILY_HEIGHT_PARAM;
 
-        private const BuiltInParameter WindowTypeParameter = BuiltInParameter.FAMILY_HOSTING_BEHAVIOR;
+        private const BuiltInParameter HostingBehaviorParameter = BuiltInParameter.FAMILY_HOSTING_BEHAVIOR;
 
         public static SearchRequestManager _searchRequest;
 
@@ -1565,7 +1565,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 foreach (var sym in g)
                 {
-                    int windowType = (int)ElementInfoCS.GetParameterValue(sym.Family, WindowTypeParameter);
+                    int windowType = (int)ElementInfoCS.GetParameterValue(sym.Family, HostingBehaviorParameter);
                     if (windowType == 4)
                     {
                         skylights.Add(sym.Family);
@@ -1599,7 +1599,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 foreach (var sym in g)
                 {
-                    int windowType = (int)ElementInfoCS.GetParameterValue(sym.Family, WindowTypeParameter);
+                    int windowType = (int)ElementInfoCS.GetParameterValue(sym.Family, HostingBehaviorParameter);
                     if (windowType == 4)
                     {
                         skylights.Add(sym.Family);
@@ -1628,7 +1628,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         /// <summary>
         /// Appends a root for categoryId without clearing the tree. A family whose
-        /// WindowTypeParameter value is 4 is left out whole. The check reads the family, so its
+        /// HostingBehaviorParameter value is 4 is left out whole. The check reads the family, so its
         /// first symbol decides, and the nodes built for that family so far are discarded. Even
         /// when every family is left out, the empty root is still added. The parameter value is
         /// unboxed to int.
@@ -1658,7 +1658,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 bool isSkylight = false;
                 foreach (var fsd in gr)
                 {
-                    int windowType = (int)ElementInfoCS.GetParameterValue(fsd.Family, WindowTypeParameter);
+                    int windowType = (int)ElementInfoCS.GetParameterValue(fsd.Family, HostingBehaviorParameter);
                     if (windowType == 4)
                     {
                         isSkylight = true;
