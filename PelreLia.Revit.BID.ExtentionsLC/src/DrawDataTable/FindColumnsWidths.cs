@@ -340,8 +340,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
             double rowHeight4DisplayMm = MyUnit.CovertFromAPI(document, UnitType.UT_Length, rowHeight4DisplaySum);
             double documentHeight4Display = Math.Round(rowHeight4DisplayMm, 2);
 
-            TableDimensions result = new TableDimensions(documentColumnWith, columnWidths, columnWidthsWithPadding, documentHeight, rowHeights, rowHeight4Display, documentHeight4Display, fontParameters, newData);
-            return result;
+            return new TableDimensions(documentColumnWith, columnWidths, columnWidthsWithPadding, documentHeight, rowHeights, rowHeight4Display, documentHeight4Display, fontParameters, newData);
 
         }
         /// <summary>

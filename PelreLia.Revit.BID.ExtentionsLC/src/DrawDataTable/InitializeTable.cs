@@ -107,8 +107,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
                     XYZ pnt1 = new XYZ(((tableDimensions.cellsWidthArray.Sum() * scale) 
                         + (tableDimensions.tableHeightArray[0] * scale)) * i, 0, 0);
                     XYZ pnt2 = new XYZ(pnt1.X + (tableDimensions.cellsWidthArray.Sum() * scale), 0, 0);
-                    Line line = doc.Application.Create.NewLineBound(pnt1, pnt2);
-                    Curve curve = line;
+                    Curve curve = doc.Application.Create.NewLineBound(pnt1, pnt2);
 
                     DetailCurve dc = doc.Create.NewDetailCurve(view, curve);
                     elementSet.Insert(dc);
@@ -191,8 +190,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.DrawDataTable
                     XYZ pnt2 = new XYZ(((tableDimensions.cellsWidthArray.Sum() * scale) +
                         (tableDimensions.tableHeightArray[0] * scale)) * i, -partHeightList[i], 0);
 
-                    Line line = doc.Application.Create.NewLineBound(pnt1, pnt2);
-                    Curve curve = line;
+                    Curve curve = doc.Application.Create.NewLineBound(pnt1, pnt2);
                     DetailCurve dc = doc.Create.NewDetailCurve(view, curve);
                     elementSet.Insert(dc);
                     ElementSet es = null;

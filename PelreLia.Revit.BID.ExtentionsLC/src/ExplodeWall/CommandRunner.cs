@@ -1274,8 +1274,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             XYZ origin = activeView.Origin;
             XYZ normal = activeView.ViewDirection;
             Plane plane = commandData.Application.Application.Create.NewPlane(normal, origin);
-            SketchPlane sp = commandData.Application.ActiveUIDocument.Document.Create.NewSketchPlane(plane);
-            return sp;
+            return commandData.Application.ActiveUIDocument.Document.Create.NewSketchPlane(plane);
         }
         private ICollection<ElementId> getGrids()
         {

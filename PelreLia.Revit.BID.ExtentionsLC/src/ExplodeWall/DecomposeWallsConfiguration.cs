@@ -54,9 +54,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             {
 
                 // The file is written only on OK; Cancel leaves the saved choice as it was.
-                var result = (DecomposeWallConfigurationType)form.comboBoxValues.SelectedValue;
-
-                conf.ConfigurationType = result;
+                conf.ConfigurationType = (DecomposeWallConfigurationType)form.comboBoxValues.SelectedValue;
                 Utilities.ApplicationData.SerializeXml(conf, XmlFileName);
 
             }

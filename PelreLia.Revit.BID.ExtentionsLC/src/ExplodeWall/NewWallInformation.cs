@@ -349,8 +349,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                                         // The merged line spans from the first piece's start to
                                         // the second piece's end, so a chain of collinear segments
                                         // ends up as one line.
-                                        Line l = commandRunner.CommandData.Application.Application.Create.NewLine(MyGeometry.GetEndPoint(first, 0), MyGeometry.GetEndPoint(second, 1),true);
-                                        first = l;
+                                        first = commandRunner.CommandData.Application.Application.Create.NewLine(MyGeometry.GetEndPoint(first, 0), MyGeometry.GetEndPoint(second, 1),true);
                                     }
                                     else //if the curves dont have the same direction, do not join them in 1 curve, proceed with the first one and create second
                                     {

@@ -29,10 +29,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
             // 3 + 1 - 4 = 10.
             XYZ xyz2 = new XYZ(lp.Point.X, lp.Point.Y, lp.Point.Z + height + Util.GetBeamH(optimalBeam)- element.Level.Elevation);
 
-            FamilyInstance createdBeam = commandData.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(xyz2, optimalBeam, element.Level, StructuralType.Beam);
-
-
-            return createdBeam;
+            return commandData.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(xyz2, optimalBeam, element.Level, StructuralType.Beam);
 
         }
 
@@ -63,10 +60,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertBeam
             // offset - level elevation.
             middlepnt = new XYZ(middlepnt.X, middlepnt.Y, middlepnt.Z + h0 + Util.GetBeamH(optimalCurtainBeam) + offset- curtainWall.Level.Elevation);
 
-            FamilyInstance createdBeam = commandData.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(middlepnt, optimalCurtainBeam, curtainWall.Level, StructuralType.Beam);
-
-            
-            return createdBeam;
+            return commandData.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(middlepnt, optimalCurtainBeam, curtainWall.Level, StructuralType.Beam);
         }
     }
 

@@ -14,16 +14,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.KeyNotes
     {
         public static string GetKeyNotesPath(string path)
         {
-            var keyNotesPath = Path.Combine(path, @"Lt_RevitKeynotes_Metric.txt");
-
-            return keyNotesPath;
+            return Path.Combine(path, @"Lt_RevitKeynotes_Metric.txt");
         }
 
         public string GetKeyNotesConfigPath(string path)
         {
-            var keyNotesPath = Path.Combine(path, @"KeyNotesConfig.xml");
-
-            return keyNotesPath;
+            return Path.Combine(path, @"KeyNotesConfig.xml");
         }
 
         public void ApplyKeyNote(List<Element> elements, string parameterName, string path)

@@ -357,8 +357,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
                         if (vProj.IsAlmostEqualTo(dir) || vProj.IsAlmostEqualTo(dir.Negate()))
                         {
-                            double gapDistance = GetGapDistanceBetweenWalls(wall, wl, endType, item.EndType, commandData);
-                            return gapDistance;
+                            return GetGapDistanceBetweenWalls(wall, wl, endType, item.EndType, commandData);
                         }
                         else //if target is not connected to original,then it is may be connected 2 lcTarget which contain original
                         {
@@ -382,8 +381,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
                                             if (vIntersect.IsAlmostEqualTo(dir1) || vIntersect.IsAlmostEqualTo(dir1.Negate()))
                                             {
-                                                double gapDistance = GetGapDistanceBetweenWalls(wall, wl, endType, item.EndType, commandData);
-                                                return gapDistance;
+                                                return GetGapDistanceBetweenWalls(wall, wl, endType, item.EndType, commandData);
                                             }
                                         }
                                     }

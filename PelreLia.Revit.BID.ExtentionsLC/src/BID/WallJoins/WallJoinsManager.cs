@@ -302,8 +302,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
         }
         bool IsUnjoinAllowedFromTypesConfig(Wall wall)
         {
-            bool isUnjoinAllowed = _wallTypesConfig.GetIfUnjoinIsAllowed(wall);
-            return isUnjoinAllowed;
+            return _wallTypesConfig.GetIfUnjoinIsAllowed(wall);
         }
         void ProceedTJT(WallsToConnectJoin wtc, double gapDistanceInFeet)
         {

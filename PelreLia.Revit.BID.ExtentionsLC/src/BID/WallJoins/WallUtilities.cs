@@ -279,8 +279,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
             {
                 Line ln0 = curve as Line;
                 Autodesk.Revit.ApplicationServices.Application app0 = doc.Application;
-                Line l = MyGeometry.MakeLineUnbound(ref app0, ln0);
-                return l;
+                return MyGeometry.MakeLineUnbound(ref app0, ln0);
 
             }
             return curve;
@@ -301,8 +300,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins
 
                 XYZ point0 = MyGeometry.GetEndPoint(ln0, 0) + ln0.Direction.Negate() * addition_0;
                 XYZ point1 = MyGeometry.GetEndPoint(ln0, 1) + ln0.Direction * addition_1;
-                Line l = doc.Application.Create.NewLineBound(point0, point1);
-                return l;
+                return doc.Application.Create.NewLineBound(point0, point1);
             }
             return curve;
         }

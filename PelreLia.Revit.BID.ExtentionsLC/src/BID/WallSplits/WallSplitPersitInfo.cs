@@ -115,8 +115,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallSplits
                     }
                     // The other wall is measured at the opposite end, so this wall's Start is
                     // paired with the split wall's End.
-                    double gapDistance = GetGapDistanceBetweenWalls(wall, splittedWallAfterGap, endType, otherEnd, doc);
-                    return gapDistance;
+                    return GetGapDistanceBetweenWalls(wall, splittedWallAfterGap, endType, otherEnd, doc);
                 }
             }
             return -1;

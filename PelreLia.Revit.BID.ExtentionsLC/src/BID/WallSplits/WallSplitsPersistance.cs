@@ -166,9 +166,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.WallSplits
 
             builder.SetSchemaName(SchemaName);
             
-            Autodesk.Revit.DB.ExtensibleStorage.Schema schema= builder.Finish();
-
-            return schema;
+            return builder.Finish();
         }
 
 

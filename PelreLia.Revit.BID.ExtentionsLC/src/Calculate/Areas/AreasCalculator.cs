@@ -1400,8 +1400,7 @@ public class AreasCalculator : IMulticonfigurationController
             var ad = ac.OrderBy(a => a.name);
             var af = ad.Where(a => !string.IsNullOrEmpty(a.name));
             var ag = af.Select(a => a.name);
-            var s = ag.Distinct().ToList();
-            return s;
+            return ag.Distinct().ToList();
         }
         catch (Exception ex)
         {

@@ -59,8 +59,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                 }
                 // Both branches yield pascals; the result is converted back to internal API units
                 // before it is written to the parameter.
-                var Result = MyUnit.CovertToAPI(PressureDropR, DisplayUnitType.DUT_PASCALS);
-                return Result;
+                return MyUnit.CovertToAPI(PressureDropR, DisplayUnitType.DUT_PASCALS);
             }
             catch (Exception ex)
             {

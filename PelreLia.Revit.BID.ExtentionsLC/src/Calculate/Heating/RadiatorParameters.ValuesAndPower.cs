@@ -173,9 +173,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
             try
             {
                 string[] TemeratureValues = temperatureValues.Split(';');
-                double result = double.Parse(TemeratureValues[2]);
-
-                return result;
+                return double.Parse(TemeratureValues[2]);
             }
             catch (Exception e) 
             {
@@ -723,9 +721,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                     // through the API units (l/s in, Pa out).
                     double pressureDrop = Math.Pow((flow) * 3600 / Kv / 1000, 2) * 100000;
 
-                    double pressureDropReturn = MyUnit.CovertToAPI(pressureDrop, DisplayUnitType.DUT_PASCALS);
-
-                    return pressureDropReturn;
+                    return MyUnit.CovertToAPI(pressureDrop, DisplayUnitType.DUT_PASCALS);
                 }
                 else
                 {

@@ -965,9 +965,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
 
                     if (minPointsZOriented.Count > 0)
                     {
-                        var maxxx = minPointsZOriented.Last();
-
-                        return maxxx;
+                        return minPointsZOriented.Last();
                     }
                 }
             }
@@ -1078,8 +1076,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Profile
                                         // Example: (0,0,0)-(5,0,0) followed by (5,0,0)-(10,0,0),
                                         // both pointing along +X, become one bound line
                                         // (0,0,0)-(10,0,0).
-                                        Line newLine = application.Create.NewLine(MyGeometry.GetEndPoint(oldCurve, 0), MyGeometry.GetEndPoint(cur, 1), true);
-                                        oldCurve = newLine;
+                                        oldCurve = application.Create.NewLine(MyGeometry.GetEndPoint(oldCurve, 0), MyGeometry.GetEndPoint(cur, 1), true);
                                     }
                                     else
                                     {

@@ -47,8 +47,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 					return true;
 				}
 			}
-			bool result = false;
-			return result;
+			return false;
 		}
 
 		public static bool IsWallStructural(Wall wall)

@@ -145,8 +145,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                                 SpatialElement space = bidBrowser.GetSpatialElementFromReletions(uid);
                                 if (space != null)
                                 {
-                                    string spaceName = space.Name;
-                                    obj = spaceName;
+                                    obj = space.Name;
                                 }
                             }
                         }

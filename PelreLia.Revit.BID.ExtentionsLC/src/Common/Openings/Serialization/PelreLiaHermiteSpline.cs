@@ -60,8 +60,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings.Serialization
         public  HermiteSpline GetHermiteSpline(ExternalCommandData commandData)
         {
             IList<XYZ> xYZArray = GetXYZArray();
-            HermiteSpline result =  commandData.Application.Application.Create.NewHermiteSpline(xYZArray, IsPeriodic);
-            return result;
+            return commandData.Application.Application.Create.NewHermiteSpline(xYZArray, IsPeriodic);
         }
     }
 }
