@@ -34,13 +34,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID
         /// subcategory test in GetModelCategories. Only membership is checked, so their order does
         /// not matter.
         /// </summary>
-        static readonly int[] additionalCategoryIds = new int[] { -2003200, -2005301, -2000340, -2001370, -2000051, -2000560, -2000160, -2003600, -2005204, -2005210, -2005200, -2003100, -2000267, -2008043, -2000220 };
+        static readonly int[] additionalCategoryIds = new int[] { (int)BuiltInCategory.OST_Areas, (int)BuiltInCategory.OST_BoundaryConditions, -2000340, (int)BuiltInCategory.OST_Entourage, (int)BuiltInCategory.OST_Lines, -2000560, (int)BuiltInCategory.OST_Rooms, (int)BuiltInCategory.OST_MEPSpaces, -2005204, -2005210, -2005200, (int)BuiltInCategory.OST_Sheets, (int)BuiltInCategory.OST_Assemblies, -2008043, (int)BuiltInCategory.OST_Grids };
         /// <summary>
         /// Ids in this list go to the analytical tab ahead of the bound-parameter test. Some ids
         /// here also appear in additionalCategoryIds, and one id is listed twice. Duplicates are
         /// harmless because only Contains is used.
         /// </summary>
-        static readonly int[] analyticalCategoryIds = new int[] { -2009630, -2009632, -2009644, -2009631, -2009633, -2009635, -2009634, -2009636, -2009637, -2009635, -2009639, -2009643, -2009641, -2009642, -2009640, -2005301, -2005204, -2005207, -2005206, -2005205, -2005210, -2005216, -2005211, -2005212, -2005215, -2005218, -2005214, -2005217, -2005213, -2005200, -2005203, -2005202, -2005201 };
+        static readonly int[] analyticalCategoryIds = new int[] { -2009630, -2009632, -2009644, -2009631, -2009633, -2009635, -2009634, -2009636, -2009637, -2009635, -2009639, -2009643, -2009641, -2009642, -2009640, (int)BuiltInCategory.OST_BoundaryConditions, -2005204, -2005207, -2005206, -2005205, -2005210, -2005216, -2005211, -2005212, -2005215, -2005218, -2005214, -2005217, -2005213, -2005200, -2005203, -2005202, -2005201 };
         static Dictionary<int, string> _modelCategoryIds = null;
         #endregion // Static Fields
 

@@ -160,7 +160,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
         /// </summary>
         public class FoundRadiatorsData
         {
-            private const BuiltInParameter FamilyBehaviorParameter = (BuiltInParameter)(-1012843);
+            private const BuiltInParameter FamilyBehaviorParameter = BuiltInParameter.FAMILY_HOSTING_BEHAVIOR;
 
             public List<FoundRadiator> Radiators;
             List<ElementInfoCS> _windowsInRoom;

@@ -466,8 +466,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 			UIDocument uidoc = uiDocument;
 			List<int> invalidCategories = new List<int>
 			{
-				-2000014,
-				-2000023
+				(int)BuiltInCategory.OST_Windows,
+				(int)BuiltInCategory.OST_Doors
 			};
 			selectedWindowsDoors = SelectionUtils.GetElementsFromSelection(uidoc, invalidCategories);
 			if (selectedWindowsDoors.Count == 0)
@@ -484,8 +484,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 					UIDocument uidoc2 = uiDocument;
 					List<int> invalidCategories2 = new List<int>
 					{
-						-2000014,
-						-2000023
+						(int)BuiltInCategory.OST_Windows,
+						(int)BuiltInCategory.OST_Doors
 					};
 					selectedWindowsDoors = SelectionUtils.GetElementsFromSelection(uidoc2, invalidCategories2);
 				}
@@ -667,7 +667,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
 			{
 				// Only elements in these two categories are kept, and only when no opening record
 				// names them as the opening or as its source.
-				if (el != null && el.Category != null && (el.Category.Id.IntegerValue == -2000014 || el.Category.Id.IntegerValue == -2000023))
+				if (el != null && el.Category != null && (el.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows || el.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors))
 				{
 					if (!(from x in allOpenings
 					where x.openingUID == el.UniqueId

@@ -16,7 +16,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
             if (elem != null && elem.Category != null
                 && ((elem.Category.Id.IntegerValue == (int)Autodesk.Revit.DB.BuiltInCategory.OST_Doors)
                 || (elem.Category.Id.IntegerValue == (int)Autodesk.Revit.DB.BuiltInCategory.OST_Windows)
-                || (elem.Category.Id.IntegerValue == -2001352)))
+                || (elem.Category.Id.IntegerValue == (int)Autodesk.Revit.DB.BuiltInCategory.OST_RvtLinks)))
             {
                 return true;
             }

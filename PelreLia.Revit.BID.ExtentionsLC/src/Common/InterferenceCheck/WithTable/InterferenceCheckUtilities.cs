@@ -536,9 +536,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                     {
                         Ac.Gui.Forms.Progress.SetStatus(currentIndex + "/" + _selectedFamilyInstances.Count + " " + element.Name + " ID : " + element.Id.IntegerValue);
                         List<Autodesk.Revit.DB.Element> intersectingElements = null;
-                        // Elements whose category id equals this value use the cylinder test with
-                        // DefaultRadius. All other elements use the solid-based test.
-                        if (element.Category.Id.IntegerValue == -2008099)
+                        // Sprinklers use the cylinder test with DefaultRadius. All other elements use the
+                        // solid-based test.
+                        if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Sprinklers)
                         {
                             InterferenceRunManager.RunInterferenceCheckForSelectedSprinkler(element, ref intersectingElements, DefaultRadius, elementSpaceDictionary, spaceElementsDictionary);
                         }
