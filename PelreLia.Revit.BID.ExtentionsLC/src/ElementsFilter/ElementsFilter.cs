@@ -6,12 +6,9 @@ using Autodesk.Revit.DB;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using VectorDrawingCoordinates = Autodesk.Revit.DB.XYZ;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.Structure;
-using BIS = Autodesk.Revit.DB.BuiltInParameter;
-using _2d = Autodesk.Revit.DB.ViewDetailLevel;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
 {

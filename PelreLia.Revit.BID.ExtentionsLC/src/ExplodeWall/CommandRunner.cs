@@ -11,7 +11,7 @@ using PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins;
 using PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins.Enums;
 using System.Collections;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
-using WA = PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins;
+using WallJoins = PelreLia.Revit.BID.ExtentionsLC.BID.WallJoins;
 using Ac.Mui;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
@@ -2139,7 +2139,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                                 Wall wall0 = null;
                                 if (!needToBeAdded)
                                 {
-                                    if (WA.WallConnections.ConnectingByEnds(wallInQuestion, localWallInformation.Wall, out c_x, out c_y, out wct, out connector, out wall0))
+                                    if (WallJoins.WallConnections.ConnectingByEnds(wallInQuestion, localWallInformation.Wall, out c_x, out c_y, out wct, out connector, out wall0))
                                     {
                                         // The join point is the end of wallInQuestion at which the
                                         // other wall was found.

@@ -5,7 +5,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using PWNT=System.Windows.Forms;
 using PelreLia.Revit.BID.ExtentionsLC.Common;
 using Autodesk.Revit.DB.Structure;
 using PelreLia.Revit.BID.ExtentionsLC.Utilities;
