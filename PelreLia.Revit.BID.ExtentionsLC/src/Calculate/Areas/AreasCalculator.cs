@@ -1301,9 +1301,9 @@ public class AreasCalculator : IMulticonfigurationController
                         }
                         // Floors are searched in a box from 3.5 below to 2 above the room's
                         // location point, in internal length units.
-                        var pfp = new XYZ(locatoinPoint.X, locatoinPoint.Y, locatoinPoint.Z - 3.5);
-                        var ppp = new XYZ(locatoinPoint.X, locatoinPoint.Y, locatoinPoint.Z + 2);
-                        fc = PelreLia.Revit.BID.ExtentionsLC.Utilities.FilteredElementCollectorUtilities.GetFilteredElementCollectorByBoundingBoxXYZ(_document, pfp, ppp, true);
+                        var floorSearchMin = new XYZ(locatoinPoint.X, locatoinPoint.Y, locatoinPoint.Z - 3.5);
+                        var floorSearchMax = new XYZ(locatoinPoint.X, locatoinPoint.Y, locatoinPoint.Z + 2);
+                        fc = PelreLia.Revit.BID.ExtentionsLC.Utilities.FilteredElementCollectorUtilities.GetFilteredElementCollectorByBoundingBoxXYZ(_document, floorSearchMin, floorSearchMax, true);
                         fc.OfCategory(BuiltInCategory.OST_Floors).OfClass(typeof(Floor));
                         var floors = new RelatedElementsList(r1);
                         floors.AdditionalObject = BuiltInCategory.OST_Floors;

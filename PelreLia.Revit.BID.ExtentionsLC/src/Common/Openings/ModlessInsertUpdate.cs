@@ -418,25 +418,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
         {
             try
             {
-                DataGridView bdr = (DataGridView)sender;
+                DataGridView grid = (DataGridView)sender;
 
-                HashSet<String> aid;
-                ElementInfoCS bew;
+                HashSet<String> exposedParameterNames;
+                ElementInfoCS elementInfo;
                 try
                 {
-                    aid = (HashSet<String>)bdr.Rows[e.RowIndex].Cells["ZALTEZAElementHIDParameters"].Value;
-                    bew = (ElementInfoCS)bdr.Rows[e.RowIndex].Cells["ZALTEZAElementHid"].Value;
-                    if (!aid.Contains(bdr.Columns[e.ColumnIndex].Name) || bew.ReadOnly)
+                    exposedParameterNames = (HashSet<String>)grid.Rows[e.RowIndex].Cells["ZALTEZAElementHIDParameters"].Value;
+                    elementInfo = (ElementInfoCS)grid.Rows[e.RowIndex].Cells["ZALTEZAElementHid"].Value;
+                    if (!exposedParameterNames.Contains(grid.Columns[e.ColumnIndex].Name) || elementInfo.ReadOnly)
                     {
-                        if (!bdr.Columns[e.ColumnIndex].ReadOnly)
+                        if (!grid.Columns[e.ColumnIndex].ReadOnly)
                         {
                             e.CellStyle.BackColor = Color.LightGray;
-                            bdr.Rows[e.RowIndex].Cells[e.ColumnIndex].ReadOnly = true;
+                            grid.Rows[e.RowIndex].Cells[e.ColumnIndex].ReadOnly = true;
                         }
                     }
                 }
                 catch { }
-                Form form = bdr.FindForm();
+                Form form = grid.FindForm();
                 MODIFY2_TEST ModifyForm = null;
                 if (form is MODIFY2_TEST)
                 {
@@ -445,43 +445,43 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                 Color c = Color.Red;
                 // Throws when the column or value is missing; the outer catch then skips all
                 // formatting for that cell.
-                bool valid = (bool)bdr.Rows[e.RowIndex].Cells["PelreLiaHasWHParam"].Value;
+                bool valid = (bool)grid.Rows[e.RowIndex].Cells["PelreLiaHasWHParam"].Value;
                 try
                 {
-                    bool bb = false;
+                    bool isVirtualRow = false;
                     try
                     {
-                        bb = (bool)bdr.Rows[e.RowIndex].Cells[GlobalConstantsBid.VIRTUAL_ROW].Value;
+                        isVirtualRow = (bool)grid.Rows[e.RowIndex].Cells[GlobalConstantsBid.VIRTUAL_ROW].Value;
                     }
                     catch { }
 
-                    bool br = false;
+                    bool isRowVisible = false;
                     try
                     {
-                        br = (bool)bdr.Rows[e.RowIndex].Cells[GlobalConstantsBid.ZALTEZARowVisible_ParameterName].Value;
+                        isRowVisible = (bool)grid.Rows[e.RowIndex].Cells[GlobalConstantsBid.ZALTEZARowVisible_ParameterName].Value;
                     }
                     catch { }
-                    if (!br)
+                    if (!isRowVisible)
                     {
                         // ModifyForm is null when the grid sits in another form; the resulting
                         // exception is swallowed and the colours are skipped.
-                        if (ModifyForm.elementBrowser.bidBrowser.GroupFields.Contains(bdr.Columns[e.ColumnIndex].Name))
+                        if (ModifyForm.elementBrowser.bidBrowser.GroupFields.Contains(grid.Columns[e.ColumnIndex].Name))
                         {
                             e.CellStyle.BackColor = Color.FromArgb(255, 255, 255, 128); 
                         }
                     }
                     else
                     {
-                        if (bb)
+                        if (isVirtualRow)
                         {
-                            if (ModifyForm.elementBrowser.bidBrowser.GroupFields.Contains(bdr.Columns[e.ColumnIndex].Name))
+                            if (ModifyForm.elementBrowser.bidBrowser.GroupFields.Contains(grid.Columns[e.ColumnIndex].Name))
                             {
                                 e.CellStyle.BackColor = Color.FromArgb(255, 243, 170, 11);
                             }
                         }
                         else
                         {
-                            if (ModifyForm.elementBrowser.bidBrowser.GroupFields.Contains(bdr.Columns[e.ColumnIndex].Name))
+                            if (ModifyForm.elementBrowser.bidBrowser.GroupFields.Contains(grid.Columns[e.ColumnIndex].Name))
                             {
                                 e.CellStyle.BackColor = Color.LightGreen;
                             }
@@ -491,7 +491,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Openings
                 catch { }
                 if (!valid)
                 {
-                    bdr.Rows[e.RowIndex].DefaultCellStyle.BackColor = c;
+                    grid.Rows[e.RowIndex].DefaultCellStyle.BackColor = c;
                 }
             }
             catch { }
