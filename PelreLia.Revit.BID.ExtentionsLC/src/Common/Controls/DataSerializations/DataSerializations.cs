@@ -85,9 +85,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations
             object des = PelreLia.Revit.BID.ExtentionsLC.Utilities.Serializer.DeserializeXml(typeof(ElementFilterSelected), fullFileName);
             if (des != null)
             {
-                ElementFilterSelected filter = des as ElementFilterSelected;
-
-                return filter;
+                return des as ElementFilterSelected;
             }            
         }
         catch (System.Exception exc)
@@ -162,9 +160,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations
             {
                 // Selection is stored under SerializationName, and the full field list under the
                 // same name with an "all_" prefix.
-                ElementFilterSelected elem = (ElementFilterSelected)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), SerializationName);
-
-                return elem;
+                return (ElementFilterSelected)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), SerializationName);
             }
             catch (System.Exception exc)
             {
@@ -177,8 +173,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations
     public ElementFilterSelected DeserializeAllFields()
     {
       // Unlike DeserializeSelected, read or cast failures are not caught here.
-      ElementFilterSelected elem = (ElementFilterSelected)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), "all_" + SerializationName);
-      return elem;
+      return (ElementFilterSelected)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), "all_" + SerializationName);
     }
 
     /// <summary>

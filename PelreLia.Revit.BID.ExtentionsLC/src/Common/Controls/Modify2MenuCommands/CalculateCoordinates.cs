@@ -97,10 +97,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
             ProjectPosition actPosition =
                 element.Document.ActiveProjectLocation.get_ProjectPosition(originPoint);
 
-            double resultHeight = (CalculateProjectElevationBottomColumns(element)) + actPosition.Elevation;
-
-
-            return resultHeight;
+            return (CalculateProjectElevationBottomColumns(element)) + actPosition.Elevation;
 
         }
 
@@ -110,10 +107,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
             ProjectPosition actPosition =
                 element.Document.ActiveProjectLocation.get_ProjectPosition(originPoint);
 
-            double resultHeight = (CalculateProjectElevationTopColumns(element)) + actPosition.Elevation;
-
-
-            return resultHeight;
+            return (CalculateProjectElevationTopColumns(element)) + actPosition.Elevation;
 
         }
 
@@ -205,9 +199,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double parOffset = ElementInfoCS.GetParameterValueAsDoubleNotNullable (element, BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM);
 
 
-                double elevation = baseLevel.Elevation + parOffset;
-
-                return elevation;
+                return baseLevel.Elevation + parOffset;
             }
             catch (Exception)
             {
@@ -228,9 +220,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double parOffset = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM);
 
 
-                double elevation = baseLevel.Elevation + parOffset;
-
-                return elevation;
+                return baseLevel.Elevation + parOffset;
             }
             catch (Exception)
             {
@@ -282,9 +272,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double parOffset = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM);
 
 
-                double elevation = topLevel.Elevation + parOffset;
-
-                return elevation;
+                return topLevel.Elevation + parOffset;
             }
             catch (Exception)
             {
@@ -306,9 +294,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double parOffset = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM);
 
 
-                double elevation = topLevel.Elevation + parOffset;
-
-                return elevation;
+                return topLevel.Elevation + parOffset;
             }
             catch (Exception)
             {
@@ -448,9 +434,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double actElevation = actPosition.Elevation;
                 XYZ hostPoint = GetPointAtProject(element, pointType);
 
-                XYZ resultXYZ = CalculateSharedCoordinates(hostPoint, actEW, actNS, actElevation, actAngle);
-
-                return resultXYZ;
+                return CalculateSharedCoordinates(hostPoint, actEW, actNS, actElevation, actAngle);
             }
             catch (Exception)
             {
@@ -519,9 +503,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                     actProjPoint.X;
                 resultY = initXYZ * Math.Cos(hostPointAngle) * curveLocation.Point.Y / Math.Abs(curveLocation.Point.Y) +
                     actProjPoint.Y;
-                XYZ resultPoint = new XYZ(resultX, resultY, resultZ);
-
-                return resultPoint;
+                return new XYZ(resultX, resultY, resultZ);
             }
             return null;
         }
@@ -561,9 +543,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
             if (double.IsNaN(resultY)) resultY = point.Y;
             if (double.IsNaN(resultZ)) resultZ = point.Z;
 
-            XYZ resultPoint = new XYZ(resultX, resultY, resultZ);
-
-            return resultPoint;
+            return new XYZ(resultX, resultY, resultZ);
         }
 
         /// <summary>
@@ -658,9 +638,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                                     par.Set(resultXYZ.Y);
                                     var stY = par.AsValueString();
 
-                                    string s = stX + ";" + stY;
-
-                                    return s;
+                                    return stX + ";" + stY;
                                 }
                             }
                             break;
@@ -678,9 +656,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                                     par.Set(hostPoint.Y);
                                     var stY = par.AsValueString();
 
-                                    string s = stX + ";" + stY;
-
-                                    return s;
+                                    return stX + ";" + stY;
                                 }
                             }
                             break;
@@ -722,13 +698,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double actElevation = actPosition.Elevation;
 
 
-                XYZ resultXYZ = CalculateSharedCoordinates(
+                return CalculateSharedCoordinates(
                     coordinatesPoint,
                     actEW, actNS, actElevation,
                     actAngle);
-
-
-                return resultXYZ;
             }
             catch (Exception)
             {
@@ -755,13 +728,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double actElevation = actPosition.Elevation;
 
 
-                XYZ resultXYZ = CalculateSharedCoordinates(
+                return CalculateSharedCoordinates(
                     coordinatesPoint,
                     actEW, actNS, actElevation,
                     angle);
-
-
-                return resultXYZ;
             }
             catch (Exception)
             {
@@ -804,13 +774,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                 double actElevation = actPosition.Elevation;
 
 
-                XYZ resultXYZ = CalculateSharedCoordinates(
+                return CalculateSharedCoordinates(
                     coordinatesPoint,
                     actEW, actNS, actElevation,
                     actAngle);
-
-
-                return resultXYZ;
             }
             catch (Exception)
             {

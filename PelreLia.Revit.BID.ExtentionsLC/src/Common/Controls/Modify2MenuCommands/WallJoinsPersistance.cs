@@ -110,9 +110,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
             schemaBuilder.AddSimpleField("WallEnds", typeof(string));
 
             schemaBuilder.SetSchemaName(SchemaName);
-            Schema schema = schemaBuilder.Finish();
-
-            return schema;
+            return schemaBuilder.Finish();
         }
     }
 }

@@ -512,8 +512,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 {
                     try
                     {
-                        string s = DataSetUtilities.GetSortString4DataView(_groupFields);
-                        _dataTable.DefaultView.Sort = s;
+                        _dataTable.DefaultView.Sort = DataSetUtilities.GetSortString4DataView(_groupFields);
                     }
                     catch { }
                 }

@@ -424,11 +424,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3 {
                         if( Double.TryParse( stringValue, out myVal ) )
                         {
                           myVal = Math.Round( myVal, 0 );
-                          int myIntVal = (int)myVal;
 
                           // The grid cell receives the same rounded integer that was written to
                           // the element.
-                          selectedCellsForCalculatedValue[i2].Value = myIntVal;
+                          selectedCellsForCalculatedValue[i2].Value = (int)myVal;
                         }
                         else
                         {

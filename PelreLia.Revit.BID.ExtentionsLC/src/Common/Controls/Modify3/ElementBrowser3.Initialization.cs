@@ -100,11 +100,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
 
             // The tree controller must be assigned before bidBrowser.Init so that Init builds the
             // opening tree.
-            var controllerOpeningsTreeViewController = new OpeningsTreeViewController()
+            bidBrowser.TreeViewController = new OpeningsTreeViewController()
             {
                 bidBrowser = bidBrowser
             };
-            bidBrowser.TreeViewController = controllerOpeningsTreeViewController;
             // dtEPP is passed to the browser, not the table just built into _dataTable.
             bidBrowser.Init(commandData, dtEPP, selectedParameters, controler);
             return true;

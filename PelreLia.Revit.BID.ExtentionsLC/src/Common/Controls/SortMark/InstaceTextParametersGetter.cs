@@ -1046,9 +1046,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark
         public static List<Element> GetElementsByCategory(Document doc, Category category)
         {
             var collector = new FilteredElementCollector(doc);
-            var elems = collector.OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements() as List<Element>;
-
-            return elems;
+            return collector.OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements() as List<Element>;
         }
 
         public static DataTable GetParameterGroupNames(List<BuiltInParameterGroup> parameterGroups)
@@ -1073,14 +1071,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark
         /// </summary>
         public static List<BuiltInParameterGroup> GetArchitecturalParametersGroup()
         {
-            var groups = new List<BuiltInParameterGroup>()
+            return new List<BuiltInParameterGroup>()
                              {
                                  BuiltInParameterGroup.PG_VISIBILITY,
                                  BuiltInParameterGroup.PG_GRAPHICS,
                                  BuiltInParameterGroup.PG_TEXT,
                                  BuiltInParameterGroup.INVALID
                              };
-            return groups;
         }
     }
 }

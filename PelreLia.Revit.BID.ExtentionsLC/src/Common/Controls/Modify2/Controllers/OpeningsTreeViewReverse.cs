@@ -156,8 +156,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                                     // Every virtual row gets its own node; the GUID tag value
                                     // means no later lookup by value can merge two of them.
                                     TreeNode newOpeningNodes = viz.Nodes.Add("New Opening");
-                                    TreeViewTag newTag = new TreeViewTag("new", System.Guid.NewGuid().ToString(), "New Opening");
-                                    newOpeningNodes.Tag = newTag;
+                                    newOpeningNodes.Tag = new TreeViewTag("new", System.Guid.NewGuid().ToString(), "New Opening");
                                     // ADD ELEMENTS
                                     try
                                     {

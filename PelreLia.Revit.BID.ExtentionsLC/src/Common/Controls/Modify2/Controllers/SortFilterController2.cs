@@ -111,8 +111,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             {
                 string configPath = Path.Combine(_appSubFolder, categoryName, serializationName);
 
-                SortFilterSerialization2 configuration = Utilities.ApplicationData.DeserializeXml(typeof(SortFilterSerialization2), configPath) as SortFilterSerialization2;
-                return configuration;
+                return Utilities.ApplicationData.DeserializeXml(typeof(SortFilterSerialization2), configPath) as SortFilterSerialization2;
             }
             catch (Exception e) 
             { 
@@ -124,8 +123,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
         {
             try
             {
-                SortFilterSerialization2 configuration = Utilities.ApplicationData.DeserializeXml(typeof(SortFilterSerialization2), sfsPath) as SortFilterSerialization2;
-                return configuration;
+                return Utilities.ApplicationData.DeserializeXml(typeof(SortFilterSerialization2), sfsPath) as SortFilterSerialization2;
             }
             catch (Exception e)
             {

@@ -98,8 +98,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 string filePath = System.IO.Path.Combine(_appSubFolder, categoryName, serializationName);
                 // The cast returns null if the file holds some other type; callers treat null as
                 // nothing saved.
-                SortFilterSerialization2 returnValue = ApplicationData.DeserializeXml(typeof(SortFilterSerialization2), filePath) as SortFilterSerialization2;
-                return returnValue;
+                return ApplicationData.DeserializeXml(typeof(SortFilterSerialization2), filePath) as SortFilterSerialization2;
             }
             catch (Exception e) { DebugUtilities.WriteLine(" aaaa  ", e); }
             return null;

@@ -40,8 +40,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3.Controllers
                 // A bad sort string is ignored and the tree is built in the view's current order.
                 try
                 {
-                    var sortString = Utilities.DataSetUtilities.GetSortString4DataView(bidBrowser._groupFields);
-                    bidBrowser._dataTable.DefaultView.Sort = sortString;
+                    bidBrowser._dataTable.DefaultView.Sort = Utilities.DataSetUtilities.GetSortString4DataView(bidBrowser._groupFields);
                 }
                 catch
                 {

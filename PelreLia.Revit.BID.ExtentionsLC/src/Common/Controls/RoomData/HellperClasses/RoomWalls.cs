@@ -696,8 +696,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                             }
                             if(point2!=null)
                             {
-                                Line oLineNew = room.Document.Application.Create.NewLineBound(point1, point2);
-                                return oLineNew;
+                                return room.Document.Application.Create.NewLineBound(point1, point2);
                             }
                             return null;
 
@@ -2571,9 +2570,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.RoomData.HellperClasse
                 InsertBeam.Util.GetWidthAndHeight(oFamilyInstance, ref Width, ref Height);
 
                 LocationPoint oLocationChild = oFamilyInstance.Location as LocationPoint;
-                double locationChildZ = oLocationChild.Point.Z;
-
-                var lp1 = locationChildZ;
+                var lp1 = oLocationChild.Point.Z;
                 var lp_plus2 = lp1 + Height;
 
                 // Same intersection as for curtain walls, except that the opening's base is its

@@ -440,8 +440,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
 
 					row[resultColumn] = DBNull.Value;
 				} else {
-					int number = (numberRec[groupID][numberByID]);
-					row[resultColumn] = number;
+					row[resultColumn] = numberRec[groupID][numberByID];
 				}
 			}
 

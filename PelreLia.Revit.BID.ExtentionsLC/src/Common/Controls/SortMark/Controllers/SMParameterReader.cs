@@ -189,8 +189,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                         {
                             try
                             {
-                                object value = LevelUtil.GetLevelName(element);
-                                return value;
+                                return LevelUtil.GetLevelName(element);
                             }
                             catch (Exception)
                             {
@@ -225,13 +224,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                     var number = 0;
                                     if (int.TryParse(levelNumber, out number))
                                     {
-                                        object value = number;
-                                        return value;
+                                        return number;
                                     }
                                     else
                                     {
-                                        object value = null;
-                                        return value;
+                                        return null;
                                     }
                                 }
                                 else
@@ -248,8 +245,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                         {
                             try
                             {
-                                object value = element.UniqueId;
-                                return value;
+                                return element.UniqueId;
                             }
                             catch (Exception)
                             {
@@ -265,8 +261,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                 {
                                     // Level elevation is converted to document length units and
                                     // rounded to 2 decimals.
-                                    var value = Math.Round(MyUnit.CovertFromAPI(level.Document, UnitType.UT_Length, level.Elevation), 2);
-                                    return value;
+                                    return Math.Round(MyUnit.CovertFromAPI(level.Document, UnitType.UT_Length, level.Elevation), 2);
                                 }
                                 else
                                 {
@@ -325,8 +320,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                             Autodesk.Revit.DB.Parameter roomNumberParameter = space.get_Parameter(BuiltInParameter.SPACE_ASSOC_ROOM_NUMBER);
                                             if (roomNumberParameter != null)
                                             {
-                                                object value = roomNumberParameter.AsString();
-                                                return value;
+                                                return roomNumberParameter.AsString();
                                             }
                                             else
                                             {
@@ -338,8 +332,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                             Autodesk.Revit.DB.Parameter roomNameParameter = space.get_Parameter(BuiltInParameter.SPACE_ASSOC_ROOM_NAME);
                                             if (roomNameParameter != null)
                                             {
-                                                object value = roomNameParameter.AsString();
-                                                return value;
+                                                return roomNameParameter.AsString();
                                             }
                                             else
                                             {
@@ -355,8 +348,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                         Autodesk.Revit.DB.Parameter roomNumberParameter = room.get_Parameter(BuiltInParameter.ROOM_NUMBER);
                                         if (roomNumberParameter != null)
                                         {
-                                            object value = roomNumberParameter.AsString();
-                                            return value;
+                                            return roomNumberParameter.AsString();
                                         }
                                         else
                                         {
@@ -368,8 +360,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                         Autodesk.Revit.DB.Parameter roomNameParameter = room.get_Parameter(BuiltInParameter.ROOM_NAME);
                                         if (roomNameParameter != null)
                                         {
-                                            object value = roomNameParameter.AsString();
-                                            return value;
+                                            return roomNameParameter.AsString();
                                         }
                                         else
                                         {
@@ -421,8 +412,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                             var roomNumberParameter = room.get_Parameter(BuiltInParameter.ROOM_NUMBER);
                                             if (roomNumberParameter != null)
                                             {
-                                                object value = roomNumberParameter.AsString();
-                                                return value;
+                                                return roomNumberParameter.AsString();
                                             }
                                             else
                                             {
@@ -434,8 +424,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Controllers
                                             var roomNameParameter = room.get_Parameter(BuiltInParameter.ROOM_NAME);
                                             if (roomNameParameter != null)
                                             {
-                                                object value = roomNameParameter.AsString();
-                                                return value;
+                                                return roomNameParameter.AsString();
                                             }
                                             else
                                             {

@@ -59,8 +59,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Forms
             bindingSource1.DataSource = configurations;
             try
             {
-                DataTable dt = PrepareDataTableScheduleFileds(configurations);
-                this.smConfigurationControl1.comboBoxConfigurations.DataSource = dt;
+                this.smConfigurationControl1.comboBoxConfigurations.DataSource = PrepareDataTableScheduleFileds(configurations);
                 this.smConfigurationControl1.comboBoxConfigurations.DisplayMember = "Name";
                 this.smConfigurationControl1.comboBoxConfigurations.ValueMember = "Element";
             }

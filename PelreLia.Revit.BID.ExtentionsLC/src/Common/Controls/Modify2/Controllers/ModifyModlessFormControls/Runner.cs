@@ -135,10 +135,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
                 sortFilterController.FromSelection = true;
             }
 
-            Autodesk.Revit.UI.Result modifyResult = ModifyElementsModless(
+            return ModifyElementsModless(
                 mmc, menuController, libraryPath, null);
-
-            return modifyResult;
         }
 
 
@@ -187,8 +185,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.Mo
             // FormController is never left unset.
             if (menuController == null)
             {
-                Modify2BidCntroller controller = new Modify2BidCntroller();
-                modifyFormModless.FormController = controller;
+                modifyFormModless.FormController = new Modify2BidCntroller();
             }
             else
             {
