@@ -54,8 +54,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.Controllers
         {
             // Category ids compared with IntegerValue so no Document lookup is needed on each menu
             // opening.
-            int walId = -2001320;
-            int areaId = -2000051;
+            int walId = (int)BuiltInCategory.OST_StructuralFraming;
+            int areaId = (int)BuiltInCategory.OST_Lines;
 
             // Both start true, so with an empty selection both items are shown.
             bool isWall = true;

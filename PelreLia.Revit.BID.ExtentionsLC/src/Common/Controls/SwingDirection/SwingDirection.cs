@@ -275,10 +275,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SwingDirection
                 {
                     return false;
                 }
-                // This counts elements of the two accepted category ids. An element with another
+                // This counts windows and doors, the two accepted categories. An element with another
                 // category is not rejected here, but it makes the final count fall short of the
                 // list size.
-                if (element.Category.Id.IntegerValue == -2000014 | element.Category.Id.IntegerValue == -2000023)
+                if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows | element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
                 {
                     counter = counter + 1; ;
                 }

@@ -49,9 +49,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             else
                 return;
             List<int> allowedCategories = new List<int>();
-            // Raw category id kept as written. It is compared to Category.Id.IntegerValue just
-            // like the built-in category entries below.
-            allowedCategories.Add(-2000011);
+            allowedCategories.Add((int)BuiltInCategory.OST_Walls);
             allowedCategories.Add((int)BuiltInCategory.OST_Roofs);
             allowedCategories.Add((int)BuiltInCategory.OST_Floors);
             allowedCategories.Add((int)BuiltInCategory.OST_Columns);
@@ -289,8 +287,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
         /// </summary>
         private static bool SetSortMarkMenuVisible(List<Element> elements, ExternalCommandData commandData)
         {
-            // Raw category id kept as written. Elements of this category disable sorting.
-            int sortMarkTotalCategoryId = -2000220;
+            // Elements of this category disable sorting.
+            int sortMarkTotalCategoryId = (int)BuiltInCategory.OST_Grids;
             foreach (Element element in elements)
             {
                 try
