@@ -16,7 +16,7 @@ using acMui = Ac.Mui;
 using arCM = PelreLia.Revit.BID.ExtentionsLC.Common;
 using arCMD = PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
 using arCMForms = PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
-using arCMD1 = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
+using arDataSerializations = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
 using arUtils = PelreLia.Revit.BID.ExtentionsLC.Utilities;
 using arSerials = PelreLia.Revit.BID.ExtentionsLC.Common.Serializations;
 using arDSUtil = PelreLia.Revit.BID.ExtentionsLC.Utilities.DataSetUtilities;
@@ -398,8 +398,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.AnalyzeQuantities
 		{
 			try
 			{
-				arCMD1.ElementFilterSelected selectedFilter;
-				arCMD1.ElementFilter _filter;
+				arDataSerializations.ElementFilterSelected selectedFilter;
+				arDataSerializations.ElementFilter _filter;
 				bidBrowser._controler.GetFilter(out _filter, out selectedFilter);
 				// The source table is refilled only for field groups that were newly enabled.
 				// Either way the groups are then rebuilt. A failure during the refill still

@@ -15,7 +15,7 @@ using PelreLia.Revit.BID.ExtentionsLC.Utilities;
 namespace PelreLia.Revit.BID.ExtentionsLC.BID.Controllers
 {
     /// <summary>
-    /// Adds element-browser context menu commands for defining wall connections and drawing area
+    /// Adds element-browser context menu commands for defining beam connections and drawing area
     /// boundaries.
     /// </summary>
     public class Modify2BidCntroller : Modify2CommonCommandsCntroller, IModifyElementsController2
@@ -54,12 +54,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.Controllers
         {
             // Category ids compared with IntegerValue so no Document lookup is needed on each menu
             // opening.
-            int walId = (int)BuiltInCategory.OST_StructuralFraming;
-            int areaId = (int)BuiltInCategory.OST_Lines;
+            int structuralFramingId = (int)BuiltInCategory.OST_StructuralFraming;
+            int linesId = (int)BuiltInCategory.OST_Lines;
 
             // Both start true, so with an empty selection both items are shown.
-            bool isWall = true;
-            bool isArea = true;
+            bool isStructuralFraming = true;
+            bool isLines = true;
 
             this.menuItemDefineConnections.Visible = false;
 
@@ -70,24 +70,24 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID.Controllers
             {
                 if (el == null || el.Category == null)
                 {
-                    isWall = false;
-                    isArea = false;
+                    isStructuralFraming = false;
+                    isLines = false;
                     break;
                 }
 
-                if (el.Category.Id.IntegerValue != walId)
+                if (el.Category.Id.IntegerValue != structuralFramingId)
                 {
-                    isWall = false;
+                    isStructuralFraming = false;
                 }
 
-                if (el.Category.Id.IntegerValue != areaId)
+                if (el.Category.Id.IntegerValue != linesId)
                 {
-                    isArea = false;
+                    isLines = false;
                 }
             }
 
-            this.menuItemDefineConnections.Visible = isWall;
-            this.menuItemDrawAreaBoundaries.Visible = isArea;
+            this.menuItemDefineConnections.Visible = isStructuralFraming;
+            this.menuItemDrawAreaBoundaries.Visible = isLines;
         }
 
         /// <summary>

@@ -61,12 +61,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
 
             // Both trackers start at double.MinValue so the first slab with any "g" on a side
             // replaces them; a side that stays at MinValue had no match.
-            double maxG = double.MinValue;
-            double minG = double.MinValue;
-            Element peakrEle = null;
-            Element peakreEle = null;
-            Double? maxGExcentricety = null;
-            Double? minGExcentricety = null;
+            double rightMaxG = double.MinValue;
+            double leftMaxG = double.MinValue;
+            Element rightPeakSlab = null;
+            Element leftPeakSlab = null;
+            Double? rightPeakSlabExtension = null;
+            Double? leftPeakSlabExtension = null;
 
             //
             // Установить значения
@@ -187,22 +187,22 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
 
                               // Strictly greater, so among equal loads on one side the first slab
                               // enumerated is kept.
-                              if (n > maxG)
+                              if (n > rightMaxG)
                               {
-                                  maxG = (double)n;
-                                  peakrEle = item.familyInstance;
-                                  maxGExcentricety = parameterValue;
+                                  rightMaxG = (double)n;
+                                  rightPeakSlab = item.familyInstance;
+                                  rightPeakSlabExtension = parameterValue;
                               }
                               break;
                           }
                       case MyGeometry.VectorDirection.Left:
                           {
 
-                              if (n > minG)
+                              if (n > leftMaxG)
                               {
-                                  minG = (double)n;
-                                  peakreEle = item.familyInstance;
-                                  minGExcentricety = parameterValue;
+                                  leftMaxG = (double)n;
+                                  leftPeakSlab = item.familyInstance;
+                                  leftPeakSlabExtension = parameterValue;
                               }
 
 
@@ -218,52 +218,52 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
               // A tie, including the case where no slab was found on either side (both still
               // double.MinValue), takes this branch, so the Left side is written as g_max and the
               // Right side as g_min.
-              if (minG >= maxG)
+              if (leftMaxG >= rightMaxG)
               {
-                  if (peakreEle != null)
+                  if (leftPeakSlab != null)
                   {
-                      ElementInfoCS.SetParameterValue(bim_el, "g_max", minG);
-                      ElementInfoCS.SetParameterValue(bim_el, "q_er_max", ElementInfoCS.GetParameterValue(peakreEle, "q_er"));
-                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_max", ElementInfoCS.GetParameterValue(peakreEle, "g_fl"));
-                      ElementInfoCS.SetParameterValue(bim_el, "q_max", ElementInfoCS.GetParameterValue(peakreEle, "q"));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_max", leftMaxG);
+                      ElementInfoCS.SetParameterValue(bim_el, "q_er_max", ElementInfoCS.GetParameterValue(leftPeakSlab, "q_er"));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_max", ElementInfoCS.GetParameterValue(leftPeakSlab, "g_fl"));
+                      ElementInfoCS.SetParameterValue(bim_el, "q_max", ElementInfoCS.GetParameterValue(leftPeakSlab, "q"));
                       // Eccentricity is half the beam width minus half the slab's end extension,
                       // e.g. b = 0.4 and extension 0.1 give 0.2 - 0.05 = 0.15. The extension is
                       // read from the slab end nearer the intersection.
-                      ElementInfoCS.SetParameterValue(bim_el, "e_max", elemWidth / 2 - (minGExcentricety / 2));
+                      ElementInfoCS.SetParameterValue(bim_el, "e_max", elemWidth / 2 - (leftPeakSlabExtension / 2));
                   }
-                  if (peakrEle != null)
+                  if (rightPeakSlab != null)
                   {
-                      ElementInfoCS.SetParameterValue(bim_el, "g_min", maxG);
-                      ElementInfoCS.SetParameterValue(bim_el, "q_er_min", ElementInfoCS.GetParameterValue(peakrEle, "q_er"));
-                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_min", ElementInfoCS.GetParameterValue(peakrEle, "g_fl"));
-                      ElementInfoCS.SetParameterValue(bim_el, "q_min", ElementInfoCS.GetParameterValue(peakrEle, "q"));
-                      ElementInfoCS.SetParameterValue(bim_el, "e_min", elemWidth / 2 - (maxGExcentricety / 2));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_min", rightMaxG);
+                      ElementInfoCS.SetParameterValue(bim_el, "q_er_min", ElementInfoCS.GetParameterValue(rightPeakSlab, "q_er"));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_min", ElementInfoCS.GetParameterValue(rightPeakSlab, "g_fl"));
+                      ElementInfoCS.SetParameterValue(bim_el, "q_min", ElementInfoCS.GetParameterValue(rightPeakSlab, "q"));
+                      ElementInfoCS.SetParameterValue(bim_el, "e_min", elemWidth / 2 - (rightPeakSlabExtension / 2));
                   }
               }
               else
               {
-                  if (peakrEle != null)
+                  if (rightPeakSlab != null)
                   {
-                      ElementInfoCS.SetParameterValue(bim_el, "g_max", maxG);
-                      ElementInfoCS.SetParameterValue(bim_el, "q_er_max", ElementInfoCS.GetParameterValue(peakrEle, "q_er"));
-                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_max", ElementInfoCS.GetParameterValue(peakrEle, "g_fl"));
-                      ElementInfoCS.SetParameterValue(bim_el, "q_max", ElementInfoCS.GetParameterValue(peakrEle, "q"));
-                      ElementInfoCS.SetParameterValue(bim_el, "e_max", elemWidth / 2 - (maxGExcentricety / 2));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_max", rightMaxG);
+                      ElementInfoCS.SetParameterValue(bim_el, "q_er_max", ElementInfoCS.GetParameterValue(rightPeakSlab, "q_er"));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_max", ElementInfoCS.GetParameterValue(rightPeakSlab, "g_fl"));
+                      ElementInfoCS.SetParameterValue(bim_el, "q_max", ElementInfoCS.GetParameterValue(rightPeakSlab, "q"));
+                      ElementInfoCS.SetParameterValue(bim_el, "e_max", elemWidth / 2 - (rightPeakSlabExtension / 2));
                   }
-                  if (peakreEle != null)
+                  if (leftPeakSlab != null)
                   {
-                      ElementInfoCS.SetParameterValue(bim_el, "g_min", minG);
-                      ElementInfoCS.SetParameterValue(bim_el, "q_er_min", ElementInfoCS.GetParameterValue(peakreEle, "q_er"));
-                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_min", ElementInfoCS.GetParameterValue(peakreEle, "g_fl"));
-                      ElementInfoCS.SetParameterValue(bim_el, "q_min", ElementInfoCS.GetParameterValue(peakreEle, "q"));
-                      ElementInfoCS.SetParameterValue(bim_el, "e_min", elemWidth / 2 - (minGExcentricety / 2));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_min", leftMaxG);
+                      ElementInfoCS.SetParameterValue(bim_el, "q_er_min", ElementInfoCS.GetParameterValue(leftPeakSlab, "q_er"));
+                      ElementInfoCS.SetParameterValue(bim_el, "g_fl_min", ElementInfoCS.GetParameterValue(leftPeakSlab, "g_fl"));
+                      ElementInfoCS.SetParameterValue(bim_el, "q_min", ElementInfoCS.GetParameterValue(leftPeakSlab, "q"));
+                      ElementInfoCS.SetParameterValue(bim_el, "e_min", elemWidth / 2 - (leftPeakSlabExtension / 2));
                   }
               }
 
               // Runs after the branches above and overrides them: if either side had no connecting
               // slab, all min values are zeroed, even when the one slab found was just written
               // into the min set.
-              if (peakrEle == null || peakreEle == null)
+              if (rightPeakSlab == null || leftPeakSlab == null)
               {
                   ElementInfoCS.SetParameterValue(bim_el, "g_min", 0d);
                   ElementInfoCS.SetParameterValue(bim_el, "q_er_min", 0d);
@@ -275,7 +275,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DefineConnections
               // With no slab on either side nothing above wrote a max value, so the max set is
               // zeroed here; with exactly one side found, its load stays in the max set only when
               // it was written there above.
-              if (peakrEle == null && peakreEle == null)
+              if (rightPeakSlab == null && leftPeakSlab == null)
               {
                   ElementInfoCS.SetParameterValue(bim_el, "g_max", 0d);
                   ElementInfoCS.SetParameterValue(bim_el, "q_er_max", 0d);

@@ -1954,7 +1954,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
         {
             AssemblyCreationController assemblyTest = new AssemblyCreationController();
 
-            var eibt3 = elementsForAssemblies.Select(row => new { fs1 = row, fs = row }).Select(row => new { one_row = row.fs, id = row.fs.HostID, fs = row.fs }).GroupBy(a => a.id, row => row.fs).OrderBy(g => g.Key);
+            var elementsByHostId = elementsForAssemblies.Select(row => new { fs1 = row, fs = row }).Select(row => new { one_row = row.fs, id = row.fs.HostID, fs = row.fs }).GroupBy(a => a.id, row => row.fs).OrderBy(g => g.Key);
 
 
 
@@ -1985,7 +1985,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             try
             {
             t.Start();
-            foreach (IGrouping<string, ElementInfoCS> i3 in eibt3)
+            foreach (IGrouping<string, ElementInfoCS> i3 in elementsByHostId)
             {
 
 
@@ -2207,7 +2207,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
         {
             AssemblyCreationController assemblyTest = new AssemblyCreationController();
 
-            var eibt3 = dt.AsEnumerable().Select(row => new { fs1 = row, fs = row }).Select(row => new { row, id = row.fs.Field<string>("Host ID"), fs = row.fs }).GroupBy(a => a.id, row => row.fs).OrderBy(g => g.Key);
+            var rowsByHostId = dt.AsEnumerable().Select(row => new { fs1 = row, fs = row }).Select(row => new { row, id = row.fs.Field<string>("Host ID"), fs = row.fs }).GroupBy(a => a.id, row => row.fs).OrderBy(g => g.Key);
 
 
 
@@ -2232,7 +2232,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
             t.SetFailureHandlingOptions(failureHandlingOptions);
 
             t.Start();
-            foreach (IGrouping<string, DataRow> i in eibt3)
+            foreach (IGrouping<string, DataRow> i in rowsByHostId)
             {
 
 
@@ -2375,11 +2375,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
         /// </summary>
         private Definition FindHostElementsParameters(DataTable dt)
         {
-            var eibt3 = dt.AsEnumerable().Select(row => new { fs1 = row, fs = row }).Select(row => new { row, id = row.fs.Field<string>("Host ID"), fs = row.fs }).GroupBy(a => a.id, row => row.fs).OrderBy(g => g.Key);
+            var rowsByHostId = dt.AsEnumerable().Select(row => new { fs1 = row, fs = row }).Select(row => new { row, id = row.fs.Field<string>("Host ID"), fs = row.fs }).GroupBy(a => a.id, row => row.fs).OrderBy(g => g.Key);
 
             int x;
             bool success;
-            foreach(IGrouping<string, DataRow> i in eibt3)
+            foreach(IGrouping<string, DataRow> i in rowsByHostId)
             {
                 success = Int32.TryParse(i.Key, out x);
                 if (success)

@@ -38,10 +38,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                 {
                     if (!(row.Cells["ZALTEZAElementHid"].Value is System.DBNull))
                     {
-                        ElementInfoCS eee = (ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value;
-                        if (eee.Element != null)
+                        ElementInfoCS elementInfo = (ElementInfoCS)row.Cells["ZALTEZAElementHid"].Value;
+                        if (elementInfo.Element != null)
                         {
-                            space = eee.Element as Space;
+                            space = elementInfo.Element as Space;
                         }
                     }
                 }
@@ -259,42 +259,42 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
 
         public List<Element> GetAllElementsAsElementsForCategory(int catId)
         {
-            List<Element> ah = new List<Element>();
+            List<Element> elements = new List<Element>();
             foreach (ElementInfoCS info in this._allElements)
             {
                 if (info != null && info.Element != null && info.Element.Category != null && info.Element.Category.Id.IntegerValue == catId)
                 {
-                    ah.Add(info.Element);
+                    elements.Add(info.Element);
                 }
             }
-            return ah;
+            return elements;
         }
 
         public List<Element> GetSelectedElementsCategory(int catId)
         {
             List<Element> list = GetSelectedElements();
-            List<Element> ah = new List<Element>();
+            List<Element> elements = new List<Element>();
             foreach (Element item in list)
             {
                 if (item.Category != null && item.Category.Id.IntegerValue == catId)
                 {
-                    ah.Add(item);
+                    elements.Add(item);
                 }
             }
-            return ah;
+            return elements;
         }
 
         public List<Element> GetAllElementsAsElements()
         {
-            List<Element> ah = new List<Element>();
+            List<Element> elements = new List<Element>();
             foreach (ElementInfoCS info in this._allElements)
             {
                 if (info != null && info.Element != null)
                 {
-                    ah.Add(info.Element);
+                    elements.Add(info.Element);
                 }
             }
-            return ah;
+            return elements;
         }
 
         public void AddToAllParametersIfNeeded(string parameterName, List<Element> elements)

@@ -288,14 +288,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
         private static bool SetSortMarkMenuVisible(List<Element> elements, ExternalCommandData commandData)
         {
             // Elements of this category disable sorting.
-            int sortMarkTotalCategoryId = (int)BuiltInCategory.OST_Grids;
+            int gridsCategoryId = (int)BuiltInCategory.OST_Grids;
             foreach (Element element in elements)
             {
                 try
                 {
                     if (!DocumentManager.IsActiveUIDocument(commandData.Application, element.Document))
                         return false;
-                    if (element.Category.Id.IntegerValue == sortMarkTotalCategoryId)
+                    if (element.Category.Id.IntegerValue == gridsCategoryId)
                         return false;
                 }
                 catch(Exception ex)

@@ -17,7 +17,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Ac.Mui;
-using RevitApp3 = Autodesk.Revit.DB.BuiltInCategory;
 
 #endregion // Autodesk
 
@@ -209,7 +208,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
             // category goes on to the loop below. When that element is a window, the answer rests on the
             // skylight checks alone and the loop below is skipped.
             if (selectedElements.Count > 0 && selectedElements[0] != null && selectedElements[0].Category != null
-                && selectedElements[0].Category.Id.IntegerValue == (int)RevitApp3.OST_Windows)
+                && selectedElements[0].Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
             {
                 List<int> selectedElements1 = EPUtils.GetElementIds(selectedElements);
                 // A mix of skylights and windows hides the command, because one dialog replaces
@@ -233,7 +232,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 if (refItem.Category == null)
                     return false;
                 else
-                    if (refItem.Category.Id.IntegerValue == (int)RevitApp3.OST_Windows)
+                    if (refItem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
                 {
                     selElementsCount++;
                 }
@@ -267,7 +266,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                 if (refItem.Category == null)
                     return false;
                 else
-                    if (refItem.Category.Id.IntegerValue == (int)RevitApp3.OST_Doors)
+                    if (refItem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
                 {
                     selElementsCount++;
                 }

@@ -127,9 +127,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                             catch
                             {
                             }
-                            // viz is the grouping leaf under the current change node; opening
-                            // nodes hang from it.
-                            TreeNode viz = paterNode;
+                            // The grouping leaf under the current change node; opening nodes hang from it.
+                            TreeNode groupingLeafNode = paterNode;
 
                             DataRow relRow = this.bidBrowser.GetAditionalInfoDataRowUniqueIDREFACTORED(this.bidBrowser.AdditionalInfo, orow[bidBrowser.UNIQUEID].ToString());
 
@@ -149,13 +148,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                             {
                                 if (!IsVirtualRow)
                                 {
-                                    CreateOpeningNode(viz, orow, T);
+                                    CreateOpeningNode(groupingLeafNode, orow, T);
                                 }
                                 else
                                 {
                                     // Every virtual row gets its own node; the GUID tag value
                                     // means no later lookup by value can merge two of them.
-                                    TreeNode newOpeningNodes = viz.Nodes.Add("New Opening");
+                                    TreeNode newOpeningNodes = groupingLeafNode.Nodes.Add("New Opening");
                                     newOpeningNodes.Tag = new TreeViewTag("new", System.Guid.NewGuid().ToString(), "New Opening");
                                     // ADD ELEMENTS
                                     try
