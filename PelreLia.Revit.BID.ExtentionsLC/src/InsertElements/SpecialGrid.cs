@@ -285,8 +285,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements
 		public static ElementFilter GetCategorysFilter(ICollection<int> categoryIds)
 		{
 			List<ElementFilter> filterList = categoryIds.GetCategoryFilter();
-			LogicalOrFilter categoryFilter = new LogicalOrFilter(filterList);
-			return categoryFilter;
+			return new LogicalOrFilter(filterList);
 		}
 
 		public static Element GetSpecialGridFamilySymbol(Document doc, string familyName)

@@ -78,9 +78,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
         public override string GetCategorySelectedParameterXmlFile(HashSet<ElementId> categories, Autodesk.Revit.UI.Selection.SelElementSet elements, ref string selectedCategoriesName, ref string message, ExternalCommandData commandData = null, HashSet<int> categoryIds = null)
         {
             // The same file name is returned whatever categories or elements are passed in.
-            string selectedParameters = _selectedParameters_FileName;
-
-            return selectedParameters;            
+            return _selectedParameters_FileName;            
         }
 
         public void SetRulesConfiguration(ref PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS ei,Autodesk.Revit.DB.FamilyHostingBehavior familyHostingBehavior)

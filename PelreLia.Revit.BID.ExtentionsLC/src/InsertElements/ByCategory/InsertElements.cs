@@ -988,8 +988,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
             }
             else
             {
-                MultiConfigurationController2 configController = new MultiConfigurationController2("BEMC01");
-                this.FormMultiConfigurationController = configController;
+                this.FormMultiConfigurationController = new MultiConfigurationController2("BEMC01");
                 this.FormMultiConfigurationController.InitController(ref this.elementBrowser, true);
                 SortFilterControllerOpenings controllerOpenings = new SortFilterControllerOpenings("BEMC01\\_SFS");
                 this.elementBrowser.bidBrowser.SetRowFilterEvent += controllerOpenings.SetRowFilter;
@@ -1090,8 +1089,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
             }
             else
             {
-                MultiConfigurationController2 configController = new MultiConfigurationController2("BEMC01");
-                this.FormMultiConfigurationController = configController;
+                this.FormMultiConfigurationController = new MultiConfigurationController2("BEMC01");
                 this.FormMultiConfigurationController.InitController(ref this.elementBrowser, true);
                 SortFilterControllerOpenings controllerOpenings = new SortFilterControllerOpenings("BEMC01\\_SFS");
                 this.elementBrowser.bidBrowser.SetRowFilterEvent += controllerOpenings.SetRowFilter;
@@ -1192,8 +1190,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
             }
             else
             {
-                MultiConfigurationController2 configController = new MultiConfigurationController2("BEMC01");
-                this.FormMultiConfigurationController = configController;
+                this.FormMultiConfigurationController = new MultiConfigurationController2("BEMC01");
                 this.FormMultiConfigurationController.InitController(ref this.elementBrowser, true);
                 SortFilterControllerOpenings controllerOpenings = new SortFilterControllerOpenings("BEMC01\\_SFS");
                 this.elementBrowser.bidBrowser.SetRowFilterEvent += controllerOpenings.SetRowFilter;

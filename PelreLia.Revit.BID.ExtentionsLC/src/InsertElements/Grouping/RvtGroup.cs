@@ -78,8 +78,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping
                 if (entity.IsValid())
                 {
                     Field fi = schema.GetField("GroupName");
-                    string val = entity.Get<string>(fi);
-                    return val;
+                    return entity.Get<string>(fi);
                 }
             }
             return invalidGroup;
@@ -707,8 +706,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.Grouping
         /// </summary>
         public static Schema GetSchema()
         {
-            Schema schema = MySchema.GetSchema(new Guid("AC2D1A6E-012E-487D-A751-B81D63F92ADC"));
-            return schema;
+            return MySchema.GetSchema(new Guid("AC2D1A6E-012E-487D-A751-B81D63F92ADC"));
         }
 
         /// <summary>

@@ -512,9 +512,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                     ref found);
             if (cr != null && cr.StorageType == StorageType.Double && cr.Definition.ParameterType == ParameterType.Angle)
             {
-                var angle = cr.AsDouble();
-
-                connectionRotated = angle;
+                connectionRotated = cr.AsDouble();
             }
             return connectionRotated;
         }
@@ -553,8 +551,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                 {
                     var vectorCurve = MyGeometry.GetVectorOfCurve(curve);
                     var crossProduct = MyGeometry.GetCrossProduct(vectorCurve, XYZ.BasisZ);
-                    var vectorPipeCross = MyGeometry.GetCrossProduct(vectorCurve, crossProduct);
-                    return vectorPipeCross;
+                    return MyGeometry.GetCrossProduct(vectorCurve, crossProduct);
                 }
             }
             catch (Exception ex)
@@ -594,9 +591,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                           ;
                 if (fac != null)
                 {
-                    var point1 = retItem.Point;
-
-                    result = point1;
+                    result = retItem.Point;
                 }
             }
             catch (Exception ex)

@@ -51,8 +51,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
             try
             {
                 string rulesListFileName = Path.Combine(libraryLocation, RulesList_FileName);
-                RulesList rulesList = Serializer.DeserializeXml(typeof(RulesList), rulesListFileName) as RulesList;
-                return rulesList;
+                return Serializer.DeserializeXml(typeof(RulesList), rulesListFileName) as RulesList;
             }
             catch (Exception e)
             {
@@ -73,8 +72,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
             try
             {
                 string rulesListFileName = Path.Combine(libraryLocation, CategoryList_FileName);
-                CategoryList rulesList = Serializer.DeserializeXml(typeof(CategoryList), rulesListFileName) as CategoryList;
-                return rulesList;
+                return Serializer.DeserializeXml(typeof(CategoryList), rulesListFileName) as CategoryList;
             }
             catch (Exception e)
             {

@@ -1170,9 +1170,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
                 FilteredElementCollector collector = FilteredElementCollectorUtilities.GetFilteredElementCollectorByPointCubic(_document, point, 0.01);
                 List<Element> elements = collector.WhereElementIsNotElementType().ToList<Element>();
 
-                List<Connector> res = GetConnectorsAtPoint(elements, point);
-
-                return res;
+                return GetConnectorsAtPoint(elements, point);
             }
             catch (Exception ex)
             {

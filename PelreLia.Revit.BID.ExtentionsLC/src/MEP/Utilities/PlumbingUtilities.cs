@@ -86,8 +86,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
           // The connectors are expected in the order of the list: the two collinear ones first,
           // then the branch.
           List<Connector> connectors = MEPSystemUtilities.GetConnectorsAtPoint( cells, p );
-          bool result = PlumbingUtils.ConnectPipePlaceholdersAtTee( document, connectors[0], connectors[1], connectors[2] );
-          return result;
+          return PlumbingUtils.ConnectPipePlaceholdersAtTee( document, connectors[0], connectors[1], connectors[2] );
         }
 
         // If the pipes do not meet at the first pipe's start, its end point is tried in the same
@@ -105,8 +104,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
         if( values1.Count() == 3 )
         {
           List<Connector> connectors = MEPSystemUtilities.GetConnectorsAtPoint( cells, p );
-          bool result = PlumbingUtils.ConnectPipePlaceholdersAtTee( document, connectors[0], connectors[1], connectors[2] );
-          return result;
+          return PlumbingUtils.ConnectPipePlaceholdersAtTee( document, connectors[0], connectors[1], connectors[2] );
         }
       }
       catch( Exception exception )
@@ -209,8 +207,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
         List<Connector> connectors0 = MEPSystemUtilities.GetConnectorsAtPoint( cells0, p );
         List<Connector> connectors1 = MEPSystemUtilities.GetConnectorsAtPoint( cells1, p );
         Document document = pipe1.Document;
-        bool result = PlumbingUtils.ConnectPipePlaceholdersAtCross( document, connectors0[ 0 ], connectors0[ 1 ], connectors1[ 0 ], connectors1[ 1 ] );
-        return result;
+        return PlumbingUtils.ConnectPipePlaceholdersAtCross( document, connectors0[ 0 ], connectors0[ 1 ], connectors1[ 0 ], connectors1[ 1 ] );
       }
       catch( Exception exception )
       {
@@ -453,8 +450,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
             }
           }
         }
-        List<MEPSize> result = list.OrderBy( item => item.NominalDiameter ).Select( item => item ).ToList<MEPSize>();
-        return result;
+        return list.OrderBy( item => item.NominalDiameter ).Select( item => item ).ToList<MEPSize>();
       }
       catch( Exception exception )
       {
@@ -564,8 +560,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
             {
               LocationCurve locationCurve1 = MyGeometry.GetLocationCurve( newPipe );
 
-              Line newLine1 = document.Application.Create.NewLineBound( p, p1 );
-              locationCurve1.Curve = newLine1;
+              locationCurve1.Curve = document.Application.Create.NewLineBound( p, p1 );
             }
 
             DocumentManager.RegenerateWithRefreshActiveView( document );
@@ -591,8 +586,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Utilities
         {
           MEPSystemUtilities.DisconnectElement( pipe, ref points  );
         }
-        Pipe newPipe = SplitPipe( pipe, point );
-        return newPipe;
+        return SplitPipe( pipe, point );
       }
       catch( Exception exption )
       {

@@ -20,8 +20,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory.Rules
     {
       _elementInfo4Symbol = elementInfo;
       object o = elementInfo.AdditionalProperties.GetValue(FamilySymbolController.SelectedConfigurationRule_ParameterName);
-      var rulesConfigurationItem = o as RulesConfigurationItem;
-      _rulesConfigurationItem = rulesConfigurationItem;
+      _rulesConfigurationItem = o as RulesConfigurationItem;
       _familySymbol = elementInfo.Element as FamilySymbol;
       _relatedElements = relatedElements;
     }
