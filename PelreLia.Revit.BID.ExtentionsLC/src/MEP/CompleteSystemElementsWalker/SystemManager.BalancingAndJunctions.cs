@@ -345,7 +345,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             }
             if (systemTreeElement.Element != null)
             {
-                if (systemTreeElement.Element.Category.Id.IntegerValue == -2008099)
+                if (systemTreeElement.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Sprinklers)
                 {
                     if (systemTreeElement.SystemTreeElementAdditionalInfo == null)
                     {
@@ -354,7 +354,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     systemTreeElement.SystemTreeElementAdditionalInfo.FittingType = FittingType.Sprinkler;
                     systemTreeElement.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
                 }
-                else if (systemTreeElement.Element.Category.Id.IntegerValue == -2008049)
+                else if (systemTreeElement.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
                 {
                     if (systemTreeElement.Element is FamilyInstance)
                     {
@@ -399,7 +399,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                         }
                     }
                 }
-                else if (systemTreeElement.Element.Category.Id.IntegerValue == -2008044)
+                else if (systemTreeElement.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeCurves)
                 {
                     if (IsRangePipe(systemTreeElement.Element))
                     {
@@ -583,7 +583,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                                         {
                                             if (child.Element != null)
                                             {
-                                                if (child.Element.Category.Id.IntegerValue == -2008049) // if FITTING
+                                                if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting) // if FITTING
                                                 {
                                                     bool onlyRangeFitting = false;
                                                     CountDistributionRange(ref onlyRangeFitting, child,
@@ -613,7 +613,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                                             // A fitting child with exactly one child is followed
                                             // down its single-child chain to see whether it
                                             // reaches a range pipe.
-                                            if (child.Element != null && child.Element.Category.Id.IntegerValue == -2008049 && child.Childs != null)
+                                            if (child.Element != null && child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting && child.Childs != null)
                                             {
                                                 if (child.Childs.Count == 1)
                                                 {
@@ -649,11 +649,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                             foreach (SystemTreeElement child in systemTreeElement.Childs)
                             {
                                 if (child.Element != null && (
-                                                                (child.Element.Category.Id.IntegerValue == -2008049) ||
+                                                                (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting) ||
                                                                 (child.Element is MEPCurve && !IsRangePipe(child.Element))
                                                             ))
                                 {
-                                    if (child.Element.Category.Id.IntegerValue == -2008049 && child.Childs.Count == 1
+                                    if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting && child.Childs.Count == 1
                                         && child.Childs[0].Element != null && child.Childs[0].Element is MEPCurve &&
                                         !IsRangePipe(child.Childs[0].Element))
                                     {
@@ -674,7 +674,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                                         child.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
                                         SetAsSprinklerTypeAllLeaveas(child);
                                     }
-                                    if (child.Element != null && child.Element.Category.Id.IntegerValue == -2008049)
+                                    if (child.Element != null && child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
                                     {
                                         if (child.SystemTreeElementAdditionalInfo == null)
                                         {
@@ -700,7 +700,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 // && binds tighter than ||. The test is either a fitting whose first child is a
                 // range pipe, or the element itself being a range pipe. parent.Childs must hold one
                 // child, and child.Childs at least one.
-                if (child.Element.Category.Id.IntegerValue == -2008049 && child.Childs != null && child.Childs.Count > 0 && parent.Childs.Count == 1 &&
+                if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting && child.Childs != null && child.Childs.Count > 0 && parent.Childs.Count == 1 &&
                     child.Childs[0].Element != null && child.Childs[0].Element is MEPCurve &&
                     IsRangePipe(child.Childs[0].Element) ||
                     child.Element is MEPCurve && IsRangePipe(child.Element))
@@ -751,7 +751,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
         }
 
         /// <summary>
-        /// Depth-first search that stops at the first element of category -2008099. The ref flag
+        /// Depth-first search that stops at the first element of category OST_Sprinklers. The ref flag
         /// ends the search in the callers as well.
         /// </summary>
         private static void CheckIfSystemtTreeElemetnGoesToSprinkler
@@ -761,7 +761,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             if (!sprinklerFound)
             {
                 if (systemTreeElement.Element != null && systemTreeElement.Element.Category != null &&
-                    systemTreeElement.Element.Category.Id != null && systemTreeElement.Element.Category.Id.IntegerValue == -2008099)
+                    systemTreeElement.Element.Category.Id != null && systemTreeElement.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Sprinklers)
                 {
                     sprinklerFound = true;
                 }
@@ -801,7 +801,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                         if (child.Element == null || !(child.Element is MEPCurve && IsRangePipe(child.Element)))
                         {
 
-                            if (child.InvisiblePoint || (child.Element != null && child.Element.Category.Id.IntegerValue == -2008049))
+                            if (child.InvisiblePoint || (child.Element != null && child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting))
                             {
                                 SystemTreeElement localSystemTreeElement = child;
                                 if (child.Element is FamilyInstance)
@@ -864,7 +864,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                         childChanged.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
                     }
                     childChanged.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
-                    if (childChanged.InvisiblePoint || (childChanged.Element != null && childChanged.Element.Category.Id.IntegerValue == -2008049))
+                    if (childChanged.InvisiblePoint || (childChanged.Element != null && childChanged.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting))
                     {
                         childChanged.SystemTreeElementAdditionalInfo.FittingType = FittingType.Sprinkler;
                     }

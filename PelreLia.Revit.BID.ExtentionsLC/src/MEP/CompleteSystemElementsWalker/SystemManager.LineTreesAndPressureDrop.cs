@@ -1001,11 +1001,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             {
                 // The system category id selects how drops are calculated. Categories not listed
                 // keep the previous type, and Other computes no fitting drop.
-                if (eSystem.Category.Id.IntegerValue == -2008000 || eSystem.Category.Id.IntegerValue == -2008020 || eSystem.Category.Id.IntegerValue == -2008160)
+                if (eSystem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_DuctCurves || eSystem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_FlexDuctCurves || eSystem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PlaceHolderDucts)
                 {
                     this._systemTypeEnum = SystemTypeEnumeration.SystemType.Ducts;
                 }
-                else if (eSystem.Category.Id.IntegerValue == -2008044 || eSystem.Category.Id.IntegerValue == -2008050 || eSystem.Category.Id.IntegerValue == -2008161)
+                else if (eSystem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeCurves || eSystem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_FlexPipeCurves || eSystem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PlaceHolderPipes)
                 {
                     this._systemTypeEnum = SystemTypeEnumeration.SystemType.Pipes;
                 }
