@@ -205,7 +205,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                 // the larger group wins.
                 if (distances[0] - distances[1] < distances[1])
                 {
-                    var gpqv = pairList.Select(pp => new { pp, vec = pp.GetVector() })
+                    var largestGroup = pairList.Select(pp => new { pp, vec = pp.GetVector() })
                         .Select(a => new
                         {
                             a,
@@ -220,9 +220,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
 
                     // The start pair is replaced only when the winning group's first edge is not
                     // of the longest length. The axis direction then comes from that edge.
-                    if (gpqv != null && gpqv.firstDist != distances[0])
+                    if (largestGroup != null && largestGroup.firstDist != distances[0])
                     {
-                        startPair = gpqv.first;
+                        startPair = largestGroup.first;
                         vector = (startPair.Point1 - startPair.Point0).Normalize();
                     }
                 }
@@ -466,17 +466,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
                     {
                         vector = faceVector;
 
-                        var gpqv = pairList.Select(pp => new { pp, vec = pp.GetVector() })
+                        var collinearEdges = pairList.Select(pp => new { pp, vec = pp.GetVector() })
                             .Select(a => new
                             {
                                 a,
                                 dist = a.pp.GetDistance(3)
                             }).Where(a => MyGeometry.IsCollinearVectors(vector, a.a.vec, 0.001)).Select(a => new { dist = a.dist, pairPointResult = a.a.pp }).ToList();
 
-                        start = gpqv[0].pairPointResult;
+                        start = collinearEdges[0].pairPointResult;
                         vector = (start.Point1 - start.Point0).Normalize();
 
-                        var dist = gpqv[0].dist;
+                        var dist = collinearEdges[0].dist;
                         // Only the first length within 0.001 is removed; the loop breaks right
                         // after changing the list it walks.
                         foreach (var d in distances)
@@ -706,17 +706,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.IFC
         /// A vertical segment sets the height; a horizontal one sets the width, and the other section
         /// edge then sets the height. A sloped segment changes neither value.
         /// </summary>
-        private static void GetWidthHeigt(Document document, ref double width, ref double heigt, PointsPair lbp, PointsPair other)
+        private static void GetWidthHeigt(Document document, ref double width, ref double heigt, PointsPair edge, PointsPair other)
         {
-            var line = lbp.ToLine(document);
+            var line = edge.ToLine(document);
 
             if (line.IsLineVertical() == TriState.True)
             {
-                heigt = lbp.GetDistance(-1);
+                heigt = edge.GetDistance(-1);
             }
             else if (line.IsHorizontal())
             {
-                width = lbp.GetDistance(-1);
+                width = edge.GetDistance(-1);
                 heigt = other.GetDistance(-1);
             }
         }

@@ -227,9 +227,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements
 											length = outline.MaximumPoint.Z - thisPoint.Z;
 											length = length + 1;
 										}
-										var qw = FilteredElementCollectorUtilities.GetFilteredElementCollectorByPoint(doc, thisPoint, length);
-										qw = qw.OfCategory(BuiltInCategory.OST_Ceilings).WhereElementIsNotElementType();
-										insertManager.AddFaceSingle(doc, fs, tempInsert, singleMark, doc, coords[i, j], thisPoint, i + 1, j + 1, l, qw);
+										var ceilingCollector = FilteredElementCollectorUtilities.GetFilteredElementCollectorByPoint(doc, thisPoint, length);
+										ceilingCollector = ceilingCollector.OfCategory(BuiltInCategory.OST_Ceilings).WhereElementIsNotElementType();
+										insertManager.AddFaceSingle(doc, fs, tempInsert, singleMark, doc, coords[i, j], thisPoint, i + 1, j + 1, l, ceilingCollector);
 									}
 									else
 									{

@@ -75,7 +75,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.HiddenGroup
                 FilteredElementCollector fec1 = new FilteredElementCollector(doc);
                 List<Element> fams = fec1.OfClass(typeof(Family)).ToList();
 
-                bool found_ofg = false;
+                bool originFamilyFound = false;
                 foreach (Element fam in fams)
                 {
                     if (fam != null)
@@ -94,7 +94,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.HiddenGroup
                                 // check runs only after the cheaper name and version checks have
                                 // passed.
                                 if (fam is Family && IsValidOriginFamily(fam as Family))
-                                    found_ofg = true;
+                                    originFamilyFound = true;
                             }
                         }
                     }
@@ -104,7 +104,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.HiddenGroup
 
                 bool blnSinglePrecision = false;
                 FamilyLoaderUtilities.LoadFamilyResult loadStatus = FamilyLoaderUtilities.LoadFamilyResult.Unknown;
-                if (!found_ofg)
+                if (!originFamilyFound)
                 {
                     // The file path is built by plain string concatenation, so libPath needs its
                     // trailing separator. For example, "C:\Lib\" plus "M_Planning_Origin.rfa"

@@ -306,12 +306,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
                             // Only walls can be selected. If nothing comes back as a Wall, the
                             // code falls back to a point pick at the height of the space's
                             // location point.
-                            Wall wallUu = SelectionUtils.PromptUserToSelectInModel(new UIDocument(doc), ObjectType.Element, new PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_Walls }, false), Localization.GetString("messageSelectWall")) as Wall;
-                            if (wallUu == null)
+                            Wall pickedWall = SelectionUtils.PromptUserToSelectInModel(new UIDocument(doc), ObjectType.Element, new PelreLia.Revit.BID.ExtentionsLC.Common.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_Walls }, false), Localization.GetString("messageSelectWall")) as Wall;
+                            if (pickedWall == null)
                             {
                                 try
                                 {
-                                    wallUu = VGSelectionUtilities.PickWallByPoint(new UIDocument(doc), vgManager.Space.GetLocationPointPoint().Z, "");
+                                    pickedWall = VGSelectionUtilities.PickWallByPoint(new UIDocument(doc), vgManager.Space.GetLocationPointPoint().Z, "");
                                 }
                                 catch { }
                             }
@@ -325,7 +325,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
 
                             // With no wall picked, only the form values are kept and the grid is
                             // not recalculated.
-                            if (wallUu != null)
+                            if (pickedWall != null)
                             {
                                 GlobalTransaction.StartTransaction();
 
@@ -342,8 +342,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
 
                                     // The wall is set on the grid and its id is stored here before
                                     // the bounding rectangle is computed from it.
-                                    vgManager.VGrid.Wall = wallUu;
-                                    WallId = wallUu.Id.IntegerValue;
+                                    vgManager.VGrid.Wall = pickedWall;
+                                    WallId = pickedWall.Id.IntegerValue;
                                     vgManager.VGrid.CalculateBoundingRectangle(doc, this);
 
                                     if (!WallBased)

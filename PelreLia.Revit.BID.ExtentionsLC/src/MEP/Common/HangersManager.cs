@@ -104,7 +104,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 						RotatedFamilyAndConnection rfac = new RotatedFamilyAndConnection(fi);
 
 						//запускаем транзакцию для возможности отката в случае ошибки
-						var ast = SubTransactionUtilities.Start(_document);
+						var subTransaction = SubTransactionUtilities.Start(_document);
 
 						// Start value is outside the 0 to 2π range AngleOnPlaneTo returns, so the
 						// first pass can never match the convergence test.
@@ -141,8 +141,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 								{
 
 									var result = ProceedHorizontal(fi, wall);
-									if (result == true) SubTransactionUtilities.Commit(ast);
-									else SubTransactionUtilities.RollBack(ast);
+									if (result == true) SubTransactionUtilities.Commit(subTransaction);
+									else SubTransactionUtilities.RollBack(subTransaction);
 
 									break;
 								}
@@ -150,7 +150,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 								XYZ point2rotate = rfac.GetConnectionOrientation();
 								if (point2rotate == null)
 								{
-									SubTransactionUtilities.RollBack(ast);
+									SubTransactionUtilities.RollBack(subTransaction);
 									break;
 								}
 
@@ -167,17 +167,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 								{
 									SetDistanceTo(wall, wallDirection, fi, nearestPoint);
 									DocumentManager.RegenerateDocument(_document);
-									SubTransactionUtilities.Commit(ast);
+									SubTransactionUtilities.Commit(subTransaction);
 									break;
 								}
 								rotationAngle = myAngle;
 
-								XYZ vk = null;
+								XYZ rotatedPoint = null;
 								bool hangerProcessed = false;
 								switch (s)
 								{
 									case ConnectorProfileType.Round:
-										vk = originalPoint.GetPointRotated(nearestPoint, XYZ.BasisZ, myAngle);
+										rotatedPoint = originalPoint.GetPointRotated(nearestPoint, XYZ.BasisZ, myAngle);
 										break;
 									case ConnectorProfileType.Rectangular:
 										// The first pass may replace the hanger with a new
@@ -196,10 +196,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 												changeMode = ChangeMode.Second;
 												fi2 = MoveHanger(mepCurve, wall, fi2, nearestPoint, lcVector, pickedPoint, ref changeMode);
 											}
-											SubTransactionUtilities.Commit(ast);
+											SubTransactionUtilities.Commit(subTransaction);
 										}
 										else
-											SubTransactionUtilities.RollBack(ast);
+											SubTransactionUtilities.RollBack(subTransaction);
 										hangerProcessed = true;
 										break;
 									default:
@@ -210,13 +210,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 								// Only the round case reaches here; the hanger is moved to its
 								// rotated position around the projected axis point and the loop
 								// measures again.
-								XYZ moveVector = vk - originalPoint;
+								XYZ moveVector = rotatedPoint - originalPoint;
 								fi.MoveElement(moveVector, true);
 							}
 						}
 						catch
 						{
-							SubTransactionUtilities.RollBack(ast);
+							SubTransactionUtilities.RollBack(subTransaction);
 						}
 					}
 					break;
@@ -233,22 +233,22 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 		/// the given direction; if nothing is hit the parameter is left unchanged and errors are
 		/// ignored.
 		/// </summary>
-		private void SetDistanceTo(Element wall, XYZ vector, FamilyInstance fi1, XYZ ponll)
+		private void SetDistanceTo(Element wall, XYZ vector, FamilyInstance fi1, XYZ pointOnAxis)
 		{
 			try
 			{
 				DocumentManager.RegenerateDocument(_document);
-				Line slopedLine = _commandData.Application.Application.Create.NewLineUnbound(ponll, vector);
+				Line slopedLine = _commandData.Application.Application.Create.NewLineUnbound(pointOnAxis, vector);
 
 				List<Face> facesOfWall = null;
 
 				List<XYZ> intersectionsOfWall = slopedLine.GetIntersections(wall, ref facesOfWall);
 
-				XYZ connectionPoint = intersectionsOfWall.Select(x => new { item = x, dist = ponll.DistanceTo(x) }).OrderBy(x => x.dist).Select(a => a.item).FirstOrDefault();
+				XYZ connectionPoint = intersectionsOfWall.Select(x => new { item = x, dist = pointOnAxis.DistanceTo(x) }).OrderBy(x => x.dist).Select(a => a.item).FirstOrDefault();
 
 				if (connectionPoint != null)
 				{
-					double distance = ponll.DistanceTo(connectionPoint);
+					double distance = pointOnAxis.DistanceTo(connectionPoint);
 					fi1.SetParameterValue(DistanceToWall_ParameterName, distance);
 				}
 			}
@@ -273,7 +273,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 				List<Face> mepFaces = mepCurve.GetFacesAll();
 
 				// совмещаем кронштейн с гранью воздуховода, к которой ближе всего
-				double zz = pointOnLocationLine.Z;
+				double axisZ = pointOnLocationLine.Z;
 
 				Curve mepLacationLine = mepCurve.GetLocationCurveCurve();
 
@@ -320,8 +320,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 				Dictionary<Line, PlanarFace> dict = new Dictionary<Line, PlanarFace>();
 				foreach (var f in verticalFaces)
 				{
-					XYZ p0 = new XYZ(f.p0.X, f.p0.Y, zz);
-					XYZ p1 = new XYZ(f.p1.X, f.p1.Y, zz);
+					XYZ p0 = new XYZ(f.p0.X, f.p0.Y, axisZ);
+					XYZ p1 = new XYZ(f.p1.X, f.p1.Y, axisZ);
 					XYZ middlePoint = MyGeometry.GetMiddlePoint(p0, p1);
 					XYZ vector = MyGeometry.GetVector(f.p0, f.p1);
 					Line line1 = _commandData.Application.Application.Create.NewLineUnbound(middlePoint, vector);
@@ -375,9 +375,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.Common
 
 					// If a face has the same normal as the hanger's host face, that face's point
 					// is preferred over the merely nearest one.
-					var angleVector = l.Select(a => new { item = a, angleq = faceVector.AngleTo(a.normal) })
-					.Where(a => Math.Abs(a.angleq) < 0.001)
-					.Select(a => new { a.angleq, a.item });
+					var angleVector = l.Select(a => new { item = a, angle = faceVector.AngleTo(a.normal) })
+					.Where(a => Math.Abs(a.angle) < 0.001)
+					.Select(a => new { a.angle, a.item });
 
 					if (angleVector.Count() != 0) mp = angleVector.ToList()[0].item.mp;
 

@@ -656,7 +656,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
 
             if (locCurve != null && cm != null)
             {
-                Autodesk.Revit.DB.Connector eGo = null;
+                Autodesk.Revit.DB.Connector connectorToGoFrom = null;
                 SystemTreeElement seWalked = null;
                 SystemTreeElement newChild = null;
                 root = new SystemTreeElement(eSystem);
@@ -670,35 +670,35 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                     p = r.GlobalPoint;
                 }
 
-                XYZ pppl = PelreLia.Revit.BID.ExtentionsLC.Common.MyGeometry.GetPointProjectedPerpendicular(locCurve as Autodesk.Revit.DB.Line, p);
+                XYZ projectedPoint = PelreLia.Revit.BID.ExtentionsLC.Common.MyGeometry.GetPointProjectedPerpendicular(locCurve as Autodesk.Revit.DB.Line, p);
                 if (twd != null)
                 {
-                    GetConnectorToGoFromForDirectionalMepCurve(twd, cm, ref eGo, locCurve);
+                    GetConnectorToGoFromForDirectionalMepCurve(twd, cm, ref connectorToGoFrom, locCurve);
                 }
                 else if (cm.Connectors.Size > 2)
                 {
                     //pipes with tap conectors
-                    GetEndConnectorToGoFromByPointAndNearestTapConnector(locCurve, cm, ref eGo, pppl, _commandData.Application.ActiveUIDocument.Document);
+                    GetEndConnectorToGoFromByPointAndNearestTapConnector(locCurve, cm, ref connectorToGoFrom, projectedPoint, _commandData.Application.ActiveUIDocument.Document);
                 }
                 else
                 {
                     //2 connectors
-                    eGo = GetNearestConnectorToReferenceGlobalPoint(eSystem, p, eGo, _commandData.Application.ActiveUIDocument);
+                    connectorToGoFrom = GetNearestConnectorToReferenceGlobalPoint(eSystem, p, connectorToGoFrom, _commandData.Application.ActiveUIDocument);
                 }
                 if (direction == TreeWalkDirection.Direction.Bidirectional)
                 {
                     // Add throws if this pipe is already in elementConnectors, so the dictionary
-                    // must not already hold it from an earlier build. eGo is also assumed to be
+                    // must not already hold it from an earlier build. connectorToGoFrom is also assumed to be
                     // non-null here.
                     elementConnectors.Add(eSystem.Id.IntegerValue, new Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>());
-                    elementConnectors[eSystem.Id.IntegerValue].Add(eGo.Origin, SystemTypeEnumeration.ConnectorFlowDirection.OUT);
+                    elementConnectors[eSystem.Id.IntegerValue].Add(connectorToGoFrom.Origin, SystemTypeEnumeration.ConnectorFlowDirection.OUT);
 
                     foreach (Connector c in cm.Connectors)
                     {
                         // Every other end connector of the picked pipe is marked IN. Tap
                         // connectors are excluded because their origins do not lie on the curve
                         // ends.
-                        if (c.Origin.DistanceTo(eGo.Origin) > 0.001)
+                        if (c.Origin.DistanceTo(connectorToGoFrom.Origin) > 0.001)
                         {
                             if (c.Origin.DistanceTo(MyGeometry.GetEndPoint(locCurve, 0)) < 0.0001
                             ||
@@ -717,13 +717,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 bool firstPipeWithTapsCreated = false;
                 bool coupleTreeSplit = false;
                 //Draw line between taping first connector origin and connector origin
-                if (cm.Connectors.Size > 2 && pppl.DistanceTo(eGo.Origin) > 0.04)
+                if (cm.Connectors.Size > 2 && projectedPoint.DistanceTo(connectorToGoFrom.Origin) > 0.04)
                 {
                     
                     SystemTreeElement pointElementTree = null;
-                    Autodesk.Revit.DB.Line testingline = _commandData.Application.ActiveUIDocument.Document.Application.Create.NewLineBound(pppl, eGo.Origin);
+                    Autodesk.Revit.DB.Line testingline = _commandData.Application.ActiveUIDocument.Document.Application.Create.NewLineBound(projectedPoint, connectorToGoFrom.Origin);
                     Dictionary<XYZ, Autodesk.Revit.DB.Connector> pointConnectorDictionary = new Dictionary<XYZ, Autodesk.Revit.DB.Connector>();
-                    Dictionary<int, List<XYZ>> pointInvisibleTaps = CollectAndGroupConnectorDictionaryWhichLieOnLineWithDirection(pppl, cm, testingline, locCurve, (eGo.Origin - pppl).Normalize(), ref pointConnectorDictionary, twd);
+                    Dictionary<int, List<XYZ>> pointInvisibleTaps = CollectAndGroupConnectorDictionaryWhichLieOnLineWithDirection(projectedPoint, cm, testingline, locCurve, (connectorToGoFrom.Origin - projectedPoint).Normalize(), ref pointConnectorDictionary, twd);
                     if (pointInvisibleTaps != null && pointInvisibleTaps.Count > 0)
                     {
                         firstPipeWithTapsId = root.Element.Id;
@@ -754,12 +754,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                 if(newChild != null)
                 {
                     SystemTreeElement items = null;
-                    BuildSystemTreeWithInvisiblePoints(firstPipeWithTapsCreated, ref coupleTreeSplit, eGo, newChild, walkedElementsLI, walkedTreeElements, true, ref items, SknNotInRange, direction);
+                    BuildSystemTreeWithInvisiblePoints(firstPipeWithTapsCreated, ref coupleTreeSplit, connectorToGoFrom, newChild, walkedElementsLI, walkedTreeElements, true, ref items, SknNotInRange, direction);
                 }
                 else
                 {
                     SystemTreeElement items = null;
-                    BuildSystemTreeWithInvisiblePoints(firstPipeWithTapsCreated, ref coupleTreeSplit, eGo, root, walkedElementsLI, walkedTreeElements, true, ref items, SknNotInRange, direction);
+                    BuildSystemTreeWithInvisiblePoints(firstPipeWithTapsCreated, ref coupleTreeSplit, connectorToGoFrom, root, walkedElementsLI, walkedTreeElements, true, ref items, SknNotInRange, direction);
                 }
             }
             return root;

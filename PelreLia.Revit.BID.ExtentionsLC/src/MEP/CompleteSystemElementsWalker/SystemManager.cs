@@ -188,11 +188,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
            }
 
 
-           var rrr = e.Element.get_Parameter(SystemGlobalParameters.PressureDrop_ParameterName);
+           var parameter = e.Element.get_Parameter(SystemGlobalParameters.PressureDrop_ParameterName);
 
-           if (rrr != null)
+           if (parameter != null)
            {
-               e.PressureDrop = rrr.AsDouble();
+               e.PressureDrop = parameter.AsDouble();
            }
 
 
@@ -239,13 +239,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
 
                    foreach (Connector poc in cm.Connectors)
                    {
-                       var pojin = PelreLia.Revit.BID.ExtentionsLC.Common.MyGeometry.GetPointProjectedPerpendicular(kri as Line, poc.Origin);
+                       var projectedPoint = PelreLia.Revit.BID.ExtentionsLC.Common.MyGeometry.GetPointProjectedPerpendicular(kri as Line, poc.Origin);
 
                        // Points at the zero point or at least a full length away are ends, not
                        // taps, and are left out.
-                       if (pojin.DistanceTo(zeroPoint) > 0.001 && pojin.DistanceTo(zeroPoint) < len)
+                       if (projectedPoint.DistanceTo(zeroPoint) > 0.001 && projectedPoint.DistanceTo(zeroPoint) < len)
                        {
-                           distDic.Add(poc.Origin, pojin.DistanceTo(zeroPoint));
+                           distDic.Add(poc.Origin, projectedPoint.DistanceTo(zeroPoint));
                        }
                    }
 
@@ -255,14 +255,14 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                        // Worked example: taps at 2.0, 2.0 and 5.0 give {1: [a, b], 2: [c]},
                        // because distances within 0.0001 are grouped under one number that counts
                        // up from 1.
-                       var wer = distDic.OrderBy(b => b.Value).ToDictionary(b => b.Key, b => b.Value);
+                       var sortedDistances = distDic.OrderBy(b => b.Value).ToDictionary(b => b.Key, b => b.Value);
 
                        orderedOrigins = new Dictionary<int, List<XYZ>>();
                        List<XYZ> insertedOrigins = new List<XYZ>();
 
                        int i = 1;
 
-                       foreach (var item in wer)
+                       foreach (var item in sortedDistances)
                        {
                            if (!CheckIfIsInserted(item.Key, insertedOrigins))
                            {
@@ -272,7 +272,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                                insertedOrigins.Add(item.Key);
 
 
-                               foreach (var item2 in wer)
+                               foreach (var item2 in sortedDistances)
                                {
                                    if (!CheckIfIsInserted(item2.Key, origins) && !CheckIfIsInserted(item2.Key, insertedOrigins))
                                    {
@@ -530,26 +530,26 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                return false;
            }
 
-           var rrr = e.Element.get_Parameter(SystemGlobalParameters.PressureDrop_ParameterName);
+           var parameter = e.Element.get_Parameter(SystemGlobalParameters.PressureDrop_ParameterName);
 
-           if (rrr != null)
+           if (parameter != null)
            {
-               e.PressureDrop = rrr.AsDouble();
+               e.PressureDrop = parameter.AsDouble();
            }
 
            // Velocity takes the pipe flow value, or the duct flow value when the element has no
            // pipe flow parameter.
-           rrr = e.Element.get_Parameter(BuiltInParameter.RBS_PIPE_FLOW_PARAM);
+           parameter = e.Element.get_Parameter(BuiltInParameter.RBS_PIPE_FLOW_PARAM);
 
 
-           if (rrr == null)
+           if (parameter == null)
            {
-               rrr = e.Element.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_PARAM);
+               parameter = e.Element.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_PARAM);
            }
 
-           if (rrr != null)
+           if (parameter != null)
            {
-               e.Velocity = rrr.AsDouble();
+               e.Velocity = parameter.AsDouble();
            }
 
 
