@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using St = PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
+using StorageClasses = PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses;
 using MyGeometry = PelreLia.Revit.BID.ExtentionsLC.Common.MyGeometry;
-using AdnElement = Autodesk.Revit.DB.Element;
 using ElementInfo = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Hm = PelreLia.Revit.BID.ExtentionsLC.MEP.Common.HangersManager;
+using HangersManager = PelreLia.Revit.BID.ExtentionsLC.MEP.Common.HangersManager;
 using ElementTransformUtilities = PelreLia.Revit.BID.ExtentionsLC.Utilities.ElementTransformUtilities;
 using System.Data;
 using MyUnit = PelreLia.Revit.BID.ExtentionsLC.Common.MyUnit;
@@ -176,7 +175,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
         /// plan direction of the related line. Related elements whose location curve is not a Line
         /// are skipped.
         /// </summary>
-        protected void RotateFamilyInstance(AdnElement relatedElement, FamilyInstance familyInstance,
+        protected void RotateFamilyInstance(Element relatedElement, FamilyInstance familyInstance,
             bool proceedFamilyRotated)
         {
             try
@@ -199,7 +198,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                             if (proceedFamilyRotated)
                             {
                                 var found = false;
-                                var familyRotationParameter = ElementInfo.GetParameter_InstanceOrType(familyInstance, Hm.FamilyRotated_ParameterName, ref found);
+                                var familyRotationParameter = ElementInfo.GetParameter_InstanceOrType(familyInstance, HangersManager.FamilyRotated_ParameterName, ref found);
                                 if (familyRotationParameter != null && familyRotationParameter.StorageType == StorageType.Double && familyRotationParameter.Definition.ParameterType == ParameterType.Angle)
                                 {
                                     angleFound = (angleFound - familyRotationParameter.AsDouble());
@@ -241,7 +240,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
         /// "L" or "R" by matching the connected direction against the instance's left and right
         /// directions. Any other side, or "A" with no match, leaves needFlip false.
         /// </summary>
-        protected void FlipFamilyInstance(AdnElement relatedElement, FamilyInstance familyInstance,
+        protected void FlipFamilyInstance(Element relatedElement, FamilyInstance familyInstance,
             bool proceedFamilyRotated, string side, XYZ connectedToRelatedDirection)
         {
             try
@@ -339,7 +338,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
         /// Flips the work plane only when the family asks for it through its Yes/No parameter. The
         /// call only sets the flag and never clears it.
         /// </summary>
-        protected void FlipFamilyInstanceWorkPlane(AdnElement relatedElement, FamilyInstance familyInstance)
+        protected void FlipFamilyInstanceWorkPlane(Element relatedElement, FamilyInstance familyInstance)
         {
             try
             {
@@ -364,7 +363,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                 var found = false;
                 var flipParameter =
                     ElementInfo.GetParameter_InstanceOrType(familyInstance,
-                        Hm.FlipWorkPlaneParameterName,
+                        HangersManager.FlipWorkPlaneParameterName,
                         ref found);
                 if (flipParameter != null && flipParameter.StorageType == StorageType.Integer && flipParameter.Definition.ParameterType == ParameterType.YesNo)
                 {
@@ -392,7 +391,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                 if (familyInstance != null)
                 {
                     var deckSlopeParameter = ElementInfo.GetParameter(familyInstance,
-                            Hm.DeckSlope_ParameterName);
+                            HangersManager.DeckSlope_ParameterName);
 
                     if (deckSlopeParameter != null)
                     {
@@ -419,7 +418,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                 var found = false;
                 var connectionRotated =
                     ElementInfo.GetParameter_InstanceOrType(familyInstance,
-                        Hm.ConnectionRotated_ParameterName,
+                        HangersManager.ConnectionRotated_ParameterName,
                         ref found);
                 if (connectionRotated != null && connectionRotated.StorageType == StorageType.Double && connectionRotated.Definition.ParameterType == ParameterType.Angle)
                 {
@@ -508,7 +507,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
             var found = false;
             var cr =
                 ElementInfo.GetParameter_InstanceOrType(familyInstance,
-                    Hm.ConnectionRotated_ParameterName,
+                    HangersManager.ConnectionRotated_ParameterName,
                     ref found);
             if (cr != null && cr.StorageType == StorageType.Double && cr.Definition.ParameterType == ParameterType.Angle)
             {
@@ -525,7 +524,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
             var found = false;
             var familyRotationParameter =
                 ElementInfo.GetParameter_InstanceOrType(familyInstance,
-                    Hm.FamilyRotated_ParameterName,
+                    HangersManager.FamilyRotated_ParameterName,
                     ref found);
             if (familyRotationParameter != null && familyRotationParameter.StorageType == StorageType.Double && familyRotationParameter.Definition.ParameterType == ParameterType.Angle)
             {
@@ -565,7 +564,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
         /// with the element, or the highest when top is set. The original point is kept if there
         /// are no hits or the chosen hit is not on a planar face.
         /// </summary>
-        protected XYZ CorrectPoint(XYZ point, AdnElement element, XYZ vectorOffset, double offset, XYZ lineVector,
+        protected XYZ CorrectPoint(XYZ point, Element element, XYZ vectorOffset, double offset, XYZ lineVector,
     bool top)
         {
             var result = point;
@@ -578,7 +577,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.InsertElements
                 }
                 var newPoint = point + vectorOffset * offset;
                 var line3d = document.Application.Create.NewLineUnbound(newPoint, lineVector);
-                List<St.PointAndElement> pointsElements = null;
+                List<StorageClasses.PointAndElement> pointsElements = null;
                 MyGeometry.FindIntersectionsMethod(line3d, element, ref pointsElements);
                 // Sorted by Z so that First is the bottom surface and Last is the top.
                 var pointsZ = pointsElements.Select(item => new { item, Z = item.Point.Z }).OrderBy(a => a.Z).Select(a => new { Z = a.Z, item = a.item }).ToList();
