@@ -122,8 +122,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         boundBoxx.Min = _view3d.SectionBox.Min;
                         boundBoxx.Max = _view3d.SectionBox.Max;
                         boundBoxx.Enabled = true;
-                        var boundBox = boundBoxx;
-                        _view3d.SectionBox = boundBox;
+                        _view3d.SectionBox = boundBoxx;
 
                         // Built but never applied; the stored original box comes from the
                         // constructor.
@@ -165,8 +164,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         boundingBoxXYZ.Min = new XYZ(_view3d.SectionBox.Min.X, _view3d.SectionBox.Min.Y, minSelected);
                         boundingBoxXYZ.Max = new XYZ(_view3d.SectionBox.Max.X, _view3d.SectionBox.Max.Y, maxLevelPosseble);
                         boundingBoxXYZ.Enabled = true;
-                        var boundingBoxXYZ2 = boundingBoxXYZ;
-                        _view3d.SectionBox = boundingBoxXYZ2;
+                        _view3d.SectionBox = boundingBoxXYZ;
 
                         trans.Commit();
 
@@ -257,8 +255,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         boundingBoxXYZ.Min = new XYZ(_view3d.SectionBox.Min.X, _view3d.SectionBox.Min.Y, minSelected);
                         boundingBoxXYZ.Max = new XYZ(_view3d.SectionBox.Max.X, _view3d.SectionBox.Max.Y, maxLevelPosseble);
                         boundingBoxXYZ.Enabled = true;
-                        var boundingBoxXYZ2 = boundingBoxXYZ;
-                        _view3d.SectionBox = boundingBoxXYZ2;
+                        _view3d.SectionBox = boundingBoxXYZ;
 
                         trans.Commit();
 

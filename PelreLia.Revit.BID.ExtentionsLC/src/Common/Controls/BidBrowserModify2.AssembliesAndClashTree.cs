@@ -553,8 +553,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                 if (SelectedClashDepenedence.ContainsKey(componentName))
                 {
-                    bool value = SelectedClashDepenedence[componentName];
-                    return value;
+                    return SelectedClashDepenedence[componentName];
                 }
             }
             catch
@@ -787,9 +786,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             if (spatialElementDictionaryClashDependence != null && spatialElementDictionaryClashDependence.Count > 0)
             {
-                Dictionary<int, Dictionary<int, Dictionary<Autodesk.Revit.DB.Element, List<Autodesk.Revit.DB.Element>>>> newDictionary = FillElementsDictionaryWithSpatialeCategoryDependence(spatialElementDictionaryClashDependence, add);
-
-                return newDictionary;
+                return FillElementsDictionaryWithSpatialeCategoryDependence(spatialElementDictionaryClashDependence, add);
             }
 
             return null;

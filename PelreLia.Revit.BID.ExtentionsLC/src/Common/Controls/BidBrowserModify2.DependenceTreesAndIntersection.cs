@@ -502,8 +502,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
             }
 
-            IDislapayDataTable displayController = new ShowDataTableOpenings();
-            _displayDTController = displayController;
+            _displayDTController = new ShowDataTableOpenings();
 
             UpdateTree();
         }
@@ -725,9 +724,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             try
             {
-                SpatialElement spatialElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, spatialId) as SpatialElement;
-
-                return spatialElement;
+                return ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, spatialId) as SpatialElement;
             }
             catch
             {

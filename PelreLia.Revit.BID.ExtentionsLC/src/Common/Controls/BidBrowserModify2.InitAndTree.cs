@@ -362,9 +362,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             // Only groups that the stored selection does not already contain are returned, so the
             // data table is refilled just for new field groups.
-            ElementInfoCS.ElementFieldGroups newGroups = GetNewlyAddedGroups(selected.Groups);
-
-            return newGroups;
+            return GetNewlyAddedGroups(selected.Groups);
         }
 
         public ElementInfoCS.ElementFieldGroups GetSelectedGroups()
@@ -373,9 +371,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             DataSerializations.ElementFilter filter;
             _controler.GetFilter(out filter, out selected);
 
-            ElementInfoCS.ElementFieldGroups newGroups = GetAllGroups(selected.Groups);
-
-            return newGroups;
+            return GetAllGroups(selected.Groups);
         }
 
         public void FillMoreElementInfoIfNeeded(object sender, EventArgs e)

@@ -147,8 +147,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // Only the first id in categoryIds is used, cast to a BuiltInCategory. An empty
                 // set gives FirstOrDefault's 0, and the indexer result for that cast is what lands
                 // in the list.
-                List<Category> source = new List<Category> { commandData.Application.ActiveUIDocument.Document.Settings.Categories[(BuiltInCategory)categoryIds.FirstOrDefault<int>()] };
-                List<Category> list2 = source;
+                List<Category> list2 = new List<Category> { commandData.Application.ActiveUIDocument.Document.Settings.Categories[(BuiltInCategory)categoryIds.FirstOrDefault<int>()] };
                 // The category name forms part of both XML file names below. With more than one
                 // category, str stays empty and the file names carry only the prefixes.
                 if (list2.Count == 1)

@@ -130,8 +130,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         /// </summary>
         private bool SetMenuItemCalculateValue()
         {
-            bool enabled = true;
-            return enabled;
+            return true;
         }
 
         /// <summary>

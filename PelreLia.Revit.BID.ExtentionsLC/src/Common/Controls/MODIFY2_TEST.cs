@@ -822,8 +822,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             { 
                 // Without a caller-supplied controller, a default multi-configuration controller
                 // is created under the key "BEMC01". Its sort/filter settings use "BEMC01\_SFS".
-                MultiConfigurationController2 multiConfigurationController2 = new MultiConfigurationController2("BEMC01");
-                this.FormMultiConfigurationController = multiConfigurationController2;
+                this.FormMultiConfigurationController = new MultiConfigurationController2("BEMC01");
                 this.FormMultiConfigurationController.InitController(ref elementBrowser, true);
 
                 Modify2.Controllers.SortFilterControllerOpenings sortFilterControllerOpenings = new Modify2.Controllers.SortFilterControllerOpenings("BEMC01\\_SFS");
@@ -895,8 +894,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
             else
             {
-                MultiConfigurationController2 multiConfigurationController2 = new MultiConfigurationController2("BEMC01");
-                this.FormMultiConfigurationController = multiConfigurationController2;
+                this.FormMultiConfigurationController = new MultiConfigurationController2("BEMC01");
                 this.FormMultiConfigurationController.InitController(ref elementBrowser, true);
 
                 Modify2.Controllers.SortFilterControllerOpenings sortFilterControllerOpenings = new Modify2.Controllers.SortFilterControllerOpenings("BEMC01\\_SFS");
