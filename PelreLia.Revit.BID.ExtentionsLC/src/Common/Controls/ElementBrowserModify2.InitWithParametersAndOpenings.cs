@@ -557,10 +557,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // Default columns are two built-in parameters chosen by id. Their captions come
                 // from LabelUtils in the session's language, while ParameterId keeps them tied to
                 // the parameter.
-                ParameterInfo parameterInfo = new ParameterInfo(LabelUtils.GetLabelFor((BuiltInParameter)(-1150431)), StorageType.String);
-                parameterInfo.ParameterId = -1150431;
-                ParameterInfo parameterInfo2 = new ParameterInfo(LabelUtils.GetLabelFor((BuiltInParameter)(-1150430)), StorageType.String);
-                parameterInfo2.ParameterId = -1150430;
+                ParameterInfo parameterInfo = new ParameterInfo(LabelUtils.GetLabelFor(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS), StorageType.String);
+                parameterInfo.ParameterId = (int)BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS;
+                ParameterInfo parameterInfo2 = new ParameterInfo(LabelUtils.GetLabelFor(BuiltInParameter.RBS_REFERENCE_INSULATION_TYPE), StorageType.String);
+                parameterInfo2.ParameterId = (int)BuiltInParameter.RBS_REFERENCE_INSULATION_TYPE;
                 _selectedParametersInfoList.Add(parameterInfo);
                 _selectedParametersInfoList.Add(parameterInfo2);
                 this.SaveSelectedParameters(_selectedParametersInfoList);

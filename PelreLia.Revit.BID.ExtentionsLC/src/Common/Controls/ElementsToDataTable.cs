@@ -1363,7 +1363,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             var parameterInfoForCategory = new ParameterInfo("Category", Autodesk.Revit.DB.StorageType.String, "globalCaptionCategory");
             parameterInfoForCategory.IsBuiltinParameter = true;
-            parameterInfoForCategory.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1140362);
+            parameterInfoForCategory.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.ELEM_CATEGORY_PARAM;
             hiddenGroupingFields.Add("Category", parameterInfoForCategory);
 
             var parameterInfoForPhase = new ParameterInfo("Phase", Autodesk.Revit.DB.StorageType.String, "globalCaptionPhase");
@@ -1384,12 +1384,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             var parameterInfoForLevel = new ParameterInfo("Level", Autodesk.Revit.DB.StorageType.String, "globalCaptionLevel");
             parameterInfoForLevel.IsBuiltinParameter = true;
-            parameterInfoForLevel.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1002062);
+            parameterInfoForLevel.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.SCHEDULE_LEVEL_PARAM;
             hiddenGroupingFields.Add("Level", parameterInfoForLevel);
 
             var parameterInfoForDepartment = new ParameterInfo("Department", Autodesk.Revit.DB.StorageType.String, "globalCaptionDepartment");
             parameterInfoForDepartment.IsBuiltinParameter = true;
-            parameterInfoForDepartment.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1006907);
+            parameterInfoForDepartment.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.ROOM_DEPARTMENT;
             hiddenGroupingFields.Add("Department", parameterInfoForDepartment);
 
             var parameterInfoForRoomName = new ParameterInfo("Room Name", Autodesk.Revit.DB.StorageType.String, "globalCaptionRoomName");
@@ -1411,7 +1411,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             var parameterInfoForHostId = new ParameterInfo("Host ID", Autodesk.Revit.DB.StorageType.String, "globalCaptionHostID");
             parameterInfoForHostId.IsBuiltinParameter = true;
-            parameterInfoForHostId.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1002108);
+            parameterInfoForHostId.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.HOST_ID_PARAM;
             hiddenGroupingFields.Add("Host ID", parameterInfoForHostId);
 
             var parameterInfoForSpaceName = new ParameterInfo("Space Name", Autodesk.Revit.DB.StorageType.String, "globalCaptionSpaceName");
@@ -1426,25 +1426,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             var parameterInfoForZoneName = new ParameterInfo("Zone Name", Autodesk.Revit.DB.StorageType.String, "globalCaptionZoneName");
             parameterInfoForZoneName.IsBuiltinParameter = true;
-            parameterInfoForZoneName.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1114384);
+            parameterInfoForZoneName.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.SPACE_ZONE_NAME;
             hiddenGroupingFields.Add("Zone Name", parameterInfoForZoneName);
 
 
             var parameterInfoForSystemName = new ParameterInfo("System Name", Autodesk.Revit.DB.StorageType.String, "globalCaptionSystemName");
             parameterInfoForSystemName.IsBuiltinParameter = true;
-            parameterInfoForSystemName.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1140324);
+            parameterInfoForSystemName.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.RBS_SYSTEM_NAME_PARAM;
             hiddenGroupingFields.Add("System Name", parameterInfoForSystemName);
 
 
             var parameterInfoForSystemType = new ParameterInfo("System Type", Autodesk.Revit.DB.StorageType.String, "globalCaptionSystemType");
             parameterInfoForSystemType.IsBuiltinParameter = true;
-            parameterInfoForSystemType.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1140333);
+            parameterInfoForSystemType.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM;
 
             hiddenGroupingFields.Add("System Type", parameterInfoForSystemType);
 
             var parameterInfoForTypeMark = new ParameterInfo("Type Mark", Autodesk.Revit.DB.StorageType.String, "globalCaptionTypeMark");
             parameterInfoForTypeMark.IsBuiltinParameter = true;
-            parameterInfoForTypeMark.BuiltinParam = (Autodesk.Revit.DB.BuiltInParameter)(-1001405);
+            parameterInfoForTypeMark.BuiltinParam = Autodesk.Revit.DB.BuiltInParameter.ALL_MODEL_TYPE_MARK;
             hiddenGroupingFields.Add("Type Mark", parameterInfoForTypeMark);
             hiddenGroupingFields.Add("Host Comments", new ParameterInfo("Host Comments", Autodesk.Revit.DB.StorageType.String, "globalCaptionHostComments"));
             hiddenGroupingFields.Add("Host Keynote", new ParameterInfo("Host Keynote", Autodesk.Revit.DB.StorageType.String, "globalCaptionHostKeynote"));

@@ -208,7 +208,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             List<ElementInfoCS> allElements = new List<ElementInfoCS>();
             List<Document> allDocuments = DocumentManager.GetAllDocuments(commandData.Application.ActiveUIDocument.Document);
-            HashSet<int> showInCategories = new HashSet<int>() { -2000011 };
+            HashSet<int> showInCategories = new HashSet<int>() { (int)BuiltInCategory.OST_Walls };
             elementBrowser.InitTypes(commandData, allDocuments, allElements, showInCategories);
             return base.ShowDialog();
         }
