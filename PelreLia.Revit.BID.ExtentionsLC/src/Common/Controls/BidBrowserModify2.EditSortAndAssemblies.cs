@@ -80,7 +80,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
 
         /// <summary>
-        /// Removes the selected rows from the grid and from the mapped source rows. If xw is set,
+        /// Removes the selected rows from the grid and from the mapped source rows. If RowDeleted has a handler,
         /// it also deletes the linked model elements. When the hosting form is not modal, all of
         /// this runs in one transaction.
         /// </summary>
@@ -99,9 +99,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         transaction = TransactionUtilities.Start(_document, form.Text);
                     }
 
-                    if (yb != null)
+                    if (_beforeDelete != null)
                     {
-                        yb(sender, e);
+                        _beforeDelete(sender, e);
                     }
 
                     var drsF = new List<DataRow>(dataGridView.SelectedRows.Count);
@@ -111,7 +111,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         drsF.Add(((DataRowView) dataGridViewRow.DataBoundItem).Row);
 
-                        if (xw != null &&
+                        if (_rowDeleted != null &&
                             dataGridViewRow.DataGridView.Columns.Contains("ZALTEZAElementHid"))
                         {
                             var element = dataGridViewRow.Cells["ZALTEZAElementHid"].Value as Autodesk.Revit.DB.Element;
@@ -163,13 +163,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         _newOldRows.Remove(drsF[i]);
                         dr.Delete();
                         drsF[i].Delete();
-                        // yc fires only after the last row has been deleted, because cnt equals
+                        // AfterDelete fires only after the last row has been deleted, because cnt equals
                         // the number of rows.
                         if (cnt - 1 == i)
                         {
-                            if (yc != null && yc != null)
+                            if (_afterDelete != null && _afterDelete != null)
                             {
-                                yc(sender, e);
+                                _afterDelete(sender, e);
                             }
                         }
 
@@ -177,7 +177,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                     // Rows are deleted from the tables first. The model elements are deleted
                     // afterwards, after optional filtering by FilterElementsForDelete.
-                    if (xw != null)
+                    if (_rowDeleted != null)
                     {
                         if (FilterElementsForDelete != null)
                         {
@@ -187,9 +187,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         DeleteElements(elements);
                     }
 
-                    if (ya != null)
+                    if (_afterDeletedAllOfSelected != null)
                     {
-                        ya(sender, e);
+                        _afterDeletedAllOfSelected(sender, e);
                     }
 
                     Ac.Gui.Forms.Progress.Hide();
@@ -208,9 +208,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     // RollBack as is.
                     TransactionUtilities.RollBack(transaction);
                     Ac.Gui.Forms.Progress.Hide();
-                    if (yc != null)
+                    if (_afterDelete != null)
                     {
-                        yc(sender, e);
+                        _afterDelete(sender, e);
                     }
                 }
             }
@@ -332,7 +332,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         /// <summary>
         /// Rebuilds a temporary table in sorted order and shows it in place of the current data.
-        /// _newOldRows is cleared first. When there is no ye handler, each new row maps to the source
+        /// _newOldRows is cleared first. When there is no SortDataEvent handler, each new row maps to the source
         /// row of the row it was copied from, or to itself when that row had no entry.
         /// On any error, Sort is reset to an empty list.
         /// </summary>
@@ -348,7 +348,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 if (dataTable != null)
                 {
                     var temporary = GetTmpTable();
-                    if (ye == null)
+                    if (_sortDataEvent == null)
                     {
                         var view = dataTable.DefaultView;
                         view.Sort = DataSetUtilities.GetSortString4DataView(fields);
@@ -375,7 +375,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         var args =
                             new BidBrowserSortDataEventArgs(dataTable, temporary, fields,
                                 _newOldRows);
-                        ye(this, args);
+                        _sortDataEvent(this, args);
                     }
 
                     ShowTmpTable(temporary);
@@ -490,12 +490,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
                 else
                 {
-                    if (yd != null)
+                    if (_setRowFilterEvent != null)
                     {
                         var nodes = new List<object>();
                         nodes.Add(node);
                         ListOfObjectsEventArgs e = new ListOfObjectsEventArgs(nodes);
-                        yd(this, e);
+                        _setRowFilterEvent(this, e);
                     }
                     else
                     {
@@ -551,7 +551,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     Sort.Add(dataGridView.Columns[e.ColumnIndex].Name);
 
-                    if (ye != null)
+                    if (_sortDataEvent != null)
                     {
                         var dataTable = dataGridView.DataSource as DataTable;
 
@@ -563,7 +563,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                             var args = new BidBrowserSortDataEventArgs(dataTable, temporary, Sort,
                                 _newOldRows);
-                            ye(this, args);
+                            _sortDataEvent(this, args);
 
                             ShowTmpTable(args.Temporary);
                         }

@@ -22,18 +22,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public delegate void SortDataEventHandler(object sender, BidBrowserSortDataEventArgs e);
 
         // Handlers behind the events declared in the other pieces.
-        private EventHandler xt;                   // DataSourceChanged
-        private EventHandler xu;                   // TreeAfterSelect
-        private EventHandler xv;                   // DataUpdate
-        private DataRowChangeEventHandler xw;      // RowDeleted
-        private EventHandler xx;                   // BeforeSelectColumns
-        private EventHandler xy;                   // AfterSelectColumns
-        private EventHandler xz;                   // RowCountChanged
-        private EventHandler ya;                   // AfterDeletedAllOfSelected
-        private EventHandler yb;                   // BeforeDelete
-        private EventHandler yc;                   // AfterDelete
-        private ListOfObjectsEventHandler yd;      // SetRowFilterEvent
-        private SortDataEventHandler ye;           // SortDataEvent
+        private EventHandler _dataSourceChanged;
+        private EventHandler _treeAfterSelect;
+        private EventHandler _dataUpdate;
+        private DataRowChangeEventHandler _rowDeleted;
+        private EventHandler _beforeSelectColumns;
+        private EventHandler _afterSelectColumns;
+        private EventHandler _rowCountChanged;
+        private EventHandler _afterDeletedAllOfSelected;
+        private EventHandler _beforeDelete;
+        private EventHandler _afterDelete;
+        private ListOfObjectsEventHandler _setRowFilterEvent;
+        private SortDataEventHandler _sortDataEvent;
 
         public event EventHandler BeforeConfigure;
         public event EventHandler AfterConfigure;

@@ -51,8 +51,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         public event ListOfObjectsEventHandler SetRowFilterEvent
         {
-            add { yd += value; }
-            remove { yd -= value; }
+            add { _setRowFilterEvent += value; }
+            remove { _setRowFilterEvent -= value; }
         }
         #endregion
 
@@ -304,9 +304,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         private void miSelectColumn_Click(object sender, EventArgs e)
         {
-            if (xx != null)
+            if (_beforeSelectColumns != null)
             {
-                xx(sender, e);
+                _beforeSelectColumns(sender, e);
             }
 
             // Only a cell selected in the first grid row picks the column; selecting cells further
@@ -322,9 +322,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
             }
 
-            if (xy != null)
+            if (_afterSelectColumns != null)
             {
-                xy(sender, e);
+                _afterSelectColumns(sender, e);
             }
         }
         /// <summary>
@@ -339,8 +339,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         public event SortDataEventHandler SortDataEvent
         {
-            add { ye += value; }
-            remove { ye -= value; }
+            add { _sortDataEvent += value; }
+            remove { _sortDataEvent -= value; }
         }
 
         private void miRemoveFilter_Click(object sender, EventArgs e)
@@ -348,9 +348,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             TreeViewEventArgs args = new TreeViewEventArgs(treeView.SelectedNode);
             _resetRowFilterGrid = true;
             treeView_AfterSelect(sender, args);
-            if (xz != null)
+            if (_rowCountChanged != null)
             {
-                xz(dataGridView.Rows.Count, null);
+                _rowCountChanged(dataGridView.Rows.Count, null);
             }
         }
 
@@ -801,15 +801,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                     ShowTmpTable(tmpDataTable);
 
-                    if (xu != null)
+                    if (_treeAfterSelect != null)
                     {
-                        xu(sender, e);
+                        _treeAfterSelect(sender, e);
                     }
-                    if (xz != null)
+                    if (_rowCountChanged != null)
                     {
                         // Listeners receive the visible row count as the sender argument, with
                         // null event args.
-                        xz(this.dataGridView.Rows.Count, null);
+                        _rowCountChanged(this.dataGridView.Rows.Count, null);
                     }
 
                     if (SelectAllRowsAfterTreeViewSelectionChanged && dataGridView != null && dataGridView.Rows.Count > 0)

@@ -215,9 +215,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             // applied again later through the KeyValue overload.
             RowFilterGrid = GetDictionary(selected);
             FilterByCells(RowFilterGrid);
-            if (xz != null)
+            if (_rowCountChanged != null)
             {
-                xz(dataGridView.Rows.Count, null);
+                _rowCountChanged(dataGridView.Rows.Count, null);
             }
         }
 
@@ -440,9 +440,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         }
                     }
                     dataGridView.ColumnWidthChanged += dataGridView_ColumnWidthChanged;
-                    if (xt != null)
+                    if (_dataSourceChanged != null)
                     {
-                        xt(dataGridView, new EventArgs());
+                        _dataSourceChanged(dataGridView, new EventArgs());
                     }
                 }
             }
@@ -451,7 +451,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // Detached around the controller call for the same reason as in the local path.
                 dataGridView.ColumnWidthChanged -= dataGridView_ColumnWidthChanged;
 
-                _displayDTController.ShowTmpTable(t, RefreshDataNeeded, dataGridView, _groupFields, _dataTable, ParameterData, xt, _columnsWidths);
+                _displayDTController.ShowTmpTable(t, RefreshDataNeeded, dataGridView, _groupFields, _dataTable, ParameterData, _dataSourceChanged, _columnsWidths);
 
                 dataGridView.ColumnWidthChanged += dataGridView_ColumnWidthChanged;
             }
@@ -512,9 +512,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 try
                 {
-                    if (xx != null)
+                    if (_beforeSelectColumns != null)
                     {
-                        xx(sender, e);
+                        _beforeSelectColumns(sender, e);
                     }
                     // The flag is raised only while SelectAll runs, so selection-changed handlers
                     // can tell a bulk selection from a user one.
@@ -523,9 +523,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
                     SelectingAllRows = false;
 
-                    if (xy != null)
+                    if (_afterSelectColumns != null)
                     {
-                        xy(sender, e);
+                        _afterSelectColumns(sender, e);
                     }
                 }
                 catch 
@@ -684,9 +684,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
 
             // Reports the visible row count even if the dialog was cancelled.
-            if (xz != null)
+            if (_rowCountChanged != null)
             {
-                xz(dataGridView.Rows.Count, null);
+                _rowCountChanged(dataGridView.Rows.Count, null);
             }
         }
 

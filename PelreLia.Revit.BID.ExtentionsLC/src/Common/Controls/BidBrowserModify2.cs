@@ -604,7 +604,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.xt;
+                System.EventHandler eventHandler = this._dataSourceChanged;
                 System.EventHandler eventHandler2;
                 // Lock-free subscribe: combine onto a snapshot of the field, then store the result
                 // only if the field still holds that snapshot. If another thread changed it in
@@ -615,13 +615,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xt, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._dataSourceChanged, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.xt;
+                System.EventHandler eventHandler = this._dataSourceChanged;
                 System.EventHandler eventHandler2;
                 // Same compare-and-retry loop as the add accessor, using Delegate.Remove. Removing
                 // a handler that is not subscribed leaves the list unchanged, so one pass ends the
@@ -630,7 +630,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xt, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._dataSourceChanged, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -639,25 +639,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.xu;
+                System.EventHandler eventHandler = this._treeAfterSelect;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xu, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._treeAfterSelect, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.xu;
+                System.EventHandler eventHandler = this._treeAfterSelect;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xu, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._treeAfterSelect, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -667,25 +667,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.xv;
+                System.EventHandler eventHandler = this._dataUpdate;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xv, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._dataUpdate, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.xv;
+                System.EventHandler eventHandler = this._dataUpdate;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xv, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._dataUpdate, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -695,25 +695,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.Data.DataRowChangeEventHandler dataRowChangeEventHandler = this.xw;
+                System.Data.DataRowChangeEventHandler dataRowChangeEventHandler = this._rowDeleted;
                 System.Data.DataRowChangeEventHandler dataRowChangeEventHandler2;
                 do
                 {
                     dataRowChangeEventHandler2 = dataRowChangeEventHandler;
                     System.Data.DataRowChangeEventHandler value2 = (System.Data.DataRowChangeEventHandler)System.Delegate.Combine(dataRowChangeEventHandler2, value);
-                    dataRowChangeEventHandler = System.Threading.Interlocked.CompareExchange<DataRowChangeEventHandler>(ref this.xw, value2, dataRowChangeEventHandler2);
+                    dataRowChangeEventHandler = System.Threading.Interlocked.CompareExchange<DataRowChangeEventHandler>(ref this._rowDeleted, value2, dataRowChangeEventHandler2);
                 }
                 while (dataRowChangeEventHandler != dataRowChangeEventHandler2);
             }
             remove
             {
-                System.Data.DataRowChangeEventHandler dataRowChangeEventHandler = this.xw;
+                System.Data.DataRowChangeEventHandler dataRowChangeEventHandler = this._rowDeleted;
                 System.Data.DataRowChangeEventHandler dataRowChangeEventHandler2;
                 do
                 {
                     dataRowChangeEventHandler2 = dataRowChangeEventHandler;
                     System.Data.DataRowChangeEventHandler value2 = (System.Data.DataRowChangeEventHandler)System.Delegate.Remove(dataRowChangeEventHandler2, value);
-                    dataRowChangeEventHandler = System.Threading.Interlocked.CompareExchange<DataRowChangeEventHandler>(ref this.xw, value2, dataRowChangeEventHandler2);
+                    dataRowChangeEventHandler = System.Threading.Interlocked.CompareExchange<DataRowChangeEventHandler>(ref this._rowDeleted, value2, dataRowChangeEventHandler2);
                 }
                 while (dataRowChangeEventHandler != dataRowChangeEventHandler2);
             }
@@ -723,25 +723,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.xx;
+                System.EventHandler eventHandler = this._beforeSelectColumns;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xx, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._beforeSelectColumns, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.xx;
+                System.EventHandler eventHandler = this._beforeSelectColumns;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xx, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._beforeSelectColumns, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -751,25 +751,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.xy;
+                System.EventHandler eventHandler = this._afterSelectColumns;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xy, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._afterSelectColumns, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.xy;
+                System.EventHandler eventHandler = this._afterSelectColumns;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xy, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._afterSelectColumns, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -779,25 +779,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.xz;
+                System.EventHandler eventHandler = this._rowCountChanged;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xz, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._rowCountChanged, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.xz;
+                System.EventHandler eventHandler = this._rowCountChanged;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.xz, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._rowCountChanged, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -807,25 +807,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.ya;
+                System.EventHandler eventHandler = this._afterDeletedAllOfSelected;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ya, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._afterDeletedAllOfSelected, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.ya;
+                System.EventHandler eventHandler = this._afterDeletedAllOfSelected;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ya, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._afterDeletedAllOfSelected, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -835,25 +835,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.yb;
+                System.EventHandler eventHandler = this._beforeDelete;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.yb, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._beforeDelete, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.yb;
+                System.EventHandler eventHandler = this._beforeDelete;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.yb, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._beforeDelete, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
@@ -863,25 +863,25 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         {
             add
             {
-                System.EventHandler eventHandler = this.yc;
+                System.EventHandler eventHandler = this._afterDelete;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.yc, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._afterDelete, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }
             remove
             {
-                System.EventHandler eventHandler = this.yc;
+                System.EventHandler eventHandler = this._afterDelete;
                 System.EventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     System.EventHandler value2 = (System.EventHandler)System.Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.yc, value2, eventHandler2);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._afterDelete, value2, eventHandler2);
                 }
                 while (eventHandler != eventHandler2);
             }

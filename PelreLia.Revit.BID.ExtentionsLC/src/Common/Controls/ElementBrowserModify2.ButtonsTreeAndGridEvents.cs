@@ -308,9 +308,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 AddSpecialColumns();
 
                 bool isNeedFilter = true;
-                // When bhd is set, it takes over the whole refresh and none of the rebuilding
+                // When AfterSelectParameters has a handler, it takes over the whole refresh and none of the rebuilding
                 // below runs.
-                if (this.bhd == null)
+                if (this._afterSelectParameters == null)
                 {
                     if (bidBrowser.treeViewController != null &&
                         bidBrowser.ElementsDictionary != null &&
@@ -350,7 +350,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
                 else
                 {
-                    bhd(null, null);
+                    _afterSelectParameters(null, null);
                 }
             }
         }
@@ -378,7 +378,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 AddSpecialColumns();
 
                 bool isNeedFilter = true;
-                if (this.bhd == null)
+                if (this._afterSelectParameters == null)
                 {
                     if (bidBrowser.treeViewController != null &&
                         bidBrowser.ElementsDictionary != null &&
@@ -416,7 +416,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
                 else
                 {
-                    bhd(null, null);
+                    _afterSelectParameters(null, null);
                 }
             }
         }
@@ -844,9 +844,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
         public virtual void DataGridView_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
-            // When bhe is set, it replaces the default formatting completely, and its exceptions
+            // When CellFormatting has a handler, it replaces the default formatting completely, and its exceptions
             // are swallowed.
-            if (bhe == null)
+            if (_cellFormatting == null)
             {
                 try
                 {
@@ -874,7 +874,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             {
                 try
                 {
-                    bhe(sender, e);
+                    _cellFormatting(sender, e);
                 }
                 catch
                 {

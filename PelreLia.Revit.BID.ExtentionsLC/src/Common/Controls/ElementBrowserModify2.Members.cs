@@ -16,8 +16,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
     public partial class ElementBrowserModify2
     {
         // Handlers behind AfterSelectParameters and CellFormatting.
-        private EventHandler bhd;
-        private DataGridViewCellFormattingEventHandler bhe;
+        private EventHandler _afterSelectParameters;
+        private DataGridViewCellFormattingEventHandler _cellFormatting;
 
         #region Selected parameters
 

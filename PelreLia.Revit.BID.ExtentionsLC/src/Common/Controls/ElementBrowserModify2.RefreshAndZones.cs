@@ -321,7 +321,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         public bool IsAfterSelectParametersDefined()
         {
             // True only once the after-selection callback has been set.
-            if (bhd == null)
+            if (_afterSelectParameters == null)
             {
                 return false;
             }
@@ -534,11 +534,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
             try
             {
-                if (bhd != null)
+                if (_afterSelectParameters != null)
                 {
                     // The callback registered for after parameter selection runs even when the
                     // refresh above failed.
-                    bhd(null, null);
+                    _afterSelectParameters(null, null);
                 }
             }
             catch
@@ -641,9 +641,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
             try
             {
-                if (bhd != null)
+                if (_afterSelectParameters != null)
                 {
-                    bhd(null, null);
+                    _afterSelectParameters(null, null);
                 }
             }
             catch

@@ -17,8 +17,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
     {
         #region events
 
-        public event EventHandler AfterSelectParameters { add { bhd += value; } remove { bhd -= value; } }
-        public event DataGridViewCellFormattingEventHandler CellFormatting { add { bhe += value; } remove { bhe -= value; } }
+        public event EventHandler AfterSelectParameters { add { _afterSelectParameters += value; } remove { _afterSelectParameters -= value; } }
+        public event DataGridViewCellFormattingEventHandler CellFormatting { add { _cellFormatting += value; } remove { _cellFormatting -= value; } }
         public event EventHandler SelectedCategoriesChanged;
         #endregion
         #region foelds
