@@ -247,7 +247,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             // target parameter itself.
             IEnumerable<KeyValuePair<string, object>> resUnion = bidBrowser.dataGridView.Columns.Cast<DataGridViewColumn>()
                .Where(x => x.Visible == true)
-               .Select(column => new bc<string, Parameter>(column.Name, ElementInfoCS.GetParameter(tempElement, column.Name)))
+               .Select(column => new Pair<string, Parameter>(column.Name, ElementInfoCS.GetParameter(tempElement, column.Name)))
                .Where(pair => pair.t1 != null && pair.t1.Definition.Name != selectedParameter.Definition.Name)
                .Select(pair => new KeyValuePair<string, object>(pair.t0, pair.t1));
 
