@@ -59,7 +59,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             // Collects each created assembly with its intended name. Renaming happens only after
             // the creation transaction has been committed.
-            Dictionary<AssemblyInstance, string> tbd = new Dictionary<AssemblyInstance, string>();
+            Dictionary<AssemblyInstance, string> assemblyInstancesWithNames = new Dictionary<AssemblyInstance, string>();
 
             Transaction transaction = new Transaction(_commandData.Application.ActiveUIDocument.Document);
             transaction.SetName("Create Assembly Instance");
@@ -189,10 +189,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     }
                 }
 
-                // index is passed by ref, so CreateAssembly can advance it across groups. tbd
+                // index is passed by ref, so CreateAssembly can advance it across groups. assemblyInstancesWithNames
                 // receives the new assembly and its intended name. The count rises only when the
                 // call reports success.
-                if (AssemblyCreationController.CreateAssembly(id, hostId, _commandData.Application.ActiveUIDocument.Document, hostValue, ref index, ref tbd))
+                if (AssemblyCreationController.CreateAssembly(id, hostId, _commandData.Application.ActiveUIDocument.Document, hostValue, ref index, ref assemblyInstancesWithNames))
                 {
                     cntAssemblyies++;
                 }
@@ -204,7 +204,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 
             transaction.Start();
 
-            foreach (KeyValuePair<AssemblyInstance, string> pair in tbd)
+            foreach (KeyValuePair<AssemblyInstance, string> pair in assemblyInstancesWithNames)
             {
                 string name = pair.Value;
                 int i = 1;

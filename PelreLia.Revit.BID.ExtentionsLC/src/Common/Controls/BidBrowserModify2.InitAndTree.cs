@@ -22,11 +22,7 @@ using PelreLia.Revit.BID.ExtentionsLC.DrawDataTable;
 using PelreLia.Revit.BID.ExtentionsLC.Common.Interfaces;
 using Ac.Mui;
 
-using StringParameterType = System.Int32;
-using ElementId = System.Int32;
-using ParameterValue = System.String;
 
-using IElement = Autodesk.Revit.DB.ElementId;
 using PelreLia.Revit.BID.ExtentionsLC.UniformatClasificationReader;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls

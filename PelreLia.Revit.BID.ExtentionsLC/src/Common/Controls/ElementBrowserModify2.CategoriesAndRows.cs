@@ -184,27 +184,27 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                             FilteredElementCollector collector = new FilteredElementCollector(document);
                             foreach (Element element in collector.OfCategoryId(category2.Id).WhereElementIsNotElementType())
                             {
-                                ElementInfoCS ycs = new ElementInfoCS(element, false);
+                                ElementInfoCS elementInfo = new ElementInfoCS(element, false);
                                 // Fields are filled only for the groups bidBrowser reports as
                                 // selected, so that call needs the controller set just above.
-                                ycs.InitalizeFieldsByGroups(element, allDocuments, false, groups);
+                                elementInfo.InitalizeFieldsByGroups(element, allDocuments, false, groups);
                                 // Elements from any document other than the active one, compared
                                 // by PathName, are shown read-only. Two unsaved documents both
                                 // with an empty PathName compare equal here.
                                 if (commandData.Application.ActiveUIDocument.Document.PathName != document.PathName)
                                 {
-                                    ycs.ReadOnly = true;
+                                    elementInfo.ReadOnly = true;
                                 }
-                                elements.Add(ycs);
+                                elements.Add(elementInfo);
                             }
                         }
                     }
                     // This runs after the collection loop and before LoadSelectedParameters below,
                     // which reads the saved column list for this category.
                     this.RefreshSelectedParameters(this.selectedParametersFilePreffix + str + ".xml");
-                    foreach (PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS ycs2 in elements)
+                    foreach (PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS elementInfo in elements)
                     {
-                        this.selectedElements.Add(ycs2);
+                        this.selectedElements.Add(elementInfo);
                     }
                 }
                 Ac.Gui.Forms.Progress.Show(false);
@@ -318,8 +318,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     {
                         try
                         {
-                            PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS gcs = row[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid] as PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS;
-                            if ((gcs != null) && (num == gcs.Id))
+                            PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS elementInfo = row[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid] as PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS;
+                            if ((elementInfo != null) && (num == elementInfo.Id))
                             {
                                 dataSource.Rows.Remove(row);
                                 break;
