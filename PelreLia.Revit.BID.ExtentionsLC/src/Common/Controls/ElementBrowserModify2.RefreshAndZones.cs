@@ -153,7 +153,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 return false;
             }
             //Zone deleting
-            foreach (var z in zonesToDelete.Select(zz => zz))
+            foreach (var z in zonesToDelete)
             {
                 // Only zones left with no spaces are deleted, and the default zone never is,
                 // matching the Zones list, which never holds it.
