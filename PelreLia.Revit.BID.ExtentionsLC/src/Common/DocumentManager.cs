@@ -312,10 +312,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
                 // Sorting by name relies on Dictionary keeping insertion order when nothing has
                 // been removed. The result is null when any document fails to collect.
-                Dictionary<string, Category> sortedCategory = categoriesToAdd.OrderBy(kv => kv.Key)
-                                                                              .ToDictionary(k => k.Key, k => k.Value);
-                
-                return sortedCategory;
+                return categoriesToAdd.OrderBy(kv => kv.Key)
+                                      .ToDictionary(k => k.Key, k => k.Value);
             }
             catch
             {
@@ -542,8 +540,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 BuiltInCategory builtInCategory = GetBuiltInCategory(categoryId);
-                Category category = document.Settings.Categories.get_Item(builtInCategory);
-                return category;
+                return document.Settings.Categories.get_Item(builtInCategory);
             }
             catch
             {
@@ -576,9 +573,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 FilteredElementCollector collector = new FilteredElementCollector(view.Document);
                 ElementOwnerViewFilter viewFilter = new ElementOwnerViewFilter(view.Id);
-                List<Element> elements = collector.WherePasses(viewFilter).ToList();
-
-                return elements;
+                return collector.WherePasses(viewFilter).ToList();
             }
             catch
             {

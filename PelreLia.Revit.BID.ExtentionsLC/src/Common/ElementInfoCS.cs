@@ -1779,8 +1779,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     // Only the text after the last colon is kept. For example "Base : Level 2"
                     // gives "Level 2", and a value with no colon is kept whole.
                     string[] arr = Param.Split(':');
-                    string lev = arr[arr.Length - 1].Trim();
-                    levelName = lev;
+                    levelName = arr[arr.Length - 1].Trim();
                     return;
                 }
                 catch { }
@@ -2827,8 +2826,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 var param = element.get_Parameter(builtInParameter);
-                var val = (int)GetParameterValue(param);
-                return val;
+                return (int)GetParameterValue(param);
             }
             catch { }
             return defaultValue;
@@ -2839,8 +2837,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 var param = element.get_Parameter(parameterName);
-                var val = (int)GetParameterValue(param);
-                return val;
+                return (int)GetParameterValue(param);
             }
             catch { }
             return defaultValue;
@@ -2976,13 +2973,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 var typeId = element.GetTypeId();
                 if (doc == null)
                 {
-                    var objType = GetElement(element.Document, typeId);
-                    return objType;
+                    return GetElement(element.Document, typeId);
                 }
                 else
                 {
-                    var objType = GetElement(element.Document, typeId);
-                    return objType;
+                    return GetElement(element.Document, typeId);
                 }
             }
             catch
@@ -2992,8 +2987,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
         public static ElementType GetObjectTypeAsElementType(Element element)
         {
-            var ElType = GetObjectTypeAsElement(element) as ElementType;
-            return ElType;
+            return GetObjectTypeAsElement(element) as ElementType;
         }
         #endregion
 
@@ -3002,8 +2996,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var val = p.Set(value);
-                return val;
+                return p.Set(value);
             }
             catch
             { }
@@ -3014,8 +3007,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var val = p.Set(value);
-                return val;
+                return p.Set(value);
             }
             catch
             { }
@@ -3026,8 +3018,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var val = p.Set(value);
-                return val;
+                return p.Set(value);
             }
             catch
             { }
@@ -3046,46 +3037,39 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (value is string)
                 {
                     string v_string = value.ToString();
-                    var val = p.Set(v_string);
-                    return val;
+                    return p.Set(v_string);
                 }
                 if (value is double)
                 {
                     double v_string = (double)value;
-                    var val = p.Set(v_string);
-                    return val;
+                    return p.Set(v_string);
                 }
                 if (value is decimal)
                 {
                     double v_string = Convert.ToDouble(value);
-                    var val = p.Set(v_string);
-                    return val;
+                    return p.Set(v_string);
                 }
                 if (value is Element)
                 {
                     ElementId v_string = ((Element)value).Id;
-                    var val = p.Set(v_string);
-                    return val;
+                    return p.Set(v_string);
                 }
                 if (value is ElementId)
                 {
                     ElementId v_string = (ElementId)value;
-                    var val = p.Set(v_string);
-                    return val;
+                    return p.Set(v_string);
                 }
                 if (value is int)
                 {
                     int v_string = (int)value;
-                    var val = p.Set(v_string);
-                    return val;
+                    return p.Set(v_string);
                 }
                 if (value is bool)
                 {
                     bool v_string = (bool)value;
                     int v = 0;
                     if (v_string) v = 1;
-                    var val = p.Set(v);
-                    return val;
+                    return p.Set(v);
                 }
                 if (value is System.DBNull)
                 {
@@ -3094,18 +3078,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     {
                         case StorageType.Integer:
                             {
-                                var val = p.Set(0);
-                                return val;
+                                return p.Set(0);
                             }
                         case StorageType.Double:
                             {
-                                var val = p.Set(0.0);
-                                return val;
+                                return p.Set(0.0);
                             }
                         case StorageType.String:
                             {
-                                var val = p.Set(string.Empty);
-                                return val;
+                                return p.Set(string.Empty);
                             }
                     }
                 }
@@ -3181,8 +3162,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 try
                 {
                     var val = Convert.ChangeType(value, type);
-                    var ok = SetParameterValue(param, val);
-                    return ok;
+                    return SetParameterValue(param, val);
                 }
                 catch
                 { }
@@ -3284,8 +3264,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 }
                 if (nonReadOnlyCollection.Count == 1)
                 {
-                    string ret = GetParameterValueString(nonReadOnlyCollection[0]);
-                    return ret;
+                    return GetParameterValueString(nonReadOnlyCollection[0]);
                 }
             }
             catch { }
@@ -3482,8 +3461,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 FamilyInstance familyInstance = element as FamilyInstance;
                 if (familyInstance != null)
                 {
-                    int l = GetNestLevelNext(familyInstance, ref levelNest);
-                    return l;
+                    return GetNestLevelNext(familyInstance, ref levelNest);
                 }
             }
             catch
@@ -3500,8 +3478,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var uid = element.Id.IntegerValue + "-" + element.Document.PathName;
-                return uid;
+                return element.Id.IntegerValue + "-" + element.Document.PathName;
             }
             catch (Exception ex)
             {
@@ -3558,8 +3535,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (oElement == null) return 0.0;
                 var value = GetParameterValue(oElement, paramName);
                 if (value == null) return 0.0;
-                double v = Convert.ToDouble(value);
-                return v;
+                return Convert.ToDouble(value);
             }
             catch (Exception ex)
             {
@@ -3574,8 +3550,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var value = GetParameterValue(param);
                 if (value == null) return 0.0;
-                double v = Convert.ToDouble(value);
-                return v;
+                return Convert.ToDouble(value);
             }
             catch (Exception ex)
             {
@@ -3590,8 +3565,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var value = GetParameterValue(oElement, paramName);
                 if (value == null) return 0.0;
-                double v = Convert.ToDouble(value);
-                return v;
+                return Convert.ToDouble(value);
             }
             catch (Exception ex)
             {
@@ -3606,8 +3580,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var value = GetParameterValue(oElement, param);
                 if (value == null) return null;
-                double v = Convert.ToDouble(value);
-                return v;
+                return Convert.ToDouble(value);
             }
             catch (Exception ex)
             {
@@ -3622,8 +3595,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var value = GetParameterValue(oElement, paramName);
                 if (value == null) return null;
-                double v = Convert.ToDouble(value);
-                return v;
+                return Convert.ToDouble(value);
             }
             catch (Exception ex)
             {
@@ -3639,8 +3611,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var value = GetParameterValue(parameter);
                 if (value == null) return null;
-                double v = Convert.ToDouble(value);
-                return v;
+                return Convert.ToDouble(value);
             }
             catch (Exception ex)
             {
@@ -3659,8 +3630,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var value = GetParameterValue(oElement, name);
                 if (value == null) return null;
-                var boolean = Convert.ToBoolean(value);
-                return boolean;
+                return Convert.ToBoolean(value);
             }
             catch (Exception ex)
             {
@@ -3675,8 +3645,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var value = GetParameterValue(oElement, builtInParameter);
                 if (value == null) return null;
-                var boolean = Convert.ToBoolean(value);
-                return boolean;
+                return Convert.ToBoolean(value);
             }
             catch (Exception ex)
             {
@@ -3691,8 +3660,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var valueNullable = GetParameterValueAsBooleanNullable(oElement, name);
                 if (!valueNullable.HasValue) return false;
-                var boolean = valueNullable.Value;
-                return boolean;
+                return valueNullable.Value;
             }
             catch (Exception ex)
             {
@@ -3707,8 +3675,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 var valueNullable = GetParameterValueAsBooleanNullable(oElement, builtInParameter);
                 if (!valueNullable.HasValue) return false;
-                var boolean = valueNullable.Value;
-                return boolean;
+                return valueNullable.Value;
             }
             catch (Exception ex)
             {
@@ -3744,8 +3711,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 var eId = new ElementId(id);
-                Element element = oDocument.GetElement(eId);
-                return element;
+                return oDocument.GetElement(eId);
             }
             catch (Exception ex)
             {
@@ -3765,8 +3731,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 var eId = new ElementId(id);
-                Element element = oDocument.Document.GetElement(eId);
-                return element;
+                return oDocument.Document.GetElement(eId);
             }
             catch (Exception ex)
             {
@@ -3779,8 +3744,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var val = document.GetElement(r);
-                return val;
+                return document.GetElement(r);
             }
             catch (Exception ex)
             {
@@ -3833,8 +3797,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var element = oDocument.GetElement(uid);
-                return element;
+                return oDocument.GetElement(uid);
             }
             catch (Exception ex)
             {
@@ -3879,8 +3842,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 if (element is Autodesk.Revit.DB.Panel)
                 {
-                    Autodesk.Revit.DB.Panel curtainetPanel = element as Autodesk.Revit.DB.Panel;
-                    familyInstance = curtainetPanel;
+                    familyInstance = element as Autodesk.Revit.DB.Panel;
                 }
                 else familyInstance = null;
             }
@@ -4051,8 +4013,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 double width = 0.0;
                 double height = 0.0;
                 Util.GetWidthAndHeight(fi, ref width, ref height);
-                double value = width * height;
-                area = value;
+                area = width * height;
             }
             else
             {
@@ -4185,8 +4146,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var id = element.ChangeTypeId(elementId);
-                return id;
+                return element.ChangeTypeId(elementId);
             }
             catch (Exception ex)
             {
@@ -4245,8 +4205,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 if (element != null)
                 {
-                    ICollection<ElementId> deletedInControl = element.Document.Delete(element);
-                    return deletedInControl;
+                    return element.Document.Delete(element);
                 }
             }
             catch (Exception ex)
@@ -4262,8 +4221,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 if (document != null && element != null)
                 {
-                    ICollection<ElementId> deletedInControl = document.Delete(element);
-                    return deletedInControl;
+                    return document.Delete(element);
                 }
             }
             catch (Exception ex)
@@ -4279,8 +4237,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 if (document != null && elementId != null)
                 {
-                    ICollection<ElementId> deletedInControl = document.Delete(elementId);
-                    return deletedInControl;
+                    return document.Delete(elementId);
                 }
             }
             catch (Exception ex)
@@ -4300,8 +4257,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 if (document != null && elementIds != null && elementIds.Count > 0)
                 {
-                    ICollection<ElementId> deletedInControl = document.Delete(elementIds);
-                    return deletedInControl;
+                    return document.Delete(elementIds);
                 }
             }
             catch (Exception ex)
@@ -4317,8 +4273,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 if (document != null && elements != null && elements.Size > 0)
                 {
-                    ICollection<ElementId> deletedInControl = document.Delete(elements);
-                    return deletedInControl;
+                    return document.Delete(elements);
                 }
             }
             catch (Exception ex)
@@ -4360,8 +4315,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var uid = element.UniqueId;
-                return uid;
+                return element.UniqueId;
             }
             catch (Exception ex)
             {
@@ -4415,8 +4369,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var val = p.SetValueString(value);
-                return val;
+                return p.SetValueString(value);
             }
             catch
             { }
@@ -4719,10 +4672,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             ElementInfoCS ei = new ElementInfoCS(element, false);
             ei.Space = GetSpace(element);
             ei.Room = GetRoom(element);
-            SpatialElement spatialElement = GetSpatialElement(ei, roomFirst);
-
-
-            return spatialElement;
+            return GetSpatialElement(ei, roomFirst);
         }
 
         /// <summary>

@@ -110,8 +110,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (paramValue != null)
                 {
                     string[] parameterSplit = paramValue.Split(':');
-                    string workPlaneName = parameterSplit[parameterSplit.Length - 1].Trim();
-                    levelName = workPlaneName;
+                    levelName = parameterSplit[parameterSplit.Length - 1].Trim();
                 }
             }
 
@@ -127,8 +126,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<Level> basePlaneLevels = LevelUtil.GetAllLevels(document);
 
-            Level level = GetLevelByElevation(elevation, lookForNearest, takeBotom, ref basePlaneLevels);
-            return level;
+            return GetLevelByElevation(elevation, lookForNearest, takeBotom, ref basePlaneLevels);
         }
         public static List<Level> GetAllLevels(Document document)
         {

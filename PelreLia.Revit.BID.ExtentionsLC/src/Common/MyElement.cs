@@ -33,8 +33,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             ElementInfoCS elementInfoCS = new ElementInfoCS(element, false);
             elementInfoCS.Space = ElementInfoCS.GetSpace(element, null);
             elementInfoCS.Room = ElementInfoCS.GetRoom(element);
-            SpatialElement value = ElementInfoCS.GetSpatialElement(elementInfoCS, roomFirst);
-            return value;
+            return ElementInfoCS.GetSpatialElement(elementInfoCS, roomFirst);
         }
 
         
@@ -140,8 +139,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 ElementId elementId = element.GetTypeId();
-                Element elementType = ElementInfoCS.GetElement(element.Document, elementId);
-                return elementType;
+                return ElementInfoCS.GetElement(element.Document, elementId);
             }
             catch (Exception ex1)
             {
@@ -158,8 +156,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 ElementId elementId = element.GetTypeId();
-                ElementType elementType = ElementInfoCS.GetElement(element.Document, elementId) as ElementType;
-                return elementType;
+                return ElementInfoCS.GetElement(element.Document, elementId) as ElementType;
             }
             catch (Exception ex1)
             {
@@ -438,8 +435,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 // The integer stored in the end-0 elevation parameter selects the vertical shift.
                 // 0 means no shift, 1 means half the height, 2 means the full height, and 3 means
                 // the above-level parameter value. Any other value leaves the shift at 0.
-                int num = parameter.AsInteger();
-                int num2 = num;
+                int num2 = parameter.AsInteger();
                 switch (num2)
                 {
                     case 0:
@@ -452,8 +448,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         Parameter parameter2 = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION_ABOVE_LEVEL);
                         if (parameter2 != null)
                         {
-                            double num3 = parameter2.AsDouble();
-                            offset = num3;
+                            offset = parameter2.AsDouble();
                             double angle = MyGeometry.GetAngleWithHorizontalPlain(beam);
                             // For a sloped beam, the vertical value is divided by the cosine of
                             // the slope. For example, 1.0 at 60° becomes 1.0 / 0.5 = 2.0.
@@ -546,8 +541,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 // parameter is used without a null check. A beam lacking it throws, and the catch
                 // then returns null.
                 Parameter parameter = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
-                int num = parameter.AsInteger();
-                int num2 = num;
+                int num2 = parameter.AsInteger();
                 switch (num2)
                 {
                     case 0:
@@ -562,8 +556,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         Parameter parameter2 = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION_ABOVE_LEVEL);
                         if (parameter2 != null)
                         {
-                            double num3 = parameter2.AsDouble();
-                            offset = num3;
+                            offset = parameter2.AsDouble();
                             double angle = MyGeometry.GetAngleWithHorizontalPlain(beam);
                             // Angles within 0.001 of horizontal skip the cosine division. Because
                             // of this the result is never divided by zero from a vertical value.
@@ -767,8 +760,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         if (element1 != null)
                         {
                             LocationCurve locationCurve1 = MyGeometry.GetLocationCurve(element1);
-                            Line line2 = document.Application.Create.NewLineBound(xa, p1);
-                            locationCurve1.Curve = line2;
+                            locationCurve1.Curve = document.Application.Create.NewLineBound(xa, p1);
                         }
                         DocumentManager.RegenerateDocument(document);
                     }
@@ -1039,8 +1031,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 LocationCurve locationCurve = element.Location as LocationCurve;
-                Line line = element.Document.Application.Create.NewLineBound(point1, point2);
-                locationCurve.Curve = line;
+                locationCurve.Curve = element.Document.Application.Create.NewLineBound(point1, point2);
             }
             catch (Exception e1)
             {
@@ -1079,8 +1070,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 if (retVal != null)
                 {
                     LocationCurve locationCurve1 = MyGeometry.GetLocationCurve(retVal);
-                    Line line1 = document.Application.Create.NewLineBound(point1, point2);
-                    locationCurve1.Curve = line1;
+                    locationCurve1.Curve = document.Application.Create.NewLineBound(point1, point2);
                 }
                 // Regenerates and refreshes even when the copy failed.
                 DocumentManager.RegenerateWithRefreshActiveView(document);

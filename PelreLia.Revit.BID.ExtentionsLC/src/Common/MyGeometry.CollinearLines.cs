@@ -22,8 +22,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 List<CurveLoop> curveLoopList = GetCurveLoopList(application, curvesList);
-                Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, XYZ.BasisZ, extrusionDist);
-                return solid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, XYZ.BasisZ, extrusionDist);
             }
             catch (Exception ex)
             {
@@ -74,8 +73,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             XYZ newStartPoint = new XYZ(p1.X, p1.Y, 0);
             XYZ newEndPoint = new XYZ(p2.X, p2.Y, 0);
 
-            Line hLine = application.Create.NewLineBound(newStartPoint, newEndPoint);
-            return hLine;
+            return application.Create.NewLineBound(newStartPoint, newEndPoint);
 
 
 
@@ -444,8 +442,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 ProceedLinesData lineData = new ProceedLinesData(application, lines);
                 while (true)
                 {
-                    var nn = lineData.Data.Where(p => !p.Proceeded).ToList();
-                    var line = nn;
+                    var line = lineData.Data.Where(p => !p.Proceeded).ToList();
                     if (line.Count == 0)
                     {
                         return resultL;
@@ -529,8 +526,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 XYZ a2 = GetEndPoint(line, 1);
                 XYZ b1 = transform.OfPoint(a1);
                 XYZ b2 = transform.OfPoint(a2);
-                Line l1 = document.Application.Create.NewLineBound(b1, b2);
-                return l1;
+                return document.Application.Create.NewLineBound(b1, b2);
 
 
             }
@@ -545,8 +541,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                XYZ b1 = transform.OfPoint(point);
-                return b1;
+                return transform.OfPoint(point);
             }
             catch (Exception ex)
             {

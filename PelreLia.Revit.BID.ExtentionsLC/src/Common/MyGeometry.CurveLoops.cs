@@ -573,8 +573,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<Autodesk.Revit.DB.Line> o= MyGeometry.GetLinesTessellated(application, curveList);
             ProceedLinesData oProceedLinesData = new ProceedLinesData(application,o);
-            List<List<Curve>> oReturn = oProceedLinesData.GetLinesContinuos();
-            return oReturn;
+            return oProceedLinesData.GetLinesContinuos();
         }
         public static List<Autodesk.Revit.DB.Line> GetLinesTessellated(Autodesk.Revit.ApplicationServices.Application application, List<Curve> curveList)
         {

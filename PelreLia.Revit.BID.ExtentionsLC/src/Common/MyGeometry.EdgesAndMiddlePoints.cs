@@ -30,9 +30,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
                 // The result is the midpoint of that farthest pair, which for a rectangle is its
                 // centre: corners (0,0,0) and (4,2,0) give (2,1,0).
-                var middlePoint = GetMiddlePoint(psx, pointx);
-
-                return middlePoint;
+                return GetMiddlePoint(psx, pointx);
             }
             catch (Exception ex)
             {
@@ -81,8 +79,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 var curve = GetLocationCurveCurve(element);
-                var vector = GetVectorOfCurve(curve);
-                return vector;
+                return GetVectorOfCurve(curve);
             }
             catch (Exception ex)
             {
@@ -141,8 +138,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 // On failure, such as a null point, the caller's default is returned instead of
                 // throwing.
-                double l1 = p1.DistanceTo( p2);
-                return l1;
+                return p1.DistanceTo( p2);
             }
             catch (Exception ex)
             {
@@ -160,8 +156,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 // The angle is in radians and turns around the given axis through origin, not
                 // through the world origin.
                 var transform = Transform.CreateRotationAtPoint(axis, angle, origin);
-                var nt = transform.OfPoint(point);
-                return nt;
+                return transform.OfPoint(point);
             }
             catch (Exception ex)
             {
@@ -422,8 +417,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 // The normalized parameter 0.5 is the middle of the curve's own parameter range,
                 // which for a line is the midpoint of its ends.
-                XYZ middlePoint = curve.Evaluate(0.5, true);
-                return middlePoint;
+                return curve.Evaluate(0.5, true);
             }
             catch (Exception ex)
             {
@@ -444,8 +438,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 var direction = (point2 - point1).Normalize();
                 // Moving half the distance along the unit direction is the plain average: (0,0,0)
                 // and (4,2,0) give (2,1,0).
-                var middlePoint = point1 + direction * distance / 2;
-                return middlePoint;
+                return point1 + direction * distance / 2;
             }
             catch (Exception ex)
             {
@@ -532,8 +525,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 // Component-wise absolute value, for example (-1,2,-3) becomes (1,2,3).
-                var xyz = new XYZ(Math.Abs(vector.X), Math.Abs(vector.Y), Math.Abs(vector.Z));
-                return xyz;
+                return new XYZ(Math.Abs(vector.X), Math.Abs(vector.Y), Math.Abs(vector.Z));
             }
             catch (Exception ex)
             {
@@ -548,8 +540,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 // Together with GetXYZMax this gives opposite corners of the box spanning both
                 // points, for example (1,5,0) and (3,2,4) give a minimum of (1,2,0).
-                var xyzMin = new XYZ(Math.Min(p1.X, p2.X), Math.Min(p1.Y, p2.Y), Math.Min(p1.Z, p2.Z));
-                return xyzMin;
+                return new XYZ(Math.Min(p1.X, p2.X), Math.Min(p1.Y, p2.Y), Math.Min(p1.Z, p2.Z));
             }
             catch
             {
@@ -562,8 +553,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var xyzMax = new XYZ(Math.Max(p1.X, p2.X), Math.Max(p1.Y, p2.Y), Math.Max(p1.Z, p2.Z));
-                return xyzMax;
+                return new XYZ(Math.Max(p1.X, p2.X), Math.Max(p1.Y, p2.Y), Math.Max(p1.Z, p2.Z));
             }
             catch
             {
@@ -580,8 +570,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 // AngleTo gives an unsigned angle from 0 to π, so the order of the two vectors
                 // does not change the result.
-                double angle = vector1.AngleTo(vector2);
-                return angle;
+                return vector1.AngleTo(vector2);
             }
             catch (Exception ex)
             {

@@ -108,8 +108,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             y2 = x * bX.Y + y * bY.Y + z * bZ.Y + bOrigin.Y;
             z1 = x * bX.Z + y * bY.Z + z * bZ.Z + bOrigin.Z;
 
-            XYZ pt_on_new_basis = new XYZ(x1, y2, z1);
-            return pt_on_new_basis;
+            return new XYZ(x1, y2, z1);
 
 
         }
@@ -422,8 +421,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         public static List<ModelLine> DrawFaceEadgesTriangulated(Document oDocument, Face face)
         {
             Mesh mesh = face.Triangulate();
-            List<ModelLine> oModelLines = DrawMesh(oDocument, mesh);
-            return oModelLines;
+            return DrawMesh(oDocument, mesh);
         }
 
         private static List<ModelLine> DrawMesh(Document oDocument, Autodesk.Revit.DB.Mesh m)

@@ -100,9 +100,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 SketchPlane skplane = docCreator.NewSketchPlane(geomPlane);
 
                 // The boundary line is created in oAreaView. Failure is logged and returns null.
-                ModelCurve modelCurve =
-                     docCreator.NewAreaBoundaryLine(skplane, oCurve, oAreaView);
-                return modelCurve;
+                return docCreator.NewAreaBoundaryLine(skplane, oCurve, oAreaView);
             }
             catch (System.Exception ex)
             {
@@ -767,12 +765,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 // With ZPrime at 0 the copy lies at the same height as the location line.
                 double ZPrime = 0;
 
-                Line result = oApplication.Create.NewLineBound(
+                return oApplication.Create.NewLineBound(
                     new XYZ(p1.X, p1.Y, p1.Z + ZPrime),
                     new XYZ(p2.X, p2.Y, p2.Z + ZPrime)
                     );
-
-                return result;
             }
             catch (System.Exception)
             {
@@ -864,8 +860,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         if (geoIterate.Current is GeometryInstance)
                         {
                             GeometryInstance GeoInstance = geoIterate.Current as GeometryInstance;
-                            XYZ result = GeoInstance.Transform.Origin;
-                            return result;
+                            return GeoInstance.Transform.Origin;
                         }
                     }
                 }

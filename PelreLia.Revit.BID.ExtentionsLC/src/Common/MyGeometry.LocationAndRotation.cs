@@ -33,8 +33,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 var bb = element.get_BoundingBox(null);
-                var midPoint = MyGeometry.GetBoundingBoxMidPoint(bb);
-                return midPoint;
+                return MyGeometry.GetBoundingBoxMidPoint(bb);
             }
             catch (Exception e)
             {
@@ -46,8 +45,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var bb = element.get_BoundingBox(null);
-                return bb;
+                return element.get_BoundingBox(null);
             }
             catch (Exception e)
             {
@@ -132,8 +130,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 {
                     if (element.Location is LocationPoint)
                     {
-                        var locationPoint = element.Location as LocationPoint;
-                        return locationPoint;
+                        return element.Location as LocationPoint;
                     }
                 }
             }
@@ -199,8 +196,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                             // Example: ends (0,0,0) and (1,0,1) give a plan direction (1,0,0) and
                             // an angle of PI/4.
                             XYZ directionTransportationLine = (p2 - p1).Normalize();
-                            double angle = vector.AngleTo(directionTransportationLine);
-                            return angle;
+                            return vector.AngleTo(directionTransportationLine);
                         }
                     }
                 }
@@ -285,8 +281,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 {
                     var startPoint = GetEndPoint(curve, 0);
                     var endPoint = GetEndPoint(curve, 1);
-                    XYZ vector = (endPoint-startPoint).Normalize();
-                    return vector;
+                    return (endPoint-startPoint).Normalize();
                 }
             }
             catch (Exception e)
@@ -299,8 +294,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                var angle = vector1.AngleTo(vector2);
-                return angle;
+                return vector1.AngleTo(vector2);
             }
             catch (Exception e)
             {
@@ -490,8 +484,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
 
                 // Facing crossed with hand, in that order; swapping them flips the result.
-                XYZ crossProduct = familyInstance.FacingOrientation.CrossProduct(familyInstance.HandOrientation);
-                return crossProduct;
+                return familyInstance.FacingOrientation.CrossProduct(familyInstance.HandOrientation);
             }
             catch (Exception e)
             {
@@ -507,8 +500,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             // Both ends take the start point's Z, giving the plan direction of the host line at
             // the start height. A vertical host gives two equal points and NewLineBound fails.
             var v1 = new XYZ(p1.X, p1.Y, p0.Z);
-            Line v = commandData.Application.Application.Create.NewLineBound(v0, v1);
-            return v;
+            return commandData.Application.Application.Create.NewLineBound(v0, v1);
         }
         public static void RotateFamilyInstanceAlongLocationLine(ExternalCommandData commandData, Element relatedElement, FamilyInstance familyInstance)
         {

@@ -242,8 +242,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 // The point takes minimum X, maximum Y and minimum Z, which is the upper-left
                 // corner in plan at the bottom of the box. An element with no box in this view
                 // throws, and the method returns null.
-                XYZ point = new XYZ(bb.Min.X, bb.Max.Y, bb.Min.Z);
-                return point;
+                return new XYZ(bb.Min.X, bb.Max.Y, bb.Min.Z);
             }
             catch (Exception ex)
             {
@@ -263,8 +262,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<Face> oFaces = new List<Face>();
 
-            List<XYZ> res = FindIntersectionsMethod(oCurve, oElement, ref oFaces, _commandData);
-            return res;
+            return FindIntersectionsMethod(oCurve, oElement, ref oFaces, _commandData);
         }
 
         /// <summary>
@@ -277,8 +275,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<Face> oFaces = new List<Face>();
 
-            List<XYZ> res = FindIntersectionsMethod(oCurve, oElement, ref oFaces, oElement.Document.Application);
-            return res;
+            return FindIntersectionsMethod(oCurve, oElement, ref oFaces, oElement.Document.Application);
         }
 
         /// <summary>
@@ -609,8 +606,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     XYZ point1 = RecalculateBeamPoint(element, GetEndPoint(LocationCurve, 1));
                     // The recalculated curve is always a bound line through the two moved end
                     // points, even when the location curve was an arc.
-                    Curve oLocationCurve = element.Document.Application.Create.NewLineBound(point0, point1);
-                    return oLocationCurve;
+                    return element.Document.Application.Create.NewLineBound(point0, point1);
                 }
                 else return LocationCurve;
             }
@@ -681,8 +677,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     double y3 = (-zWidth + elevation) * Math.Cos(angle) - (xWidth * coeff_crossXY) * Math.Sin(angle);
 
                     XYZ point1 = point + XDir * x3;
-                    XYZ newLocationPoint1 = point1 + ZDir * y3;
-                    return newLocationPoint1;
+                    return point1 + ZDir * y3;
                 }
 
                 // Value 1 moves the axis by half the height, value 0 by the full height, and any
@@ -719,8 +714,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 double y22 = (zWidth * coeff_cross_z) * Math.Cos(angle) - (xWidth * coeff_crossXY) * Math.Sin(angle);
 
                 XYZ point2 = point + XDir * x22;
-                XYZ newLocationPoint = point2 + ZDir * y22;
-                return newLocationPoint;
+                return point2 + ZDir * y22;
             }
             catch (Exception ex)
             {

@@ -270,11 +270,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             double u = k1 / k2;
 
             // u is not clamped, so the point may lie outside the segment from la to lb.
-            XYZ resPoint = new XYZ(la.X + (lb.X - la.X) * u, 
-                                   la.Y + (lb.Y - la.Y) * u, 
-                                   la.Z + (lb.Z - la.Z) * u);
-
-            return resPoint;
+            return new XYZ(la.X + (lb.X - la.X) * u, 
+                           la.Y + (lb.Y - la.Y) * u, 
+                           la.Z + (lb.Z - la.Z) * u);
         }
 
         public static void LengthenLine(UIApplication oApplication,ref XYZ pStart, ref XYZ pEnd, double lengthenStart, double lengthenEnd)
@@ -303,8 +301,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             XYZ XYZ1 = GetEndPoint(sourceline, 0) + dv;
             XYZ XYZ2 = GetEndPoint(sourceline, 1) + dv;
-            Line line = objCreationApplication.NewLineBound(XYZ1, XYZ2);
-            return line;
+            return objCreationApplication.NewLineBound(XYZ1, XYZ2);
         }
 
         public static Line MakeLineUnbound(ref Application oApplication,Line line)
@@ -314,8 +311,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
             XYZ dir =  (q - p).Normalize() ;
             // The unbound line passes through the start point and points from start to end.
-            Line nline = oApplication.Create.NewLineUnbound(p, dir);
-            return nline;
+            return oApplication.Create.NewLineUnbound(p, dir);
 
         }
 
@@ -631,9 +627,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             // Example: x1=(0,0,0), x2=(2,0,0), x3=(1,-1,0), x4=(1,1,0) give numer 8, denom 16, s
             // 0.5 and the point (1,0,0).
             double s_intersect1 = numer / denom;
-            XYZ p_intersect1 = x1 + x21 * s_intersect1;
-
-            return p_intersect1;
+            return x1 + x21 * s_intersect1;
         }
 
 
@@ -684,9 +678,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         public static SetComparisonResult GetCurvesIntersectionSetComparisonResult(Curve oLine1, Curve oLine2)
         {
             IntersectionResultArray results = null;
-            SetComparisonResult oR = oLine1.Intersect(oLine2, out results);
-
-            return oR;
+            return oLine1.Intersect(oLine2, out results);
         }
     }
 

@@ -348,13 +348,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
         DataView GetDataView(string name, string category)
         {
-            DataView dataView = DataSetUtilities.GetDataView(
+            return DataSetUtilities.GetDataView(
                     this._toolTipsData,
                     new string[2] { "Name", 
                                     "Category" },
                     new string[2] { name, category });
-
-            return dataView;
         }
 
     }

@@ -33,8 +33,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             if (null != roomParameter && roomParameter.AsElementId().IntegerValue != -1)
             {
                 Element roomElement = ElementInfoCS.GetElement(element.Document, roomParameter.AsElementId());
-                Room r = roomElement as Room;
-                return r;
+                return roomElement as Room;
             }
 
             if(element is FamilyInstance)

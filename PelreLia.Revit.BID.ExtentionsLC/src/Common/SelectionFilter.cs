@@ -372,9 +372,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     if (pipe == null)
                         return false;
 
-                    bool itIsRangePipe = ElementInfoCS.GetParameterValueAsBooleanNotNullable(pipe, GlobalConstantsBid.ParameterName_RangePipe);
-
-                    return itIsRangePipe;
+                    return ElementInfoCS.GetParameterValueAsBooleanNotNullable(pipe, GlobalConstantsBid.ParameterName_RangePipe);
                 }
                 catch (Exception ex)
                 {

@@ -309,8 +309,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
             string FId = Properties.Resources.ApplicationData_Product;
 
-            string Product = Common.ConfigAppDomain.GetValue("ApplicationData_Product", FId);
-            string strProductFolder = Product;
+            string strProductFolder = Common.ConfigAppDomain.GetValue("ApplicationData_Product", FId);
             string strProductFullFolder = Path.Combine(path, strProductFolder);
             if (!Directory.Exists(strProductFullFolder))
             {
@@ -458,9 +457,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             string docFolder = Path.Combine(StrApp, strProductFolder);
 
             // Only the path is resolved: no folder is created and no existing file is touched.
-            string FileName = GetFullPath(docFolder, sFileName, FileExistsAction.None);
-
-            return FileName;
+            return GetFullPath(docFolder, sFileName, FileExistsAction.None);
         }
 
         /// <summary>
@@ -726,8 +723,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         {
             string strFolder = Path.Combine(productFolder, subProductFolder);
             string StrApp = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-            string docFolder = Path.Combine(StrApp, strFolder);
-            return docFolder;
+            return Path.Combine(StrApp, strFolder);
         }
 
         /// <summary>

@@ -26,8 +26,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
                     if (compoundStructure != null)
                     {
-                        var layers = compoundStructure.GetLayers().ToList();
-                        return layers;
+                        return compoundStructure.GetLayers().ToList();
                     }
                 }
             }

@@ -148,8 +148,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             var selectedRows = from DataGridViewCell cell in dg.SelectedCells
                                select cell.OwningRow;
 
-            List<DataGridViewRow> listSelectedRows = selectedRows.Distinct().ToList();
-            return listSelectedRows;
+            return selectedRows.Distinct().ToList();
         }
 
         public static void DisableSort(DataGridView dataGridView)

@@ -185,8 +185,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         public static DataView GetDataView(DataTable dataTable, string fieldName, string fieldValue)
         {
             string filter = "[" + fieldName + "]='" + SqlEncode(fieldValue) + "'";
-            DataView view = new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
-            return view;
+            return new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
         }
 
         public static object GetValueObject(DataTable dataTable, string fieldName, string fieldValue, string valueField)
@@ -218,8 +217,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             }
             // Throws when fieldNames is empty. fieldValues must be at least as long as fieldNames.
             filter = filter.Substring(5);
-            DataView view = new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
-            return view;
+            return new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
         }
 
         public static bool GetValueBool(DataRow dataRow, string fieldName)

@@ -269,9 +269,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                     return null;
                 }
 
-                var returned = GetFilteredElementCollectorByOutline(document, outline);
-
-                return returned;
+                return GetFilteredElementCollectorByOutline(document, outline);
             }
             catch (Exception e)
             {
@@ -561,8 +559,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 var pt0 = p0;
                 var pt1 = p1;
 
-                Outline outline = new Outline(pt0, pt1);
-                return outline;
+                return new Outline(pt0, pt1);
             }
             catch (Exception e)
             {
@@ -578,8 +575,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         public static ElementFilter GetCategoriesFilter(ICollection<int> categoryIds)
         {
             List<ElementFilter> filters = FilteredElementCollectorUtilities.GetCategoriesFilters(categoryIds);
-            LogicalOrFilter filter = new LogicalOrFilter(filters);
-            return filter;
+            return new LogicalOrFilter(filters);
         }
 
         public static List<ElementFilter> GetCategoriesFilters(ICollection<int> categoryIds)
@@ -771,9 +767,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 FilteredElementCollector collector = new FilteredElementCollector(view.Document, view.Id);
 
                 // The "as" cast yields null if ToElements returns a collection that is not a List.
-                List<Element> elements = collector.WhereElementIsNotElementType().ToElements() as List<Element>;
-                
-                return elements;
+                return collector.WhereElementIsNotElementType().ToElements() as List<Element>;
             }
             catch (Exception e)
             {

@@ -378,8 +378,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
       try
       {
 
-        Control control = controlCollection[controlName];
-        return control;
+        return controlCollection[controlName];
       }
       catch (Exception exc)
       {

@@ -212,8 +212,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             // Copying into a Bitmap lets Clone work on any Image type. cropArea must lie inside
             // the image bounds.
             Bitmap bmpImage = new Bitmap(img);
-            Bitmap bmpCrop = bmpImage.Clone(cropArea, bmpImage.PixelFormat);
-            return bmpCrop;
+            return bmpImage.Clone(cropArea, bmpImage.PixelFormat);
         }
 
         public static void FillImageWhithWhite(Bitmap image)
@@ -282,8 +281,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                         {
                             System.Drawing.Imaging.Encoder myEncoder = System.Drawing.Imaging.Encoder.Quality;
                             EncoderParameters myEncoderParameters = new EncoderParameters(1);
-                            EncoderParameter myEncoderParameter = new EncoderParameter(myEncoder, 100L);
-                            myEncoderParameters.Param[0] = myEncoderParameter;
+                            myEncoderParameters.Param[0] = new EncoderParameter(myEncoder, 100L);
                             imageToConvert.Save(fullConfigFile, jgpEncoder, myEncoderParameters);
                         }
                         else

@@ -784,8 +784,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 modifyForm.RefreshActiveViewAfterFormIsActivated = true;
 
 
-                Modify2CommonCommandsForInterference commands = new Modify2CommonCommandsForInterference();
-                modifyForm.FormController = commands;
+                modifyForm.FormController = new Modify2CommonCommandsForInterference();
 
                 PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers.ModifyModlessFormControls.Modless_MulticonfigurationController conf
                     = new Common.Controls.Modify2.Controllers.ModifyModlessFormControls.Modless_MulticonfigurationController("I_MC");

@@ -52,15 +52,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         public static string GetFullPath(Assembly assembly, Document document, string FileName)
         {
             string path = GetPath(assembly, document);
-            string output = Path.Combine(path, FileName);
-            return output;
+            return Path.Combine(path, FileName);
         }
 
         public static string GetFullPath(string FileName)
         {
             string path = GetPath();
-            string output = Path.Combine(path, FileName);
-            return output;
+            return Path.Combine(path, FileName);
         }
 
         /// <summary>

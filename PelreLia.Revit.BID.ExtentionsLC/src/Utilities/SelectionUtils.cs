@@ -494,8 +494,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         {
             try
             {
-                Reference elRef = commandData.Application.ActiveUIDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt);
-                return elRef;
+                return commandData.Application.ActiveUIDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt);
             }
             catch (Exception exc) { DebugUtilities.WriteLine(" aaaa  ", exc); }
             return null;
@@ -530,8 +529,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         {
             try
             {
-                Reference elRef = uiDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt);
-                return elRef;
+                return uiDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt);
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
@@ -854,8 +852,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             cBForm.buttonCloseVisible(true);
             cBForm.buttonOkVisible(true);
             cBForm.buttonTypeNameConfigurationVisible(true);
-            var TypeNamingController = new OpeningsTypeNamingController();
-            cBForm.TypeNamingController = TypeNamingController;
+            cBForm.TypeNamingController = new OpeningsTypeNamingController();
 
             var cat = commandData.Application.ActiveUIDocument.Document.Settings.Categories[category];
             cBForm.InitializeForTypeChange(commandData, cat.Id);

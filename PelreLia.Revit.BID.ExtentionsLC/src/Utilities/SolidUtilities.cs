@@ -51,10 +51,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
                 // Extrudes along Z unless a direction is given; the profile stays in the XY plane
                 // in either case.
-                Solid s1 = GeometryCreationUtilities.CreateExtrusionGeometry(
+                return GeometryCreationUtilities.CreateExtrusionGeometry(
                     profileLoops, directionVector == null ? XYZ.BasisZ : directionVector, height);
-
-                return s1;
 
 
             }

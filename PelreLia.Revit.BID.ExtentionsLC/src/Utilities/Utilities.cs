@@ -423,8 +423,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         {
             // Two-point line through (x0,y0) and (x1,y1); x outside the range extrapolates.
             // (0,0)-(10,100) at x=2.5 gives 25. Equal x0 and x1 give Infinity or NaN.
-            double result = y0 * (x - x1) / (x0 - x1) + y1 * (x - x0) / (x1 - x0);
-            return result;
+            return y0 * (x - x1) / (x0 - x1) + y1 * (x - x0) / (x1 - x0);
         }
 
 

@@ -188,8 +188,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
 
         if (element != null)
         {
-          AssemblyInstance assemblyInstance = element as AssemblyInstance;
-          return assemblyInstance;
+          return element as AssemblyInstance;
         }
       }
       catch (Exception exc)

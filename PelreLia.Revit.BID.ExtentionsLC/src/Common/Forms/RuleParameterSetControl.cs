@@ -313,8 +313,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
                             // The preview is rendered at the size given by GetSize, with
                             // VisualisationSize only gating whether it is shown.
                             Size imgSize = _parameterSet.GetSize();
-                            Bitmap image = symbol.GetPreviewImage(imgSize);
-                            pictureBoxVisualization.Image = image;
+                            pictureBoxVisualization.Image = symbol.GetPreviewImage(imgSize);
                         }
                     }
                 }

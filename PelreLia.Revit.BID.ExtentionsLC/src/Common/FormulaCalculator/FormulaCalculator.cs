@@ -43,8 +43,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
             {
                 string fullPath = ProgramData.GetFullPath(FileName);
 
-                FormulaCalculator result = Serializer.DeserializeXml(typeof(FormulaCalculator), fullPath) as FormulaCalculator;
-                return result;
+                return Serializer.DeserializeXml(typeof(FormulaCalculator), fullPath) as FormulaCalculator;
             }
             catch (Exception ex)
             {
@@ -299,8 +298,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
                     {
                         NormativeDataItem foundItem = item.Clone();
                         DisplayUnitType dut = item.CalculationDisplayUnitType.Value;
-                        double value = MyUnit.CovertFromAPI(dut, parameter.AsDouble());
-                        foundItem.Value = value;
+                        foundItem.Value = MyUnit.CovertFromAPI(dut, parameter.AsDouble());
 
 
                         // The list is shared by the project check and every row, so it ends up
@@ -766,8 +764,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
         /// </summary>
         public List<FormulaData> GetFormulaData(string parameterName)
         {
-            List<FormulaData> formulaDataList = FormulaDataList.Where(item => item.ParameterName == parameterName).ToList();
-            return formulaDataList;
+            return FormulaDataList.Where(item => item.ParameterName == parameterName).ToList();
         }
 
         /// <summary>

@@ -84,9 +84,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
                 var xml = ElementInfoCS.GetParameterValueString(element, parameterName);
                 if (!string.IsNullOrEmpty(xml))
                 {
-                    var item = Serializer.DeserializeXml(xml, typeof(FormulaData)) as FormulaData;
-
-                    return item;
+                    return Serializer.DeserializeXml(xml, typeof(FormulaData)) as FormulaData;
                 }
 
 
@@ -106,8 +104,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
         {
             var fileName = ProgramData.GetFullPath(assembly, document, FileName);
             var calc = Serializer.DeserializeXml(typeof(FormulaCalculator), fileName) as FormulaCalculator;
-            var items = calc.FormulaDataList.Where(item => item.ParameterName == parameterName).ToList();
-            return items;
+            return calc.FormulaDataList.Where(item => item.ParameterName == parameterName).ToList();
 
         }
 

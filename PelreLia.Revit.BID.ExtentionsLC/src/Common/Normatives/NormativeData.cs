@@ -552,8 +552,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Normatives
         public double GetMonthValue(int month)
         {
             string n = this._PV_A_ParameterName + string.Format("{0:00}", month);
-            double vl = (double)this._dt_PV_A.Rows[0][n];
-            return vl;
+            return (double)this._dt_PV_A.Rows[0][n];
         }
     }
 }

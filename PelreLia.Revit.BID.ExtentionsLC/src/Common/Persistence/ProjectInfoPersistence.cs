@@ -126,9 +126,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Persistence
         {
             try
             {
-                DataView dv = new DataView(_dataTable, DataSetUtilities.GetString4RowFilter(Code_FieldName, CodeId), "", DataViewRowState.CurrentRows);
-
-                return dv;
+                return new DataView(_dataTable, DataSetUtilities.GetString4RowFilter(Code_FieldName, CodeId), "", DataViewRowState.CurrentRows);
             }
             catch (Exception ex)
             {

@@ -331,8 +331,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.RulesConfiguration
                     // "_S", matching the columns created in SetDataFields.
                     if (fieldConfiguration.Serialize)
                     {
-                        string ser = Serializer.SerializeXml(c.Value);
-                        dr[c.OwningColumn.Name + Serialize_Postfix] = ser;
+                        dr[c.OwningColumn.Name + Serialize_Postfix] = Serializer.SerializeXml(c.Value);
                     }
                     else
                     {

@@ -533,9 +533,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
 
                 // The extrusion starts at end 0 and runs along the curve direction for the full
                 // length, so the solid covers exactly the span of the curve.
-                Solid proximitySolid = GeometryCreationUtilities.CreateExtrusionGeometry(allLoops, tDir, line.Length);
-
-                return proximitySolid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(allLoops, tDir, line.Length);
             }
             catch (Exception ex)
             {
@@ -605,9 +603,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
 
                 // Negating the direction extrudes away from the connector into the fixture's
                 // coverage side, for example downward from an upward-facing connector.
-                Solid proximitySolid = GeometryCreationUtilities.CreateExtrusionGeometry(allLoops, basisZ * -1.0, height1);
-
-                return proximitySolid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(allLoops, basisZ * -1.0, height1);
             }
             catch (Exception ex)
             {
@@ -699,9 +695,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
                     // side, so the hemisphere's flat face holds the diameter axis.
                     angle = Math.PI;
                 }
-                Solid sphere = GeometryCreationUtilities.CreateRevolvedGeometry(frame, allLoops, 0, angle);
-
-                return sphere;
+                return GeometryCreationUtilities.CreateRevolvedGeometry(frame, allLoops, 0, angle);
             }
             catch (Exception ex)
             {

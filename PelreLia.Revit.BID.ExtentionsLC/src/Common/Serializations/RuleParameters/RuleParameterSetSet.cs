@@ -114,8 +114,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Serializations.RuleParameters
     {
       try
       {
-        RuleParameterSetSet ruleParameterSet = Serializer.DeserializeXml(s, typeof (RuleParameterSetSet)) as RuleParameterSetSet;
-        return ruleParameterSet;
+        return Serializer.DeserializeXml(s, typeof (RuleParameterSetSet)) as RuleParameterSetSet;
       }
       catch (Exception ex)
       {

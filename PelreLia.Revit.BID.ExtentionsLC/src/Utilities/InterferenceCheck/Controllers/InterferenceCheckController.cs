@@ -427,8 +427,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
                                 // cell.
                                 string tn = InterferenceCheckConstants.RuleParameterSet_FieldName + Serialize_Postfix;
                                 string s = dr[tn].ToString();
-                                RuleParameterSet rps = Serializer.DeserializeXml(s, typeof(RuleParameterSet)) as RuleParameterSet;
-                                row.Cells[field.Name].Value = rps;
+                                row.Cells[field.Name].Value = Serializer.DeserializeXml(s, typeof(RuleParameterSet)) as RuleParameterSet;
                             }
                             else
                             {
@@ -494,8 +493,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
             {
                 if (fieldName == InterferenceCheckConstants.RuleParameterSet_FieldName)
                 {
-                    RuleParameterSet rps = Serializer.DeserializeXml(value, typeof(RuleParameterSet)) as RuleParameterSet;
-                    return rps;
+                    return Serializer.DeserializeXml(value, typeof(RuleParameterSet)) as RuleParameterSet;
                 }
             }
             catch (Exception ex)
@@ -547,8 +545,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
                 DataView dv = new DataView(t, rowFilter, "", DataViewRowState.CurrentRows);
                 if (dv.Count > 0)
                 {
-                    string res = dv[0][InterferenceCheckConstants.Guid_FieldName].ToString();
-                    return res;
+                    return dv[0][InterferenceCheckConstants.Guid_FieldName].ToString();
                 }
             }
             catch (Exception ex)
@@ -566,8 +563,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
         {
             try
             {
-                SolidProfileShape res = (SolidProfileShape)(int)GetFieldValue(key, InterferenceCheckConstants.Shape_FieldName);
-                return res;
+                return (SolidProfileShape)(int)GetFieldValue(key, InterferenceCheckConstants.Shape_FieldName);
             }
             catch (Exception ex)
             {
@@ -583,8 +579,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
         {
             try
             {
-                Enums.InsertFamilyType res = (Enums.InsertFamilyType)(int)GetFieldValue(key, InterferenceCheckConstants.InsertFamilyType_FieldName);
-                return res;
+                return (Enums.InsertFamilyType)(int)GetFieldValue(key, InterferenceCheckConstants.InsertFamilyType_FieldName);
             }
             catch (Exception ex)
             {
@@ -597,8 +592,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
         {
             try
             {
-                RuleParameterSet res = GetFieldValue(key, InterferenceCheckConstants.RuleParameterSet_FieldName) as RuleParameterSet;
-                return res;
+                return GetFieldValue(key, InterferenceCheckConstants.RuleParameterSet_FieldName) as RuleParameterSet;
             }
             catch (Exception ex)
             {
