@@ -692,7 +692,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         }
 
         /// <summary>
-        /// True only for a curve-located instance whose category id equals -2001320 and whose
+        /// True only for a curve-located instance of the OST_StructuralFraming category whose
         /// structural type is Beam, Brace or Column. A null Location or a null Category gives
         /// false.
         /// </summary>
@@ -710,7 +710,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             {
                 return false;
             }
-            if (beam.Category.Id.IntegerValue != -2001320)
+            if (beam.Category.Id.IntegerValue != (int)BuiltInCategory.OST_StructuralFraming)
             {
                 return false;
             }

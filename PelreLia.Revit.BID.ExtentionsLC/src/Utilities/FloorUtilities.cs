@@ -32,10 +32,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         public static double GetCeilingThickness(Element element)
         {
 
-            // Elements that are not in the category with this id, or have no usable type, give 0.
+            // Elements that are not ceilings, or have no usable type, give 0.
             double thick = 0.0;
             if (element != null)
-                if (element.Category != null && element.Category.Id.IntegerValue == -2000038)
+                if (element.Category != null && element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Ceilings)
                 {
                     ElementId idType = element.GetTypeId();
                     if (idType != null)
