@@ -2372,7 +2372,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
         /// <summary>
         /// When only a name is known, the level is looked up in the element's document by an exact,
-        /// case-insensitive string match on the parameter id -1008000, and the first match is
+        /// case-insensitive string match on its DATUM_TEXT parameter (the level name), and the first match is
         /// returned.
         /// </summary>
         public static Level GetLevel(Element element)
@@ -2383,7 +2383,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
             if (level == null && levelName != null)
             {
-                ParameterValueProvider provider = new ParameterValueProvider(new ElementId(-1008000));
+                ParameterValueProvider provider = new ParameterValueProvider(new ElementId((int)BuiltInParameter.DATUM_TEXT));
                 FilterStringEquals equals = new FilterStringEquals();
                 FilterRule rule = new FilterStringRule(provider, equals, levelName, false);
                 ElementParameterFilter filter = new ElementParameterFilter(rule);
