@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Runtime.Serialization.Formatters.Binary;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using PWNT = System.Windows.Forms;
 #endregion
 
 namespace PelreLia.Revit.BID.ExtentionsLC

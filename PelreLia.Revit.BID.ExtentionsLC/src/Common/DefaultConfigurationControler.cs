@@ -61,15 +61,15 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 string path = Path.Combine(_multiconfigurationController.GetLibraryLocation(), _folder);
                 string[] files = Directory.GetFiles(path);
 
-                var strings = from item in files select new { item, fn=Path.GetFileNameWithoutExtension(item)};
-                var byte_ = from a in strings select new {nums = a, Result= a.fn.Split('_')};
-                var byte__ = from a in byte_ select new {nums = a, Result = a.Result.Length > 0 ? a.Result[0] : "" };
+                var namedFiles = from item in files select new { item, fn=Path.GetFileNameWithoutExtension(item)};
+                var splitNames = from a in namedFiles select new {file = a, Result= a.fn.Split('_')};
+                var firstSegments = from a in splitNames select new {split = a, Result = a.Result.Length > 0 ? a.Result[0] : "" };
                 // Only the file name and full path reach the row; the first underscore segment
                 // computed above is never used.
-                var byte___ = from a in byte__ select new { FullName = a.nums.nums.fn, fn = a.nums.nums.item };
-                foreach (var con in byte___)
+                var configurations = from a in firstSegments select new { Name = a.split.file.fn, FullPath = a.split.file.item };
+                foreach (var con in configurations)
                 {
-                    dt.Rows.Add(con.FullName, con.fn, null, true);
+                    dt.Rows.Add(con.Name, con.FullPath, null, true);
                 }
             }
             catch (Exception e)

@@ -2389,11 +2389,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 ElementParameterFilter filter = new ElementParameterFilter(rule);
                 FilteredElementCollector collector = new FilteredElementCollector(element.Document);
 
-                List<Element> rooms = collector.OfClass(typeof(Level)).WherePasses(filter).ToElements().ToList();
+                List<Element> levels = collector.OfClass(typeof(Level)).WherePasses(filter).ToElements().ToList();
 
-                foreach (var room in rooms)
+                foreach (var candidate in levels)
                 {
-                    level = (Level)room;
+                    level = (Level)candidate;
                     break;
                 }
             }

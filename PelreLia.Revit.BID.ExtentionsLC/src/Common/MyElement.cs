@@ -472,35 +472,35 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
                     // First() throws when the vertical line meets no face. The outer catch then
                     // returns null.
-                    var xa = MyGeometry.GetIntersections(verticalLine, beam, ref intersectingFaces)
+                    var nearestHit = MyGeometry.GetIntersections(verticalLine, beam, ref intersectingFaces)
                         .Select(point => new { point, dist = beamCenterPoint.DistanceTo(point) })
                         .OrderBy(a => a.dist)
                         .Select(i => new { dist = i.dist, point = i.point })
                         .First();
-                    XYZ wa = null;
-                    XYZ xaa = null;
+                    XYZ newStart = null;
+                    XYZ newEnd = null;
                     // If the nearest hit is below the midpoint, both ends move down. Otherwise
                     // they move up. The extra 0.001 puts the line just past the face. For example,
                     // a hit 0.4 below gives a shift of -0.401.
-                    if (beamCenterPoint.Z - xa.point.Z > 0)
+                    if (beamCenterPoint.Z - nearestHit.point.Z > 0)
                     {
-                        wa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Y,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Z - (xa.dist + 0.001));
-                        xaa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Y,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Z - (xa.dist + 0.001));
+                        newStart = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Y,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Z - (nearestHit.dist + 0.001));
+                        newEnd = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Y,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Z - (nearestHit.dist + 0.001));
                     }
                     else
                     {
-                        wa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Y,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Z + (xa.dist + 0.001));
-                        xaa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Y,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Z + (xa.dist + 0.001));
+                        newStart = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Y,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Z + (nearestHit.dist + 0.001));
+                        newEnd = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Y,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Z + (nearestHit.dist + 0.001));
                     }
-                    bottomLine = oApplication.Create.NewLineBound(wa, xaa);
+                    bottomLine = oApplication.Create.NewLineBound(newStart, newEnd);
                 }
                 return bottomLine;
             }
@@ -576,31 +576,31 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     List<Face> intersectingFaces = null;
                     // Of all the hits along the vertical line through the midpoint, only the one
                     // closest to the midpoint is used.
-                    var xa = MyGeometry.GetIntersections(verticalLine, beam, ref intersectingFaces)
+                    var nearestHit = MyGeometry.GetIntersections(verticalLine, beam, ref intersectingFaces)
                         .Select(point => new { point, dist = beamCenterPoint.DistanceTo(point) })
                         .OrderBy(a => a.dist)
                         .Select(i => new { dist = i.dist, point = i.point })
                         .First();
-                    XYZ wa = null, xaa = null;
-                    if (beamCenterPoint.Z - xa.point.Z > 0)
+                    XYZ newStart = null, newEnd = null;
+                    if (beamCenterPoint.Z - nearestHit.point.Z > 0)
                     {
-                        wa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Y,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Z - (xa.dist + 0.001));
-                        xaa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Y,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Z - (xa.dist + 0.001));
+                        newStart = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Y,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Z - (nearestHit.dist + 0.001));
+                        newEnd = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Y,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Z - (nearestHit.dist + 0.001));
                     }
                     else
                     {
-                        wa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Y,
-                                     MyGeometry.GetEndPoint(bottomLine, 0).Z + (xa.dist + 0.001));
-                        xaa = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Y,
-                                      MyGeometry.GetEndPoint(bottomLine, 1).Z + (xa.dist + 0.001));
+                        newStart = new XYZ(MyGeometry.GetEndPoint(bottomLine, 0).X,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Y,
+                                           MyGeometry.GetEndPoint(bottomLine, 0).Z + (nearestHit.dist + 0.001));
+                        newEnd = new XYZ(MyGeometry.GetEndPoint(bottomLine, 1).X,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Y,
+                                         MyGeometry.GetEndPoint(bottomLine, 1).Z + (nearestHit.dist + 0.001));
                     }
-                    bottomLine = oApplication.Create.NewLineBound(wa, xaa);
+                    bottomLine = oApplication.Create.NewLineBound(newStart, newEnd);
                 }
                 return bottomLine;
             }
@@ -736,31 +736,31 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 Curve curve1 = MyGeometry.GetLocationCurveCurve(element);
                 XYZ p0 = MyGeometry.GetEndPoint(curve1, 0);
                 XYZ p1 = MyGeometry.GetEndPoint(curve1, 1);
-                XYZ xa = MyGeometry.GetPointProjected(curve1, point);
+                XYZ cutPoint = MyGeometry.GetPointProjected(curve1, point);
                 // The point must lie on the curve, within 0.001, and must be more than 0.001 from
                 // both ends. Otherwise the element is left untouched and null is returned.
-                if (xa.DistanceTo(point) < 0.001
-                    && xa.DistanceTo(p0) > 0.001
-                    && xa.DistanceTo(p1) > 0.001)
+                if (cutPoint.DistanceTo(point) < 0.001
+                    && cutPoint.DistanceTo(p0) > 0.001
+                    && cutPoint.DistanceTo(p1) > 0.001)
                 {
                     Line line0 = MyGeometry.GetLocationCurveCurve(element) as Line;
                     LocationCurve locationCurve0 = MyGeometry.GetLocationCurve(element);
                     // Only straight location curves are split.
                     if (line0 != null)
                     {
-                        Line line1 = document.Application.Create.NewLineBound(p0, xa);
+                        Line line1 = document.Application.Create.NewLineBound(p0, cutPoint);
                         // The original is shortened and the document regenerated before copying.
                         // The copy therefore starts from the shortened geometry.
                         locationCurve0.Curve = line1;
                         DocumentManager.RegenerateDocument(document);
-                        // The copy is moved by the vector of the first segment, from p0 to xa, so
-                        // it starts at the cut. Its curve is then reset to run from xa to p1.
+                        // The copy is moved by the vector of the first segment, from p0 to cutPoint, so
+                        // it starts at the cut. Its curve is then reset to run from cutPoint to p1.
                         XYZ p3 = MyGeometry.GetEndPoint(line1, 1) - MyGeometry.GetEndPoint(line1, 0);
                         element1 = Utilities.ElementTransformUtilities.CopyElement(element, p3);
                         if (element1 != null)
                         {
                             LocationCurve locationCurve1 = MyGeometry.GetLocationCurve(element1);
-                            locationCurve1.Curve = document.Application.Create.NewLineBound(xa, p1);
+                            locationCurve1.Curve = document.Application.Create.NewLineBound(cutPoint, p1);
                         }
                         DocumentManager.RegenerateDocument(document);
                     }

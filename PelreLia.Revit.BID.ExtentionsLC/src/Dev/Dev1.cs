@@ -30,11 +30,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Dev
         public void TestPressureDrop()
         {
             Element selElement = ElementInfoCS.GetElementSelected(_commandData);
-            var oo = new ConnectorInfo(selElement);
+            var connectorInfo = new ConnectorInfo(selElement);
 
             double p01 = MyUnit.CovertToAPI(100, DisplayUnitType.DUT_PASCALS);
             
-            foreach (Connector connector in oo.Connectors)
+            foreach (Connector connector in connectorInfo.Connectors)
             {
                 
             }
@@ -56,8 +56,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Dev
                 dataTable.Columns.Add("PresureDropDisplay", typeof(double));
 
                 Element selElement = ElementInfoCS.GetElementSelected(_commandData);
-                ConnectorInfo oo = new ConnectorInfo(selElement);
-                Connector startConnector = oo.GetConnector(FlowDirectionType.In);
+                ConnectorInfo connectorInfo = new ConnectorInfo(selElement);
+                Connector startConnector = connectorInfo.GetConnector(FlowDirectionType.In);
 
                 // AddRow reads connector.Owner, so a null start connector throws here, before the
                 // null check below.
@@ -98,8 +98,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Dev
                 return;
             }
 
-            ConnectorInfo oo = new ConnectorInfo(pipe);
-            Connector startConnector = oo.GetConnector(FlowDirectionType.In);
+            ConnectorInfo connectorInfo = new ConnectorInfo(pipe);
+            Connector startConnector = connectorInfo.GetConnector(FlowDirectionType.In);
 
             AddRow(ref dataTable, startConnector);
         }

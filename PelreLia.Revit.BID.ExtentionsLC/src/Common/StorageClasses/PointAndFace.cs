@@ -1,4 +1,3 @@
-using VectorZALTEZA = Autodesk.Revit.DB.XYZ;
 using Autodesk.Revit.DB;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses
@@ -9,12 +8,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses
     /// </summary>
     public class PointAndFace
     {
-        public VectorZALTEZA Point;
+        public XYZ Point;
         public Face Face;
         public PointAndFace()
         {
         }
-        public PointAndFace(VectorZALTEZA point, Face face)
+        public PointAndFace(XYZ point, Face face)
         {
             this.Point = point;
             this.Face = face;

@@ -119,7 +119,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
                                     // The profile lies in global XY but is extruded along the
                                     // instance's local Z. For a tilted instance, the solid is
                                     // sheared rather than being a right cylinder.
-                                    Solid proximitySphere11 = GeometryCreationUtilities.CreateExtrusionGeometry(allLoops, transform.BasisZ, height);
+                                    Solid proximityCylinder = GeometryCreationUtilities.CreateExtrusionGeometry(allLoops, transform.BasisZ, height);
 
                                     // The collector only looks at the element ids stored for the
                                     // element's room. Elements in other rooms are never tested.
@@ -146,7 +146,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck
 
                                     collector.Excluding(excludeElementIds);
 
-                                    IList<Element> elements = collector.WherePasses(new ElementIntersectsSolidFilter(proximitySphere11)).ToElements();
+                                    IList<Element> elements = collector.WherePasses(new ElementIntersectsSolidFilter(proximityCylinder)).ToElements();
 
                                     if (elements != null && elements.Count > 0)
                                     {

@@ -510,9 +510,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
             {
                 InterferenceCheckController iCC = new InterferenceCheckController();
                 iCC.InitRuleParameterConfiguration();
-                MEPSystemElementsInterferenceCheck ewt = new MEPSystemElementsInterferenceCheck(_commandData);
-                ewt.InterferenceController = iCC;
-                ewt.RunInterferenceCheck1();
+                MEPSystemElementsInterferenceCheck mepSystemCheck = new MEPSystemElementsInterferenceCheck(_commandData);
+                mepSystemCheck.InterferenceController = iCC;
+                mepSystemCheck.RunInterferenceCheck1();
             }
             catch (Exception ex)
             {
