@@ -9,7 +9,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.IFC;
 using Autodesk.Revit.UI;
-using Application = Autodesk.Revit.Creation.Application;
+using CreationApplication = Autodesk.Revit.Creation.Application;
 using Document = Autodesk.Revit.DB.Document;
 
 #endregion // Namespaces
@@ -200,7 +200,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<CurveLoop> olistCurveLoop = new List<CurveLoop>();
             List<Curve> oListCurve= new List<Curve>();
-            Application oApp = doc.Application.Create;
+            CreationApplication oApp = doc.Application.Create;
             XYZ oPointLast = null;
             foreach (EdgeArray oEdgeArray in face.EdgeLoops)
             {
@@ -285,7 +285,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<CurveLoop> olistCurveLoop = new List<CurveLoop>();
             List<Curve> oListCurve = new List<Curve>();
-            Application oApp = doc.Application.Create;
+            CreationApplication oApp = doc.Application.Create;
             XYZ oPointLast = null;
 
             // build curloop- add reverse ptx 
@@ -422,7 +422,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         /// </summary>
         public static CurveArray GetCurveArray(Document doc, Face face)
         {
-            Application oApp = doc.Application.Create;
+            CreationApplication oApp = doc.Application.Create;
             CurveArray oReturn = oApp.NewCurveArray();
             foreach (EdgeArray oEdgeArray in face.EdgeLoops)
             {
@@ -492,7 +492,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<Autodesk.Revit.DB.Line> oReturn = new List<Autodesk.Revit.DB.Line>();
 
-            Application oApp = application.Create;
+            CreationApplication oApp = application.Create;
         
                 
             foreach (EdgeArray oEdgeArray in face.EdgeLoops)
@@ -517,7 +517,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             List<Curve> oReturn = new List<Curve>();
 
-            Application oApp = application.Create;
+            CreationApplication oApp = application.Create;
 
 
             foreach (EdgeArray oEdgeArray in face.EdgeLoops)
@@ -579,7 +579,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
           
                 List<Autodesk.Revit.DB.Line> oReturn = new List<Autodesk.Revit.DB.Line>();
-                Application oApp = application.Create;
+                CreationApplication oApp = application.Create;
                 foreach (Curve oCurve in curveList)
                 {
                     List<XYZ> oList =  oCurve.Tessellate().ToList();
