@@ -38,60 +38,60 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities.InterferenceCheck.Controller
                 res.Fields.KeyFieldName = InterferenceCheckConstants.Guid_FieldName;
                 res.Fields.Fields = new List<RuleParameterConfigurationField>();
 
-                RuleParameterConfigurationField rpcf0 = new RuleParameterConfigurationField();
-                rpcf0.Name = InterferenceCheckConstants.Guid_FieldName;
-                rpcf0.Caption = InterferenceCheckConstants.Guid_FieldName;
-                rpcf0.FieldType = RuleParameterConfigurationFieldType.Text;
-                rpcf0.Hidden = true;
-                res.Fields.Fields.Add(rpcf0);
+                RuleParameterConfigurationField guidField = new RuleParameterConfigurationField();
+                guidField.Name = InterferenceCheckConstants.Guid_FieldName;
+                guidField.Caption = InterferenceCheckConstants.Guid_FieldName;
+                guidField.FieldType = RuleParameterConfigurationFieldType.Text;
+                guidField.Hidden = true;
+                res.Fields.Fields.Add(guidField);
 
-                RuleParameterConfigurationField rpcf1 = new RuleParameterConfigurationField();
-                rpcf1.Name = InterferenceCheckConstants.RuleName_FieldName;
-                rpcf1.Caption = "Rule Name";
-                rpcf1.FieldType = RuleParameterConfigurationFieldType.Text;
-                res.Fields.Fields.Add(rpcf1);
+                RuleParameterConfigurationField ruleNameField = new RuleParameterConfigurationField();
+                ruleNameField.Name = InterferenceCheckConstants.RuleName_FieldName;
+                ruleNameField.Caption = "Rule Name";
+                ruleNameField.FieldType = RuleParameterConfigurationFieldType.Text;
+                res.Fields.Fields.Add(ruleNameField);
 
-                RuleParameterConfigurationField rpcf2 = new RuleParameterConfigurationField();
-                rpcf2.Name = InterferenceCheckConstants.RelatedCategory_FieldName;
-                rpcf2.Caption = "Category";
-                rpcf2.FieldType = RuleParameterConfigurationFieldType.ComboBox;
-                res.Fields.Fields.Add(rpcf2);
+                RuleParameterConfigurationField relatedCategoryField = new RuleParameterConfigurationField();
+                relatedCategoryField.Name = InterferenceCheckConstants.RelatedCategory_FieldName;
+                relatedCategoryField.Caption = "Category";
+                relatedCategoryField.FieldType = RuleParameterConfigurationFieldType.ComboBox;
+                res.Fields.Fields.Add(relatedCategoryField);
 
-                RuleParameterConfigurationField rpcf20 = new RuleParameterConfigurationField();
-                rpcf20.Name = InterferenceCheckConstants.InsertFamilyType_FieldName;
-                rpcf20.Caption = "Insert Element Type";
-                rpcf20.FieldType = RuleParameterConfigurationFieldType.ComboBox;
-                res.Fields.Fields.Add(rpcf20);
+                RuleParameterConfigurationField insertFamilyTypeField = new RuleParameterConfigurationField();
+                insertFamilyTypeField.Name = InterferenceCheckConstants.InsertFamilyType_FieldName;
+                insertFamilyTypeField.Caption = "Insert Element Type";
+                insertFamilyTypeField.FieldType = RuleParameterConfigurationFieldType.ComboBox;
+                res.Fields.Fields.Add(insertFamilyTypeField);
 
-                RuleParameterConfigurationField rpcf3 = new RuleParameterConfigurationField();
-                rpcf3.Name = InterferenceCheckConstants.RelatedCategory1_FieldName;
-                rpcf3.Caption = "Related Category";
-                rpcf3.FieldType = RuleParameterConfigurationFieldType.ComboBox;
-                res.Fields.Fields.Add(rpcf3);
+                RuleParameterConfigurationField relatedCategory1Field = new RuleParameterConfigurationField();
+                relatedCategory1Field.Name = InterferenceCheckConstants.RelatedCategory1_FieldName;
+                relatedCategory1Field.Caption = "Related Category";
+                relatedCategory1Field.FieldType = RuleParameterConfigurationFieldType.ComboBox;
+                res.Fields.Fields.Add(relatedCategory1Field);
 
 
-                RuleParameterConfigurationField rpcf52 = new RuleParameterConfigurationField();
-                rpcf52.Name = InterferenceCheckConstants.Shape_FieldName;
-                rpcf52.Caption = "3D Shape";
-                rpcf52.FieldType = RuleParameterConfigurationFieldType.ComboBoxCell;
-                res.Fields.Fields.Add(rpcf52);
+                RuleParameterConfigurationField shapeField = new RuleParameterConfigurationField();
+                shapeField.Name = InterferenceCheckConstants.Shape_FieldName;
+                shapeField.Caption = "3D Shape";
+                shapeField.FieldType = RuleParameterConfigurationFieldType.ComboBoxCell;
+                res.Fields.Fields.Add(shapeField);
 
-                RuleParameterConfigurationField rpcf6 = new RuleParameterConfigurationField();
-                rpcf6.Name = InterferenceCheckConstants.Active_FieldName;
-                rpcf6.Caption = "Active";
-                rpcf6.FieldType = RuleParameterConfigurationFieldType.Boolean;
-                res.Fields.Fields.Add(rpcf6);
+                RuleParameterConfigurationField activeField = new RuleParameterConfigurationField();
+                activeField.Name = InterferenceCheckConstants.Active_FieldName;
+                activeField.Caption = "Active";
+                activeField.FieldType = RuleParameterConfigurationFieldType.Boolean;
+                res.Fields.Fields.Add(activeField);
 
 
                 // Hidden and serialized: this column carries the rule's parameter set as XML when
                 // saved.
-                RuleParameterConfigurationField rpcf42 = new RuleParameterConfigurationField();
-                rpcf42.Name = InterferenceCheckConstants.RuleParameterSet_FieldName;
-                rpcf42.Caption = InterferenceCheckConstants.RuleParameterSet_FieldName;
-                rpcf42.FieldType = RuleParameterConfigurationFieldType.Text;
-                rpcf42.Hidden = true;
-                rpcf42.Serialize = true;
-                res.Fields.Fields.Add(rpcf42);
+                RuleParameterConfigurationField ruleParameterSetField = new RuleParameterConfigurationField();
+                ruleParameterSetField.Name = InterferenceCheckConstants.RuleParameterSet_FieldName;
+                ruleParameterSetField.Caption = InterferenceCheckConstants.RuleParameterSet_FieldName;
+                ruleParameterSetField.FieldType = RuleParameterConfigurationFieldType.Text;
+                ruleParameterSetField.Hidden = true;
+                ruleParameterSetField.Serialize = true;
+                res.Fields.Fields.Add(ruleParameterSetField);
 
                 res.Version = this.Version;
                 return res;
