@@ -52,24 +52,25 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>Revit's own numbers, in the order its updaters run.</summary>
     public enum ChangePriority
     {
-        Annotations,
-        DetailComponents,
-        Views,
-        FloorsRoofsStructuralWalls,
-        GridsLevelsReferencePlanes,
-        InteriorWalls,
-        MEPAccessoriesFittingsSegmentsWires,
-        MEPCalculations,
-        MEPFixtures,
-        MEPSystem,
-        Structure,
-        FreeStandingComponents,
-        DoorsOpeningsWindows,
-        RoomsSpacesZones,
-        Rebar,
-        Massing
+        GridsLevelsReferencePlanes = 0,
+        Massing = 1,
+        FloorsRoofsStructuralWalls = 2,
+        Structure = 3,
+        InteriorWalls = 4,
+        DoorsOpeningsWindows = 5,
+        MEPFixtures = 6,
+        RoomsSpacesZones = 7,
+        MEPCalculations = 8,
+        FreeStandingComponents = 9,
+        Rebar = 11,
+        MEPAccessoriesFittingsSegmentsWires = 12,
+        MEPSystem = 13,
+        Views = 14,
+        DetailComponents = 15,
+        Annotations = 16
     }
 
     public interface IUpdater
