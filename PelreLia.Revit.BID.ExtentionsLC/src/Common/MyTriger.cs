@@ -43,9 +43,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
 
         public ChangePriority GetChangePriority()
         {
-            // The cast takes the priority from its numeric value instead of a named ChangePriority
-            // member, so the value is tied to the enum's numbering in the Revit API.
-            return (ChangePriority)6;
+            return ChangePriority.MEPFixtures;
         }
 
         public UpdaterId GetUpdaterId()
