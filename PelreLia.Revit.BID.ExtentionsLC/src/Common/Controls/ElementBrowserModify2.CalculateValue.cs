@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 
 namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 {
-	public partial class ElementBrowserModify2 : global::System.Windows.Forms.UserControl
+	public partial class ElementBrowserModify2 : UserControl
 	{
 		/// <summary>
 		/// Handles the grid's "calculate value" menu item: picks a target parameter, feeds the
@@ -16,41 +16,41 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		/// </summary>
 		private void miCalculateValue_Click(object sender, EventArgs e)
 		{
-			string text3 = null;
-			List<Autodesk.Revit.DB.Element> list5 = null;
-			global::System.Windows.Forms.DataGridView dataGridView = bidBrowser.DataGridView;
-			global::Autodesk.Revit.DB.Category filterCategory = null;
+			string targetParameterName = null;
+			List<Autodesk.Revit.DB.Element> targetElements = null;
+			DataGridView dataGridView = bidBrowser.DataGridView;
+			Category filterCategory = null;
 			bool replaceFilterElementCategoryAndGetFilterCategoryValue = false;
 			// Nothing happens unless this returns true; it fills the filter category, the target
 			// parameter name and the element list used for writing.
-			if (global::PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands.CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out replaceFilterElementCategoryAndGetFilterCategoryValue, ref filterCategory, ref text3, ref list5, ref dataGridView, commandData.Application.ActiveUIDocument.Document, true))
+			if (Modify2MenuCommands.CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out replaceFilterElementCategoryAndGetFilterCategoryValue, ref filterCategory, ref targetParameterName, ref targetElements, ref dataGridView, commandData.Application.ActiveUIDocument.Document, true))
 			{
 				// When the helper asks for it, the user picks the target from the visible,
 				// writable text parameters of the filter category instead.
 				if (replaceFilterElementCategoryAndGetFilterCategoryValue)
 				{
-					_ = global::Ac.Mui.Localization.GetString("globalCaptionSelectWhereToCopy");
-					text3 = global::PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.InstaceTextParametersGetter.GetAllVisibleNotReadOnlyParameters(commandData.Application.ActiveUIDocument.Document, filterCategory, "", global::Autodesk.Revit.DB.ParameterType.Text, global::Ac.Mui.Localization.GetString("globalCaptionSelectWhereToCopy"));
+					_ = Ac.Mui.Localization.GetString("globalCaptionSelectWhereToCopy");
+					targetParameterName = SortMark.InstaceTextParametersGetter.GetAllVisibleNotReadOnlyParameters(commandData.Application.ActiveUIDocument.Document, filterCategory, "", ParameterType.Text, Ac.Mui.Localization.GetString("globalCaptionSelectWhereToCopy"));
 				}
 				// A cancelled or empty choice ends the command before any row or element is
 				// touched.
-				if (string.IsNullOrWhiteSpace(text3))
+				if (string.IsNullOrWhiteSpace(targetParameterName))
 				{
 					return;
 				}
-				List<global::System.Windows.Forms.DataGridViewRow> selectedRows2 = GetSelectedRows();
+				List<DataGridViewRow> selectedRows = GetSelectedRows();
 				// A row qualifies only when its pinned cell holds no bool and its editable cell
 				// holds the bool true.
-				List<global::System.Windows.Forms.DataGridViewRow> list6 = selectedRows2.Where((global::System.Windows.Forms.DataGridViewRow o) => o.Selected && !(o.Cells["ZALTEZAElementPinned"].Value is bool) && (o.Cells["ZALTEZAElementEditable"].Value is bool) && (bool)o.Cells["ZALTEZAElementEditable"].Value).ToList();
-				global::System.Windows.Forms.DataGridViewRow firstRowSelected = GetSelectedRows().FirstOrDefault();
+				List<DataGridViewRow> editableRows = selectedRows.Where((DataGridViewRow o) => o.Selected && !(o.Cells["ZALTEZAElementPinned"].Value is bool) && (o.Cells["ZALTEZAElementEditable"].Value is bool) && (bool)o.Cells["ZALTEZAElementEditable"].Value).ToList();
+				DataGridViewRow firstRowSelected = GetSelectedRows().FirstOrDefault();
 				// A single element is replaced by the elements of the qualifying rows, which are
 				// then taken from every selected row of the grid, so values and elements match by index.
-				if (list5.Count == 1)
+				if (targetElements.Count == 1)
 				{
-					list6 = (from o in GetAllRows()
+					editableRows = (from o in GetAllRows()
 					where o.Selected && !(o.Cells["ZALTEZAElementPinned"].Value is bool) && (o.Cells["ZALTEZAElementEditable"].Value is bool) && (bool)o.Cells["ZALTEZAElementEditable"].Value
 					select o).ToList();
-					list5 = list6.Select((global::System.Windows.Forms.DataGridViewRow o) => (GetBoundRow(o)["ZALTEZAElementHid"] as ElementInfoCS).Element).ToList();
+					targetElements = editableRows.Select((DataGridViewRow o) => (GetBoundRow(o)["ZALTEZAElementHid"] as ElementInfoCS).Element).ToList();
 				}
 				// The first selected row decides which column receives results and which element
 				// supplies the parameter types.
@@ -58,38 +58,38 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 				{
 					try
 					{
-						List<global::System.Windows.Forms.DataGridViewCell> list7 = new List<global::System.Windows.Forms.DataGridViewCell>();
-						int num2 = -1;
+						List<DataGridViewCell> targetCells = new List<DataGridViewCell>();
+						int targetColumnIndex = -1;
 						// The target column is the first column whose cell is selected in the
 						// first selected row. Only that column's cells from qualifying rows are
 						// collected, once per qualifying row.
-						foreach (global::System.Windows.Forms.DataGridViewColumn item in bidBrowser.DataGridView.Columns)
+						foreach (DataGridViewColumn gridColumn in bidBrowser.DataGridView.Columns)
 						{
-							foreach (global::System.Windows.Forms.DataGridViewRow item2 in list6)
+							foreach (DataGridViewRow editableRow in editableRows)
 							{
-								if (num2 == -1 && firstRowSelected.Cells[item.Index].Selected)
+								if (targetColumnIndex == -1 && firstRowSelected.Cells[gridColumn.Index].Selected)
 								{
-									num2 = item.Index;
+									targetColumnIndex = gridColumn.Index;
 								}
-								if (num2 == item.Index && firstRowSelected.Cells[item.Index].Selected)
+								if (targetColumnIndex == gridColumn.Index && firstRowSelected.Cells[gridColumn.Index].Selected)
 								{
-									list7.Add(item2.Cells[item.Index]);
+									targetCells.Add(editableRow.Cells[gridColumn.Index]);
 								}
 							}
 						}
-						global::Autodesk.Revit.DB.Element element = (GetBoundRow(firstRowSelected)["ZALTEZAElementHid"] as ElementInfoCS).Element;
-						Autodesk.Revit.DB.Parameter parameter = ElementInfoCS.GetParameter(element, text3);
-						global::Autodesk.Revit.DB.Parameter selectedParameterOriginal = ElementInfoCS.GetParameter(element, text3);
+						Element element = (GetBoundRow(firstRowSelected)["ZALTEZAElementHid"] as ElementInfoCS).Element;
+						Autodesk.Revit.DB.Parameter parameter = ElementInfoCS.GetParameter(element, targetParameterName);
+						Parameter selectedParameterOriginal = ElementInfoCS.GetParameter(element, targetParameterName);
 						Element objectTypeAsElement = ElementInfoCS.GetObjectTypeAsElement(element, null);
 						if (objectTypeAsElement != null)
 						{
 							try
 							{
-								Autodesk.Revit.DB.Parameter parameter2 = ElementInfoCS.GetParameter(objectTypeAsElement, text3);
-								if (parameter2 != null)
+								Autodesk.Revit.DB.Parameter typeParameter = ElementInfoCS.GetParameter(objectTypeAsElement, targetParameterName);
+								if (typeParameter != null)
 								{
-									_ = ElementInfoCS.GetParameter(objectTypeAsElement, text3).StorageType;
-									_ = ElementInfoCS.GetParameter(objectTypeAsElement, text3).StorageType;
+									_ = ElementInfoCS.GetParameter(objectTypeAsElement, targetParameterName).StorageType;
+									_ = ElementInfoCS.GetParameter(objectTypeAsElement, targetParameterName).StorageType;
 								}
 							}
 							catch
@@ -100,93 +100,93 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 						// and nothing is written.
 						if (parameter != null)
 						{
-							List<List<object>> list8 = new List<List<object>>();
-							List<global::System.Collections.Generic.KeyValuePair<string, object>> list9;
+							List<List<object>> valuesByParameter = new List<List<object>>();
+							List<KeyValuePair<string, object>> sourceParameters;
 							if (filterCategory != null)
 							{
-								list9 = global::PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.InstaceTextParametersGetter.GetAllVisibleInstanceParametersCalculateValue(commandData.Application.ActiveUIDocument.Document, filterCategory, selectedParameterOriginal.StorageType, false);
+								sourceParameters = SortMark.InstaceTextParametersGetter.GetAllVisibleInstanceParametersCalculateValue(commandData.Application.ActiveUIDocument.Document, filterCategory, selectedParameterOriginal.StorageType, false);
 							}
 							else
 							{
-								list9 = global::PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.InstaceTextParametersGetter.GetAllVisibleInstanceParametersCalculateValue(commandData.Application.ActiveUIDocument.Document, element.Category, selectedParameterOriginal.StorageType, false);
+								sourceParameters = SortMark.InstaceTextParametersGetter.GetAllVisibleInstanceParametersCalculateValue(commandData.Application.ActiveUIDocument.Document, element.Category, selectedParameterOriginal.StorageType, false);
 							}
-							object obj = null;
+							object modelValue = null;
 							// Builds one list per source parameter, holding one value per
 							// qualifying row in row order, so the dialog receives parameters by
 							// rows.
-							for (int k = 0; k <= list9.Count - 1; k++)
+							for (int k = 0; k <= sourceParameters.Count - 1; k++)
 							{
-								List<object> list10 = new List<object>();
-								foreach (global::System.Windows.Forms.DataGridViewRow item3 in list6)
+								List<object> parameterValues = new List<object>();
+								foreach (DataGridViewRow sourceRow in editableRows)
 								{
-									global::Autodesk.Revit.DB.Element element2 = (GetBoundRow(item3)["ZALTEZAElementHid"] as ElementInfoCS).Element;
-									parameter = ElementInfoCS.GetParameter(element2, list9[k].Key);
+									Element rowElement = (GetBoundRow(sourceRow)["ZALTEZAElementHid"] as ElementInfoCS).Element;
+									parameter = ElementInfoCS.GetParameter(rowElement, sourceParameters[k].Key);
 									// A parameter missing on the instance is looked up on its type
 									// element.
 									if (parameter == null)
 									{
-										Element objectTypeAsElement2 = MyElement.GetObjectTypeAsElement(element2);
-										parameter = ElementInfoCS.GetParameter(objectTypeAsElement2, list9[k].Key);
+										Element rowTypeElement = MyElement.GetObjectTypeAsElement(rowElement);
+										parameter = ElementInfoCS.GetParameter(rowTypeElement, sourceParameters[k].Key);
 									}
 									try
 									{
 										// The grid cell's value is preferred. When no column bears
 										// the parameter name, the indexer throws and the value is
 										// read from the model, with null stored as DBNull.
-										list10.Add(item3.Cells[parameter.Definition.Name].Value);
+										parameterValues.Add(sourceRow.Cells[parameter.Definition.Name].Value);
 									}
 									catch
 									{
-										obj = ElementInfoCS.GetParameterValue(parameter);
-										if (obj == null)
+										modelValue = ElementInfoCS.GetParameterValue(parameter);
+										if (modelValue == null)
 										{
-											obj = global::System.DBNull.Value;
+											modelValue = DBNull.Value;
 										}
-										list10.Add(obj);
+										parameterValues.Add(modelValue);
 									}
 								}
-								list8.Add(list10);
+								valuesByParameter.Add(parameterValues);
 							}
-							global::PelreLia.Revit.BID.ExtentionsLC.CalculateValue.CalculateValue calculateValue = new global::PelreLia.Revit.BID.ExtentionsLC.CalculateValue.CalculateValue(list9, list8, selectedParameterOriginal.StorageType);
+							PelreLia.Revit.BID.ExtentionsLC.CalculateValue.CalculateValue calculateValue = new PelreLia.Revit.BID.ExtentionsLC.CalculateValue.CalculateValue(sourceParameters, valuesByParameter, selectedParameterOriginal.StorageType);
 							if (calculateValue.ShowDialog() == DialogResult.OK)
 							{
-								string parameterName = text3;
-								// Only the first qualifying row's element is passed; list6 must be
+								string parameterName = targetParameterName;
+								// Only the first qualifying row's element is passed; editableRows must be
 								// non-empty here or the indexer throws.
-								List<Autodesk.Revit.DB.Element> elementList = new List<Autodesk.Revit.DB.Element> { (GetBoundRow(list6[0])["ZALTEZAElementHid"] as ElementInfoCS).Element };
+								List<Autodesk.Revit.DB.Element> elementList = new List<Autodesk.Revit.DB.Element> { (GetBoundRow(editableRows[0])["ZALTEZAElementHid"] as ElementInfoCS).Element };
 								AddToAllParametersIfNeeded(parameterName, elementList);
-								AddToSelectedParameters(text3);
+								AddToSelectedParameters(targetParameterName);
 								List<object> selectedCalculatedValues = calculateValue.SelectedCalculatedValues;
-								// Results are matched to list5 by index, so the dialog must return
-								// at least one value per element in list5.
-								for (int num3 = 0; num3 < list5.Count; num3++)
+								// Results are matched to targetElements by index, so the dialog must return
+								// at least one value per element in targetElements.
+								for (int i = 0; i < targetElements.Count; i++)
 								{
-									Autodesk.Revit.DB.Element item4 = list5[num3];
-									Autodesk.Revit.DB.Parameter parameter3 = ElementInfoCS.GetParameter(item4, text3);
-									if (parameter3 == null)
+									Autodesk.Revit.DB.Element targetElement = targetElements[i];
+									Autodesk.Revit.DB.Parameter targetParameter = ElementInfoCS.GetParameter(targetElement, targetParameterName);
+									if (targetParameter == null)
 									{
 										continue;
 									}
-									switch (parameter3.StorageType)
+									switch (targetParameter.StorageType)
 									{
-									case global::Autodesk.Revit.DB.StorageType.Integer:
+									case StorageType.Integer:
 										try
 										{
-											double result = 0.0;
-											string text = selectedCalculatedValues[num3].ToString();
+											double number = 0.0;
+											string valueText = selectedCalculatedValues[i].ToString();
 											// Group separators are stripped only when the culture
 											// uses a comma, so "1,234" parses as 1234. Text that
 											// does not parse leaves the parameter unchanged.
-											if (global::System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
+											if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
 											{
-												text = text.Replace(",", "");
+												valueText = valueText.Replace(",", "");
 											}
-											if (double.TryParse(text, out result))
+											if (double.TryParse(valueText, out number))
 											{
 												// Values are rounded before the integer cast, so 2.5
 												// becomes 2 under banker's rounding, then 2.
-												result = global::System.Math.Round(result, 0);
-												parameter3.Set((int)result);
+												number = Math.Round(number, 0);
+												targetParameter.Set((int)number);
 											}
 											continue;
 										}
@@ -194,18 +194,18 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 										{
 											continue;
 										}
-									case global::Autodesk.Revit.DB.StorageType.Double:
+									case StorageType.Double:
 										try
 										{
-											double result2 = 0.0;
-											string text2 = selectedCalculatedValues[num3].ToString();
-											if (global::System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
+											double number = 0.0;
+											string valueText = selectedCalculatedValues[i].ToString();
+											if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
 											{
-												text2 = text2.Replace(",", "");
+												valueText = valueText.Replace(",", "");
 											}
-											if (double.TryParse(text2, out result2))
+											if (double.TryParse(valueText, out number))
 											{
-												parameter3.Set(result2);
+												targetParameter.Set(number);
 											}
 											continue;
 										}
@@ -215,94 +215,94 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 										}
 									// String storage breaks out of the switch to the Set call
 									// below the switch; every other case continues.
-									case global::Autodesk.Revit.DB.StorageType.String:
+									case StorageType.String:
 										break;
-									case global::Autodesk.Revit.DB.StorageType.ElementId:
-										parameter3.Set(selectedCalculatedValues[num3] as Autodesk.Revit.DB.ElementId);
+									case StorageType.ElementId:
+										targetParameter.Set(selectedCalculatedValues[i] as Autodesk.Revit.DB.ElementId);
 										continue;
 									default:
 										continue;
 									}
-									parameter3.Set(selectedCalculatedValues[num3] as string);
+									targetParameter.Set(selectedCalculatedValues[i] as string);
 								}
 								// Grid cells are matched to results by the same index. Here
 								// parameter is the last source parameter resolved in the loop
 								// above, and its storage type decides how the cell value is
 								// converted.
-								for (int l = 0; l < list7.Count; l++)
+								for (int l = 0; l < targetCells.Count; l++)
 								{
 									if (parameter == null)
 									{
-										list7[l].Value = selectedCalculatedValues[l];
+										targetCells[l].Value = selectedCalculatedValues[l];
 										continue;
 									}
 									_ = parameter.StorageType;
-									if (parameter.StorageType == global::Autodesk.Revit.DB.StorageType.Integer)
+									if (parameter.StorageType == StorageType.Integer)
 									{
 										try
 										{
-											double result3 = 0.0;
-											string text5 = selectedCalculatedValues[l].ToString();
-											if (global::System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
+											double number = 0.0;
+											string valueText = selectedCalculatedValues[l].ToString();
+											if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
 											{
-												text5 = text5.Replace(",", "");
+												valueText = valueText.Replace(",", "");
 											}
-											if (double.TryParse(text5, out result3))
+											if (double.TryParse(valueText, out number))
 											{
-												result3 = global::System.Math.Round(result3, 0);
-												list7[l].Value = (int)result3;
+												number = Math.Round(number, 0);
+												targetCells[l].Value = (int)number;
 											}
 											else
 											{
 												// Unparsable text is shown as returned rather than
 												// dropped, unlike the element write.
-												list7[l].Value = selectedCalculatedValues[l];
+												targetCells[l].Value = selectedCalculatedValues[l];
 											}
 											continue;
 										}
 										catch
 										{
-											list7[l].Value = selectedCalculatedValues[l];
+											targetCells[l].Value = selectedCalculatedValues[l];
 											continue;
 										}
 									}
-									if (parameter.StorageType == global::Autodesk.Revit.DB.StorageType.Double)
+									if (parameter.StorageType == StorageType.Double)
 									{
 										try
 										{
-											double result4 = 0.0;
-											string text4 = selectedCalculatedValues[l].ToString();
-											if (global::System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
+											double number = 0.0;
+											string valueText = selectedCalculatedValues[l].ToString();
+											if (System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
 											{
-												text4 = text4.Replace(",", "");
+												valueText = valueText.Replace(",", "");
 											}
-											if (double.TryParse(text4, out result4))
+											if (double.TryParse(valueText, out number))
 											{
-												list7[l].Value = result4;
+												targetCells[l].Value = number;
 											}
 											else
 											{
-												list7[l].Value = selectedCalculatedValues[l];
+												targetCells[l].Value = selectedCalculatedValues[l];
 											}
 											continue;
 										}
 										catch
 										{
-											list7[l].Value = selectedCalculatedValues[l];
+											targetCells[l].Value = selectedCalculatedValues[l];
 											continue;
 										}
 									}
-									list7[l].Value = selectedCalculatedValues[l];
+									targetCells[l].Value = selectedCalculatedValues[l];
 								}
 								// Refreshes the grid for the target parameter after both the
 								// elements and the cells have been updated.
-								RefreshDataLIGHT(text3, null, true, true);
+								RefreshDataLIGHT(targetParameterName, null, true, true);
 							}
 						}
 					}
-					catch (global::System.Exception ex)
+					catch (Exception ex)
 					{
-						global::System.Windows.Forms.MessageBox.Show(ex.Message, global::Ac.Mui.Localization.GetString("messageBoxCaptionMessage"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						MessageBox.Show(ex.Message, Ac.Mui.Localization.GetString("messageBoxCaptionMessage"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					}
 				}
 			}
