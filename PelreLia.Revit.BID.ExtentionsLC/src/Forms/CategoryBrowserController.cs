@@ -631,30 +631,30 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				}
 				else
 				{
-					string flag1 = string.Empty;
-					string flag2 = string.Empty;
-					string flag3 = string.Empty;
+					string firstUnit = string.Empty;
+					string secondUnit = string.Empty;
+					string separator = string.Empty;
 					getWithoutEmptyDecimals(originalLength, originalHeigth, ref originalNameLength, ref originalNameheigth);
-					findUnitNameAddin(currtainWall.Name, ref flag1, ref flag2, ref flag3);
-					if (flag3 == "")
+					findUnitNameAddin(currtainWall.Name, ref firstUnit, ref secondUnit, ref separator);
+					if (separator == "")
 					{
-						flag3 = "x";
+						separator = "x";
 					}
-					if (flag1.Length > 0)
+					if (firstUnit.Length > 0)
 					{
-						flag1 = flag1.Replace(" ", "");
-						if (flag1 == "")
+						firstUnit = firstUnit.Replace(" ", "");
+						if (firstUnit == "")
 						{
-							flag1 = " ";
+							firstUnit = " ";
 						}
 					}
-					if (flag1 == " ")
+					if (firstUnit == " ")
 					{
-						nameSyylable = originalNameLength + flag1 + flag3 + flag1 + originalNameheigth + flag2;
+						nameSyylable = originalNameLength + firstUnit + separator + firstUnit + originalNameheigth + secondUnit;
 					}
 					else
 					{
-						nameSyylable = originalNameLength + flag1 + flag3 + originalNameheigth + flag2;
+						nameSyylable = originalNameLength + firstUnit + separator + originalNameheigth + secondUnit;
 					}
 				}
 				LocationCurve curve = currtainWall.Location as LocationCurve;
@@ -2205,34 +2205,34 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 		private static string FormatName(FamilySymbol assemblyFS, string nameLength, string nameHeigth)
 		{
-			string flag1 = string.Empty;
-			string flag2 = string.Empty;
-			string flag3 = string.Empty;
-			findUnitNameAddin(assemblyFS.Name, ref flag1, ref flag2, ref flag3);
-			if (flag3 == "")
+			string firstUnit = string.Empty;
+			string secondUnit = string.Empty;
+			string separator = string.Empty;
+			findUnitNameAddin(assemblyFS.Name, ref firstUnit, ref secondUnit, ref separator);
+			if (separator == "")
 			{
-				flag3 = "x";
+				separator = "x";
 			}
 			int length1 = nameLength.Length;
 			int length2 = nameHeigth.Length;
 			try
 			{
-				int num1 = nameLength.LastIndexOf('.');
-				int num2 = nameHeigth.LastIndexOf('.');
-				int num3 = nameLength.LastIndexOf(',');
-				int num4 = nameHeigth.LastIndexOf(',');
+				int lengthPointIndex = nameLength.LastIndexOf('.');
+				int heightPointIndex = nameHeigth.LastIndexOf('.');
+				int lengthCommaIndex = nameLength.LastIndexOf(',');
+				int heightCommaIndex = nameHeigth.LastIndexOf(',');
 				// The cut position comes from the point when the width has one and otherwise from
 				// the comma. A missing mark for a value means its full length is kept, so "900"
 				// stays "900".
-				if (num1 == -1)
+				if (lengthPointIndex == -1)
 				{
-					length1 = num3;
-					length2 = num4;
+					length1 = lengthCommaIndex;
+					length2 = heightCommaIndex;
 				}
 				else
 				{
-					length1 = num1;
-					length2 = num2;
+					length1 = lengthPointIndex;
+					length2 = heightPointIndex;
 				}
 				if (length1 == -1)
 				{
@@ -2248,24 +2248,24 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
 			}
 			string nameSyylable = string.Empty;
-			if (flag1.Length > 0)
+			if (firstUnit.Length > 0)
 			{
-				flag1 = flag1.Replace(" ", "");
-				if (flag1 == "")
+				firstUnit = firstUnit.Replace(" ", "");
+				if (firstUnit == "")
 				{
-					flag1 = " ";
+					firstUnit = " ";
 				}
 			}
 			// A unit text made only of spaces is collapsed to a single space, which is then placed
 			// on both sides of the separator, giving "900 x 1200". Non-blank unit text is written
 			// once before the separator, giving "900mmx1200mm".
-			if (flag1 == " ")
+			if (firstUnit == " ")
 			{
-				nameSyylable = nameLength.Substring(0, length1) + flag1 + flag3 + flag1 + nameHeigth.Substring(0, length2) + flag2;
+				nameSyylable = nameLength.Substring(0, length1) + firstUnit + separator + firstUnit + nameHeigth.Substring(0, length2) + secondUnit;
 			}
 			else
 			{
-				nameSyylable = nameLength.Substring(0, length1) + flag1 + flag3 + nameHeigth.Substring(0, length2) + flag2;
+				nameSyylable = nameLength.Substring(0, length1) + firstUnit + separator + nameHeigth.Substring(0, length2) + secondUnit;
 			}
 			return nameSyylable;
 		}

@@ -867,9 +867,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
             double w1 = (double)elementFs.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble();
             double w2 = (double)elementFs.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM).AsDouble();
 
-            String item2 = elementFs.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsValueString();
-            String item3 = elementFs.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM).AsValueString();
-            getWithoutEmptyDecimals(w1, w2, ref item2, ref item3);
+            String widthText = elementFs.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsValueString();
+            String heightText = elementFs.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM).AsValueString();
+            getWithoutEmptyDecimals(w1, w2, ref widthText, ref heightText);
 
             CategoryBrowserController.findUnitNameAddin(elementFs.Name,
                                                         ref unitbk, ref unit, ref unitSpace);
@@ -890,11 +890,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 
             if (unitbk == " ")
             {
-                nameString = item2 + unitbk + unitSpace + unitbk + item3 + unit;
+                nameString = widthText + unitbk + unitSpace + unitbk + heightText + unit;
             }
             else
             {
-                nameString = item2 + unitbk + unitSpace + item3 + unit;
+                nameString = widthText + unitbk + unitSpace + heightText + unit;
             }
             return nameString;
         }
