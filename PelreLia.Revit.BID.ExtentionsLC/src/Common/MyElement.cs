@@ -267,10 +267,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             }
             foreach (ElementId elementId in elementIds)
             {
-                Element element1 = ElementInfoCS.GetElement(document, elementId);
-                if (element1 != null)
+                Element arrayedElement = ElementInfoCS.GetElement(document, elementId);
+                if (arrayedElement != null)
                 {
-                    elementSet.Insert(element1);
+                    elementSet.Insert(arrayedElement);
                 }
             }
             return elementSet;
@@ -299,10 +299,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 }
                 foreach (ElementId elementId in outputElementIds)
                 {
-                    Element element1 = ElementInfoCS.GetElement(document, elementId);
-                    if (element1 != null)
+                    Element arrayedElement = ElementInfoCS.GetElement(document, elementId);
+                    if (arrayedElement != null)
                     {
-                        retVal.Insert(element1);
+                        retVal.Insert(arrayedElement);
                     }
                 }
             }
@@ -435,8 +435,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 // The integer stored in the end-0 elevation parameter selects the vertical shift.
                 // 0 means no shift, 1 means half the height, 2 means the full height, and 3 means
                 // the above-level parameter value. Any other value leaves the shift at 0.
-                int num2 = parameter.AsInteger();
-                switch (num2)
+                int elevationMode = parameter.AsInteger();
+                switch (elevationMode)
                 {
                     case 0:
                         offset = 0.0; break;
@@ -445,10 +445,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     case 2:
                         offset = beamH; break;
                     case 3:
-                        Parameter parameter2 = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION_ABOVE_LEVEL);
-                        if (parameter2 != null)
+                        Parameter aboveLevelParameter = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION_ABOVE_LEVEL);
+                        if (aboveLevelParameter != null)
                         {
-                            offset = parameter2.AsDouble();
+                            offset = aboveLevelParameter.AsDouble();
                             double angle = MyGeometry.GetAngleWithHorizontalPlain(beam);
                             // For a sloped beam, the vertical value is divided by the cosine of
                             // the slope. For example, 1.0 at 60° becomes 1.0 / 0.5 = 2.0.
@@ -541,8 +541,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                 // parameter is used without a null check. A beam lacking it throws, and the catch
                 // then returns null.
                 Parameter parameter = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
-                int num2 = parameter.AsInteger();
-                switch (num2)
+                int elevationMode = parameter.AsInteger();
+                switch (elevationMode)
                 {
                     case 0:
                         offset = 0.0; break;
@@ -553,10 +553,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                     case 2:
                         offset = beamH; break;
                     case 3:
-                        Parameter parameter2 = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION_ABOVE_LEVEL);
-                        if (parameter2 != null)
+                        Parameter aboveLevelParameter = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION_ABOVE_LEVEL);
+                        if (aboveLevelParameter != null)
                         {
-                            offset = parameter2.AsDouble();
+                            offset = aboveLevelParameter.AsDouble();
                             double angle = MyGeometry.GetAngleWithHorizontalPlain(beam);
                             // Angles within 0.001 of horizontal skip the cosine division. Because
                             // of this the result is never divided by zero from a vertical value.
@@ -730,7 +730,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         {
             try
             {
-                Element element1 = null;
+                Element copiedElement = null;
                 Document document = element.Document;
 
                 Curve curve1 = MyGeometry.GetLocationCurveCurve(element);
@@ -756,16 +756,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         // The copy is moved by the vector of the first segment, from p0 to cutPoint, so
                         // it starts at the cut. Its curve is then reset to run from cutPoint to p1.
                         XYZ p3 = MyGeometry.GetEndPoint(line1, 1) - MyGeometry.GetEndPoint(line1, 0);
-                        element1 = Utilities.ElementTransformUtilities.CopyElement(element, p3);
-                        if (element1 != null)
+                        copiedElement = Utilities.ElementTransformUtilities.CopyElement(element, p3);
+                        if (copiedElement != null)
                         {
-                            LocationCurve locationCurve1 = MyGeometry.GetLocationCurve(element1);
+                            LocationCurve locationCurve1 = MyGeometry.GetLocationCurve(copiedElement);
                             locationCurve1.Curve = document.Application.Create.NewLineBound(cutPoint, p1);
                         }
                         DocumentManager.RegenerateDocument(document);
                     }
                 }
-                return element1;
+                return copiedElement;
             }
             catch (Exception e1)
             {
@@ -806,20 +806,20 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
         public static List<Category> GetSelectedCategories(SelElementSet selElementSet)
         {
             List<Category> retVal = new List<Category>();
-            foreach (Element element1 in selElementSet)
+            foreach (Element element in selElementSet)
             {
                 bool isIncluded = false;
                 foreach (Category category in retVal)
                 {
-                    if (category.Id.IntegerValue == element1.Category.Id.IntegerValue)
+                    if (category.Id.IntegerValue == element.Category.Id.IntegerValue)
                     {
                         isIncluded = true;
                     }
                 }
                 if (!isIncluded)
                 {
-                    string name = element1.Category.Name;
-                    retVal.Add(element1.Category);
+                    string name = element.Category.Name;
+                    retVal.Add(element.Category);
                 }
             }
             return retVal;
@@ -924,9 +924,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
             try
             {
                 string uniqueId = element.UniqueId;
-                foreach (Element element1 in elements)
+                foreach (Element listedElement in elements)
                 {
-                    if (element1.UniqueId == uniqueId)
+                    if (listedElement.UniqueId == uniqueId)
                     {
                         return true;
                     }

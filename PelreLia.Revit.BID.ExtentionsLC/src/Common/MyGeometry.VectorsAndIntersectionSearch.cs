@@ -373,32 +373,32 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                         Solid gInstSolid = (Solid)enumerator.Current;
                         if (gInstSolid.Faces != null)
                         {
-                            var enumerator1 = gInstSolid.Faces.ForwardIterator();
-                            while (enumerator1.MoveNext())
+                            var faceIterator = gInstSolid.Faces.ForwardIterator();
+                            while (faceIterator.MoveNext())
                             {
-                                if (enumerator1.Current is Face)
+                                if (faceIterator.Current is Face)
                                 {
-                                    Face oFace = (Face)enumerator1.Current;
+                                    Face oFace = (Face)faceIterator.Current;
                                     oIntersectionResults = null;
                                     oSetComparisonResult = oFace.Intersect(oCurve, out oIntersectionResults);
                                     if (oSetComparisonResult == SetComparisonResult.Overlap)
                                     {
-                                        var enum2 = oIntersectionResults.GetEnumerator();
-                                        while (enum2.MoveNext())
+                                        var intersectionIterator = oIntersectionResults.GetEnumerator();
+                                        while (intersectionIterator.MoveNext())
                                         {
-                                            if (enum2.Current is IntersectionResult)
+                                            if (intersectionIterator.Current is IntersectionResult)
                                             {
-                                                oIntersectionResult = (IntersectionResult)enum2.Current;
+                                                oIntersectionResult = (IntersectionResult)intersectionIterator.Current;
                                                 if (oIntersectionResult.XYZPoint != null)
                                                 {
-                                                    XYZ intersectionPoint1 = oIntersectionResult.XYZPoint;
-                                                    intersections.Add(intersectionPoint1);
+                                                    XYZ intersectionPoint = oIntersectionResult.XYZPoint;
+                                                    intersections.Add(intersectionPoint);
                                                     // oFaces and intersections are filled in step, so
                                                     // index i of each refers to the same hit. A face
                                                     // that the curve crosses several times appears once
                                                     // for each crossing.
                                                     oFaces.Add(oFace);
-                                                    pointAndElementList.Add(new PointAndElement(intersectionPoint1, oElement, oFace));
+                                                    pointAndElementList.Add(new PointAndElement(intersectionPoint, oElement, oFace));
                                                 }
                                             }
                                         }
@@ -418,36 +418,36 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common
                             // instances nested deeper are not visited.
                             GeometryObjectArray gInstObj = gElemntInstance.Objects;
 
-                            var enumerator1 = gInstObj.ForwardIterator();
-                            while (enumerator1.MoveNext())
+                            var instanceObjectIterator = gInstObj.ForwardIterator();
+                            while (instanceObjectIterator.MoveNext())
                             {
-                                if (enumerator1.Current is Solid)
+                                if (instanceObjectIterator.Current is Solid)
                                 {
-                                    Solid gInstSolid = (Solid)enumerator1.Current;
+                                    Solid gInstSolid = (Solid)instanceObjectIterator.Current;
                                     if (gInstSolid.Faces != null)
                                     {
-                                        var enumerator2 = gInstSolid.Faces.ForwardIterator();
-                                        while (enumerator2.MoveNext())
+                                        var faceIterator = gInstSolid.Faces.ForwardIterator();
+                                        while (faceIterator.MoveNext())
                                         {
-                                            if (enumerator2.Current is Face)
+                                            if (faceIterator.Current is Face)
                                             {
-                                                Face oFace = (Face)enumerator2.Current;
+                                                Face oFace = (Face)faceIterator.Current;
                                                 oIntersectionResults = null;
                                                 oSetComparisonResult = oFace.Intersect(oCurve, out oIntersectionResults);
                                                 if (oSetComparisonResult == SetComparisonResult.Overlap)
                                                 {
-                                                    var enum2 = oIntersectionResults.GetEnumerator();
-                                                    while (enum2.MoveNext())
+                                                    var intersectionIterator = oIntersectionResults.GetEnumerator();
+                                                    while (intersectionIterator.MoveNext())
                                                     {
-                                                        if (enum2.Current is IntersectionResult)
+                                                        if (intersectionIterator.Current is IntersectionResult)
                                                         {
-                                                            oIntersectionResult = (IntersectionResult)enum2.Current;
+                                                            oIntersectionResult = (IntersectionResult)intersectionIterator.Current;
                                                             if (oIntersectionResult.XYZPoint != null)
                                                             {
-                                                                XYZ intersectionPoint1 = oIntersectionResult.XYZPoint;
-                                                                intersections.Add(intersectionPoint1);
+                                                                XYZ intersectionPoint = oIntersectionResult.XYZPoint;
+                                                                intersections.Add(intersectionPoint);
                                                                 oFaces.Add(oFace);
-                                                                pointAndElementList.Add(new PointAndElement(intersectionPoint1, oElement, oFace));
+                                                                pointAndElementList.Add(new PointAndElement(intersectionPoint, oElement, oFace));
                                                             }
                                                         }
                                                     }
