@@ -147,16 +147,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 // Only the first id in categoryIds is used, cast to a BuiltInCategory. An empty
                 // set gives FirstOrDefault's 0, and the indexer result for that cast is what lands
                 // in the list.
-                List<Category> list2 = new List<Category> { commandData.Application.ActiveUIDocument.Document.Settings.Categories[(BuiltInCategory)categoryIds.FirstOrDefault<int>()] };
+                List<Category> categories = new List<Category> { commandData.Application.ActiveUIDocument.Document.Settings.Categories[(BuiltInCategory)categoryIds.FirstOrDefault<int>()] };
                 // The category name forms part of both XML file names below. With more than one
                 // category, str stays empty and the file names carry only the prefixes.
-                if (list2.Count == 1)
+                if (categories.Count == 1)
                 {
-                    Category category = list2.First<Category>();
+                    Category category = categories.First<Category>();
                     str = category.Name;
                     this._selectedCategories.Add(category);
                 }
-                if (list2.Count > 0)
+                if (categories.Count > 0)
                 {
                     ElementInfoControlerModify2 lc = this.controler as ElementInfoControlerModify2;
                     if (lc == null)
@@ -177,12 +177,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                     // replacing the one handed to bidBrowser at the start of this block.
                     this.bidBrowser._controler = this.controler;
                     ElementInfoCS.ElementFieldGroups groups = this.bidBrowser.GetSelectedGroups();
-                    foreach (Category category2 in list2)
+                    foreach (Category category in categories)
                     {
                         foreach (Document document in allDocuments)
                         {
                             FilteredElementCollector collector = new FilteredElementCollector(document);
-                            foreach (Element element in collector.OfCategoryId(category2.Id).WhereElementIsNotElementType())
+                            foreach (Element element in collector.OfCategoryId(category.Id).WhereElementIsNotElementType())
                             {
                                 ElementInfoCS elementInfo = new ElementInfoCS(element, false);
                                 // Fields are filled only for the groups bidBrowser reports as

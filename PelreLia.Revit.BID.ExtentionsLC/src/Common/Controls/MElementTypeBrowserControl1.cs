@@ -2443,21 +2443,21 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 FamilyInstance familyInstance = windowElement as FamilyInstance;
                 familySymbol = familyInstance.Symbol;
             }
-            double num1 = (double)ElementInfoCS.GetParameterValue(windowElement, WidthParameter);
-            double num2 = (double)ElementInfoCS.GetParameterValue(windowElement, HeightParameter);
-            double num3 = (double)ElementInfoCS.GetParameterValue(familySymbol, WidthParameter);
-            double num4 = (double)ElementInfoCS.GetParameterValue(familySymbol, HeightParameter);
+            double elementWidth = (double)ElementInfoCS.GetParameterValue(windowElement, WidthParameter);
+            double elementHeight = (double)ElementInfoCS.GetParameterValue(windowElement, HeightParameter);
+            double symbolWidth = (double)ElementInfoCS.GetParameterValue(familySymbol, WidthParameter);
+            double symbolHeight = (double)ElementInfoCS.GetParameterValue(familySymbol, HeightParameter);
             double number1;
             double number2;
-            if (num1 == 0.0 && num2 == 0.0)
+            if (elementWidth == 0.0 && elementHeight == 0.0)
             {
-                number1 = num3;
-                number2 = num4;
+                number1 = symbolWidth;
+                number2 = symbolHeight;
             }
             else
             {
-                number1 = num1;
-                number2 = num2;
+                number1 = elementWidth;
+                number2 = elementHeight;
             }
             string stringNumber1 = windowElement.get_Parameter(WidthParameter).AsValueString();
             string stringNumber2 = windowElement.get_Parameter(HeightParameter).AsValueString();

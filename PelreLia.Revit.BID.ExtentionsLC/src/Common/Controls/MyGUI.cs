@@ -67,8 +67,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 return true;
             }
             string text = tb.Text;
-            string text1=text.Trim();
-            if (!String.IsNullOrEmpty(text1))
+            string trimmedText=text.Trim();
+            if (!String.IsNullOrEmpty(trimmedText))
             {
                 return true;
             }

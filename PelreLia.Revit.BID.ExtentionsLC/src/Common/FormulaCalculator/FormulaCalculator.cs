@@ -539,17 +539,17 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.FormulaCalculator
             // skipped in later comparisons.
             for (int i = 1; i < foundFormulaData.Count; i++)
             {
-                foreach (NormativeDataItem item1 in templateFormulaData.NormativeData.NormativeDataItems)
+                foreach (NormativeDataItem templateItem in templateFormulaData.NormativeData.NormativeDataItems)
                 {
-                    if (item1.Value.HasValue == false)
+                    if (templateItem.Value.HasValue == false)
                         continue;
                     // Throws if a later element's stored data has no item with this name.
-                    NormativeDataItem item2 = foundFormulaData[i].GetItem(item1.Name);
-                    if (item2.Value.HasValue == false)
+                    NormativeDataItem foundItem = foundFormulaData[i].GetItem(templateItem.Name);
+                    if (foundItem.Value.HasValue == false)
                         continue;
-                    if (Math.Abs(item1.Value.Value - item2.Value.Value) > 0.001)
+                    if (Math.Abs(templateItem.Value.Value - foundItem.Value.Value) > 0.001)
                     {
-                        item1.Value = null;
+                        templateItem.Value = null;
                     }
                 }
             }

@@ -27,11 +27,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.StorageClasses
 
 				// A point whose index already exists joins that item and the later plane argument
 				// is ignored.
-				foreach (PlaneDataItem item2 in Items)
+				foreach (PlaneDataItem existingItem in Items)
 				{
-					if (item2.Index == index)
+					if (existingItem.Index == index)
 					{
-						item2.Points.Add(point);
+						existingItem.Points.Add(point);
 						
 						return;
 					}

@@ -162,13 +162,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers
                     {
                         // find filter.
                         var identifyFilters =
-                                                   from item1 in files
-                                                   let fn = Path.GetFileNameWithoutExtension(item1)
+                                                   from filePath in files
+                                                   let fn = Path.GetFileNameWithoutExtension(filePath)
                                                    where fn == item.fn.Substring(9)
                                                    select new
                                                    {
                                                        fn,
-                                                       FullName = item1
+                                                       FullName = filePath
                                                    };
 
                         // A row is added only when exactly one file in the folder has that base

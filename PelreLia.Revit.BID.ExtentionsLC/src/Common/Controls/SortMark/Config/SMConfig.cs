@@ -443,8 +443,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config
                     Curve lc = MyGeometry.GetLocationCurveCurve(curveElement);
 
                     var startPoint = MyGeometry.GetEndPoint(lc, 0);
-                    IEnumerable<Element> elems = from item1 in _elements
-                        let point = MyGeometry.GetLocationPointPoint(item1)
+                    IEnumerable<Element> elems = from candidateElement in _elements
+                        let point = MyGeometry.GetLocationPointPoint(candidateElement)
                         let pp = MyGeometry.GetPointProjected(lc, point)
                         let dist = (point != null && pp != null) ? point.DistanceTo(pp) : Toleration*2
                         let distFromStart = (startPoint != null && pp != null)
@@ -452,7 +452,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config
                             : Toleration*2
                         orderby distFromStart
                         where dist <= Toleration
-                        select item1;
+                        select candidateElement;
 
                     int iElement = -1;
                     foreach (Element element in elems)
@@ -530,9 +530,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark.Config
             {
                 IEnumerable<ElementData> eles =
                     from item in SortCurves
-                    from item1 in item.Elements
-                    where item1.ElementUID == element.UniqueId
-                    select item1;
+                    from elementData in item.Elements
+                    where elementData.ElementUID == element.UniqueId
+                    select elementData;
 
                 ElementData itemElement = eles.FirstOrDefault();
                 if (itemElement != null) return itemElement.SMmark;
