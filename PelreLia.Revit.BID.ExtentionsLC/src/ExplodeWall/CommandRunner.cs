@@ -432,7 +432,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             //deleting original  walls
             FormProgressThread.ProgressStatus("Deleting walls");
             FormProgressThread.ProgressInit(listExplodeWalls.Count);
-            int num1 = 0;
+            int wallNumber = 0;
             foreach (WallInformation wi in listExplodeWalls)
             {
                 // One-layer walls are left as they are. They are not deleted and no new wall is
@@ -444,7 +444,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                     ElementInfoCS.DeleteElement(document, wi.Wall);
                 }
                 FormProgressThread.ProgressNext();
-                FormProgressThread.ProgressComment("Deleting wall " + ++num1 + " out of " + listExplodeWalls.Count);
+                FormProgressThread.ProgressComment("Deleting wall " + ++wallNumber + " out of " + listExplodeWalls.Count);
             }
 
             //creating new walls
@@ -902,7 +902,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
             //deleting original  walls
             FormProgressThread.ProgressStatus(Localization.GetString("globalCaptionDeletingWalls"));
             FormProgressThread.ProgressInit(listExplodeWalls.Count);
-            int num1 = 0;
+            int wallNumber = 0;
             foreach (WallInformation wi in listExplodeWalls)
             {
                 if (!wi.OneLayerWall)
@@ -911,7 +911,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ExplodeWall
                 }
                 FormProgressThread.ProgressNext();
 
-                FormProgressThread.ProgressComment(Localization.GetString("globalCaptionDeletingWallsOf", ++num1, listExplodeWalls.Count));
+                FormProgressThread.ProgressComment(Localization.GetString("globalCaptionDeletingWallsOf", ++wallNumber, listExplodeWalls.Count));
             }
 
             //creating new walls

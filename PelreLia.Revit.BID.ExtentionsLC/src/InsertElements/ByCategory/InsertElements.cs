@@ -704,9 +704,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.ByCategory
                                     if (elem != null && elem.Category != null && elem.Category.Id != null)
                                     {
                                         categories.Add(elem.Category.Id);
-                                        ElementInfoCS item2 = new ElementInfoCS(elem, true);
-                                        bidScopeBoxIDs.Add(item2);
-                                        allElements.Add(item2);
+                                        ElementInfoCS relatedElementInfo = new ElementInfoCS(elem, true);
+                                        bidScopeBoxIDs.Add(relatedElementInfo);
+                                        allElements.Add(relatedElementInfo);
                                     }
                                 }
                                 catch
