@@ -320,23 +320,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             string text = value.ToString();
             if (_tableDocument == null || !(value is double) || !_dataReaderParameterInfo.ContainsKey(columnName) || _dataReaderParameterInfo[columnName].displayUnitType == null)
                 return text;
-            string units = null;
-            string unitTypeName = null;
-            foreach (var c in columns)
-            {
-                if (c.ColumnName == columnName)
-                {
-                    units = c.Units;
-                    unitTypeName = c.UnitTypeName;
-                    break;
-                }
-            }
-            if (String.IsNullOrEmpty(units))
+            ColumnInfo column = columns.Find(c => c.ColumnName == columnName);
+            if (column == null || String.IsNullOrEmpty(column.Units))
                 return text;
             try
             {
-                var fileUnit = DataReader.UnitTypeEnumerator.GetDisplayUnitType(units);
-                var unitType = DataReader.UnitTypeEnumerator.GetUnitTypeFromFormatOptionsName(unitTypeName);
+                var fileUnit = DataReader.UnitTypeEnumerator.GetDisplayUnitType(column.Units);
+                var unitType = DataReader.UnitTypeEnumerator.GetUnitTypeFromFormatOptionsName(column.UnitTypeName);
                 if (fileUnit == null || unitType == null)
                     return text;
                 double apiValue = MyUnit.CovertToAPI((double)value, _tableDocument, (UnitType)unitType);
