@@ -83,9 +83,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                 // A parameter found on the type overrides the one on the instance. get_Parameter
                 // may return null, which leaves powerCalculatedP null and makes UpdateFlow write
                 // 0.
-                if (radiatorInstance != null && radiatorInstance != null && radiatorInstance.Symbol != null) powerCalculatedP = radiatorInstance.Symbol.get_Parameter(PowerCalculated_ParameterName);
+                if (radiatorInstance != null && radiatorInstance.Symbol != null) powerCalculatedP = radiatorInstance.Symbol.get_Parameter(PowerCalculated_ParameterName);
                 flowP = radiatorElement.get_Parameter(Flow_ParameterName);
-                if (radiatorInstance != null && radiatorInstance != null && radiatorInstance.Symbol != null) flowP = radiatorInstance.Symbol.get_Parameter(Flow_ParameterName);
+                if (radiatorInstance != null && radiatorInstance.Symbol != null) flowP = radiatorInstance.Symbol.get_Parameter(Flow_ParameterName);
             }
         }
 

@@ -167,7 +167,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         // the number of rows.
                         if (cnt - 1 == i)
                         {
-                            if (_afterDelete != null && _afterDelete != null)
+                            if (_afterDelete != null)
                             {
                                 _afterDelete(sender, e);
                             }

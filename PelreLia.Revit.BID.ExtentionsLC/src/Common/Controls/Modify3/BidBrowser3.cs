@@ -1242,7 +1242,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify3
                         // AfterDelete is raised once, after the last row.
                         if ((numberOfElementsForDeleting - 1) == i)
                         {
-                            if (AfterDelete != null && AfterDelete != null)
+                            if (AfterDelete != null)
                             {
                                 AfterDelete(sender, e);
                             }
