@@ -462,7 +462,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Calculate.Heating
                     WindowUID = window.UniqueId,
                     LinkedInstanceUID = linkedInstanceUID
                 };
-                Serializer.SerializeXml(insertedRadiatorData);
+                MySchema.SetSchemaEntity(schema, radiator, InsertedRadiatorData1_FieldName, Serializer.SerializeXml(insertedRadiatorData));
                 DocumentManager.RegenerateDocument(_document);
             }
         }
