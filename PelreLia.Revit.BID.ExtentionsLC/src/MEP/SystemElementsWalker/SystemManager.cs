@@ -1572,10 +1572,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
 			bool retVal = true;
 			foreach (SystemTreeElement te in tree.Childs)
 			{
-				// Returns as soon as any child is already balanced, so its later siblings are
-				// skipped in this pass.
+				// An already balanced child is skipped; its siblings are still walked.
 				if (te.Balanced)
-				{ return true; }
+				{ continue; }
 				retVal = retVal & BalanceSystem(te, direction);
 			}
 			if (!retVal)
@@ -1615,9 +1614,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.SystemElementsWalker
 				GetSectionResult gsr = GetSectionPressureDrop(te, direction);
 				double trs = te.PressureDrop + te.TotalLineDrop + gsr.sectionDrop;
 				Parameter p = te.Element.get_Parameter(SystemGlobalParameters.PressureDropB_ParameterName);
-				// Assumes every child kept after BuildBalancingTree has the balancing parameter.
-				// Elements without it were either spliced out or are leaves.
-				p.Set(longest - trs);
+				// Inner elements without the balancing parameter were spliced out by
+				// BuildBalancingTree; a leaf without it keeps no extra drop.
+				if (p != null)
+				{ p.Set(longest - trs); }
 				te.PressureDropB = longest - trs;
 				te.Balanced = true;
 				SetLeavesBalanced(te);
