@@ -660,6 +660,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                         }
                     }
 
+                    // The run's sprinklers in rule units, per side for a centered connection: 7 on
+                    // each of 5 fittings give 17. The rule row without a count is matched on it.
+                    int runSprinklerCount = junctionType == RangeConnectionType.Centerd ? sprinklerCount * distributionFittingsCount / 2 : sprinklerCount * distributionFittingsCount;
+
                     // Если тип соединения Центральное, то учитываем половину количества спринклеров.
                     // Для нечетного количества используется правило без количества спринклеров.
                     if (junctionType == RangeConnectionType.Centerd)
@@ -677,7 +681,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                         }
                     }
 
-                    DataRow dataRowSprinklerCount = GetRuleRowForCountedJunctions(junctionType, sprinklerCount, distributionFittingsCount);
+                    DataRow dataRowSprinklerCount = GetRuleRowForCountedJunctions(junctionType, sprinklerCount, distributionFittingsCount, runSprinklerCount);
 
                     if (dataRowSprinklerCount != null)
                     {
@@ -711,7 +715,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
             }
         }
 
-        private DataRow GetRuleRowForCountedJunctions(RangeConnectionType junctionType, int sprinklerCount, int distributionFittingsCount)
+        private DataRow GetRuleRowForCountedJunctions(RangeConnectionType junctionType, int sprinklerCount, int distributionFittingsCount, int runSprinklerCount)
         {
             DataRow dataRow = null;
             try
@@ -745,7 +749,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.MEP.CompleteSystemElementsWalker
                         {
                             if (-1 == (int)element["SprinklerCount"])
                             {
-                                if (sprinklerCount * distributionFittingsCount >= (int)element["MaxSprinklerCount"])
+                                if (runSprinklerCount >= (int)element["MaxSprinklerCount"])
                                 {
                                     sprinklerFound = true;
                                     dataRow = element;
