@@ -115,12 +115,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
 					{
 						return;
 					}
-					// When grouping is off, this returns before anything is placed, so no
-					// diffusers are inserted in that case.
-					if (!groupInsertedElements)
-					{
-						return;
-					}
 					try
 					{
 						// Recomputes the diffuser height from the grid element's location; a
@@ -133,6 +127,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.InsertElements.VirtualGrid
 					XYZ[,] coords = vgm.GetCoords();
 					vgm.InsertManager = diffuserInsertManager;
 					List<InsertedElement> diffusers = SpecialGrid.PlaceOnCoords(diffuserInsertManager, doc, coords, fs, space);
+					// When grouping is off, the placed diffusers are left ungrouped and unrecorded.
+					if (!groupInsertedElements)
+					{
+						return;
+					}
 					//now grouping
 					GroupToGroupBinding groupEditingBinding = new GroupToGroupBinding(GroupToGroupBindingType.ObjectToPalceHolder, vgm.VGridID);
 					string newGroupId = Guid.NewGuid().ToString();
