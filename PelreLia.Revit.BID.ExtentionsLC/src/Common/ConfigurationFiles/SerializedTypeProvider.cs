@@ -100,9 +100,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.ConfigurationFiles
         }
 
         /// <summary>
-        /// Only the directory of fullPath is used; every xml file there is read and the last one
-        /// that deserializes wins, so the result need not come from fullPath itself. Returns null
-        /// when none succeed.
+        /// Reads only the file fullPath names, from its directory. Returns null when it is missing or
+        /// does not deserialize.
         /// </summary>
         public static DeserializedObjectFromFile<T> GetObjectAndFileInfoFromFullPath<T>(string fullPath)
         {
@@ -114,7 +113,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.ConfigurationFiles
 
                 if (Directory.Exists(path))
                 {
-                    var filePaths = GetFilesFiltered(path, "*.xml");
+                    var filePaths = GetFilesFiltered(path, Path.GetFileName(fullPath));
 
                     if (filePaths != null)
                     {
