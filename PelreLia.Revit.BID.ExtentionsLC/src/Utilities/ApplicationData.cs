@@ -198,9 +198,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
         }
 
         /// <summary>
-        /// Subfolders named in FileName are only created when Folder itself is missing; the bound
-        /// Length - 1 skips the last segment because that is the file name. If Folder exists but a
-        /// subfolder does not, nothing is created.
+        /// Folder and the subfolders named in FileName are created when the file's folder is
+        /// missing; the bound Length - 1 skips the last segment because that is the file name.
         /// </summary>
         public static string GetFileNameInFolder(string FileName, string Folder, FileExistsAction fileExistsAction)
         {
@@ -209,7 +208,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
             string fullPath;
             string strCS;
             string Root = Folder;
-            if (!Directory.Exists(Root))
+            if (!Directory.Exists(Path.GetDirectoryName(Root + "\\" + FileName)))
             {
                 Directory.CreateDirectory(Root);
                 Ordner = FileName.Split('\\');
