@@ -221,8 +221,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                 }
             }
 
-            // FileName keeps its subfolder part here, but indexed names below are combined
-            // straight under Folder, so they lose that subfolder.
+            // FileName keeps its subfolder part here, and indexed names below go into the same
+            // subfolder.
             fullPath = Root + "\\" + FileName;
 
             if (File.Exists(fullPath))
@@ -247,7 +247,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                                 do
                                 {
                                     strCS = Path.GetFileNameWithoutExtension(FileName) + i.ToString() + Path.GetExtension(FileName);
-                                    fullPath = Path.Combine(Folder, strCS);
+                                    fullPath = Path.Combine(Path.GetDirectoryName(fullPath), strCS);
                                     i = i + 1;
                                 }
                                 while (File.Exists(fullPath));
@@ -261,7 +261,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                             do
                             {
                                 strCS = Path.GetFileNameWithoutExtension(FileName) + i + Path.GetExtension(FileName);
-                                fullPath = Path.Combine(Folder, strCS);
+                                fullPath = Path.Combine(Path.GetDirectoryName(fullPath), strCS);
                                 i = i + 1;
                             } while (File.Exists(fullPath));
                             break;
