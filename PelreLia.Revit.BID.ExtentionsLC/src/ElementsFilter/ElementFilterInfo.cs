@@ -219,10 +219,6 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
             return this.IClonable_Clone();
         }
 
-        /// <summary>
-        /// Copies every property except CategoryId, so a clone of an info with a category id has
-        /// CategoryId Int32.MinValue.
-        /// </summary>
         public ElementFilterInfo Clone()
         {
             ElementFilterInfo info = new ElementFilterInfo();
@@ -243,6 +239,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.ElementsFilter
             info.HostType = this.HostType;
             info.Document = this.Document;
             info.HostCategoryId = this.HostCategoryId;
+            info.CategoryId = this.CategoryId;
             info.Mark = this.Mark;
             info.SystemType = SystemType;
             info.SystemName = SystemName;
