@@ -132,17 +132,24 @@ namespace Tests.BID
     <Cylinder start=""0,0,10"" end=""10,0,10"" radius=""0.25""/>
   </Element>
 </Model>";
-            // The configuration takes 25 mm of pipe insulation for the session; the conversion deletes its source.
+            // The configuration takes 25 mm of pipe insulation for the session, after OK on a mistyped value has
+            // left it open; the conversion deletes its source.
+            DialogResult mistyped = DialogResult.None;
             Dialogs.WhenShown<FormRuleParameters>(form =>
             {
+                Button ok = form.Controls.Find("buttonOK", true).OfType<Button>().First();
+                form.ruleParameterSetControl.dataGrid.Rows[0].Cells["Value"].Value = "2S";
+                ok.PerformClick();
+                mistyped = form.DialogResult;
                 form.ruleParameterSetControl.dataGrid.Rows[0].Cells["Value"].Value = "25";
-                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+                ok.PerformClick();
             });
             AnswerMessageBox("Yes");
             AnswerMessageBox("OK");
             string savedModel;
             string output = BidHost.RunAndSave(model, "CommandIfcConfiguration", out savedModel, "--select", "6", "--command", BidHost.Commands + "CommandIfcToPipes");
 
+            Assert.Equal(DialogResult.None, mistyped);
             // 152.4 mm outside, less twice the insulation, is 102 mm on the pipe sizes.
             Match pipe = Regex.Match(output, "added (\\d+) Pipe \"Standard\"");
             Assert.True(pipe.Success, output);

@@ -374,8 +374,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
                         if (parameter.UnitType.HasValue)
                         {
                             UnitType unitType = parameter.UnitType.Value;
-                            // Non-numeric text throws here. The outer catch logs the error, and
-                            // the parameters after this one are not read.
+                            // Non-numeric or empty text throws here. The outer catch logs the
+                            // error and passes it on, so GetRuleParameterSet returns null.
                             double value = Convert.ToDouble(parameter.ValueString);
                             double val = value;
                             try
@@ -402,6 +402,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
             catch (Exception ex)
             {
                 DebugUtilities.WriteLine(" RefreshParameterSet(Document doc)  ", ex, this);
+                throw;
             }
         }
         public RuleParameterSet GetRuleParameterSet(Document document)
