@@ -37,17 +37,27 @@ namespace Tests.BID
         [Fact]
         public void InsertPlacesDiffusersOnAGridInTheSpace()
         {
-            // Three in X typed and applied, the box "distribute by calculated throw" left as shown.
+            // Three in X typed and applied, the box "distribute by calculated throw" left as shown;
+            // a mistyped length first keeps the form open.
             ChooseType("600x600");
+            DialogResult mistyped = DialogResult.None;
             Dialogs.WhenShown<FormExtendedRuleParameters>(form =>
             {
                 form.dgData.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Name"].Value == "Number_X").Cells["Value"].Value = "3";
                 form.buttonApply.PerformClick();
-                form.Controls.Find("buttonOK", true).OfType<Button>().First().PerformClick();
+                Button ok = form.Controls.Find("buttonOK", true).OfType<Button>().First();
+                DataGridViewCell wallDistance = form.dgData.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Name"].Value == "Min_Distance_From_Wall").Cells["Value"];
+                object shown = wallDistance.Value;
+                wallDistance.Value = "2S";
+                ok.PerformClick();
+                mistyped = form.DialogResult;
+                wallDistance.Value = shown;
+                ok.PerformClick();
             });
 
             string output = BidHost.Run(Room, "CommandVirtualGridInsert", 0, "--pick", "20@10,10,0", "--pick", "11@10,0,0");
 
+            Assert.Equal(DialogResult.None, mistyped);
             Assert.Equal(6, Regex.Matches(output, "added \\d+ FamilyInstance \"600x600\"").Count);
         }
 

@@ -76,15 +76,16 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
         }
 
         /// <summary>
-        /// Reads the values of the grid back into ParameterSet.
+        /// Reads the values of the grid back into ParameterSet; false when a value could not be read.
         /// </summary>
-        public void RefreshParameterSet()
+        public bool RefreshParameterSet()
         {
             RuleParameterSet result = ruleParameterSetControl.GetRuleParameterSet(_document);
             if (result != null)
             {
                 ParameterSet = result;
             }
+            return result != null;
         }
 
         /// <summary>
@@ -148,7 +149,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Forms
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
-            RefreshParameterSet();
+            if (!RefreshParameterSet())
+            {
+                return;
+            }
             if (ExternalFormValidator != null)
             {
                 CancelEventArgs args = new CancelEventArgs();
