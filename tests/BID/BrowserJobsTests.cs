@@ -148,6 +148,25 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void SelectColumnSelectsTheColumnOfACellBelowTheFirstRow()
+        {
+            string selected = null;
+            RunBrowser(Walls, "CommandElementBrowser", "3,4", form =>
+            {
+                DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                grid.CurrentCell = grid.Rows[1].Cells["Mark"];
+                ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                menu.Show(grid, 1, 1);
+                ToolStripMenuItem item = Find(menu.Items, "menuItemSelectColumn");
+                Assert.True(item.Available && item.Enabled);
+                menu.Close();
+                item.PerformClick();
+                selected = string.Join(",", grid.SelectedCells.Cast<DataGridViewCell>().Select(c => c.Value).OrderBy(v => v));
+            });
+            Assert.Equal("W1,W2", selected);
+        }
+
+        [Fact]
         public void ModelessBrowserShowsTheElementsSelectedInTheModel()
         {
             string marks = null;

@@ -305,10 +305,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 _beforeSelectColumns(sender, e);
             }
 
-            // Only a cell selected in the first grid row picks the column; selecting cells further
-            // down selects nothing.
+            // The first visible column among the selected cells, in whatever row, is the one
+            // selected in every row.
             DataGridViewColumn column = (from cel in dataGridView.SelectedCells.Cast<DataGridViewCell>()
-                                         where cel.RowIndex == 0
+                                         where cel.OwningColumn.Visible
                                          select cel.OwningColumn).Distinct().FirstOrDefault();
             if (column != null)
             {
