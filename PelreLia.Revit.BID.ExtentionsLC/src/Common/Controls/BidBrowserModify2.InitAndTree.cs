@@ -186,8 +186,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         #endregion
 
         /// <summary>
-        /// Group fields stay null when the controller cannot supply a filter, because the exception
-        /// is swallowed; UpdateTree must then handle missing fields.
+        /// When the controller cannot supply a filter the exception is swallowed and the tree is
+        /// built with no group fields.
         /// </summary>
         public virtual void Init(Autodesk.Revit.UI.ExternalCommandData commandData, DataTable dataTable, BidBrowserControler controler)
         {
@@ -206,6 +206,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
             }
             catch
             {
+                _groupFields = new List<string>();
             }
 
             UpdateTree();
