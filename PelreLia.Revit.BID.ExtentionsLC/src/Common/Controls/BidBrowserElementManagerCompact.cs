@@ -22,6 +22,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		protected UIDocument _uidoc;
 		protected List<Element> _selectedElements;
 		protected ElementSet _hiddenElements;
+		protected Autodesk.Revit.DB.View _hiddenElementsView;
 		protected Form _form;
 
 
@@ -385,6 +386,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 			{
 				UnhideHiddenElements(_hiddenElements);
 			}
+			_hiddenElementsView = view;
 
 			SubTransaction t = new SubTransaction(_document);
 			if (t.Start() == TransactionStatus.Started)
@@ -467,7 +469,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		}
 
 		/// <summary>
-		/// Unhides the given elements in the active view and empties the set.
+		/// Unhides the given elements in the view they were hidden in and empties the set.
 		/// </summary>
 		private void UnhideHiddenElements(ElementSet elements)
 		{
@@ -481,11 +483,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 						// Null entries and elements no longer hidden are skipped. Unhiding an
 						// already visible element is not attempted.
 						if (element != null)
-							if (element.IsHidden(_document.ActiveView))
+							if (element.IsHidden(_hiddenElementsView))
 							{
 								ElementSet setOfElements = new ElementSet();
 								setOfElements.Insert(element);
-								PelreLia.Revit.BID.ExtentionsLC.Utilities.VisibilityUtilities.UnHideElements(_document.ActiveView, setOfElements);
+								PelreLia.Revit.BID.ExtentionsLC.Utilities.VisibilityUtilities.UnHideElements(_hiddenElementsView, setOfElements);
 							}
 					}
 					// Emptying the set makes a second Unhide, or the close handler, a no-op.
