@@ -67,6 +67,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                   {
                     UnhideHiddenElements(_hiddenElements);
                   }
+                _hiddenElementsView = view;
 
                 FilteredElementCollector elementCollector = new FilteredElementCollector(view.Document, view.Id);
 
@@ -139,7 +140,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
           }
 
         /// <summary>
-        /// Unhides the given elements in the active view and then empties the set. It works inside
+        /// Unhides the given elements in the view they were hidden in and then empties the set. It works inside
         /// trIsolate when that is open; otherwise it opens its own transaction and commits it.
         /// </summary>
         public override void UnhideHiddenElements(ElementSet elements)
@@ -170,11 +171,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Utilities
                       {
                         foreach (Element e in elements)
                           {
-                            if (e != null && e.IsHidden(_document.ActiveView))
+                            if (e != null && e.IsHidden(_hiddenElementsView))
                               {
                                 ElementSet set = new ElementSet();
                                 set.Insert(e);
-                                VisibilityUtilities.UnHideElements(_document.ActiveView, set);
+                                VisibilityUtilities.UnHideElements(_hiddenElementsView, set);
                               }
                           }
 

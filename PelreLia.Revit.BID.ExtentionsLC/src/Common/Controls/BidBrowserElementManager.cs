@@ -24,6 +24,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
         protected UIDocument            _uidoc;
         protected List<Element>         _selectedElements;
         protected ElementSet            _hiddenElements;
+        protected Autodesk.Revit.DB.View _hiddenElementsView;
         protected Form                  _form;
         protected bool                  _dynamicSectionBoxStatus;
         protected CheckBox              _checkBoxDynamicSectionBox;
@@ -543,6 +544,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 {
                     UnhideHiddenElements(_hiddenElements);
                 }
+                _hiddenElementsView = view;
 
                 // A SubTransaction requires an open transaction on the document; Start fails
                 // otherwise and the catch below runs.
@@ -671,11 +673,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                         {
                             // Elements are unhidden one at a time, so one already-visible or
                             // deleted element does not stop the rest.
-                            if ((null != element) && element.IsHidden(_document.ActiveView))
+                            if ((null != element) && element.IsHidden(_hiddenElementsView))
                             {
                                 ElementSet unhideElement = new ElementSet();
                                 unhideElement.Insert(element);
-                                VisibilityUtilities.UnHideElements(_document.ActiveView, unhideElement);
+                                VisibilityUtilities.UnHideElements(_hiddenElementsView, unhideElement);
                             }
                         }
 

@@ -26,6 +26,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 		protected Autodesk.Revit.UI.UIDocument _uidoc;
 		protected List<Element> _selectedElements;
 		protected ElementSet _hiddenElements;
+		protected Autodesk.Revit.DB.View _hiddenElementsView;
 
 
 		protected Form _form;
@@ -646,6 +647,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 				{
 					UnhideHiddenElements(_hiddenElements);
 				}
+				_hiddenElementsView = view;
 
 				trans = new Autodesk.Revit.DB.SubTransaction(_document);
 
@@ -769,19 +771,19 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
 						{
 							if (current != null)
 							{
-								if (current.IsHidden(_document.ActiveView))
+								if (current.IsHidden(_hiddenElementsView))
 								{
 									ElementSet set = new ElementSet();
 									set.Insert(current);
 									// Each element is unhidden through its own one-element set, so
 									// an element that cannot be unhidden does not stop the others.
-									VisibilityUtilities.UnHideElements(_document.ActiveView, set);
+									VisibilityUtilities.UnHideElements(_hiddenElementsView, set);
 								}
 							}
 						}
 
 						// The set is emptied once every element has been visited, including ones
-						// that were not hidden in the active view, so a later unhide has nothing
+						// that were not hidden in that view, so a later unhide has nothing
 						// left to undo.
 						elements.Clear();
 						trans.Commit();

@@ -160,6 +160,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                 {
                     UnhideHiddenElements(_hiddenElements);
                 }
+                _hiddenElementsView = view;
 
                 // Element types are left out; only instances in this view are considered.
                 FilteredElementCollector collector =
@@ -243,11 +244,11 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.InterferenceCheck.WithTable
                     {
                         foreach (Element e in elements)
                         {
-                            if (e != null && e.IsHidden(_document.ActiveView))
+                            if (e != null && e.IsHidden(_hiddenElementsView))
                             {
                                 ElementSet onlyOneElement = new ElementSet();
                                 onlyOneElement.Insert(e);
-                                VisibilityUtilities.UnHideElements(_document.ActiveView, onlyOneElement);
+                                VisibilityUtilities.UnHideElements(_hiddenElementsView, onlyOneElement);
                             }
 
                         }
