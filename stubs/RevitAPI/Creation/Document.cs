@@ -330,6 +330,9 @@ namespace Autodesk.Revit.Creation
 
         public ModelCurve NewAreaBoundaryLine(SketchPlane sketchPlane, Curve geometryCurve, ViewPlan areaView)
         {
+            // As in Revit, the curve must lie in the sketch plane.
+            if (Math.Abs(sketchPlane.Plane.SignedDistanceTo(geometryCurve.GetEndPoint(0))) > 1e-6 || Math.Abs(sketchPlane.Plane.SignedDistanceTo(geometryCurve.GetEndPoint(1))) > 1e-6)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("Curve must be in the plane.");
             ModelCurve curve = geometryCurve is Line ? new ModelLine() : new ModelCurve();
             Add(curve, "Area Boundary", BuiltInCategory.OST_AreaSchemeLines);
             curve.Location = new LocationCurve(geometryCurve);
