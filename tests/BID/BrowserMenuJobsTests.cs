@@ -238,6 +238,21 @@ namespace Tests.BID
         }
 
         [Fact]
+        public void DrawAreaBoundariesKeepsAModelLineThatGivesNoBoundaryLine()
+        {
+            // Two model lines on the area plan's level: 4 flat, 5 rising out of its sketch plane.
+            const string model = @"<Model title=""Areas"" activeView=""3"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""AreaScheme"" name=""Gross Building""/>
+  <Element id=""3"" class=""ViewPlan"" name=""Area Plan L1"" viewType=""AreaPlan"" level=""1""/>
+  <Element id=""4"" class=""ModelLine"" name=""Lines"" category=""OST_Lines"" level=""1""><Location curve=""0,0,0;10,0,0""/></Element>
+  <Element id=""5"" class=""ModelLine"" name=""Lines"" category=""OST_Lines"" level=""1""><Location curve=""10,0,0;10,10,3""/></Element>
+</Model>";
+            string output = RunMenuItem(model, "4,5", null, "menuItemDrawAreaBoundaries", () => CloseMessageBox());
+            Assert.True(output.Contains("deleted 4") && !output.Contains("deleted 5"), output);
+        }
+
+        [Fact]
         public void SetZoneMovesTheSpacesAndDeletesTheZoneLeftEmpty()
         {
             const string model = @"<Model title=""Zones"">

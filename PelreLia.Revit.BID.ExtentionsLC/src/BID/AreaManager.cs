@@ -112,14 +112,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID
 
                     ModelCurve boundaryCurve = MyGeometry.DrawAreaBoundaryCurve(_document, detailCurveLine, view);
 
+                    // The original is deleted only when its boundary line was created, so a failed
+                    // draw keeps the curve.
                     if (boundaryCurve != null)
                     {
                         boundaryCurves.Add(boundaryCurve);
+                        ElementInfoCS.DeleteElement(_document, elInfo.Element);
                     }
-
-                    // The original is deleted even when no boundary line was created, so a failed
-                    // draw loses the curve.
-                    ElementInfoCS.DeleteElement(_document, elInfo.Element);
                 }
             }
 
@@ -134,9 +133,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.BID
                     if (boundaryCurve != null)
                     {
                         boundaryCurves.Add(boundaryCurve);
+                        ElementInfoCS.DeleteElement(_document, elInfo.Element);
                     }
-
-                    ElementInfoCS.DeleteElement(_document, elInfo.Element);
                 }
             }
 
