@@ -252,15 +252,21 @@ namespace Tests.BID
             Assert.True(output.Contains("deleted 4") && !output.Contains("deleted 5"), output);
         }
 
-        [Fact]
-        public void SetZoneMovesTheSpacesAndDeletesTheZoneLeftEmpty()
+        [Theory]
+        [InlineData("")]
+        // Another zone named Z1, on level 2, which stays.
+        [InlineData(@"<Element id=""2"" class=""Level"" name=""L2"" category=""OST_Levels""/>
+  <Element id=""7"" class=""Mechanical.Zone"" name=""Z1"" category=""OST_HVAC_Zones""><Space id=""8""/></Element>
+  <Element id=""8"" class=""Mechanical.Space"" name=""S3"" category=""OST_MEPSpaces"" level=""2""><Location point=""1,1,10""/></Element>")]
+        public void SetZoneMovesTheSpacesAndDeletesTheZoneLeftEmpty(string otherZone)
         {
-            const string model = @"<Model title=""Zones"">
+            string model = @"<Model title=""Zones"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
   <Element id=""3"" class=""Mechanical.Zone"" name=""Z1"" category=""OST_HVAC_Zones""><Space id=""5""/></Element>
   <Element id=""4"" class=""Mechanical.Zone"" name=""Z2"" category=""OST_HVAC_Zones""><Space id=""6""/></Element>
   <Element id=""5"" class=""Mechanical.Space"" name=""S1"" category=""OST_MEPSpaces"" level=""1""><Location point=""1,1,0""/></Element>
   <Element id=""6"" class=""Mechanical.Space"" name=""S2"" category=""OST_MEPSpaces"" level=""1""><Location point=""5,1,0""/></Element>
+  " + otherZone + @"
 </Model>";
             string output = RunMenuItem(model, "5", null, "menuItemSetZone", () => Dialogs.WhenShown<FormListSelector>(form =>
             {
@@ -268,7 +274,7 @@ namespace Tests.BID
                 ((Button)form.AcceptButton).PerformClick();
             }), true, "--save", Path.Combine(configHome, "zones.xml"));
             string saved = File.ReadAllText(Path.Combine(configHome, "zones.xml"));
-            Assert.True(output.Contains("deleted 3") && System.Text.RegularExpressions.Regex.IsMatch(saved, "name=\"Z2\"[^>]*>\\s*<Space id=\"6\" />\\s*<Space id=\"5\" />"), output + saved);
+            Assert.True(output.Contains("deleted 3") && !output.Contains("deleted 7") && System.Text.RegularExpressions.Regex.IsMatch(saved, "name=\"Z2\"[^>]*>\\s*<Space id=\"6\" />\\s*<Space id=\"5\" />"), output + saved);
         }
 
 

@@ -160,10 +160,9 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 if (z != null && z.Spaces.Size == 0 && !z.IsDefaultZone)
                 {
                     var localZ = z;
-                    // Single throws if the cached list has no zone, or more than one, with this
-                    // name; the lookup is by name because the cached instance may differ from the
-                    // one taken from the space.
-                    Zone orZ = this.Zones.Where(zz => zz.Name == localZ.Name).Single();
+                    // The lookup compares elements because the cached instance may differ from the
+                    // one taken from the space; a zone not cached removes nothing.
+                    Zone orZ = this.Zones.FirstOrDefault(zz => ElementComparer<Zone>.Instance.Equals(zz, localZ));
                     this.Zones.Remove(orZ);
                     ElementInfoCS.DeleteElement(commandData.Application.ActiveUIDocument.Document, z);
                 }
