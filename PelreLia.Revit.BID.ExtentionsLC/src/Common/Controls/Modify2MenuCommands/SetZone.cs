@@ -69,8 +69,8 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2MenuCommands
                     if (zn.Spaces.Size == 0 && !zn.IsDefaultZone)
                     {
                         var localZ = zn;
-                        // Single throws unless exactly one list entry has this id.
-                        zones.Remove(zones.Where(std => std.Id.IntegerValue == localZ.Id.IntegerValue).Single());
+                        // A zone missing from the list removes nothing.
+                        zones.Remove(zones.Where(std => std.Id.IntegerValue == localZ.Id.IntegerValue).FirstOrDefault());
                         ElementInfoCS.DeleteElement(commandData.Application.ActiveUIDocument.Document, zn);
                     }
                 }
