@@ -54,7 +54,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Whether other, a type of this type's class, is of the same category and (for family types) family.</summary>
-        private bool SameTypeScope(Element other)
+        internal bool SameTypeScope(Element other)
         {
             if ((other.Category == null ? -1 : other.Category.Id.IntegerValue) != (Category == null ? -1 : Category.Id.IntegerValue)) return false;
             FamilySymbol symbol = this as FamilySymbol;
@@ -384,9 +384,11 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>A same-kind copy under a new name, added to the document.</summary>
+        /// <summary>A same-kind copy under a new name, added to the document; a name another type of its class, category and family holds is refused, as in Revit.</summary>
         public virtual ElementType Duplicate(string name)
         {
+            if (Document.AllElements.Any(e => e.GetType() == GetType() && e.Name == name && SameTypeScope(e)))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The name is already in use for this element type.");
             ElementType copy = (ElementType)CopyElement();
             copy.SetNameSilently(name);
             Document.AddElement(copy);
