@@ -365,6 +365,24 @@ namespace Tests.BID
             Assert.Contains("changed 5 assembly: \"21\" -> \"23\"", output);
         }
 
+        // Two types of other sizes in the window family hold the name of the assembly's size and that name with the suffix " 1".
+        [Fact]
+        public void ResizeWindowByAssemblyNamesTheNewTypeWithTheFirstSuffixFreeInTheWindowFamily()
+        {
+            string model = WindowAndAssembly.Replace(@"  <Element id=""6""", @"  <Element id=""7"" class=""FamilySymbol"" name=""1200x1500"" category=""OST_Windows"" family=""11"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">1</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">1</Parameter>
+  </Element>
+  <Element id=""8"" class=""FamilySymbol"" name=""1200x1500 1"" category=""OST_Windows"" family=""11"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">1</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">1</Parameter>
+  </Element>
+  <Element id=""6""");
+            string output = BidHost.Run(model, "CommandResizeWindowByAssembly", 0, "--select", "6");
+            Assert.Contains("added 23 FamilySymbol \"1200x1500 2\"", output);
+            Assert.Contains("changed 6 Type: \"5\" -> \"23\"", output);
+        }
+
         // A wall and a title block.
         private const string WallAndTitleBlock = @"<Model title=""Blueprint"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>

@@ -3768,14 +3768,13 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			}
 
 
-			// The first check uses the target family, but the suffix loop checks the assembly
-			// type's own family.
+			// A name taken in the target family gets " 1", " 2" and so on until it is free there.
 			if (!FamilySymbolUtilities.IsFamilyTypeNameValid(nameSyylable, windowFamily))
 			{
 				int increment = 1;
 				string name = nameSyylable;
 				name = name + " " + increment.ToString();
-				while (!FamilySymbolUtilities.IsFamilyTypeNameValid(name, elementFs.Family))
+				while (!FamilySymbolUtilities.IsFamilyTypeNameValid(name, windowFamily))
 				{
 					name = nameSyylable;
 					increment++;
