@@ -383,6 +383,69 @@ namespace Tests.BID
             Assert.Contains("changed 6 Type: \"5\" -> \"23\"", output);
         }
 
+        /// <summary>Chooses the type of the given name in the replace dialog's tree of families and confirms.</summary>
+        private static void ChooseType(CategoryBrowserForm form, string type)
+        {
+            TreeView tree = (TreeView)form.Controls.Find("familyTree", true).Single();
+            tree.ExpandAll();
+            tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).First(n => n.Text == type);
+            ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
+        }
+
+        /// <summary>Closes the message box that shows a failed replacement, so that the command ends.</summary>
+        private static void CloseErrorMessage()
+        {
+            Dialogs.WhenShown<Form>(box => box.Close(), f => f.GetType().Name == "MessageBoxForm");
+        }
+
+        // A window of 1000 x 1500 mm in a wall, a casement family with types of 600 x 900 and 1000 x 1500 mm, and an assembly
+        // type of 1200 x 1500 mm.
+        private const string WindowAndCasements = @"<Model title=""Window"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""><Layer function=""Structure"" width=""1"" material=""-1""/></Element>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;20,0,0""/></Element>
+  <Element id=""20"" class=""Family"" name=""Assembly Window"" category=""OST_Windows""/>
+  <Element id=""21"" class=""FamilySymbol"" name=""A 1200x1500"" category=""OST_Windows"" family=""20"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">3.937007874</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">4.921259843</Parameter>
+  </Element>
+  <Element id=""11"" class=""Family"" name=""Fixed Window"" category=""OST_Windows""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""W 1000x1500"" category=""OST_Windows"" family=""11"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">3.280839895</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">4.921259843</Parameter>
+  </Element>
+  <Element id=""12"" class=""Family"" name=""Casement Window"" category=""OST_Windows""/>
+  <Element id=""7"" class=""FamilySymbol"" name=""C 600x900"" category=""OST_Windows"" family=""12"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">1.968503937</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">2.952755906</Parameter>
+  </Element>
+  <Element id=""8"" class=""FamilySymbol"" name=""C 1000x1500"" category=""OST_Windows"" family=""12"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">3.280839895</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">4.921259843</Parameter>
+  </Element>
+  <Element id=""6"" class=""FamilyInstance"" name=""W 1000x1500"" category=""OST_Windows"" type=""5"" level=""1"">
+    <Location point=""5,0,3""/>
+    <Parameter name=""Host"" builtin=""HOST_ID_PARAM"" storage=""ElementId"">3</Parameter>
+  </Element>
+</Model>";
+
+        // The window keeps its size with the casement type chosen (600 x 900) or the one of its size, whichever has the assembly:
+        // with the chosen one, the type of its size without an assembly is passed over and a new type of that size made; with
+        // the other, that type is taken. Either way the assembly is fitted to the window's size.
+        [Theory]
+        [InlineData("C 600x900", "23", "24")]
+        [InlineData("C 1000x1500", "8", "23")]
+        public void ReplaceWindowsKeepingTheSizeFitsTheAssemblyOfTheChosenOrTheFoundType(string typeWithAssembly, string newType, string newAssembly)
+        {
+            string model = WindowAndCasements.Replace(@"""" + typeWithAssembly + @""" category=""OST_Windows"" family=""12"">", @"""" + typeWithAssembly + @""" category=""OST_Windows"" family=""12"">
+    <Parameter name=""assembly"" storage=""ElementId"">21</Parameter>");
+            Dialogs.WhenShown<CategoryBrowserForm>(form => ChooseType(form, "C 600x900"));
+            CloseErrorMessage();
+            string output = BidHost.Run(model, "CommandReplaceType", 0, "--select", "6");
+            Assert.Contains("changed " + newType + " assembly: \"21\" -> \"" + newAssembly + "\"", output);
+            Assert.Contains("changed 6 Type: \"5\" -> \"" + newType + "\"", output);
+        }
+
         // A wall and a title block.
         private const string WallAndTitleBlock = @"<Model title=""Blueprint"" units=""METRIC"">
   <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>

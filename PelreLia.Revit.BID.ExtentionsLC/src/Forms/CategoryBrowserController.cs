@@ -394,7 +394,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 					ElementId assembID = GetAssemblyId(newType);
 					if (assembID != null)
 					{
-						Element assemblyElement1 = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyId);
+						Element assemblyElement1 = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assembID);
 
 						FamilySymbol assemblySymbol1 = (FamilySymbol)assemblyElement1;
 						FamilySymbol sillAssembly1 = null;
@@ -1857,6 +1857,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				if (Math.Abs(requiredWidth - length) <= 0.0001 && Math.Abs(requiredHeight - height) <= 0.0001)
 				{
 					ElementId id = GetAssemblyId(fs);
+					if (id == null)
+					{
+						continue;
+					}
 					Element curAssemblyElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, id);
 					FamilySymbol curFs = (FamilySymbol)curAssemblyElement;
 					Family curFamily = curFs.Family;
