@@ -392,10 +392,10 @@ namespace Tests.BID
             ((Button)form.Controls.Find("buttonOK", true).Single()).PerformClick();
         }
 
-        /// <summary>Closes the message box that shows a failed replacement, so that the command ends.</summary>
+        /// <summary>Closes the message box that shows a failed replacement over the replace dialog, so that the command ends.</summary>
         private static void CloseErrorMessage()
         {
-            Dialogs.WhenShown<Form>(box => box.Close(), f => f.GetType().Name == "MessageBoxForm");
+            Dialogs.WhenShown<Form>(box => box.Close(), f => f.GetType().Name == "MessageBoxForm" && Dialogs.Open().OfType<CategoryBrowserForm>().Any());
         }
 
         // A window of 1000 x 1500 mm in a wall, a casement family with types of 600 x 900 and 1000 x 1500 mm, and an assembly
@@ -444,6 +444,66 @@ namespace Tests.BID
             string output = BidHost.Run(model, "CommandReplaceType", 0, "--select", "6");
             Assert.Contains("changed " + newType + " assembly: \"21\" -> \"" + newAssembly + "\"", output);
             Assert.Contains("changed 6 Type: \"5\" -> \"" + newType + "\"", output);
+        }
+
+        // A curtain wall of 1000 x 1500 mm in a wall, and a window family with a type of that size without an assembly and one of
+        // 600 x 900 mm whose assembly type's size is locked.
+        private const string CurtainWallAndWindows = @"<Model title=""Curtain"" units=""METRIC"">
+  <Element id=""1"" class=""Level"" name=""L1"" category=""OST_Levels""/>
+  <Element id=""2"" class=""WallType"" name=""Wall"" category=""OST_Walls""><Layer function=""Structure"" width=""1"" material=""-1""/></Element>
+  <Element id=""3"" class=""Wall"" name=""Wall"" category=""OST_Walls"" type=""2"" level=""1""><Location curve=""0,0,0;20,0,0""/></Element>
+  <Element id=""4"" class=""WallType"" name=""Glazing"" kind=""Curtain"" category=""OST_Walls""/>
+  <Element id=""9"" class=""Wall"" name=""Glazing"" category=""OST_Walls"" type=""4"" level=""1"">
+    <Location curve=""5,0,0;8.280839895,0,0""/>
+    <Parameter name=""Unconnected Height"" builtin=""WALL_USER_HEIGHT_PARAM"" storage=""Double"">4.921259843</Parameter>
+    <Parameter name=""Base Offset"" builtin=""WALL_BASE_OFFSET"" storage=""Double"">3</Parameter>
+  </Element>
+  <Element id=""20"" class=""Family"" name=""Assembly Window"" category=""OST_Windows""/>
+  <Element id=""21"" class=""FamilySymbol"" name=""A 1200x1500"" category=""OST_Windows"" family=""20"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"" readonly=""true"">3.937007874</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"" readonly=""true"">4.921259843</Parameter>
+  </Element>
+  <Element id=""11"" class=""Family"" name=""Fixed Window"" category=""OST_Windows""/>
+  <Element id=""5"" class=""FamilySymbol"" name=""W 600x900"" category=""OST_Windows"" family=""11"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">1.968503937</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">2.952755906</Parameter>
+    <Parameter name=""assembly"" storage=""ElementId"">21</Parameter>
+  </Element>
+  <Element id=""8"" class=""FamilySymbol"" name=""W 1000x1500"" category=""OST_Windows"" family=""11"">
+    <Parameter name=""Width"" builtin=""WINDOW_WIDTH"" storage=""Double"">3.280839895</Parameter>
+    <Parameter name=""Height"" builtin=""WINDOW_HEIGHT"" storage=""Double"">4.921259843</Parameter>
+  </Element>
+</Model>";
+
+        // The type of the curtain wall's size has no assembly, so it is passed over and a type of that size is made.
+        [Fact]
+        public void ReplaceCurtainWallWithWindowPassesOverTheTypeOfItsSizeWithoutAnAssembly()
+        {
+            Exception error = null;
+            Dialogs.WhenShown<MODIFY2_TEST>(form =>
+            {
+                try
+                {
+                    DataGridView grid = form.elementBrowser.bidBrowser.dataGridView;
+                    grid.SelectAll();
+                    ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+                    menu.Show(grid, 1, 1);
+                    ToolStripItem item = menu.Items["menuItemReplaceCurtainWallWithWindow"];
+                    menu.Close();
+                    Dialogs.WhenShown<CategoryBrowserForm>(browser => ChooseType(browser, "W 600x900"));
+                    item.PerformClick();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                form.buttonOK.PerformClick();
+            });
+            CloseErrorMessage();
+            string output = BidHost.Run(CurtainWallAndWindows, "CommandElementBrowser", 0, "--select", "9");
+            Assert.Null(error);
+            Assert.Contains("added 23 FamilySymbol \"1000x1500\"", output);
+            Assert.Contains("changed 26 Type: \"-1\" -> \"23\"", output);
         }
 
         // A wall and a title block.

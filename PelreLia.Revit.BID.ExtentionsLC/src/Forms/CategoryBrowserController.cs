@@ -1902,6 +1902,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 				if (Math.Abs(requiredWidth - length) <= 0.0001 && Math.Abs(requiredHeight - height) <= 0.0001)
 				{
 					ElementId id = GetAssemblyId(fs);
+					if (id == null)
+					{
+						continue;
+					}
 					Element curAssemblyElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, id);
 					FamilySymbol curFs = (FamilySymbol)curAssemblyElement;
 					Family curFamily = curFs.Family;
