@@ -3095,12 +3095,12 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			SubTransaction st = new Autodesk.Revit.DB.SubTransaction(doc);
 			st.Start();
 			ModelLine tempLine = MyGeometry.DrawLine(doc, info.TempLinePoint1, info.TempLinePoint2);
-			// The old instance is deleted before the new one is placed, inside the same
-			// subtransaction. If the placement fails, the whole swap rolls back.
-			ElementInfoCS.DeleteElement(doc, info.Id);
+			// The old instance is deleted after the new one is placed on its level, inside the
+			// same subtransaction. If the placement fails, the whole swap rolls back.
 			ElementInfoCS.DeleteElement(doc, tempLine);
 			int hostingBehaviour = (int)ElementInfoCS.GetParameterValue(newWindowType.Family, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR);
 			int newWindowId = this.NewFamilyInstance(doc, hostingBehaviour, newWindowType, window, info);
+			ElementInfoCS.DeleteElement(doc, info.Id);
 			st.Commit();
 			return newWindowId;
 		}
@@ -3126,10 +3126,10 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Forms
 			SubTransaction st = new Autodesk.Revit.DB.SubTransaction(doc);
 			st.Start();
 			ModelLine tempLine = MyGeometry.DrawLine(doc, info.TempLinePoint1, info.TempLinePoint2);
-			ElementInfoCS.DeleteElement(doc, info.Id);
 			ElementInfoCS.DeleteElement(doc, tempLine);
 			int hostingBehaviour = (int)ElementInfoCS.GetParameterValue(newWindowType.Family, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR);
 			int newWindowId = this.NewFamilyInstance(doc, hostingBehaviour, newWindowType, window, info, realAssId);
+			ElementInfoCS.DeleteElement(doc, info.Id);
 			st.Commit();
 			return newWindowId;
 		}
