@@ -225,10 +225,7 @@ namespace PelreLia.Revit.BID.ExtentionsLC.Common.Controls
                 }
                 if (buff.Columns.Contains("Zone") && isZoneReadOnly)
                 {
-                    // Unlike the "Zone Name" column, this leaves the "Zone" column writable after
-                    // the update; the flag set above is only recorded when the column exists, so
-                    // the branch runs whenever "Zone" is present.
-                    buff.Columns["Zone"].ReadOnly = false;
+                    buff.Columns["Zone"].ReadOnly = true;
                 }
             }
             // AcceptChanges marks the edited rows as unchanged so the name written here is not
